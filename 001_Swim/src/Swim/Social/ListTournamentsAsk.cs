@@ -1,0 +1,39 @@
+using System;
+using System.Runtime.InteropServices;
+using UnityEngine;
+
+
+namespace Swim.Social
+{
+	public class ListTournamentsAsk : ListTournamentsBaseAsk
+	{
+		#region Internal and native   
+		protected override void OnExecutionStart()
+		{
+			// This is the same pattern as the player tournaments Ask, only with a different native
+			// entry point and callback.
+			Internal.NativeScoreAndTournamentFunctions.ListTournaments(
+				AskID, Internal.Utils.NotNullString(Label), Callback_OnListTournaments);
+		}
+
+		[MonoPInvokeCallback(typeof(Internal.NativeScoreAndTournamentFunctions.ListTournamentsDelegate))]
+		static void Callback_OnListTournaments(uint AskID, [MarshalAs(UnmanagedType.LPStr)] string Label,
+			IntPtr TournamentsPtr, bool Succeded)
+		{
+			DataArray<SCTournamentData> Tournaments = new DataArray<SCTournamentData>(TournamentsPtr);
+
+			var Ask = SocialSDK.Instance.Asks.FindAndRemoveAskWithID<ListTournamentsAsk>(AskID);
+			if (Ask == null)
+			{
+				Debug.LogError("Callback_OnListTournaments: Ask not found with id: " + AskID);
+			}
+			else
+			{
+				// The generic lookup returns null if the pending Ask with this ID has a different
+				// type.
+				Ask.OnComplete(Label, Tournaments, Succeded);
+			}
+		}
+		#endregion
+	}
+}
