@@ -1,9 +1,11 @@
 #region
 
+using AOT;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Swim.Social.Internal;
+using UnityEngine;
 
 #endregion
 

@@ -1,8 +1,10 @@
 #region
 
+using AOT;
 using System;
 using System.Runtime.InteropServices;
 using Swim.Social.Internal;
+using UnityEngine;
 
 #endregion
 

@@ -15,7 +15,7 @@ namespace Swim.Social
 		public string Label { get; set; } = null;
 		public List<int> AccountIDs { get; private set; } = null;
 		public bool Result_Succeded { get; private set; }
-		public Swim.Social.Internal.DataArray<Swim.Social.SCPackageData> Result_Packages { get; private set; }
+		public Swim.Social.DataArray<Swim.Social.SCPackageData> Result_Packages { get; private set; }
 
 		private static NativePlayerProfileFunctions.OnGetPackagesCompleteDelegate m_cachedCallback_OnGetPackagesComplete = Callback_OnGetPackagesComplete;
 		private static NativePlayerProfileFunctions.OnGetPackagesCompleteDelegate m_cachedPackageCallback_OnGetPackagesComplete = Callback_OnGetPackagesComplete;

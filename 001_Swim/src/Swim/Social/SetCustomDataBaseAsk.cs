@@ -1,3 +1,4 @@
+using AOT;
 using System.Runtime.InteropServices;
 using UnityEngine;
 

@@ -328,7 +328,7 @@ namespace Swim.Social
 		/// </summary>
 		[DllImport("SocialSDKWrapper")] private static extern void Native_SCUGetScoresAskDataCollection_AddRange(GetScoresAskDataCollection InObject, byte id, [MarshalAs(UnmanagedType.LPStr)] string From, [MarshalAs(UnmanagedType.LPStr)] string Count, int[] Boards, int BoardsCount);
 		[DllImport("SocialSDKWrapper")] private static extern void Native_SCUGetScoresAskDataCollection_AddPlayer(GetScoresAskDataCollection InObject, byte id, int[] Boards, int BoardsCount);
-		[DllImport("SocialSDKWrapper")] private static extern void Native_SCUGetScoresAskDataCollection_AddPosition(GetScoresAskDataCollection InObject, byte id, [MarshalAs(UnmanagedType.LPStr)] string[] Positions, int PositionsCount, int[] Boards, int BoardsCount);
+		[DllImport("SocialSDKWrapper")] private static extern void Native_SCUGetScoresAskDataCollection_AddPosition(GetScoresAskDataCollection InObject, byte id, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPStr)] string[] Positions, int PositionsCount, int[] Boards, int BoardsCount);
 		[DllImport("SocialSDKWrapper")] private static extern void Native_SCUGetScoresAskDataCollection_AddFriend(GetScoresAskDataCollection InObject, byte id, int[] Boards, int BoardsCount);
 		[DllImport("SocialSDKWrapper")] private static extern void Native_SCUGetScoresAskDataCollection_AddScoresRange(GetScoresAskDataCollection InObject, byte id, int From, int To, int Count, int[] Boards, int BoardsCount);
 	

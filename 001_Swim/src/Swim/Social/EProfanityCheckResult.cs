@@ -1,0 +1,9 @@
+namespace Swim.Social
+{
+	/// <summary>
+	/// Outcome of a profanity check, cast from the int the native side reports.
+	/// </summary>
+	public enum EProfanityCheckResult
+	{
+	}
+}

@@ -1,0 +1,39 @@
+using Swim.Social.Internal;
+
+namespace Swim.Social
+{
+	/// <summary>
+	/// Entry point of the SDK. It owns the pending asks, so the static native callbacks can find
+	/// the ask that a reply belongs to through SocialSDK.Instance.Asks.
+	/// </summary>
+	public class SocialSDK
+	{
+		private static SocialSDK instance = null;
+
+		/// <summary>
+		/// Created on first use, so a callback never finds it missing.
+		/// </summary>
+		public static SocialSDK Instance
+		{
+			get
+			{
+				if (instance == null)
+				{
+					instance = new SocialSDK();
+				}
+				return instance;
+			}
+		}
+
+		/// <summary>
+		/// Every ask is registered here before its native request is made, and removed again by
+		/// the callback that answers it.
+		/// </summary>
+		internal AskManager Asks { get; private set; }
+
+		private SocialSDK()
+		{
+			Asks = new AskManager();
+		}
+	}
+}

@@ -1,0 +1,205 @@
+// Stand-in for Unity's Resources API, written from this project's calls.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	// Reads EngineHost.ResourcesPath. A data asset (a ScriptableObject, or any type that has a
+	// file) is "<path>.json", read with JsonUtility into a new instance; an untyped Load learns the
+	// type from the file's "$type" member (a class name). A prefab (GameObject, or an untyped Load
+	// with no file) is a blank template object named after the path's last part, unless the host
+	// gave one with EngineHost.SetResource. Other art types without a file (Sprite, Material,
+	// AudioClip, ...) are blank instances named after the path. A loaded asset is kept: loading the
+	// same path again gives the same object, like Unity.
+	public sealed class Resources
+	{
+		private static readonly Dictionary<string, Object> s_HostAssets = new Dictionary<string, Object>();
+		private static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+		private static readonly Dictionary<string, Type> s_TypesByName = new Dictionary<string, Type>();
+
+		private Resources()
+		{
+		}
+
+		public static Object Load(string path)
+		{
+			return Load(path, null);
+		}
+
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			if (path == null)
+			{
+				return null;
+			}
+			path = path.Replace('\\', '/').Trim().TrimStart('/');
+			Type wanted = systemTypeInstance == typeof(Object) ? null : systemTypeInstance;
+
+			Object given;
+			if (s_HostAssets.TryGetValue(path, out given) && given && (wanted == null || wanted.IsInstanceOfType(given)))
+			{
+				return given;
+			}
+			string key = path + "|" + (wanted == null ? "" : wanted.FullName);
+			Object loaded;
+			if (s_Loaded.TryGetValue(key, out loaded) && loaded)
+			{
+				return loaded;
+			}
+			loaded = LoadFresh(path, wanted);
+			if (loaded != null)
+			{
+				s_Loaded[key] = loaded;
+			}
+			return loaded;
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			return Load(path, typeof(T)) as T;
+		}
+
+		// Completes during the next EngineHost.Step.
+		public static ResourceRequest LoadAsync(string path)
+		{
+			return new ResourceRequest(Load(path));
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			return new AsyncOperation();
+		}
+
+		internal static void SetAsset(string path, Object asset)
+		{
+			path = path.Replace('\\', '/').Trim().TrimStart('/');
+			s_HostAssets[path] = asset;
+		}
+
+		internal static void Clear()
+		{
+			s_HostAssets.Clear();
+			s_Loaded.Clear();
+		}
+
+		private static Object LoadFresh(string path, Type wanted)
+		{
+			string name = path.Substring(path.LastIndexOf('/') + 1);
+			string file = Path.Combine(EngineHost.ResourcesPath, path + ".json");
+			if (File.Exists(file))
+			{
+				string json = File.ReadAllText(file);
+				Type type = TypeFromFile(json, wanted);
+				if (type == null)
+				{
+					Debug.LogError("Resources: " + file + " names no known \"$type\" for an untyped load.");
+					return null;
+				}
+				if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
+				{
+					return FromData(type, json, name);
+				}
+			}
+
+			if (wanted == null || wanted == typeof(GameObject))
+			{
+				return BlankPrefab(path, name);
+			}
+			if (typeof(Component).IsAssignableFrom(wanted))
+			{
+				GameObject prefab = (GameObject)Load(path, typeof(GameObject));
+				return prefab.GetComponent(wanted);
+			}
+			if (typeof(ScriptableObject).IsAssignableFrom(wanted) || wanted.IsAbstract || wanted.GetConstructor(Type.EmptyTypes) == null)
+			{
+				// A data asset that has no file is missing.
+				return null;
+			}
+			Object art = (Object)Activator.CreateInstance(wanted);
+			art.name = name;
+			return art;
+		}
+
+		private static GameObject BlankPrefab(string path, string name)
+		{
+			string key = path + "|" + typeof(GameObject).FullName;
+			Object cached;
+			if (s_Loaded.TryGetValue(key, out cached) && cached)
+			{
+				return (GameObject)cached;
+			}
+			GameObject prefab = new GameObject(name, typeof(Transform), 0);
+			s_Loaded[key] = prefab;
+			return prefab;
+		}
+
+		private static Object FromData(Type type, string json, string name)
+		{
+			Object asset;
+			if (typeof(ScriptableObject).IsAssignableFrom(type))
+			{
+				asset = ScriptableObject.CreateUnawakened(type);
+				if (asset == null)
+				{
+					return null;
+				}
+				JsonUtility.Overwrite(json, asset);
+				asset.name = name;
+				EngineHost.AwakenAsset((ScriptableObject)asset);
+				return asset;
+			}
+			asset = (Object)Activator.CreateInstance(type, true);
+			JsonUtility.Overwrite(json, asset);
+			asset.name = name;
+			return asset;
+		}
+
+		// The type asked for, or the file's "$type" when it is more precise (or nothing was asked).
+		private static Type TypeFromFile(string json, Type wanted)
+		{
+			string typeName = JsonUtility.ReadTypeMember(json);
+			Type named = typeName == null ? null : FindType(typeName);
+			if (named != null && (wanted == null || wanted.IsAssignableFrom(named)))
+			{
+				return named;
+			}
+			return wanted;
+		}
+
+		private static Type FindType(string name)
+		{
+			Type found;
+			if (s_TypesByName.TryGetValue(name, out found))
+			{
+				return found;
+			}
+			foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type[] types;
+				try
+				{
+					types = assembly.GetTypes();
+				}
+				catch (System.Reflection.ReflectionTypeLoadException e)
+				{
+					types = e.Types;
+				}
+				foreach (Type t in types)
+				{
+					if (t != null && (t.FullName == name || t.Name == name) && typeof(Object).IsAssignableFrom(t))
+					{
+						found = t;
+						break;
+					}
+				}
+				if (found != null)
+				{
+					break;
+				}
+			}
+			s_TypesByName[name] = found;
+			return found;
+		}
+	}
+}
