@@ -689,7 +689,7 @@ public class iTween : MonoBehaviour
         {
             return 0f;
         }
-        return (float)(Math.Sin(t * Math.PI * 4.0) * (1.0 - t));
+        return (float)(Math.Sin(t * Math.PI * 3.0) * (1.0 - t));
     }
 
     /// <summary>The share of the way from start to end at t (0..1); every curve gives 0 at 0 and 1 at 1.</summary>
