@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Security;
 using SelroVex;
+using VGAppsFlyer;
 
 public class ShopVerificationOnSWIM : ShopManager
 {

@@ -402,7 +402,7 @@ public class VersusModeController : MonoBehaviour
     private IEnumerator respawnGhostCoroutine(GhostHandler ghostHandler)
     {
         yield return new WaitForSeconds(respawnTime);
-        ghostHandler.respawn(getSafestSpawnPosition());
+        ghostHandler.respawn(getSafestSpawnPosition(), 0f);
         ghostHandler.GetComponent<HealthHandler>().SetGodMode(true, "RespawnProtection", 4f);
     }
 

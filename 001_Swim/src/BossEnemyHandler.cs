@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>Marks an enemy as a boss.</summary>
+public class BossEnemyHandler : MonoBehaviour
+{
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// What a boss does: the action containers its BossBehaviour runs.
+/// </summary>
+public class BossFightConfig : ScriptableObject
+{
+    public List<BossActionContainer> ActionContainers = new List<BossActionContainer>();
+}

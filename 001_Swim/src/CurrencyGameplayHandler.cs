@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>The in-mission counter of hard currency collected.</summary>
+public class CurrencyGameplayHandler : MonoBehaviour
+{
+}

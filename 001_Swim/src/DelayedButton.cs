@@ -1,0 +1,8 @@
+using UnityEngine.UI;
+
+/// <summary>
+/// A button of the live event panels.
+/// </summary>
+public class DelayedButton : Button
+{
+}

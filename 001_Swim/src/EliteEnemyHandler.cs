@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>Marks an enemy as an elite.</summary>
+public class EliteEnemyHandler : MonoBehaviour
+{
+}

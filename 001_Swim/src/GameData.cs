@@ -1,0 +1,1271 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// Scene-persistent singleton holding the player's saved record (PlayerData) and the state of the
+/// session being played. The record is loaded in Awake from playerdata.json under
+/// Application.persistentDataPath and written back by savePlayerData.
+/// </summary>
+public class GameData : MonoBehaviour
+{
+    /// <summary>
+    /// Positions and movement arrows of a leaderboard's players, keyed by account id, as last shown.
+    /// </summary>
+    public class LeaderboardLayout
+    {
+        public Dictionary<uint, int> playersPositions = new Dictionary<uint, int>();
+        public Dictionary<uint, LeaderboardStatus> playersStatus = new Dictionary<uint, LeaderboardStatus>();
+    }
+
+    private const string PLAYER_DATA_FILE_NAME = "playerdata.json";
+    private const float GLOBAL_VOLUME_FADE_TIME = 0.5f;
+
+    private enum SessionType
+    {
+        MISSION,
+        HORDE,
+        BOSSFIGHT,
+        COOP,
+        VERSUS,
+    }
+
+    // Set as the scene would.
+    public PioneerSkills skills;
+    public GalaxyCampaign campaign;
+    public float multiplayerEnemyHealthScale = 1f;
+
+    private static GameData instance = null;
+
+    private PlayerData _data;
+
+    // Session
+    private SessionType _sessionType = SessionType.MISSION;
+    private LiveEvent _sessionLiveEvent;
+    private int _sessionLevel;
+    private List<SessionPlayerGhostData> _sessionGhosts = new List<SessionPlayerGhostData>();
+    private float _sessionStartTime;
+    private int _sessionKillCount;
+    private int _sessionEnemySpawnCount;
+    private int _sessionFailureCount;
+    private Dictionary<int, int> _sessionItemsUsed = new Dictionary<int, int>();
+    private Dictionary<KeyValuePair<GameCurrency, CoinsSources>, int> _sessionCollectibles = new Dictionary<KeyValuePair<GameCurrency, CoinsSources>, int>();
+    private float _playerHealthAtTheEndOfMission;
+
+    // Android back button
+    private Action _androidBackButtonAction;
+    private bool _androidBackButtonDisabled;
+
+    // Global volume (1 = the player's volumes, 0 = silent)
+    private float _globalVolume = 1f;
+    private Coroutine _globalVolumeFade;
+
+    public static GameData Instance
+    {
+        get
+        {
+            return instance;
+        }
+    }
+
+    private void Awake()
+    {
+        // The first instance wins and survives scene loads; any later copy destroys itself.
+        if (!instance)
+        {
+            instance = this;
+            DontDestroyOnLoad(gameObject);
+            loadPlayerData();
+        }
+        else
+        {
+            Destroy(gameObject);
+        }
+    }
+
+    private void OnDestroy()
+    {
+        if (instance == this)
+        {
+            instance = null;
+        }
+    }
+
+    #region Saving
+
+    private static string getPlayerDataPath()
+    {
+        return Path.Combine(Application.persistentDataPath, PLAYER_DATA_FILE_NAME);
+    }
+
+    /// <summary>
+    /// Reads the saved record; a player without one starts with a new record.
+    /// </summary>
+    private void loadPlayerData()
+    {
+        string path = getPlayerDataPath();
+        PlayerData loaded = null;
+        if (File.Exists(path))
+        {
+            loaded = JsonUtility.FromJson<PlayerData>(File.ReadAllText(path));
+        }
+        _data = loaded != null ? loaded : new PlayerData();
+    }
+
+    public void savePlayerData()
+    {
+        string path = getPlayerDataPath();
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllText(path, JsonUtility.ToJson(_data));
+    }
+
+    public string getPlayerDataAsBase64()
+    {
+        return Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonUtility.ToJson(_data)));
+    }
+
+    /// <summary>
+    /// Replaces the record with the one encoded in profile and saves it.
+    /// </summary>
+    public void setPlayerDataFromBase64(string profile)
+    {
+        PlayerData loaded = JsonUtility.FromJson<PlayerData>(Encoding.UTF8.GetString(Convert.FromBase64String(profile)));
+        if (loaded == null)
+        {
+            throw new ArgumentException("The profile holds no player data.", "profile");
+        }
+        _data = loaded;
+        savePlayerData();
+    }
+
+    #endregion
+
+    #region Player
+
+    public string getPlayerName()
+    {
+        return _data.playerName;
+    }
+
+    /// <summary>
+    /// Names for computer-played opponents.
+    /// </summary>
+    public List<string> getPlayerNames()
+    {
+        throw new NotImplementedException("live events: comes with its own issue");
+    }
+
+    public int getPlayerLevel()
+    {
+        return _data.playerLevel;
+    }
+
+    public int getPlayerRankPoints()
+    {
+        return _data.rankPoints;
+    }
+
+    public void addPlayerRankPoints(int rankPointsEarned)
+    {
+        _data.rankPoints += rankPointsEarned;
+    }
+
+    public int getPlayerRankLevel()
+    {
+        throw new NotImplementedException("leaderboards: comes with its own issue");
+    }
+
+    public bool shouldShowRankUpPopup()
+    {
+        throw new NotImplementedException("leaderboards: comes with its own issue");
+    }
+
+    public int GetPioneerClassEquipped()
+    {
+        return _data.pioneerClassEquipped;
+    }
+
+    public Sprite GetPlayerClassCardIcon(EPlayerClassType classType)
+    {
+        throw new NotImplementedException("live events: comes with its own issue");
+    }
+
+    public PioneerSkills getSkills()
+    {
+        return skills;
+    }
+
+    /// <summary>
+    /// The zero-based upgrade level of a skill; 0 for a skill never upgraded.
+    /// </summary>
+    public int getSkillLevel(string id)
+    {
+        PlayerData.StringIntEntry entry = _data.skillLevels.Find(x => x.key == id);
+        return entry != null ? entry.value : 0;
+    }
+
+    public SkillIds[] getActiveSkills()
+    {
+        return _data.activeSkills.ToArray();
+    }
+
+    public WeaponSpecs getActiveWeapon()
+    {
+        return ListConfig<WeaponSpecs, WeaponIds>.getSpecs(_data.activeWeapon);
+    }
+
+    public TrophiesCollection getTrophies()
+    {
+        return _data.trophies;
+    }
+
+    #endregion
+
+    #region Currencies
+
+    public int getCoins()
+    {
+        return _data.coins;
+    }
+
+    public int getGems()
+    {
+        return _data.gems;
+    }
+
+    /// <summary>
+    /// Adds coins. source names where they came from for analytics.
+    /// </summary>
+    public void addCoins(int amount, string source, bool sendAnalytics)
+    {
+        if (amount < 0)
+        {
+            throw new ArgumentOutOfRangeException("amount", "Cannot add a negative amount of coins.");
+        }
+        _data.coins += amount;
+    }
+
+    public void addGems(int amount, string source, bool sendAnalytics)
+    {
+        if (amount < 0)
+        {
+            throw new ArgumentOutOfRangeException("amount", "Cannot add a negative amount of gems.");
+        }
+        _data.gems += amount;
+    }
+
+    /// <summary>
+    /// Callers check getCoins first; spending more than the player has is refused.
+    /// </summary>
+    public void spendCoins(int coins)
+    {
+        if (coins < 0 || coins > _data.coins)
+        {
+            throw new InvalidOperationException("Cannot spend " + coins + " coins with " + _data.coins + ".");
+        }
+        _data.coins -= coins;
+    }
+
+    public void spendGems(int amount)
+    {
+        if (amount < 0 || amount > _data.gems)
+        {
+            throw new InvalidOperationException("Cannot spend " + amount + " gems with " + _data.gems + ".");
+        }
+        _data.gems -= amount;
+    }
+
+    public void notEnoughCoinsForPurchase(int missingCoins)
+    {
+        throw new NotImplementedException("shop: comes with its own issue");
+    }
+
+    public void notEnoughGemsForPurchase(int missingGems)
+    {
+        throw new NotImplementedException("shop: comes with its own issue");
+    }
+
+    #endregion
+
+    #region Settings
+
+    public bool isSoundEnabled()
+    {
+        return _data.soundEnabled;
+    }
+
+    public bool isMusicEnabled()
+    {
+        return _data.musicEnabled;
+    }
+
+    /// <summary>
+    /// Stores both options, applies them to the playing sources and saves.
+    /// </summary>
+    public void setSoundOptions(bool soundEnabled, bool musicEnabled)
+    {
+        _data.soundEnabled = soundEnabled;
+        _data.musicEnabled = musicEnabled;
+        if (AudioManager.Instance != null)
+        {
+            AudioManager.Instance.settingsChanged();
+        }
+        savePlayerData();
+    }
+
+    /// <summary>
+    /// Music volume, from 0 to 1.
+    /// </summary>
+    public float GetMsxVolume()
+    {
+        return _data.musicVolume;
+    }
+
+    /// <summary>
+    /// Sound effects volume, from 0 to 1.
+    /// </summary>
+    public float GetSfxVolume()
+    {
+        return _data.sfxVolume;
+    }
+
+    public bool allowedNotifications
+    {
+        get { return _data.allowedNotifications; }
+        set { _data.allowedNotifications = value; }
+    }
+
+    /// <summary>
+    /// While set, FadeOutGlobalVolume keeps the volume up (the results screen pauses the game with
+    /// sound on).
+    /// </summary>
+    public bool GlobalFadeOutVolumeDisabled { get; set; }
+
+    public void FadeOutGlobalVolume()
+    {
+        if (GlobalFadeOutVolumeDisabled)
+        {
+            return;
+        }
+        fadeGlobalVolumeTo(0f);
+    }
+
+    public void FadeInGlobalVolume()
+    {
+        fadeGlobalVolumeTo(1f);
+    }
+
+    private void fadeGlobalVolumeTo(float target)
+    {
+        if (_globalVolumeFade != null)
+        {
+            StopCoroutine(_globalVolumeFade);
+        }
+        _globalVolumeFade = StartCoroutine(fadeGlobalVolume(target));
+    }
+
+    // Runs on unscaled time, because the game pauses with timeScale 0 right after fading out.
+    private IEnumerator fadeGlobalVolume(float target)
+    {
+        while (_globalVolume != target)
+        {
+            float step = Time.unscaledDeltaTime / GLOBAL_VOLUME_FADE_TIME;
+            _globalVolume = Math.Abs(target - _globalVolume) <= step ? target : _globalVolume + Math.Sign(target - _globalVolume) * step;
+            applyGlobalVolume();
+            yield return null;
+        }
+        _globalVolumeFade = null;
+    }
+
+    // The same mixer parameters and ranges AudioManager sets at start, scaled by the global volume.
+    private void applyGlobalVolume()
+    {
+        AudioManager audioManager = AudioManager.Instance;
+        if (audioManager == null || audioManager.AudioMixerRef == null)
+        {
+            return;
+        }
+        audioManager.AudioMixerRef.SetFloat("MsxVolume", audioManager.FloatToDb(GetMsxVolume() * _globalVolume, 30));
+        audioManager.AudioMixerRef.SetFloat("SfxVolume", audioManager.FloatToDb(GetSfxVolume() * _globalVolume, 20));
+    }
+
+    #endregion
+
+    #region Android back button
+
+    /// <summary>
+    /// The action the back button runs; null gives back its default behaviour.
+    /// </summary>
+    public void setAndroidBackButtonAction(Action action)
+    {
+        _androidBackButtonAction = action;
+        _androidBackButtonDisabled = false;
+    }
+
+    public void disableAndroidBackButton()
+    {
+        _androidBackButtonDisabled = true;
+    }
+
+    #endregion
+
+    #region Session
+
+    private void startLiveEventSession(SessionType type, LiveEvent liveEvent)
+    {
+        _sessionType = type;
+        _sessionLiveEvent = liveEvent;
+        _sessionGhosts = new List<SessionPlayerGhostData>();
+        _sessionFailureCount = 0;
+    }
+
+    public void setHordeSession(LiveEvent liveEvent)
+    {
+        startLiveEventSession(SessionType.HORDE, liveEvent);
+    }
+
+    public void setBossFightEventSession(LiveEvent liveEvent)
+    {
+        startLiveEventSession(SessionType.BOSSFIGHT, liveEvent);
+    }
+
+    public void setCoopEventSession(LiveEvent liveEvent)
+    {
+        startLiveEventSession(SessionType.COOP, liveEvent);
+    }
+
+    public void setVersusEventSession(LiveEvent liveEvent)
+    {
+        startLiveEventSession(SessionType.VERSUS, liveEvent);
+    }
+
+    public void addSessionGhost(SessionPlayerGhostData ghost)
+    {
+        _sessionGhosts.Add(ghost);
+    }
+
+    public List<SessionPlayerGhostData> getSessionsGhostData()
+    {
+        return _sessionGhosts;
+    }
+
+    public int getSessionGhostCount()
+    {
+        return _sessionGhosts.Count;
+    }
+
+    public LiveEvent getSessionLiveEvent()
+    {
+        return _sessionLiveEvent;
+    }
+
+    public bool isLiveEventSession()
+    {
+        return _sessionLiveEvent != null;
+    }
+
+    public bool isHordeSession()
+    {
+        return isLiveEventSession() && _sessionType == SessionType.HORDE;
+    }
+
+    public bool isLiveEventCoop()
+    {
+        return isLiveEventSession() && _sessionType == SessionType.COOP;
+    }
+
+    public bool isLiveEventVersus()
+    {
+        return isLiveEventSession() && _sessionType == SessionType.VERSUS;
+    }
+
+    /// <summary>
+    /// Coop and versus sessions are played with other (ghost) players.
+    /// </summary>
+    public bool isMultiplayerSession()
+    {
+        return isLiveEventCoop() || isLiveEventVersus();
+    }
+
+    /// <summary>
+    /// The map of the live event being played, loaded from its mapConfig on first use.
+    /// </summary>
+    public LiveEventLevelConfig getEventLevelConfig()
+    {
+        if (_sessionLiveEvent == null)
+        {
+            return null;
+        }
+        if (_sessionLiveEvent.levelConfig == null)
+        {
+            _sessionLiveEvent.levelConfig = Resources.Load<LiveEventLevelConfig>(_sessionLiveEvent.mapConfig);
+        }
+        return _sessionLiveEvent.levelConfig;
+    }
+
+    /// <summary>
+    /// The zero-based campaign level of the session.
+    /// </summary>
+    public int getSessionLevel()
+    {
+        return _sessionLevel;
+    }
+
+    public PlanetIds getSessionPlanet()
+    {
+        if (isLiveEventSession())
+        {
+            return getEventLevelConfig().planetTypeId;
+        }
+        throw new NotImplementedException("missions: comes with its own issue");
+    }
+
+    /// <summary>
+    /// The campaign mission being played; a live event plays no campaign mission.
+    /// </summary>
+    public Mission GetCurrentMission()
+    {
+        if (isLiveEventSession())
+        {
+            return null;
+        }
+        throw new NotImplementedException("missions: comes with its own issue");
+    }
+
+    /// <summary>
+    /// Boss levels are campaign levels; a live event map is none.
+    /// </summary>
+    public bool isBossLevel(int level)
+    {
+        if (isLiveEventSession())
+        {
+            return false;
+        }
+        throw new NotImplementedException("missions: comes with its own issue");
+    }
+
+    public bool isMultiplayerMission(int level)
+    {
+        throw new NotImplementedException("missions: comes with its own issue");
+    }
+
+    public int getTotalMissionNo()
+    {
+        throw new NotImplementedException("missions: comes with its own issue");
+    }
+
+    public int getCurrentChapterNumber()
+    {
+        throw new NotImplementedException("missions: comes with its own issue");
+    }
+
+    public bool shouldShowCutscene()
+    {
+        throw new NotImplementedException("missions: comes with its own issue");
+    }
+
+    public float getHealthDifficultyMultiplier()
+    {
+        if (isLiveEventSession())
+        {
+            return _sessionLiveEvent.difficultyHealthMultiplier;
+        }
+        throw new NotImplementedException("missions: comes with its own issue");
+    }
+
+    public float getDamageDifficultyMultiplier()
+    {
+        if (isLiveEventSession())
+        {
+            return _sessionLiveEvent.difficultyDamageMultiplier;
+        }
+        throw new NotImplementedException("missions: comes with its own issue");
+    }
+
+    /// <summary>
+    /// Called when a level's play starts (also on a retry): clears the per-play statistics.
+    /// </summary>
+    public void sessionStarted()
+    {
+        _sessionStartTime = Time.time;
+        _sessionKillCount = 0;
+        _sessionEnemySpawnCount = 0;
+        _sessionItemsUsed.Clear();
+        _sessionCollectibles.Clear();
+        _playerHealthAtTheEndOfMission = 0f;
+    }
+
+    /// <summary>
+    /// Seconds of game time since sessionStarted.
+    /// </summary>
+    public int getSessionLength()
+    {
+        return (int)(Time.time - _sessionStartTime);
+    }
+
+    public void recordKill(EnemyIds enemyId, GameObject enemy)
+    {
+        _sessionKillCount++;
+    }
+
+    public int getSessionKillCount()
+    {
+        return _sessionKillCount;
+    }
+
+    public void IncreaseEnemySpawnCount()
+    {
+        _sessionEnemySpawnCount++;
+    }
+
+    public void DecreaseEnemySpawnCount()
+    {
+        _sessionEnemySpawnCount--;
+    }
+
+    public int GetSessionEnemySpawnCount()
+    {
+        return _sessionEnemySpawnCount;
+    }
+
+    /// <summary>
+    /// A death ends the play as a failure; the count runs over the retries of the same session.
+    /// </summary>
+    public void recordDeath()
+    {
+        _sessionFailureCount++;
+    }
+
+    public int GetFailureCountInCurrentMission()
+    {
+        return _sessionFailureCount;
+    }
+
+    public void recordItemUsed(int skillIndex)
+    {
+        int used;
+        _sessionItemsUsed.TryGetValue(skillIndex, out used);
+        _sessionItemsUsed[skillIndex] = used + 1;
+    }
+
+    public int getItemUsed(int skillIndex)
+    {
+        int used;
+        _sessionItemsUsed.TryGetValue(skillIndex, out used);
+        return used;
+    }
+
+    /// <summary>
+    /// Currency picked up during play, counted by currency and source; the results grant it.
+    /// </summary>
+    public void recordCollectible(GameCurrency currencyType, int currencyAmount, CoinsSources coinSource)
+    {
+        KeyValuePair<GameCurrency, CoinsSources> key = new KeyValuePair<GameCurrency, CoinsSources>(currencyType, coinSource);
+        int collected;
+        _sessionCollectibles.TryGetValue(key, out collected);
+        _sessionCollectibles[key] = collected + currencyAmount;
+    }
+
+    public void SetPlayerHealthAtTheEndOfMission(float healthPercentage)
+    {
+        _playerHealthAtTheEndOfMission = healthPercentage;
+    }
+
+    public float GetPlayerHealthPercentage()
+    {
+        return _playerHealthAtTheEndOfMission;
+    }
+
+    public float getLowestHealthPercentage()
+    {
+        throw new NotImplementedException("combat: comes with its own issue");
+    }
+
+    public string getAttackButtonUse()
+    {
+        throw new NotImplementedException("combat: comes with its own issue");
+    }
+
+    public bool isWithoutShootingFromGun()
+    {
+        throw new NotImplementedException("combat: comes with its own issue");
+    }
+
+    public string getSessionGoblinStatus()
+    {
+        throw new NotImplementedException("missions: comes with its own issue");
+    }
+
+    #endregion
+
+    #region Campaign progress
+
+    public GalaxyCampaign getCampaign()
+    {
+        return campaign;
+    }
+
+    public int getStarsCount()
+    {
+        throw new NotImplementedException("missions: comes with its own issue");
+    }
+
+    public int getHighestCompletedLevel()
+    {
+        return _data.highestCompletedLevel;
+    }
+
+    public void setLevelAsCompleted(int level)
+    {
+        if (level > _data.highestCompletedLevel)
+        {
+            _data.highestCompletedLevel = level;
+        }
+    }
+
+    public void setOptionalObjectiveOnMissionAsCompleted(int level, int optionalObjectiveIndex)
+    {
+        if (!_data.completedOptionalObjectives.Exists(x => x.key == level && x.value == optionalObjectiveIndex))
+        {
+            PlayerData.IntEntry entry = new PlayerData.IntEntry();
+            entry.key = level;
+            entry.value = optionalObjectiveIndex;
+            _data.completedOptionalObjectives.Add(entry);
+        }
+    }
+
+    public bool isMissionStarObtained(int level, int starIndex)
+    {
+        throw new NotImplementedException("missions: comes with its own issue");
+    }
+
+    public void levelCompleted()
+    {
+        throw new NotImplementedException("missions: comes with its own issue");
+    }
+
+    public bool tutorialFirstGameplayCompleted
+    {
+        get { return _data.tutorialFirstGameplayCompleted; }
+        set { _data.tutorialFirstGameplayCompleted = value; }
+    }
+
+    public bool tutorialSecondGameplayCompleted
+    {
+        get { return _data.tutorialSecondGameplayCompleted; }
+        set { _data.tutorialSecondGameplayCompleted = value; }
+    }
+
+    public bool tutorialAbilityUpgradeCompleted
+    {
+        get { return _data.tutorialAbilityUpgradeCompleted; }
+        set { _data.tutorialAbilityUpgradeCompleted = value; }
+    }
+
+    public bool tutorialGearUpgradeCompleted
+    {
+        get { return _data.tutorialGearUpgradeCompleted; }
+        set { _data.tutorialGearUpgradeCompleted = value; }
+    }
+
+    public bool tutorialDailyRewardsCompleted
+    {
+        get { return _data.tutorialDailyRewardsCompleted; }
+        set { _data.tutorialDailyRewardsCompleted = value; }
+    }
+
+    #endregion
+
+    #region Achievements
+
+    public bool AchievementExplorerUnlocked
+    {
+        get { return _data.achievementExplorerUnlocked; }
+        set { _data.achievementExplorerUnlocked = value; }
+    }
+
+    public bool AchievementPragmaticUnlocked
+    {
+        get { return _data.achievementPragmaticUnlocked; }
+        set { _data.achievementPragmaticUnlocked = value; }
+    }
+
+    public bool JunglePlanetFinished
+    {
+        get { return _data.junglePlanetFinished; }
+        set { _data.junglePlanetFinished = value; }
+    }
+
+    public bool DesertPlanetFinished
+    {
+        get { return _data.desertPlanetFinished; }
+        set { _data.desertPlanetFinished = value; }
+    }
+
+    public bool ArcticPlanetFinished
+    {
+        get { return _data.arcticPlanetFinished; }
+        set { _data.arcticPlanetFinished = value; }
+    }
+
+    public bool AllTypeOfPlanetFinished()
+    {
+        return _data.junglePlanetFinished && _data.desertPlanetFinished && _data.arcticPlanetFinished;
+    }
+
+    public bool WEAPON_PLAYER_DEFAULT_Unlocked
+    {
+        get { return _data.weaponDefaultUnlocked; }
+        set { _data.weaponDefaultUnlocked = value; }
+    }
+
+    public bool WEAPON_PLAYER_FLAMER_Unlocked
+    {
+        get { return _data.weaponFlamerUnlocked; }
+        set { _data.weaponFlamerUnlocked = value; }
+    }
+
+    public bool WEAPON_PLAYER_SHOTGUN_Unlocked
+    {
+        get { return _data.weaponShotgunUnlocked; }
+        set { _data.weaponShotgunUnlocked = value; }
+    }
+
+    public bool WEAPON_PLAYER_LASER_GUN_Unlocked
+    {
+        get { return _data.weaponLaserGunUnlocked; }
+        set { _data.weaponLaserGunUnlocked = value; }
+    }
+
+    public bool WEAPON_PLAYER_TESLA_GUN_Unlocked
+    {
+        get { return _data.weaponTeslaGunUnlocked; }
+        set { _data.weaponTeslaGunUnlocked = value; }
+    }
+
+    public bool WEAPON_PLAYER_HAND_CANNON_Unlocked
+    {
+        get { return _data.weaponHandCannonUnlocked; }
+        set { _data.weaponHandCannonUnlocked = value; }
+    }
+
+    public bool WEAPON_PLAYER_MACHINE_GUN_Unlocked
+    {
+        get { return _data.weaponMachineGunUnlocked; }
+        set { _data.weaponMachineGunUnlocked = value; }
+    }
+
+    public bool WEAPON_PLAYER_PLASMA_EMITTER_Unlocked
+    {
+        get { return _data.weaponPlasmaEmitterUnlocked; }
+        set { _data.weaponPlasmaEmitterUnlocked = value; }
+    }
+
+    public bool WEAPON_PLAYER_RAY_GUN_Unlocked
+    {
+        get { return _data.weaponRayGunUnlocked; }
+        set { _data.weaponRayGunUnlocked = value; }
+    }
+
+    public bool WEAPON_PLAYER_PULSE_CARBINE_Unlocked
+    {
+        get { return _data.weaponPulseCarbineUnlocked; }
+        set { _data.weaponPulseCarbineUnlocked = value; }
+    }
+
+    public bool WEAPON_PLAYER_ENERGY_SHOTGUN_Unlocked
+    {
+        get { return _data.weaponEnergyShotgunUnlocked; }
+        set { _data.weaponEnergyShotgunUnlocked = value; }
+    }
+
+    public bool AllTypeOfWeaponsUnlocked()
+    {
+        return _data.weaponDefaultUnlocked && _data.weaponFlamerUnlocked && _data.weaponShotgunUnlocked
+            && _data.weaponLaserGunUnlocked && _data.weaponTeslaGunUnlocked && _data.weaponHandCannonUnlocked
+            && _data.weaponMachineGunUnlocked && _data.weaponPlasmaEmitterUnlocked && _data.weaponRayGunUnlocked
+            && _data.weaponPulseCarbineUnlocked && _data.weaponEnergyShotgunUnlocked;
+    }
+
+    #endregion
+
+    #region Live events
+
+    public long getLiveEventEndTimestamp()
+    {
+        return _data.liveEventEndTimestamp;
+    }
+
+    public void setLiveEventEndTimestamp(long timestamp)
+    {
+        _data.liveEventEndTimestamp = timestamp;
+    }
+
+    public long getLiveEventNotificationTimestamp()
+    {
+        return _data.liveEventNotificationTimestamp;
+    }
+
+    public void setLiveEventNotificationTimestamp(long timestamp)
+    {
+        _data.liveEventNotificationTimestamp = timestamp;
+    }
+
+    public int GetLiveEventsOfferCounter()
+    {
+        return _data.liveEventsOfferCounter;
+    }
+
+    public void SetLiveEventsOfferCounter(int counter)
+    {
+        _data.liveEventsOfferCounter = counter;
+    }
+
+    public int getLiveEventPlayedCount()
+    {
+        return _data.liveEventPlayedCount;
+    }
+
+    public void increaseLiveEventPlayedCount()
+    {
+        _data.liveEventPlayedCount++;
+    }
+
+    public void resetLiveEventPlayedCount()
+    {
+        _data.liveEventPlayedCount = 0;
+    }
+
+    /// <summary>
+    /// The best result stored for an event (waves, score or rewards gained); 0 before any.
+    /// </summary>
+    public int getLiveEventProgress(int tournamentId)
+    {
+        PlayerData.IntEntry entry = _data.liveEventsProgress.Find(x => x.key == tournamentId);
+        return entry != null ? entry.value : 0;
+    }
+
+    public void setLiveEventProgress(int tournamentId, int progress)
+    {
+        PlayerData.IntEntry entry = _data.liveEventsProgress.Find(x => x.key == tournamentId);
+        if (entry == null)
+        {
+            entry = new PlayerData.IntEntry();
+            entry.key = tournamentId;
+            _data.liveEventsProgress.Add(entry);
+        }
+        entry.value = progress;
+    }
+
+    public bool isLiveEventFinished(int tournamentId)
+    {
+        return _data.finishedLiveEvents.Contains(tournamentId);
+    }
+
+    public void setLiveEventFinished(int tournamentId)
+    {
+        if (!_data.finishedLiveEvents.Contains(tournamentId))
+        {
+            _data.finishedLiveEvents.Add(tournamentId);
+        }
+    }
+
+    public bool isCurrentlyPlayedLiveEventFinished()
+    {
+        return isLiveEventSession() && isLiveEventFinished(_sessionLiveEvent.tournamentId);
+    }
+
+    public int GetLiveEventFinishedCount()
+    {
+        return _data.finishedLiveEvents.Count;
+    }
+
+    /// <summary>
+    /// Clears the progress and the finished marks of the event group that ended.
+    /// </summary>
+    public void clearLiveEventsProgress()
+    {
+        _data.liveEventsProgress.Clear();
+        _data.finishedLiveEvents.Clear();
+    }
+
+    /// <summary>
+    /// The best time (or score) stored for an event; negative (-1) while none is recorded.
+    /// </summary>
+    public float getLiveEventBestTime(int eventid)
+    {
+        PlayerData.FloatEntry entry = _data.liveEventBestTimes.Find(x => x.key == eventid);
+        return entry != null ? entry.value : -1f;
+    }
+
+    public void setLiveEventBestTime(float time, int eventid)
+    {
+        PlayerData.FloatEntry entry = _data.liveEventBestTimes.Find(x => x.key == eventid);
+        if (entry == null)
+        {
+            entry = new PlayerData.FloatEntry();
+            entry.key = eventid;
+            _data.liveEventBestTimes.Add(entry);
+        }
+        entry.value = time;
+    }
+
+    public void clearLiveEventBestTimes()
+    {
+        _data.liveEventBestTimes.Clear();
+    }
+
+    private static string getTournamentLeagueKey(string eventType, int eventLevel)
+    {
+        return eventType + "_" + eventLevel;
+    }
+
+    /// <summary>
+    /// The player's league (0 = lowest) in an event type's level.
+    /// </summary>
+    public int getTournamentLeagueIndex(string eventType, int eventLevel)
+    {
+        string key = getTournamentLeagueKey(eventType, eventLevel);
+        PlayerData.StringIntEntry entry = _data.tournamentLeagueIndexes.Find(x => x.key == key);
+        return entry != null ? entry.value : 0;
+    }
+
+    public void setTournamentLeagueIndex(string eventType, int eventLevel, int leagueIndex)
+    {
+        string key = getTournamentLeagueKey(eventType, eventLevel);
+        PlayerData.StringIntEntry entry = _data.tournamentLeagueIndexes.Find(x => x.key == key);
+        if (entry == null)
+        {
+            entry = new PlayerData.StringIntEntry();
+            entry.key = key;
+            _data.tournamentLeagueIndexes.Add(entry);
+        }
+        entry.value = leagueIndex;
+    }
+
+    /// <summary>
+    /// Results of the tournaments played, one per event level (playerPosition -1: none).
+    /// </summary>
+    public List<PlayerData.LastTournamentResult> getLastLiveEventTournamentsResults()
+    {
+        return _data.lastLiveEventTournamentsResults;
+    }
+
+    public void setLastLiveEventTournamentResult(int tournamentId, int eventLevel, int playerPosition, int playerScore)
+    {
+        while (_data.lastLiveEventTournamentsResults.Count <= eventLevel)
+        {
+            _data.lastLiveEventTournamentsResults.Add(new PlayerData.LastTournamentResult());
+        }
+        PlayerData.LastTournamentResult result = _data.lastLiveEventTournamentsResults[eventLevel];
+        result.tournamentId = tournamentId;
+        result.playerPosition = playerPosition;
+        result.playerScore = playerScore;
+        result.swimAccountId = _data.lastValidSWIMAccountID;
+    }
+
+    public void clearLastLiveEventTournamentsResults()
+    {
+        _data.lastLiveEventTournamentsResults.Clear();
+    }
+
+    public long getLastTournamentEndTimestamp()
+    {
+        return _data.lastTournamentEndTimestamp;
+    }
+
+    public void setLastTournamentEndTimestamp(long timestamp)
+    {
+        _data.lastTournamentEndTimestamp = timestamp;
+    }
+
+    public float GetLastValidSWIMAccountID()
+    {
+        return _data.lastValidSWIMAccountID;
+    }
+
+    public void AddTournamentEndMessage(SWIMManager.TournamentEndMessage tournamentResult)
+    {
+        _data.tournamentEndMessages.Add(tournamentResult);
+    }
+
+    public List<SWIMManager.TournamentEndMessage> GetTournamentEndMessages()
+    {
+        return _data.tournamentEndMessages;
+    }
+
+    public void RemoveTournamentMessages(int tid)
+    {
+        _data.tournamentEndMessages.RemoveAll(x => x.tid == tid);
+    }
+
+    public bool hasNewTournamentMessageArrived()
+    {
+        return _data.tournamentEndMessages.Count > 0;
+    }
+
+    public int getTournament1stPlaceCount()
+    {
+        return _data.tournament1stPlaceCount;
+    }
+
+    public void increaseTournament1stPlaceCount()
+    {
+        _data.tournament1stPlaceCount++;
+    }
+
+    /// <summary>
+    /// The layout saved for a leaderboard; its maps are null when none was saved.
+    /// </summary>
+    public LeaderboardLayout loadLeaderboardLayout(int leaderboardId)
+    {
+        LeaderboardLayout layout = new LeaderboardLayout();
+        PlayerData.LeaderboardLayoutEntry entry = _data.leaderboardLayouts.Find(x => x.leaderboardId == leaderboardId);
+        if (entry == null)
+        {
+            layout.playersPositions = null;
+            layout.playersStatus = null;
+            return layout;
+        }
+        for (int i = 0; i < entry.accountIds.Count; i++)
+        {
+            layout.playersPositions[entry.accountIds[i]] = entry.positions[i];
+            layout.playersStatus[entry.accountIds[i]] = entry.statuses[i];
+        }
+        return layout;
+    }
+
+    public void saveLeaderboardLayout(int leaderboardId, LeaderboardLayout layout)
+    {
+        _data.leaderboardLayouts.RemoveAll(x => x.leaderboardId == leaderboardId);
+        PlayerData.LeaderboardLayoutEntry entry = new PlayerData.LeaderboardLayoutEntry();
+        entry.leaderboardId = leaderboardId;
+        foreach (KeyValuePair<uint, int> position in layout.playersPositions)
+        {
+            LeaderboardStatus status;
+            layout.playersStatus.TryGetValue(position.Key, out status);
+            entry.accountIds.Add(position.Key);
+            entry.positions.Add(position.Value);
+            entry.statuses.Add(status);
+        }
+        _data.leaderboardLayouts.Add(entry);
+    }
+
+    public void clearLeaderboardsLayouts()
+    {
+        _data.leaderboardLayouts.Clear();
+    }
+
+    #endregion
+
+    #region Shop offers
+
+    public long CustomOfferTimestamp
+    {
+        get { return _data.customOfferTimestamp; }
+        set { _data.customOfferTimestamp = value; }
+    }
+
+    public int DisplayedCustomOfferIndex
+    {
+        get { return _data.displayedCustomOfferIndex; }
+        set { _data.displayedCustomOfferIndex = value; }
+    }
+
+    public long SpecialOfferTimestamp
+    {
+        get { return _data.specialOfferTimestamp; }
+        set { _data.specialOfferTimestamp = value; }
+    }
+
+    public string SpecialOfferIdSuffix
+    {
+        get { return _data.specialOfferIdSuffix; }
+        set { _data.specialOfferIdSuffix = value; }
+    }
+
+    public string SpecialOfferName
+    {
+        get { return _data.specialOfferName; }
+        set { _data.specialOfferName = value; }
+    }
+
+    public List<string> SpecialOfferItems
+    {
+        get { return _data.specialOfferItems; }
+        set { _data.specialOfferItems = value; }
+    }
+
+    public string SavedCardsBundleOfferIdSuffix
+    {
+        get { return _data.savedCardsBundleOfferIdSuffix; }
+        set { _data.savedCardsBundleOfferIdSuffix = value; }
+    }
+
+    public string SavedCardsBundleOfferName
+    {
+        get { return _data.savedCardsBundleOfferName; }
+        set { _data.savedCardsBundleOfferName = value; }
+    }
+
+    public List<string> SavedCardsBundleOfferCards
+    {
+        get { return _data.savedCardsBundleOfferCards; }
+        set { _data.savedCardsBundleOfferCards = value; }
+    }
+
+    public string LastDisplayedCardsBundleOffer
+    {
+        get { return _data.lastDisplayedCardsBundleOffer; }
+        set { _data.lastDisplayedCardsBundleOffer = value; }
+    }
+
+    /// <summary>
+    /// Remembers the special offer shown, so it reappears until bought.
+    /// </summary>
+    public void SaveDisplayedSpecialOffer(int averagePurchaseCostCents, int offerIndex)
+    {
+        _data.displayedSpecialOfferCostCents = averagePurchaseCostCents;
+        _data.displayedSpecialOfferIndex = offerIndex;
+    }
+
+    public void AddSeenSpecialOfferId(string offerId)
+    {
+        if (!_data.seenSpecialOfferIds.Contains(offerId))
+        {
+            _data.seenSpecialOfferIds.Add(offerId);
+        }
+    }
+
+    // The id lists are handed out as copies: callers merge them (AddRange) for their checks.
+    public List<string> GetSeenSpecialOfferIds()
+    {
+        return new List<string>(_data.seenSpecialOfferIds);
+    }
+
+    public List<string> GetVerifiedPurchasesIds()
+    {
+        return new List<string>(_data.verifiedPurchasesIds);
+    }
+
+    public List<string> GetRestoredPurchasesIds()
+    {
+        return new List<string>(_data.restoredPurchasesIds);
+    }
+
+    /// <summary>
+    /// Marks an achievement whose offer the shop may now show.
+    /// </summary>
+    public void RegisterAchievementForOffer(string achievementId)
+    {
+        if (!_data.achievementsForOffer.Contains(achievementId))
+        {
+            _data.achievementsForOffer.Add(achievementId);
+        }
+    }
+
+    #endregion
+}

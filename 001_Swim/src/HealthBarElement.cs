@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>A health bar shown over a character.</summary>
+public class HealthBarElement : MonoBehaviour
+{
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>An objective of a mission or live event, as the trackers and the level see it.</summary>
+public interface IObjectiveHandler
+{
+    string GetLocalizedName();
+    bool IsActive();
+    bool IsFinished();
+    float GetProgress();
+    Color GetColor();
+}

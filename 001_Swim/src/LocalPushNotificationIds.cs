@@ -1,0 +1,7 @@
+public enum LocalPushNotificationIds
+{
+    NOTIFY_EVENTS,
+    NOTIFY_EVENTS_END,
+    NOTIFY_BASE_UNLOCKED,
+    NOTIFY_BASE_CLAIMCRYSTALS
+}

@@ -1,0 +1,87 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The player character's controls and identity: its name over its head, its team, and whether
+/// it takes input.
+/// </summary>
+public class PlayerController : MonoBehaviour
+{
+    public Text playerNameText;
+    public Behaviour objectiveIndicator;
+    public int teamID;
+
+    public event Action OnNameChange;
+
+    private bool _disabled;
+    private bool _showingEndResults;
+    private bool _autoTargeting;
+
+    public void setPlayerName(string playerName)
+    {
+        playerNameText.text = playerName;
+        if (OnNameChange != null)
+        {
+            OnNameChange();
+        }
+    }
+
+    /// <summary>Puts the player in a team; the team's colour is only a look.</summary>
+    public void setPlayerColor(int team)
+    {
+        teamID = team;
+    }
+
+    public void setShowingEndResults(bool showing)
+    {
+        _showingEndResults = showing;
+    }
+
+    public void setAutoTargeting(bool autoTargeting)
+    {
+        _autoTargeting = autoTargeting;
+    }
+
+    /// <summary>Stops the player's movement and shooting.</summary>
+    public void disablePlayer()
+    {
+        _disabled = true;
+        setComponentsEnabled(false);
+    }
+
+    public void enablePlayer()
+    {
+        _disabled = false;
+        setComponentsEnabled(true);
+    }
+
+    public bool isPlayerDisabled()
+    {
+        return _disabled;
+    }
+
+    public void respawnPlayer(Vector3 spawnPosition)
+    {
+        throw new NotImplementedException("live events: comes with its own issue");
+    }
+
+    public void GiveSkillsToOtherTeammates()
+    {
+        throw new NotImplementedException("live events: comes with its own issue");
+    }
+
+    private void setComponentsEnabled(bool enabledState)
+    {
+        TapToMove movement = GetComponent<TapToMove>();
+        if (movement != null)
+        {
+            movement.enabled = enabledState;
+        }
+        PlayerShootingHandler shooting = GetComponent<PlayerShootingHandler>();
+        if (shooting != null)
+        {
+            shooting.enabled = enabledState;
+        }
+    }
+}

@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// The player's saved record. GameData reads and writes it and savePlayerData stores it as JSON
+/// (JsonUtility: public fields only, so maps are kept as lists of entries). Each area adds the
+/// fields its files use.
+/// </summary>
+[Serializable]
+public class PlayerData
+{
+    [Serializable]
+    public class LastTournamentResult
+    {
+        public int tournamentId;
+        // -1 means no result for this event level.
+        public int playerPosition = -1;
+        public int playerScore;
+        public float swimAccountId;
+    }
+
+    [Serializable]
+    public class IntEntry
+    {
+        public int key;
+        public int value;
+    }
+
+    [Serializable]
+    public class FloatEntry
+    {
+        public int key;
+        public float value;
+    }
+
+    [Serializable]
+    public class StringIntEntry
+    {
+        public string key;
+        public int value;
+    }
+
+    [Serializable]
+    public class LeaderboardLayoutEntry
+    {
+        public int leaderboardId;
+        public List<uint> accountIds = new List<uint>();
+        public List<int> positions = new List<int>();
+        public List<LeaderboardStatus> statuses = new List<LeaderboardStatus>();
+    }
+
+    // Player
+    public string playerName = string.Empty;
+    public int playerLevel = 1;
+    public int rankPoints;
+    public int pioneerClassEquipped;
+    public WeaponIds activeWeapon = WeaponIds.WEAPON_PLAYER_DEFAULT;
+    public List<SkillIds> activeSkills = new List<SkillIds>();
+    public List<StringIntEntry> skillLevels = new List<StringIntEntry>();
+
+    // Currencies
+    public int coins;
+    public int gems;
+
+    // Settings
+    public bool soundEnabled = true;
+    public bool musicEnabled = true;
+    public float musicVolume = 1f;
+    public float sfxVolume = 1f;
+    public bool allowedNotifications = true;
+
+    // Campaign progress (-1: no level completed yet)
+    public int highestCompletedLevel = -1;
+    public List<IntEntry> completedOptionalObjectives = new List<IntEntry>();
+
+    // Tutorials
+    public bool tutorialFirstGameplayCompleted;
+    public bool tutorialSecondGameplayCompleted;
+    public bool tutorialAbilityUpgradeCompleted;
+    public bool tutorialGearUpgradeCompleted;
+    public bool tutorialDailyRewardsCompleted;
+
+    // Achievements
+    public bool achievementExplorerUnlocked;
+    public bool achievementPragmaticUnlocked;
+    public bool junglePlanetFinished;
+    public bool desertPlanetFinished;
+    public bool arcticPlanetFinished;
+    public bool weaponDefaultUnlocked;
+    public bool weaponFlamerUnlocked;
+    public bool weaponShotgunUnlocked;
+    public bool weaponLaserGunUnlocked;
+    public bool weaponTeslaGunUnlocked;
+    public bool weaponHandCannonUnlocked;
+    public bool weaponMachineGunUnlocked;
+    public bool weaponPlasmaEmitterUnlocked;
+    public bool weaponRayGunUnlocked;
+    public bool weaponPulseCarbineUnlocked;
+    public bool weaponEnergyShotgunUnlocked;
+
+    // Trophies (their progress; TrophiesManager counts it)
+    public TrophiesCollection trophies = new TrophiesCollection();
+
+    // Live events and tournaments
+    public long liveEventEndTimestamp;
+    public long lastTournamentEndTimestamp;
+    public long liveEventNotificationTimestamp;
+    public int liveEventsOfferCounter;
+    public int liveEventPlayedCount;
+    public List<IntEntry> liveEventsProgress = new List<IntEntry>();
+    public List<int> finishedLiveEvents = new List<int>();
+    public List<FloatEntry> liveEventBestTimes = new List<FloatEntry>();
+    public List<StringIntEntry> tournamentLeagueIndexes = new List<StringIntEntry>();
+    // Indexed by event level.
+    public List<LastTournamentResult> lastLiveEventTournamentsResults = new List<LastTournamentResult>();
+    public List<SWIMManager.TournamentEndMessage> tournamentEndMessages = new List<SWIMManager.TournamentEndMessage>();
+    public float lastValidSWIMAccountID;
+    public int tournament1stPlaceCount;
+    public List<LeaderboardLayoutEntry> leaderboardLayouts = new List<LeaderboardLayoutEntry>();
+
+    // Shop offers
+    public long customOfferTimestamp;
+    public int displayedCustomOfferIndex;
+    public long specialOfferTimestamp;
+    public string specialOfferIdSuffix = string.Empty;
+    public string specialOfferName = string.Empty;
+    public List<string> specialOfferItems = new List<string>();
+    public int displayedSpecialOfferCostCents;
+    public int displayedSpecialOfferIndex;
+    public string savedCardsBundleOfferIdSuffix = string.Empty;
+    public string savedCardsBundleOfferName = string.Empty;
+    public List<string> savedCardsBundleOfferCards = new List<string>();
+    public string lastDisplayedCardsBundleOffer = string.Empty;
+    public List<string> seenSpecialOfferIds = new List<string>();
+    public List<string> verifiedPurchasesIds = new List<string>();
+    public List<string> restoredPurchasesIds = new List<string>();
+    public List<string> achievementsForOffer = new List<string>();
+}

@@ -1,0 +1,152 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The game's facade over the SWIM social server (Swim.Social): login, connection, profile
+/// storage and server messages. The server's part comes with the social issue.
+/// </summary>
+public class SWIMManager : MonoBehaviour
+{
+    private static SWIMManager instance = null;
+
+    public static SWIMManager Instance
+    {
+        get
+        {
+            return instance;
+        }
+    }
+
+    /// <summary>True once the connection to the server has been set up.</summary>
+    public static bool IsInitialized { get; private set; }
+
+    /// <summary>Connection state and its events.</summary>
+    public SWIMConnectionService ConnectionService { get; private set; }
+
+    /// <summary>Login of the player's account.</summary>
+    public SWIMLoginService LoginService { get; private set; }
+
+    /// <summary>When true, in-app purchases are granted from the server's receipt verification.</summary>
+    public bool UseSwimIAPVerificationResults;
+
+    private SWIMDebugInfo _debugInfo;
+
+    private void Awake()
+    {
+        // The first instance wins and survives scene loads; any later copy destroys itself.
+        if (!instance)
+        {
+            instance = this;
+            DontDestroyOnLoad(gameObject);
+            ConnectionService = new SWIMConnectionService();
+            LoginService = new SWIMLoginService();
+        }
+        else
+        {
+            Destroy(gameObject);
+        }
+    }
+
+    private void OnDestroy()
+    {
+        if (instance == this)
+        {
+            instance = null;
+        }
+    }
+
+    /// <summary>Asks the server for the player's messages (tournament results among them).</summary>
+    public static void RequestGetMessages()
+    {
+        throw new NotImplementedException("social: comes with its own issue");
+    }
+
+    /// <summary>Connects to the server again after a lost connection.</summary>
+    public void StartReconnect()
+    {
+        throw new NotImplementedException("social: comes with its own issue");
+    }
+
+    public DateTime GetCurrentServerTime()
+    {
+        throw new NotImplementedException("social: comes with its own issue");
+    }
+
+    /// <summary>Stores the player's profile (Base64 text) on the server.</summary>
+    public void UploadProfileToRemote(string profileData, Action onSuccess, Action onFailure)
+    {
+        throw new NotImplementedException("social: comes with its own issue");
+    }
+
+    /// <summary>Reads the player's profile (Base64 text, empty when none) from the server.</summary>
+    public void DownloadRemoteProfile(Action<string> onSuccess, Action onFailure)
+    {
+        throw new NotImplementedException("social: comes with its own issue");
+    }
+
+    /// <summary>The debug overlay's data, kept up to date by UpdateDebugInfo until unregistered.</summary>
+    public void RegisterDebugInfo(SWIMDebugInfo debugInfo)
+    {
+        _debugInfo = debugInfo;
+    }
+
+    public void UnregisterDebugInfo()
+    {
+        _debugInfo = null;
+    }
+
+    public void UpdateDebugInfo()
+    {
+        if (_debugInfo == null)
+        {
+            return;
+        }
+        throw new NotImplementedException("social: comes with its own issue");
+    }
+
+    /// <summary>Connection state and its events.</summary>
+    public class SWIMConnectionService
+    {
+        /// <summary>Run when the server reports that the account logged in on another device.</summary>
+        public Action LoginFromAnotherDevice;
+
+        /// <summary>The last error message the server sent; null when none.</summary>
+        public string ServerErrorMessage;
+    }
+
+    /// <summary>Login of the player's account.</summary>
+    public class SWIMLoginService
+    {
+        /// <summary>Logs in again from the start; onRestarted runs when done.</summary>
+        public void Restart(Action onRestarted)
+        {
+            throw new NotImplementedException("social: comes with its own issue");
+        }
+    }
+
+    /// <summary>The server's message that a tournament round ended, with the player's result.</summary>
+    [Serializable]
+    public class TournamentEndMessage
+    {
+        /// <summary>Tournament id.</summary>
+        public int tid;
+        /// <summary>Message name.</summary>
+        public string n;
+        /// <summary>The player's best (zero-based) position.</summary>
+        public int bp;
+        /// <summary>The player's score value.</summary>
+        public int sv;
+        /// <summary>The tournament's custom configuration.</summary>
+        public TournamentCustomConfig tcfg;
+    }
+
+    /// <summary>The game's configuration of a tournament.</summary>
+    [Serializable]
+    public class TournamentCustomConfig
+    {
+        /// <summary>One-based event level.</summary>
+        public int eventLevel;
+        /// <summary>Event type name: HORDE, VERSUS, BOSSFIGHT, ...</summary>
+        public string eventType;
+    }
+}

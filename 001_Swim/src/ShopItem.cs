@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// One item of a shop offer: the currency or skill cards it grants and what it is worth.
+/// </summary>
+public class ShopItem : ScriptableObject
+{
+    public string Name;
+    public int CoinsAmount;
+    public List<string> SkillCards;
+    public int ValueInCents;
+    public bool IsNonConsumable;
+    public string PurchaseSource;
+    public bool SendCurrencyGivenEvent;
+}

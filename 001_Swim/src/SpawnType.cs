@@ -1,0 +1,4 @@
+public enum SpawnType
+{
+    SPAWN_PLAYER
+}

@@ -1,0 +1,8 @@
+public enum StatusEffectIds
+{
+    STATUS_NONE,
+    STATUS_FROZEN,
+    STATUS_SLOWDOWN,
+    STATUS_STAGGERED,
+    STATUS_STUNNED
+}

@@ -1,0 +1,73 @@
+using UnityEngine;
+using UnityStandardAssets.Characters.ThirdPerson;
+
+/// <summary>
+/// Moves its character toward a target point through the ThirdPersonCharacter on the same object.
+/// </summary>
+public class TapToMove : MonoBehaviour
+{
+    public float speed;
+    public float shootingMovementModifier = 1f;
+
+    protected ThirdPersonCharacter _controller;
+    protected Vector3? movementVector;
+    protected Vector3 _facingDirection;
+    protected float _draggingTime;
+
+    protected virtual void Start()
+    {
+        _controller = GetComponent<ThirdPersonCharacter>();
+        _facingDirection = transform.forward;
+    }
+
+    protected virtual void Update()
+    {
+        moveTowardsTarget();
+    }
+
+    public void setTarget(Vector3 target)
+    {
+        movementVector = target;
+    }
+
+    public void setTarget(GameObject target)
+    {
+        if (target == null)
+        {
+            movementVector = null;
+        }
+        else
+        {
+            movementVector = target.transform.position;
+        }
+    }
+
+    protected virtual void moveTowardsTarget()
+    {
+        if (movementVector == null)
+        {
+            return;
+        }
+        Vector3 direction = movementVector.Value - transform.position;
+        direction.y = 0;
+        if (direction.sqrMagnitude < 0.1f)
+        {
+            _controller.Stop();
+            movementVector = null;
+            return;
+        }
+        Move(direction, false);
+    }
+
+    /// <summary>Steps the character along direction by speed × frame time and faces that way.</summary>
+    protected void Move(Vector3 direction, bool forceMove)
+    {
+        _facingDirection = direction.normalized;
+        _controller.Move(_facingDirection, false, false, forceMove, speed * Time.deltaTime);
+    }
+
+    protected void lookAtTheNearestTarget()
+    {
+        throw new System.NotImplementedException("combat: comes with its own issue");
+    }
+}

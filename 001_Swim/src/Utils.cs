@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+using UnityEngine.Audio;
+
+/// <summary>
+/// Helpers shared by the game. Timestamps are whole seconds since 1970-01-01 UTC.
+/// </summary>
+public static class Utils
+{
+    public static long getSystemTimestamp()
+    {
+        return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+    }
+
+    public static DateTime getDateTimeFromTimestamp(long timestamp)
+    {
+        return DateTimeOffset.FromUnixTimeSeconds(timestamp).UtcDateTime;
+    }
+
+    /// <summary>
+    /// A duration as days, hours, minutes and seconds from its largest non-zero part, e.g. 90061
+    /// gives "1d 1h 1m 1s" and 125 gives "2m 5s". A negative duration counts as 0.
+    /// </summary>
+    public static string timeInSecondsToDHMS(long seconds)
+    {
+        if (seconds < 0)
+        {
+            seconds = 0;
+        }
+        long[] parts = { seconds / 86400, (seconds % 86400) / 3600, (seconds % 3600) / 60, seconds % 60 };
+        string[] units = { "d", "h", "m", "s" };
+
+        StringBuilder text = new StringBuilder();
+        for (int i = 0; i < parts.Length; i++)
+        {
+            if (text.Length == 0 && parts[i] == 0 && i < parts.Length - 1)
+            {
+                continue;
+            }
+            if (text.Length > 0)
+            {
+                text.Append(' ');
+            }
+            text.Append(parts[i]).Append(units[i]);
+        }
+        return text.ToString();
+    }
+
+    /// <summary>
+    /// The whole numbers of a comma-separated list, e.g. "10, 20,30" gives 10, 20 and 30; parts that
+    /// are no whole number are left out.
+    /// </summary>
+    public static int[] getArrayOfIntsFromString(string values)
+    {
+        List<int> numbers = new List<int>();
+        if (!string.IsNullOrEmpty(values))
+        {
+            foreach (string part in values.Split(','))
+            {
+                int number;
+                if (int.TryParse(part.Trim(), out number))
+                {
+                    numbers.Add(number);
+                }
+            }
+        }
+        return numbers.ToArray();
+    }
+
+    /// <summary>
+    /// Points of a flat circle around center (in the XZ plane, at center's height), for a line
+    /// renderer: segments + 1 points, the last one closing the circle on the first.
+    /// </summary>
+    public static Vector3[] getCirclePoints(Vector3 center, float radius, int segments)
+    {
+        Vector3[] points = new Vector3[segments + 1];
+        for (int i = 0; i <= segments; i++)
+        {
+            float angle = 2f * Mathf.PI * (i % segments) / segments;
+            points[i] = new Vector3(center.x + Mathf.Cos(angle) * radius, center.y, center.z + Mathf.Sin(angle) * radius);
+        }
+        return points;
+    }
+
+    public static bool isHealthTypeInArray(HealthType type, HealthType[] types)
+    {
+        if (types == null)
+        {
+            return false;
+        }
+        return Array.IndexOf(types, type) >= 0;
+    }
+
+    /// <summary>
+    /// A random whole number from 0 to max - 1, from the engine's generator.
+    /// </summary>
+    public static int random(int max)
+    {
+        return UnityEngine.Random.Range(0, max);
+    }
+
+    public static void setRandomSeed(uint seed)
+    {
+        UnityEngine.Random.InitState(unchecked((int)seed));
+    }
+
+    /// <summary>
+    /// A 2D (not positioned) audio source on the given object, set to the clip, mixer group and
+    /// looping; it does not start playing.
+    /// </summary>
+    public static AudioSource add2DAudioSource(GameObject target, AudioMixerGroup group, AudioClip clip, bool loop)
+    {
+        AudioSource source = target.AddComponent<AudioSource>();
+        source.clip = clip;
+        source.outputAudioMixerGroup = group;
+        source.loop = loop;
+        return source;
+    }
+
+    /// <summary>
+    /// Quits the game at once: every object is told the application quits.
+    /// </summary>
+    public static void ForceQuit()
+    {
+        Debug.Log("Utils.ForceQuit: the game quits");
+        EngineHost.SendApplicationQuit();
+    }
+}

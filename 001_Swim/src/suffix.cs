@@ -1,0 +1,20 @@
+/// <summary>
+/// Store product-id suffixes of the shop offers; a product id is the shop prefix plus one of
+/// these names.
+/// </summary>
+public enum suffix
+{
+    spe_off_s,
+    spe_off_m,
+    spe_off_l,
+    spe_off_xl,
+    spe_off_xxl,
+    spe_off_xxxl,
+    wel_off_1,
+    wel_off_3,
+    ext_off_4,
+    ext_off_11,
+    cards_off_01,
+    cards_off_2,
+    cards_off_3
+}
