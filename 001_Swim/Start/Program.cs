@@ -109,6 +109,7 @@ public static class Program
         settings.dimmerImage = CreateImage("Dimmer", screen);
         settings.disabledColor = Color.gray;
         settings.buttonBase = new GameObject("ButtonBase");
+        settings.buttonBase.AddComponent<RectTransform>();
         settings.buttonBase.transform.SetParent(screen.transform, false);
         settings.syncStateText = new GameObject("SyncState").AddComponent<Text>();
         settings.syncStateText.transform.SetParent(screen.transform, false);

@@ -29,3 +29,33 @@ static class TestScene
         for (float t = 0; t < seconds - 1e-4f; t += frame) UnityEngine.EngineHost.Step(frame);
     }
 }
+
+// A test of the game's own data: Resources.Load reads the game's Resources folder (found by walking up
+// from the test assembly) and Application.persistentDataPath is a new empty folder; both are put back
+// when the test ends.
+public abstract class GameDataTest : IDisposable
+{
+    const string SaveVariable = "UNITY_PERSISTENT_DATA_PATH";
+    readonly string previousResources = UnityEngine.EngineHost.ResourcesPath;
+    readonly string previousSave = Environment.GetEnvironmentVariable(SaveVariable);
+    protected readonly string SaveFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "swim-tests-" + Guid.NewGuid().ToString("N"));
+
+    protected GameDataTest()
+    {
+        TestScene.Fresh();
+        for (var dir = new System.IO.DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+        {
+            string candidate = System.IO.Path.Combine(dir.FullName, "001_Swim", "Resources");
+            if (System.IO.Directory.Exists(candidate)) { UnityEngine.EngineHost.ResourcesPath = candidate; break; }
+        }
+        Environment.SetEnvironmentVariable(SaveVariable, SaveFolder);
+    }
+
+    public void Dispose()
+    {
+        UnityEngine.EngineHost.Reset();
+        UnityEngine.EngineHost.ResourcesPath = previousResources;
+        Environment.SetEnvironmentVariable(SaveVariable, previousSave);
+        if (System.IO.Directory.Exists(SaveFolder)) System.IO.Directory.Delete(SaveFolder, true);
+    }
+}
