@@ -50,16 +50,16 @@ public class GridLayoutSizeAdjustor : MonoBehaviour
 
         if (adjustableX)
         {
-            // Fills the inner width, e.g. width 500, padding 10+10, 4 columns, spacing 5: 480/4 -
-            // 4*4 = 104. Columns must be non-zero here.
-            x = (width - cachedPadding.left - cachedPadding.right) / columns - columns * (cachedSpacing.x - 1.0f);
+            // Fills the inner width, e.g. width 500, padding 10+10, 4 columns, spacing 5:
+            // (480 - 3*5)/4 = 116.25. Columns must be non-zero here.
+            x = (width - cachedPadding.left - cachedPadding.right - (columns - 1) * cachedSpacing.x) / columns;
         }
         else
             x = cachedCellSize.x;
 
         if (adjustableY)
         {
-            y = (height - cachedPadding.top - cachedPadding.bottom) / rows - rows * (cachedSpacing.y - 1.0f);
+            y = (height - cachedPadding.top - cachedPadding.bottom - (rows - 1) * cachedSpacing.y) / rows;
         }
         else
             y = cachedCellSize.y;

@@ -89,24 +89,24 @@ public class UiHelpersTests
     // GridLayoutSizeAdjustor: an adjustable axis takes its cell size from the rect minus padding
     // (following resizes in dynamic mode only); a fixed axis keeps the authored size.
     [Theory]
-    [InlineData(true, 470f)]
-    [InlineData(false, 270f)]
+    [InlineData(true, 230f)]
+    [InlineData(false, 130f)]
     public void GridAdjustor_FillsAdjustableAxis(bool dynamic, float heightAfterResize)
     {
         TestScene.Fresh();
         var rt = Rect("grid", new Vector2(500, 300), active: false);
         var grid = rt.gameObject.AddComponent<GridLayoutGroup>();
         grid.cellSize = new Vector2(80, 60);
-        grid.spacing = new Vector2(5, 1);
+        grid.spacing = new Vector2(5, 10);
         grid.padding = new RectOffset { top = 10, bottom = 20 };
         var adjustor = rt.gameObject.AddComponent<GridLayoutSizeAdjustor>();
         adjustor.adjustableY = true;
-        adjustor.rows = 1;
+        adjustor.rows = 2;
         adjustor.dynamic = dynamic;
         rt.gameObject.SetActive(true);
 
         EngineHost.Step(0.1f);
-        Assert.Equal(new Vector2(80, 270), grid.cellSize);
+        Assert.Equal(new Vector2(80, 130), grid.cellSize);
         rt.sizeDelta = new Vector2(500, 500);
         EngineHost.Step(0.1f);
         Assert.Equal(new Vector2(80, heightAfterResize), grid.cellSize);
