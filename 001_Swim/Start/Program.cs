@@ -50,7 +50,7 @@ public static class Program
 
         Stopwatch clock = Stopwatch.StartNew();
         long frames = 0;
-        while (!lines.IsCompleted)
+        while (!lines.IsCompleted && !Application.isQuitting)
         {
             string line;
             while (lines.TryTake(out line))
@@ -71,7 +71,10 @@ public static class Program
                 }
             }
         }
-        EngineHost.SendApplicationQuit();
+        if (!Application.isQuitting)
+        {
+            Application.Quit();
+        }
     }
 
     /// <summary>

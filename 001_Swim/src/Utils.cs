@@ -125,6 +125,6 @@ public static class Utils
     public static void ForceQuit()
     {
         Debug.Log("Utils.ForceQuit: the game quits");
-        EngineHost.SendApplicationQuit();
+        Application.Quit();
     }
 }

@@ -34,6 +34,15 @@ namespace UnityEngine
 		}
 
 		// Nothing is opened: the address is logged.
+		// Tells every component the application quits; the host ends when it sees isQuitting.
+		public static void Quit()
+		{
+			isQuitting = true;
+			EngineHost.SendApplicationQuit();
+		}
+
+		public static bool isQuitting { get; internal set; }
+
 		public static void OpenURL(string url)
 		{
 			Debug.Log("Application.OpenURL: " + url);

@@ -135,6 +135,7 @@ namespace UnityEngine
 			Input.Clear();
 			Screen.Clear();
 			Application.s_Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			Application.isQuitting = false;
 		}
 
 		// What a scene holds: build creates its objects when SceneManager.LoadScene(name) loads it.
