@@ -57,7 +57,15 @@ public static class Program
             {
                 if (line.Trim().Length > 0)
                 {
-                    ConsoleCommandManager.RunConsoleCommand(line);
+                    // Like Unity, an exception in a command is logged and the game goes on.
+                    try
+                    {
+                        ConsoleCommandManager.RunConsoleCommand(line);
+                    }
+                    catch (Exception e)
+                    {
+                        UnityEngine.Debug.LogException(e);
+                    }
                 }
             }
             EngineHost.Step(FrameSeconds);
@@ -83,7 +91,8 @@ public static class Program
     public static void CreateFirstScene()
     {
         GameObject core = new GameObject("GameCore");
-        core.AddComponent<GameData>();
+        // The skills asset that the scene sets on GameData; its skill data comes with the combat area.
+        core.AddComponent<GameData>().skills = ScriptableObject.CreateInstance<PioneerSkills>();
         AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
         audio.AudioMixerRef = new AudioMixer();
         new GameObject("TransitionManager").AddComponent<TransitionManager>();
@@ -93,6 +102,10 @@ public static class Program
         new GameObject("PushNotificationsManager").AddComponent<PushNotificationsManager>();
         new GameObject("BlockInputManager").AddComponent<BlockInputManager>();
         new GameObject("SocialManager").AddComponent<SocialManager>();
+        new GameObject("AdvertisementManager").AddComponent<AdvertisementManager>();
+        new GameObject("SWIMManager").AddComponent<SWIMManager>();
+        new GameObject("ShopManager").AddComponent<ShopManager>();
+        new GameObject("ShopOffersManager").AddComponent<ShopOffersManager>();
         new GameObject("LeaderboardController").AddComponent<LeaderboardController>();
         new GameObject("LiveEventsController").AddComponent<LiveEventsController>();
     }

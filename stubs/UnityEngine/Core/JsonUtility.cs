@@ -206,6 +206,38 @@ namespace UnityEngine
 			return RuntimeHelpers.GetUninitializedObject(type);
 		}
 
+		// Unity's serializer leaves no serialized field null: a new component or asset gets an empty
+		// string, array or list and a new instance of each serializable class, as a scene would.
+		internal static void FillSerializedDefaults(object target, int depth)
+		{
+			foreach (FieldInfo f in SerializedFields(target.GetType()))
+			{
+				if (f.GetValue(target) != null || f.FieldType.IsValueType || typeof(Object).IsAssignableFrom(f.FieldType))
+				{
+					continue;
+				}
+				Type element = ElementType(f.FieldType);
+				if (f.FieldType == typeof(string))
+				{
+					f.SetValue(target, "");
+				}
+				else if (f.FieldType.IsArray)
+				{
+					f.SetValue(target, Array.CreateInstance(element, 0));
+				}
+				else if (element != null)
+				{
+					f.SetValue(target, NewInstance(f.FieldType));
+				}
+				else if (depth < 7)
+				{
+					object value = NewInstance(f.FieldType);
+					FillSerializedDefaults(value, depth + 1);
+					f.SetValue(target, value);
+				}
+			}
+		}
+
 		// ---- reading ----
 
 		private static object ReadObject(JsonElement element, object target, Type type, int depth)

@@ -31,6 +31,7 @@ namespace UnityEngine
 			}
 			ScriptableObject instance = (ScriptableObject)Activator.CreateInstance(type, true);
 			instance.name = "";
+			JsonUtility.FillSerializedDefaults(instance, 0);
 			return instance;
 		}
 	}

@@ -258,7 +258,9 @@ namespace UnityEngine
 			{
 				throw new ArgumentException("Cannot add a component of type " + type + ".");
 			}
-			return (Component)Activator.CreateInstance(type, true);
+			Component component = (Component)Activator.CreateInstance(type, true);
+			JsonUtility.FillSerializedDefaults(component, 0);
+			return component;
 		}
 
 		// AddComponent<RectTransform>() on a plain object: the new transform takes over the
