@@ -277,12 +277,16 @@ public class AudioManager : MonoBehaviour
 
     public void stopSound(SoundSpecs specs, bool IsLoop = false)
     {
-        AudioSource AudioSourceReference = specs.getSource(specs.sounds[UnityEngine.Random.Range(0, specs.sounds.Length)]);
+        // Every variant is stopped, since any of them may be the one playing.
+        foreach (AudioClip variant in specs.sounds)
+        {
+        AudioSource AudioSourceReference = specs.getSource(variant);
         if (IsLoop)
         {
             AudioSourceReference.loop = false;
         }
         this.stopSound(AudioSourceReference, specs);
+        }
     }
 
     public void stopSound(AudioSource sound, SoundSpecs specs = null)

@@ -64,6 +64,13 @@ public class AudioTests : GameDataTest
         AudioManager.Instance.stopSoundLoop(SoundIds.SOUND_EXP_LOOP);
         Assert.False(loop.isPlaying);
         Assert.False(loop.loop);
+        // Stopping a looping sound stops whichever of its variants is playing.
+        for (int i = 0; i < 5; i++)
+        {
+            AudioManager.Instance.playSound(explosion, true);
+            AudioManager.Instance.stopSound(explosion, true);
+            Assert.All(explosion.sources, s => Assert.False(s.isPlaying));
+        }
 
         PlayerAt(Vector3.zero);
         Transform target = new GameObject("Target").transform;
