@@ -28,4 +28,10 @@ public class CameraFollow : MonoBehaviour
         shakeStrength = strength;
         shakeSource = source;
     }
+
+    /// <summary>Cuts the shake off delay seconds after it began (0: now).</summary>
+    public void stopShake(float delay)
+    {
+        shakeTime = Mathf.Min(shakeTime, delay);
+    }
 }

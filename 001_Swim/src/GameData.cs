@@ -1268,4 +1268,9 @@ public class GameData : MonoBehaviour
     }
 
     #endregion
+
+    public DifficultyManager GetDifficultyManager()
+    {
+        return GetComponent<DifficultyManager>();
+    }
 }

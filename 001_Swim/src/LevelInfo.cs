@@ -71,4 +71,25 @@ public class LevelInfo : MonoBehaviour
     {
         throw new NotImplementedException("combat: comes with its own issue");
     }
+
+    /// <summary>
+    /// The registered objects with a HealthHandler in the cone along cone's forward, on the ground
+    /// plane: within length of its tip and at most angle degrees off its axis.
+    /// </summary>
+    public List<ObjectInfo> GetObjectsInConeWithHealthHandler(Transform cone, float angle, float length)
+    {
+        List<ObjectInfo> result = new List<ObjectInfo>();
+        Vector3 axis = cone.forward;
+        axis.y = 0;
+        foreach (ObjectInfo info in getObjects())
+        {
+            Vector3 offset = info.obj.transform.position - cone.position;
+            offset.y = 0;
+            if (info.healthHandler != null && offset.magnitude <= length && Vector3.Angle(axis, offset) <= angle)
+            {
+                result.Add(info);
+            }
+        }
+        return result;
+    }
 }

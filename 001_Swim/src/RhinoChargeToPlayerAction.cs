@@ -166,9 +166,8 @@ public class RhinoChargeToPlayerAction : BossAction
 
                     animator.SetBool("IsPreCharging", false);
                     animator.SetBool("IsCharging", true);
-                    // Running out of charge time stuns for the shorter fatigue duration.
-                    // StartStunMode then overwrites this with the collision time, because it sets
-                    // StunTime itself.
+                    // Running out of charge time stuns for the shorter fatigue duration; a hit sets
+                    // the collision time instead.
                     StunTime = StunFatigueTime;
                 }
                 else
@@ -243,6 +242,7 @@ public class RhinoChargeToPlayerAction : BossAction
             CamFollowHandler.shake(CollishionCammeraShakeTime, CollishionCammeraShakeStrength, TargetPosition);
         }
         // Any registered hit, wall or player, ends the charge and enters the collision stun.
+        StunTime = StunCollisionTime;
         StartStunMode();
     }
 
@@ -303,7 +303,6 @@ public class RhinoChargeToPlayerAction : BossAction
         ClearHandlers();
         IsStunned = true;
         ActionTime = 0.0f;
-        StunTime = StunCollisionTime;
         animator.SetBool("IsStunned", true);
         animator.SetBool("IsCharging", false);
         // While stunned, hits on the boss are scaled by this multiplier through HealthHandler.
@@ -346,7 +345,7 @@ public class RhinoChargeToPlayerAction : BossAction
                     {
                         // The looping path passes the sound specs directly and relies on
                         // HideStunVFX to stop the loop.
-                        AudioManager.Instance.playSound(ListConfig<SoundSpecs, SoundIds>.getSpecs(StunSound), false, 1f);
+                        AudioManager.Instance.playSound(ListConfig<SoundSpecs, SoundIds>.getSpecs(StunSound), true, 1f);
                     }
                     else
                     {

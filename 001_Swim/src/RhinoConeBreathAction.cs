@@ -63,6 +63,7 @@ public class RhinoConeBreathAction : BossAction
 
         //started
         ActionTime = 0f;
+        IsRoaring = false;
         animator = parent.GetComponent<Animator>();
         animator.SetBool("IsMoving", false);
         animator.SetBool("IsRoaring", true);

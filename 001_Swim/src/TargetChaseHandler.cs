@@ -16,4 +16,11 @@ public class TargetChaseHandler : MonoBehaviour
     {
         throw new NotImplementedException("combat: comes with its own issue");
     }
+
+    public float speed;
+    public float timeCompensationLimit;
+    public float maxTimeCompensation;
+    public float maxAngleDelta;
+    public float minMovementTime;
+    public bool requireLineOfSight;
 }

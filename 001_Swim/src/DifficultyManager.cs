@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>The game's difficulty settings, beside GameData.</summary>
+public class DifficultyManager : MonoBehaviour
+{
+}
