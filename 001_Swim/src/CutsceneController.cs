@@ -28,8 +28,8 @@ public class CutsceneController : MonoBehaviour {
 
 	void Awake(){
 		// The cutscene plays on session level 2 when the daily rewards tutorial is incomplete,
-		// even if no cutscene is flagged; cutscenesPath must then hold at least one entry.
-		if ( (GameData.Instance.getSessionLevel () == 2 && GameData.Instance.tutorialDailyRewardsCompleted == false)
+		// even if no cutscene is flagged, when cutscenesPath holds one.
+		if ( (GameData.Instance.getSessionLevel () == 2 && GameData.Instance.tutorialDailyRewardsCompleted == false && cutscenesPath.Length > 0)
 			|| (GameData.Instance.shouldShowCutscene () && GameData.Instance.getSessionLevel () == 2 && cutscenesPath.Length > 0))
 		{
 

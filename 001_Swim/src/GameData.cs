@@ -520,7 +520,7 @@ public class GameData : MonoBehaviour
         {
             return getEventLevelConfig().planetTypeId;
         }
-        throw new NotImplementedException("missions: comes with its own issue");
+        return campaign.GetPlanetType(getTotalMissionNo());
     }
 
     /// <summary>
@@ -532,7 +532,9 @@ public class GameData : MonoBehaviour
         {
             return null;
         }
-        throw new NotImplementedException("missions: comes with its own issue");
+        int missionNumber = getTotalMissionNo();
+        int chapterNumber = campaign.GetMissionChapterNumber(missionNumber);
+        return campaign.GetChapter(chapterNumber).Missions[missionNumber - campaign.GetChapterFirstPlanetNumber(chapterNumber)];
     }
 
     /// <summary>
@@ -544,36 +546,51 @@ public class GameData : MonoBehaviour
         {
             return false;
         }
-        throw new NotImplementedException("missions: comes with its own issue");
+        return campaign.IsBossFight(level + 1);
     }
 
+    /// <summary>
+    /// A level played with other (ghost) players: the coop and versus sessions.
+    /// </summary>
     public bool isMultiplayerMission(int level)
     {
-        throw new NotImplementedException("missions: comes with its own issue");
+        return isMultiplayerSession();
     }
 
+    /// <summary>
+    /// The session's mission number across all chapters (1-based).
+    /// </summary>
     public int getTotalMissionNo()
     {
-        throw new NotImplementedException("missions: comes with its own issue");
+        return _sessionLevel + 1;
     }
 
+    /// <summary>
+    /// The chapter (1-based) of the session's mission.
+    /// </summary>
     public int getCurrentChapterNumber()
     {
-        throw new NotImplementedException("missions: comes with its own issue");
+        return campaign.GetMissionChapterNumber(getTotalMissionNo());
     }
 
+    /// <summary>
+    /// A level's cutscene shows while the level has not been completed yet.
+    /// </summary>
     public bool shouldShowCutscene()
     {
-        throw new NotImplementedException("missions: comes with its own issue");
+        return !isLiveEventSession() && _data.highestCompletedLevel < _sessionLevel;
     }
 
+    /// <summary>
+    /// Enemy health and damage scale by the live event's multipliers, or by the mission's.
+    /// </summary>
     public float getHealthDifficultyMultiplier()
     {
         if (isLiveEventSession())
         {
             return _sessionLiveEvent.difficultyHealthMultiplier;
         }
-        throw new NotImplementedException("missions: comes with its own issue");
+        return GetCurrentMission().HealthDifficultyMultiplier;
     }
 
     public float getDamageDifficultyMultiplier()
@@ -582,7 +599,7 @@ public class GameData : MonoBehaviour
         {
             return _sessionLiveEvent.difficultyDamageMultiplier;
         }
-        throw new NotImplementedException("missions: comes with its own issue");
+        return GetCurrentMission().DamageDifficultyMultiplier;
     }
 
     /// <summary>
@@ -696,7 +713,8 @@ public class GameData : MonoBehaviour
 
     public string getSessionGoblinStatus()
     {
-        throw new NotImplementedException("missions: comes with its own issue");
+        // No goblin appears in this version of the game, so no session has a goblin status.
+        return "n/a";
     }
 
     #endregion
@@ -710,7 +728,7 @@ public class GameData : MonoBehaviour
 
     public int getStarsCount()
     {
-        throw new NotImplementedException("missions: comes with its own issue");
+        return _data.obtainedMissionStars.Count;
     }
 
     public int getHighestCompletedLevel()
@@ -737,14 +755,47 @@ public class GameData : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Stars are kept by level and star condition index; the player's stars count them all.
+    /// </summary>
     public bool isMissionStarObtained(int level, int starIndex)
     {
-        throw new NotImplementedException("missions: comes with its own issue");
+        return _data.obtainedMissionStars.Exists(x => x.key == level && x.value == starIndex);
     }
 
+    /// <summary>
+    /// After a successful mission: records the stars whose conditions were met and saves the
+    /// progress.
+    /// </summary>
     public void levelCompleted()
     {
-        throw new NotImplementedException("missions: comes with its own issue");
+        Mission mission = GetCurrentMission();
+        for (int i = 0; mission != null && i < mission.starConditionsList.Count; i++)
+        {
+            StarCondition starCondition = mission.starConditionsList[i];
+            if (starCondition != null && starCondition.starConditionScript.getIsSuccess() && !isMissionStarObtained(_sessionLevel, i))
+            {
+                PlayerData.IntEntry entry = new PlayerData.IntEntry();
+                entry.key = _sessionLevel;
+                entry.value = i;
+                _data.obtainedMissionStars.Add(entry);
+            }
+        }
+        savePlayerData();
+    }
+
+    /// <summary>
+    /// Starts the campaign's first mission (after the intro): a mission session of level 0 in the
+    /// "Game" scene.
+    /// </summary>
+    public void startFirstLevel()
+    {
+        _sessionType = SessionType.MISSION;
+        _sessionLiveEvent = null;
+        _sessionGhosts = new List<SessionPlayerGhostData>();
+        _sessionFailureCount = 0;
+        _sessionLevel = 0;
+        TransitionManager.Instance.transitionTo("Game");
     }
 
     public bool tutorialFirstGameplayCompleted

@@ -71,4 +71,18 @@ public class LevelInfo : MonoBehaviour
     {
         throw new NotImplementedException("combat: comes with its own issue");
     }
+
+    /// <summary>An enemy alive in the level has a target.</summary>
+    public bool isInCombat()
+    {
+        foreach (ObjectInfo info in getObjects())
+        {
+            if (info.aiHandler != null && !info.aiHandler.isPlayerOwned && info.attackHandler != null && info.attackHandler.getTarget() != null
+                && (info.healthHandler == null || !info.healthHandler.isDead()))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
 }

@@ -72,6 +72,8 @@ public class PlayerData
     // Campaign progress (-1: no level completed yet)
     public int highestCompletedLevel = -1;
     public List<IntEntry> completedOptionalObjectives = new List<IntEntry>();
+    // Stars obtained: key is the level, value the star condition index.
+    public List<IntEntry> obtainedMissionStars = new List<IntEntry>();
 
     // Tutorials
     public bool tutorialFirstGameplayCompleted;

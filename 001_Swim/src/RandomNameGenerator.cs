@@ -1,11 +1,20 @@
 using System;
+using System.Collections.Generic;
 
-/// <summary>Gives each planet number its name.</summary>
+/// <summary>
+/// Gives each planet number its name: a first and a last part, seeded by the planet number so a
+/// planet keeps its name.
+/// </summary>
 [Serializable]
 public class RandomNameGenerator
 {
+    public List<string> FirstParts = new List<string>();
+    public List<string> LastParts = new List<string>();
+
     public string GetRandomName(int planetNumber)
     {
-        throw new NotImplementedException("galaxy: comes with its own issue");
+        UnityEngine.Random.InitState(planetNumber);
+        string first = FirstParts[UnityEngine.Random.Range(0, FirstParts.Count)];
+        return first + LastParts[UnityEngine.Random.Range(0, LastParts.Count)];
     }
 }

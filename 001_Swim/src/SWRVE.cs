@@ -130,7 +130,7 @@ public static class SWRVE
         record("purchase " + item + " " + cost + " " + currency + " x" + quantity);
     }
 
-    public static void SendUserAttributes(bool forceSend)
+    public static void SendUserAttributes(bool forceSend = false)
     {
         record("userAttributes" + (forceSend ? " forced" : string.Empty));
     }

@@ -9,9 +9,10 @@ namespace UnityEngine
 	// file) is "<path>.json", read with JsonUtility into a new instance; an untyped Load learns the
 	// type from the file's "$type" member (a class name). A prefab (GameObject, or an untyped Load
 	// with no file) is a blank template object named after the path's last part, unless the host
-	// gave one with EngineHost.SetResource. Other art types without a file (Sprite, Material,
-	// AudioClip, ...) are blank instances named after the path. A loaded asset is kept: loading the
-	// same path again gives the same object, like Unity.
+	// gave one with EngineHost.SetResource; a file whose "$type" (or the type asked for) is a
+	// component gives a prefab with that component, filled from the file. Other art types without a
+	// file (Sprite, Material, AudioClip, ...) are blank instances named after the path. A loaded
+	// asset is kept: loading the same path again gives the same object, like Unity.
 	public sealed class Resources
 	{
 		private static readonly Dictionary<string, Object> s_HostAssets = new Dictionary<string, Object>();
@@ -99,6 +100,14 @@ namespace UnityEngine
 				if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
 				{
 					return FromData(type, json, name);
+				}
+				if (typeof(Component).IsAssignableFrom(type))
+				{
+					// A prefab whose component of that type holds the file's values.
+					GameObject holder = BlankPrefab(path, name);
+					Component data = holder.GetComponent(type) ?? holder.AddComponent(type);
+					JsonUtility.Overwrite(json, data);
+					return wanted == null || wanted == typeof(GameObject) ? (Object)holder : data;
 				}
 			}
 
