@@ -92,4 +92,18 @@ public class LevelInfo : MonoBehaviour
         }
         return result;
     }
+
+    /// <summary>An enemy alive in the level has a target.</summary>
+    public bool isInCombat()
+    {
+        foreach (ObjectInfo info in getObjects())
+        {
+            if (info.aiHandler != null && !info.aiHandler.isPlayerOwned && info.attackHandler != null && info.attackHandler.getTarget() != null
+                && (info.healthHandler == null || !info.healthHandler.isDead()))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
 }
