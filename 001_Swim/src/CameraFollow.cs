@@ -28,4 +28,10 @@ public class CameraFollow : MonoBehaviour
         shakeStrength = strength;
         shakeSource = source;
     }
+
+    /// <summary>A shake with no source: it comes from where the camera looks.</summary>
+    public void shake(float time, float strength)
+    {
+        shake(time, strength, lookAtPosition);
+    }
 }

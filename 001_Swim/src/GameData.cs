@@ -1268,4 +1268,40 @@ public class GameData : MonoBehaviour
     }
 
     #endregion
+
+    #region Objectives
+
+    /// <summary>A skill's value for the local player, from the player's skills.</summary>
+    public float getSkillValue(string id, int levelOffset, SkillUpgradeType upgradeType)
+    {
+        return LevelController.Instance.player.GetComponent<PlayerSkillsData>().getSkillValue(id, levelOffset, upgradeType);
+    }
+
+    public float getSkillValue(string id)
+    {
+        return LevelController.Instance.player.GetComponent<PlayerSkillsData>().getSkillValue(id);
+    }
+
+    public bool isCrystalsCollected(int level, int crystalsId)
+    {
+        return _data.collectedCrystals.Exists(x => x.key == level && x.value == crystalsId);
+    }
+
+    public void setCrystalsCollected(int level, int crystalsId)
+    {
+        if (!isCrystalsCollected(level, crystalsId))
+        {
+            PlayerData.IntEntry entry = new PlayerData.IntEntry();
+            entry.key = level;
+            entry.value = crystalsId;
+            _data.collectedCrystals.Add(entry);
+        }
+    }
+
+    public void addCrystals(int amount, string source)
+    {
+        _data.crystals += amount;
+    }
+
+    #endregion
 }

@@ -4,8 +4,12 @@ using UnityEngine;
 public interface IObjectiveHandler
 {
     string GetLocalizedName();
+    void SetActive();
     bool IsActive();
     bool IsFinished();
     float GetProgress();
     Color GetColor();
+    void SetColor(Color color);
+    void DebugFinish();
+    bool ShowIndicatorArrow();
 }

@@ -17,7 +17,23 @@ public class IngameTextHandler : MonoBehaviour
     public void showText(string text, float duration)
     {
         showText(text);
-        StartCoroutine(hideAfter(duration));
+        // A duration of 0 keeps the text until it is replaced or hidden.
+        if (duration > 0f)
+        {
+            StartCoroutine(hideAfter(duration));
+        }
+    }
+
+    /// <summary>Changes the text without showing it or changing how long it stays.</summary>
+    public void setText(string text)
+    {
+        textBase.text = text;
+    }
+
+    public void hideText()
+    {
+        StopAllCoroutines();
+        textBase.gameObject.SetActive(false);
     }
 
     private IEnumerator hideAfter(float duration)

@@ -171,14 +171,14 @@ public class ObjectiveActivateAirDrop : ObjectiveCommon, IObjectiveHandler {
 			GameObject robo = Instantiate(RoboBuddy);
 			// Each spawn removes its point from the list, so later indices refer to the shortened
 			// list.
-			robo.transform.position = spawns[i*2];
+			robo.transform.position = spawns[i * 2 % spawns.Count];
 			RobotFriendController ctrl = robo.GetComponent<RobotFriendController>();
 			ctrl.spawnEffect = PoolIds.POOLED_UNNASSIGNED;
 			GameObject spawnEffect = Instantiate(SpawnEffect);
 			spawnEffect.transform.localScale = Vector3.one * 2;
-			spawnEffect.transform.position = spawns[i * 2];
+			spawnEffect.transform.position = spawns[i * 2 % spawns.Count];
 			robo.SetActive(true);
-			spawns.RemoveAt(i*2);
+			spawns.RemoveAt(i * 2 % spawns.Count);
 		}
 	}
 

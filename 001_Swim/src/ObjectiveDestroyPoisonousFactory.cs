@@ -146,6 +146,7 @@ public class ObjectiveDestroyPoisonousFactory : ObjectiveCommon, IObjectiveHandl
                     // Set at once, so Update stops and IsFinished is true during the 1.5 s before
                     // completion is reported.
                     _finishedConfirmed = true;
+                    _spawner.setActive(false);
                     _objectiveCircle.Shrink();
                     StartCoroutine(delayedDestroyAnimation());
                     GameObject player = findPlayerInTheCircle();
@@ -164,7 +165,8 @@ public class ObjectiveDestroyPoisonousFactory : ObjectiveCommon, IObjectiveHandl
                 // Example: with TimeToUnfillSeconds 5, a full bar drains in 5 s outside the
                 // circle.
                 progress -= Time.deltaTime / TimeToUnfillSeconds;
-                _ingameText.setText(Localizer.text("OBJECTIVE_DESTROY_NEW_FACTORY"));
+                _spawner.setActive(false);
+                _ingameText.setText(_textPlant);
             }
         }
 

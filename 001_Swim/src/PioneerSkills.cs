@@ -73,4 +73,8 @@ public class PioneerSkills : ScriptableObject
             return _skillAssociatedSpecsIdDictionary;
         }
     }
+
+    // Skills named by the objectives
+    public Skill PassiveFasterObjectiveCompletion;
+    public Skill RobotSkillLight;
 }

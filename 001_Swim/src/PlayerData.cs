@@ -135,4 +135,8 @@ public class PlayerData
     public List<string> verifiedPurchasesIds = new List<string>();
     public List<string> restoredPurchasesIds = new List<string>();
     public List<string> achievementsForOffer = new List<string>();
+
+    // Crystals: the balance, and the crystal slots of each level already collected (key: level, value: slot)
+    public int crystals;
+    public List<IntEntry> collectedCrystals = new List<IntEntry>();
 }
