@@ -42,7 +42,7 @@ public class ObjectiveCircle : MonoBehaviour
         Vector3 offset = position - transform.position;
         // Measured on the ground plane.
         offset.y = 0f;
-        return offset.sqrMagnitude <= Radius * Radius;
+        return offset.sqrMagnitude < Radius * Radius;
     }
 
     /// <summary>The player that last activated the circle.</summary>
