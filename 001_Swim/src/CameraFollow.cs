@@ -34,4 +34,10 @@ public class CameraFollow : MonoBehaviour
     {
         shakeTime = Mathf.Min(shakeTime, delay);
     }
+
+    /// <summary>A shake with no source: it comes from where the camera looks.</summary>
+    public void shake(float time, float strength)
+    {
+        shake(time, strength, lookAtPosition);
+    }
 }

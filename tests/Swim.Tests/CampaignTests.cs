@@ -26,6 +26,7 @@ public class CampaignTests : GameDataTest
     {
         public bool met;
         public override bool getIsSuccess() { return met; }
+        public override string getDescription() { return "met"; }
     }
 
     [Fact]
