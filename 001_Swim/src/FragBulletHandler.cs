@@ -53,8 +53,6 @@ public class FragBulletHandler : MonoBehaviour
 			GameObject bullet = ListConfig<PoolSpecs, PoolIds>.getFromPool(FragId);
 			BulletHandler bulletHandler = bullet.GetComponent<BulletHandler>();
 
-			bulletHandler.init(FragsSpeed, 0, scaledFragDamage);
-
 			// Spreads the shards evenly around the Y axis. For example, 8 frags give 0, 45, 90 …
 			// 315 degrees. With 0 frags the loop never runs, so there is no division by zero.
 			float angle = i * 360.0f / NumberOfFrags;
@@ -67,6 +65,7 @@ public class FragBulletHandler : MonoBehaviour
 			Vector3 spawnPosition = transform.position + ((ofsfsetVector.normalized) * SpawnDistance);
 			spawnPosition.y = 0.5f;
 			bullet.transform.position = spawnPosition;
+			bulletHandler.init(FragsSpeed, 0, scaledFragDamage, DamageType.TYPE_NORMAL, null);
 
 			MovementHandler movementHandler = bullet.GetComponent<MovementHandler>();
 			if (movementHandler)

@@ -53,6 +53,9 @@ public class GameData : MonoBehaviour
     private int _sessionFailureCount;
     private Dictionary<int, int> _sessionItemsUsed = new Dictionary<int, int>();
     private Dictionary<KeyValuePair<GameCurrency, CoinsSources>, int> _sessionCollectibles = new Dictionary<KeyValuePair<GameCurrency, CoinsSources>, int>();
+    private float _sessionLowestHealthPercentage = 100f;
+    private int _sessionAttackButtonUse;
+    private bool _sessionShotFromGun;
     private float _playerHealthAtTheEndOfMission;
 
     // Android back button
@@ -596,6 +599,9 @@ public class GameData : MonoBehaviour
         _sessionItemsUsed.Clear();
         _sessionCollectibles.Clear();
         _playerHealthAtTheEndOfMission = 0f;
+        _sessionLowestHealthPercentage = 100f;
+        _sessionAttackButtonUse = 0;
+        _sessionShotFromGun = false;
     }
 
     /// <summary>
@@ -679,19 +685,37 @@ public class GameData : MonoBehaviour
         return _playerHealthAtTheEndOfMission;
     }
 
+    /// <summary>The player's lowest health this session, in percent.</summary>
     public float getLowestHealthPercentage()
     {
-        throw new NotImplementedException("combat: comes with its own issue");
+        return _sessionLowestHealthPercentage;
     }
 
+    public void recordPlayerHealthPercentage(float percentage)
+    {
+        _sessionLowestHealthPercentage = Mathf.Min(_sessionLowestHealthPercentage, percentage);
+    }
+
+    /// <summary>How many times the player tapped the attack button this session.</summary>
     public string getAttackButtonUse()
     {
-        throw new NotImplementedException("combat: comes with its own issue");
+        return _sessionAttackButtonUse.ToString();
     }
 
+    public void recordAttackButtonUse()
+    {
+        _sessionAttackButtonUse++;
+    }
+
+    /// <summary>True while the player has not fired its gun this session.</summary>
     public bool isWithoutShootingFromGun()
     {
-        throw new NotImplementedException("combat: comes with its own issue");
+        return !_sessionShotFromGun;
+    }
+
+    public void recordShotFromGun()
+    {
+        _sessionShotFromGun = true;
     }
 
     public string getSessionGoblinStatus()

@@ -256,7 +256,7 @@ public class HealthHandler : MonoBehaviour, IResetable
 		_health = maxHealth;
 		if (healthbar)
 		{
-			healthbar.fillAmount = 1.0f;
+			healthbar.fillAmount = _healthFillAmount = 1.0f;
 		}
 
 		if (hideBarAtFullHealth && healthBarRoot)

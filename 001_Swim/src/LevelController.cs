@@ -348,7 +348,7 @@ public class LevelController : MonoBehaviour
                     
                 if (!meshFilter)
                 {
-                    meshFilter = go.AddComponent<MeshFilter>();
+                    meshFilter = meshRenderers[i].gameObject.AddComponent<MeshFilter>();
                 }
                 if (meshFilter)
                 {

@@ -67,8 +67,90 @@ public class LevelInfo : MonoBehaviour
         return result;
     }
 
+    /// <summary>The nearest living object of the type, preferring higher attack priority.</summary>
     public GameObject findClosestPriorityAdjusted(Vector3 position, HealthType type)
     {
-        throw new NotImplementedException("combat: comes with its own issue");
+        return findClosestPriorityAdjusted(position, true, type, float.MaxValue);
+    }
+
+    /// <summary>
+    /// The nearest active, living object of the type within maxDistance. With usePriority, a
+    /// higher AttackTarget.defaultPriority (none = 0) wins over distance and distance only decides
+    /// between equal priorities; without it, the nearest wins. Null when there is none.
+    /// </summary>
+    public GameObject findClosestPriorityAdjusted(Vector3 position, bool usePriority, HealthType type, float maxDistance)
+    {
+        GameObject closest = null;
+        int closestPriority = int.MinValue;
+        float closestDistanceSqr = float.MaxValue;
+        float maxDistanceSqr = maxDistance >= float.MaxValue ? float.MaxValue : maxDistance * maxDistance;
+        foreach (ObjectInfo info in getObjects())
+        {
+            if (!isAlive(info) || info.healthHandler.type != type)
+            {
+                continue;
+            }
+            float distanceSqr = (info.obj.transform.position - position).sqrMagnitude;
+            if (distanceSqr > maxDistanceSqr)
+            {
+                continue;
+            }
+            int priority = 0;
+            if (usePriority)
+            {
+                AttackTarget attackTarget = info.obj.GetComponent<AttackTarget>();
+                priority = attackTarget == null ? 0 : attackTarget.defaultPriority;
+            }
+            if (priority > closestPriority || (priority == closestPriority && distanceSqr < closestDistanceSqr))
+            {
+                closest = info.obj;
+                closestPriority = priority;
+                closestDistanceSqr = distanceSqr;
+            }
+        }
+        return closest;
+    }
+
+    /// <summary>
+    /// The objects with health within length of the cone's apex, in front of it (its forward on
+    /// the ground plane) by at most half the cone's angle.
+    /// </summary>
+    public List<ObjectInfo> GetObjectsInConeWithHealthHandler(Transform apex, float angle, float length)
+    {
+        List<ObjectInfo> result = new List<ObjectInfo>();
+        Vector3 forward = apex.forward;
+        forward.y = 0;
+        foreach (ObjectInfo info in getObjectsInArea(apex.position, length))
+        {
+            if (info.healthHandler == null)
+            {
+                continue;
+            }
+            Vector3 direction = info.obj.transform.position - apex.position;
+            direction.y = 0;
+            if (direction.sqrMagnitude < 0.0001f || Vector3.Angle(forward, direction) <= angle * 0.5f)
+            {
+                result.Add(info);
+            }
+        }
+        return result;
+    }
+
+    /// <summary>True while a living hostile is attacking.</summary>
+    public bool isInCombat()
+    {
+        foreach (ObjectInfo info in getObjects())
+        {
+            if (isAlive(info) && info.healthHandler.type == HealthType.TYPE_HOSTILE && info.attackHandler != null && info.attackHandler.isAttacking())
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    private static bool isAlive(ObjectInfo info)
+    {
+        return info.obj.activeInHierarchy && info.healthHandler != null && info.healthHandler.enabled && !info.healthHandler.isDead();
     }
 }

@@ -3,9 +3,12 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The player's weapon: its target, range, damage and overheating.
+/// The player's weapon: an AttackHandler that fires the active weapon's pooled bullets. A ghost's
+/// weapon fires on its own at the target its AI sets (auto attack); the human player's weapon aims
+/// at the nearest hostile in range and fires one shot per tap of the attack button. Each shot heats
+/// the weapon; an overheated weapon does not fire until it has cooled below the limit.
 /// </summary>
-public class PlayerShootingHandler : MonoBehaviour
+public class PlayerShootingHandler : AttackHandler
 {
     /// <summary>How hot the weapon is and the temperature at which it overheats.</summary>
     [Serializable]
@@ -13,23 +16,97 @@ public class PlayerShootingHandler : MonoBehaviour
     {
         public float WeaponTemperature;
         public float OverheatWeaponTemperature;
+        // Temperature each shot adds, and degrees lost per second.
+        public float HeatPerShot;
+        public float CoolingPerSecond;
     }
 
     public GameObject targetingIndicatorPrefab;
     public Button attackButton;
     public OverheatHandler _overheatHandler = new OverheatHandler();
 
-    private GameObject _target;
+    private WeaponSpecs _activeWeapon;
+    private bool _autoAttack;
+    private bool _attackRequested;
     private float _customDamageMultiplier = 1f;
 
-    public GameObject getTarget()
+    protected override void Start()
     {
-        return _target;
+        base.Start();
+        if (_activeWeapon == null)
+        {
+            _activeWeapon = GameData.Instance.getActiveWeapon();
+        }
+        if (attackButton != null)
+        {
+            attackButton.onClick.AddListener(attackButtonPressed);
+        }
     }
 
-    public void setTarget(GameObject target)
+    protected override void Update()
     {
-        _target = target;
+        if (_overheatHandler.WeaponTemperature > 0f)
+        {
+            _overheatHandler.WeaponTemperature = Mathf.Max(0f, _overheatHandler.WeaponTemperature - _overheatHandler.CoolingPerSecond * Time.deltaTime);
+        }
+
+        if (!_autoAttack)
+        {
+            _target = LevelInfo.Instance != null ? LevelInfo.Instance.findClosestPriorityAdjusted(transform.position, false, HealthType.TYPE_HOSTILE, getRange()) : null;
+        }
+
+        bool overheated = _overheatHandler.OverheatWeaponTemperature > 0f && _overheatHandler.WeaponTemperature >= _overheatHandler.OverheatWeaponTemperature;
+        if ((_autoAttack || _attackRequested) && !overheated)
+        {
+            base.Update();
+        }
+        _attackRequested = false;
+    }
+
+    private void attackButtonPressed()
+    {
+        _attackRequested = true;
+        GameData.Instance.recordAttackButtonUse();
+    }
+
+    /// <summary>Fires the active weapon's bullet at the target and heats the weapon.</summary>
+    public override System.Collections.IEnumerator delayedAttack()
+    {
+        yield return new WaitForSeconds(_contactDelay);
+        if (_attackTarget == null || !_attackTarget.activeInHierarchy)
+        {
+            yield break;
+        }
+        fireAt(_attackTarget, getDamage() * dmgModifier);
+        _overheatHandler.WeaponTemperature += _overheatHandler.HeatPerShot;
+        if (LevelController.Instance != null && gameObject == LevelController.Instance.player)
+        {
+            GameData.Instance.recordShotFromGun();
+        }
+        if (attackCallback != null)
+        {
+            attackCallback.Invoke();
+        }
+    }
+
+    protected override GameObject getBullet()
+    {
+        return _activeWeapon == null ? null : ListConfig<WeaponSpecs, WeaponIds>.getFromPool(_activeWeapon.id);
+    }
+
+    public void setActiveWeapon(WeaponSpecs weapon)
+    {
+        _activeWeapon = weapon;
+    }
+
+    public void setAutoAttack(bool autoAttack)
+    {
+        _autoAttack = autoAttack;
+    }
+
+    public override float getDamage()
+    {
+        return base.getDamage() * _customDamageMultiplier;
     }
 
     public float GetCustomDamagerMultiplier()
@@ -42,33 +119,13 @@ public class PlayerShootingHandler : MonoBehaviour
         _customDamageMultiplier = multiplier;
     }
 
-    public void setActiveWeapon(WeaponSpecs weapon)
+    public override string GetWeaponSkillID()
     {
-        throw new NotImplementedException("combat: comes with its own issue");
-    }
-
-    public void setAutoAttack(bool autoAttack)
-    {
-        throw new NotImplementedException("combat: comes with its own issue");
-    }
-
-    public float getRange()
-    {
-        throw new NotImplementedException("combat: comes with its own issue");
-    }
-
-    public float getDamage()
-    {
-        throw new NotImplementedException("combat: comes with its own issue");
+        return _activeWeapon != null && _activeWeapon.WeaponSkill != null ? _activeWeapon.WeaponSkill.Id : string.Empty;
     }
 
     public bool isInAttackRange()
     {
-        throw new NotImplementedException("combat: comes with its own issue");
-    }
-
-    public bool isInAttackRange(GameObject target)
-    {
-        throw new NotImplementedException("combat: comes with its own issue");
+        return isInAttackRange(_target);
     }
 }

@@ -15,10 +15,12 @@ public class ProximityExploder : SelfExploder
     private float _detectionLineRadius;
     private bool onGround = false;
     private RaycastHit[] hits;
+    private int _layerBeforeArming;
 
     protected override void Start()
     {
         base.Start();
+        _layerBeforeArming = gameObject.layer;
         if (detectionLineRenderer)
         {
             detectionLineRenderer.enabled = false;
@@ -102,6 +104,13 @@ public class ProximityExploder : SelfExploder
             _isActive = true;
             _lifeStart = Time.time;
         }
+    }
+
+    public override void reset()
+    {
+        base.reset();
+        onGround = false;
+        gameObject.layer = _layerBeforeArming;
     }
 
     private IEnumerator ArmProximity()

@@ -255,7 +255,7 @@ public class SelfExploder : BulletHitReaction, IResetable
         }
     }
 
-    public void reset() // SelfExploder
+    public virtual void reset() // SelfExploder
     {
         _hasExploded = false;
         _lifeStart = Time.time;

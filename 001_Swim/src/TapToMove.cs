@@ -66,8 +66,33 @@ public class TapToMove : MonoBehaviour
         _controller.Move(_facingDirection, false, false, forceMove, speed * Time.deltaTime);
     }
 
+    /// <summary>Turns the character to face its weapon's target, when it has one.</summary>
     protected void lookAtTheNearestTarget()
     {
-        throw new System.NotImplementedException("combat: comes with its own issue");
+        PlayerShootingHandler shootingHandler = GetComponent<PlayerShootingHandler>();
+        GameObject target = shootingHandler != null ? shootingHandler.getTarget() : null;
+        if (target == null || !target.activeInHierarchy)
+        {
+            return;
+        }
+        Vector3 direction = target.transform.position - transform.position;
+        direction.y = 0;
+        if (direction.sqrMagnitude > 0.0001f)
+        {
+            transform.rotation = Quaternion.LookRotation(direction);
+        }
+    }
+
+    /// <summary>Stops the character where it stands; with clearTarget it also forgets where it was going.</summary>
+    public void stop(bool clearTarget)
+    {
+        if (_controller != null)
+        {
+            _controller.Stop();
+        }
+        if (clearTarget)
+        {
+            movementVector = null;
+        }
     }
 }
