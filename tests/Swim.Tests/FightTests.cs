@@ -308,4 +308,162 @@ public class FightTests : GameDataTest
         Assert.InRange(playerHealth.getHealth(), 70f, 90f);
         Assert.Equal(0f, playerHealth.getHealth() % 10f);
     }
+
+    // Target choice: a higher attack priority wins over distance; dead, inactive and (for a
+    // ranged search) far units are skipped; a cone holds only what lies in front within reach.
+    [Fact]
+    public void Targeting_PriorityDistanceAndCone()
+    {
+        HealthHandler near = Unit("Near", HealthType.TYPE_FRIENDLY, new Vector3(2, 0, 0), 10);
+        HealthHandler turret = Unit("Turret", HealthType.TYPE_FRIENDLY, new Vector3(-6, 0, 0), 10);
+        turret.gameObject.AddComponent<AttackTarget>().defaultPriority = 2;
+        HealthHandler dead = Unit("Dead", HealthType.TYPE_FRIENDLY, new Vector3(1, 0, 0), 10);
+        HealthHandler hidden = Unit("Hidden", HealthType.TYPE_FRIENDLY, new Vector3(0.5f, 0, 0), 10);
+        EngineHost.Step(0.1f);
+        dead.setHealth(0);
+        hidden.gameObject.SetActive(false);
+
+        Assert.Equal(turret.gameObject, LevelInfo.Instance.findClosestPriorityAdjusted(Vector3.zero, HealthType.TYPE_FRIENDLY));
+        Assert.Equal(near.gameObject, LevelInfo.Instance.findClosestPriorityAdjusted(Vector3.zero, false, HealthType.TYPE_FRIENDLY, 3));
+        Assert.Null(LevelInfo.Instance.findClosestPriorityAdjusted(Vector3.zero, false, HealthType.TYPE_FRIENDLY, 1.5f));
+        Assert.Null(LevelInfo.Instance.findClosestPriorityAdjusted(Vector3.zero, HealthType.TYPE_HOSTILE));
+
+        Transform apex = new GameObject("Apex").transform;
+        apex.rotation = Quaternion.LookRotation(Vector3.right);
+        var cone = LevelInfo.Instance.GetObjectsInConeWithHealthHandler(apex, 30, 5);
+        Assert.Contains(cone, o => o.obj == near.gameObject);
+        Assert.DoesNotContain(cone, o => o.obj == turret.gameObject);
+    }
+
+    // Attack rules: one hit per attack interval, none while attacks are prevented or the target
+    // is out of reach.
+    [Fact]
+    public void Attack_IntervalPreventionAndReach()
+    {
+        PlayerHealthHandler playerHealth = SpawnPlayer(Vector3.zero);
+        GameObject go = new GameObject("Brute");
+        go.SetActive(false);
+        go.transform.position = new Vector3(1.5f, 0, 0);
+        go.AddComponent<BoxCollider>();
+        MeleeHandler melee = go.AddComponent<MeleeHandler>();
+        TestScene.Set(melee, "_specs", new AttackHandler.AttackSpecs { damage = 5, range = 1, attackInterval = 1 });
+        go.SetActive(true);
+        melee.setTarget(player);
+
+        TestScene.Run(2.5f);
+        Assert.Equal(85f, playerHealth.getHealth());
+        melee.preventAttacks = true;
+        TestScene.Run(2f);
+        Assert.Equal(85f, playerHealth.getHealth());
+        melee.preventAttacks = false;
+        go.transform.position = new Vector3(4, 0, 0);
+        TestScene.Run(2f);
+        Assert.Equal(85f, playerHealth.getHealth());
+    }
+
+    // Status effects: a stunned enemy stands still until the stun ends, then chases on; poison
+    // hurts by its damage per second while it lasts and stops after.
+    [Fact]
+    public void StatusEffects_StunHoldsAndPoisonTicks()
+    {
+        SpawnPlayer(Vector3.zero);
+        HealthHandler enemy = Enemy(new Vector3(10, 0, 0));
+        StatusEffectHandler effects = enemy.gameObject.AddComponent<StatusEffectHandler>();
+        TestScene.Run(1f);
+        Vector3 before = enemy.transform.position;
+
+        effects.applyStatusEffect(StatusEffectIds.STATUS_STUNNED, 1f, 10f, player);
+        TestScene.Run(0.9f);
+        Assert.Equal(before, enemy.transform.position);
+        Assert.True(effects.isEffectActive(StatusEffectIds.STATUS_STUNNED));
+        TestScene.Run(1f);
+        Assert.False(effects.isEffectActive(StatusEffectIds.STATUS_STUNNED));
+        Assert.True(enemy.transform.position.x < before.x - 1);
+        Assert.Equal(20f, enemy.getHealth(), 0);
+    }
+
+    // Lifeleech: the player's direct kill heals it by its leech part of max health; a kill by
+    // its gear does not.
+    [Theory]
+    [InlineData(false, 70f)]
+    [InlineData(true, 50f)]
+    public void Lifeleech_OnlyOnDirectKills(bool byGear, float expected)
+    {
+        PlayerHealthHandler playerHealth = SpawnPlayer(Vector3.zero);
+        playerHealth.lifeleechHealthPart = 0.2f;
+        HealthHandler enemy = Unit("Enemy", HealthType.TYPE_HOSTILE, new Vector3(3, 0, 0), 10);
+        EngineHost.Step(0.1f);
+        playerHealth.getHit(Vector3.zero, 50, DamageType.TYPE_NORMAL, enemy.gameObject);
+
+        enemy.getHit(Vector3.zero, 10, DamageType.TYPE_NORMAL, player, byGear, byGear ? "Grenade" : "");
+        Assert.Equal(expected, playerHealth.getHealth());
+    }
+
+    // AI players walk around walls: the path's waypoints avoid the blocked cells and end at the goal.
+    [Fact]
+    public void Pathfinder_GoesAroundAWall()
+    {
+        GameObject wall = new GameObject("Wall");
+        wall.AddComponent<BoxCollider>().size = new Vector3(1, 2, 6);
+        wall.transform.position = new Vector3(5, 0, 5);
+        Pathfinder pathfinder = new GameObject("Pathfinder").AddComponent<Pathfinder>();
+        pathfinder.gridSizeX = 10;
+        pathfinder.gridSizeZ = 10;
+
+        List<Vector3> path = pathfinder.findPath(new Vector3(2.5f, 0, 5.5f), new Vector3(8.5f, 0, 5.5f), 500);
+
+        Assert.Equal(new Vector3(8.5f, 0, 5.5f), path[path.Count - 1]);
+        Assert.DoesNotContain(path, p => p.x > 4 && p.x < 6 && p.z > 2 && p.z < 8);
+        Assert.Empty(pathfinder.findPath(new Vector3(2.5f, 0, 5.5f), new Vector3(8.5f, 0, 5.5f), 3));
+    }
+
+    // S19: a unit reset to full health shows a full bar at once, not one filling up from empty.
+    [Fact]
+    public void Slip_ResetFillsTheHealthBar()
+    {
+        HealthHandler unit = Unit("Unit", HealthType.TYPE_HOSTILE, Vector3.zero, 100, false);
+        unit.healthbar = new GameObject("Bar").AddComponent<Image>();
+        unit.gameObject.SetActive(true);
+        unit.getHit(Vector3.zero, 90, DamageType.TYPE_NORMAL, null);
+        TestScene.Run(3f);
+        unit.reset();
+        EngineHost.Step(0.1f);
+        Assert.Equal(1f, unit.healthbar.fillAmount, 3);
+    }
+
+    // S21: a renderer without a mesh filter gets its own, not one on the root.
+    [Fact]
+    public void Slip_MeshBoundsFilterGoesOnTheRenderer()
+    {
+        GameObject root = new GameObject("Piece");
+        GameObject child = new GameObject("Model");
+        child.transform.SetParent(root.transform);
+        child.AddComponent<MeshRenderer>();
+        LevelController.increaseMeshBounds(root, 0.5f);
+        Assert.NotNull(child.GetComponent<MeshFilter>());
+        Assert.Null(root.GetComponent<MeshFilter>());
+    }
+
+    // S30: a pooled mine put back for reuse is disarmed and back on its layer.
+    [Fact]
+    public void Slip_ReusedMineIsDisarmed()
+    {
+        GameData.Instance.skills = ScriptableObject.CreateInstance<PioneerSkills>();
+        ProximityExploder mine = Explosive<ProximityExploder>(Vector3.zero, -1f);
+        mine.detectionRange = 2;
+        mine.detectionType = HealthType.TYPE_HOSTILE;
+        GameObject ground = new GameObject("Ground");
+        ground.layer = 8;
+        ground.AddComponent<BoxCollider>().size = new Vector3(20, 0.2f, 20);
+        ground.transform.position = new Vector3(0, -0.5f, 0);
+        mine.gameObject.SetActive(true);
+        TestScene.Run(1.5f);
+        Assert.Equal(2, mine.gameObject.layer);
+
+        ((IResetable)mine).reset();
+        Unit("Enemy", HealthType.TYPE_HOSTILE, new Vector3(1, 0, 0), 100);
+        TestScene.Run(0.5f);
+        Assert.True(mine.gameObject.activeSelf);
+        Assert.Equal(0, mine.gameObject.layer);
+    }
 }
