@@ -67,9 +67,66 @@ public class LevelInfo : MonoBehaviour
         return result;
     }
 
+    /// <summary>The nearest living object of the type, preferring higher attack priority.</summary>
     public GameObject findClosestPriorityAdjusted(Vector3 position, HealthType type)
     {
-        throw new NotImplementedException("combat: comes with its own issue");
+        return findClosestPriorityAdjusted(position, true, type, float.MaxValue);
+    }
+
+    /// <summary>
+    /// The nearest active, living object of the type within maxDistance. With usePriority, a
+    /// higher AttackTarget.defaultPriority (none = 0) wins over distance and distance only decides
+    /// between equal priorities; without it, the nearest wins. Null when there is none.
+    /// </summary>
+    public GameObject findClosestPriorityAdjusted(Vector3 position, bool usePriority, HealthType type, float maxDistance)
+    {
+        GameObject closest = null;
+        int closestPriority = int.MinValue;
+        float closestDistanceSqr = float.MaxValue;
+        float maxDistanceSqr = maxDistance >= float.MaxValue ? float.MaxValue : maxDistance * maxDistance;
+        foreach (ObjectInfo info in getObjects())
+        {
+            if (!isAlive(info) || info.healthHandler.type != type)
+            {
+                continue;
+            }
+            float distanceSqr = (info.obj.transform.position - position).sqrMagnitude;
+            if (distanceSqr > maxDistanceSqr)
+            {
+                continue;
+            }
+            int priority = 0;
+            if (usePriority)
+            {
+                AttackTarget attackTarget = info.obj.GetComponent<AttackTarget>();
+                priority = attackTarget == null ? 0 : attackTarget.defaultPriority;
+            }
+            if (priority > closestPriority || (priority == closestPriority && distanceSqr < closestDistanceSqr))
+            {
+                closest = info.obj;
+                closestPriority = priority;
+                closestDistanceSqr = distanceSqr;
+            }
+        }
+        return closest;
+    }
+
+    /// <summary>True while a living hostile has a target to fight.</summary>
+    public bool isInCombat()
+    {
+        foreach (ObjectInfo info in getObjects())
+        {
+            if (isAlive(info) && info.healthHandler.type == HealthType.TYPE_HOSTILE && info.attackHandler != null && info.attackHandler.getTarget() != null)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    private static bool isAlive(ObjectInfo info)
+    {
+        return info.obj.activeInHierarchy && info.healthHandler != null && info.healthHandler.enabled && !info.healthHandler.isDead();
     }
 
     /// <summary>
@@ -91,19 +148,5 @@ public class LevelInfo : MonoBehaviour
             }
         }
         return result;
-    }
-
-    /// <summary>An enemy alive in the level has a target.</summary>
-    public bool isInCombat()
-    {
-        foreach (ObjectInfo info in getObjects())
-        {
-            if (info.aiHandler != null && !info.aiHandler.isPlayerOwned && info.attackHandler != null && info.attackHandler.getTarget() != null
-                && (info.healthHandler == null || !info.healthHandler.isDead()))
-            {
-                return true;
-            }
-        }
-        return false;
     }
 }

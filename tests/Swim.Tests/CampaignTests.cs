@@ -232,6 +232,9 @@ public class CampaignTests : GameDataTest
         var enemy = new GameObject("Enemy");
         enemy.SetActive(false);
         enemy.AddComponent<AIHandler>().enabled = false;
+        HealthHandler health = enemy.AddComponent<HealthHandler>();
+        health.type = HealthType.TYPE_HOSTILE;
+        health.healthBase = 10;
         enemy.AddComponent<AttackHandler>();
         enemy.SetActive(true);
         return enemy;
