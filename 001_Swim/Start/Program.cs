@@ -92,7 +92,7 @@ public static class Program
     {
         GameObject core = new GameObject("GameCore");
         // The skills asset that the scene sets on GameData; its skill data comes with the combat area.
-        core.AddComponent<GameData>().skills = ScriptableObject.CreateInstance<PioneerSkills>();
+        core.AddComponent<GameData>().skills = Resources.Load<PioneerSkills>("Config/Skills/PioneerSkills");
         AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
         audio.AudioMixerRef = new AudioMixer();
         new GameObject("TransitionManager").AddComponent<TransitionManager>();

@@ -32,7 +32,7 @@ public class AssistantDroneAI : MonoBehaviour {
 
 		if (hasClosebyCollectible) {
 			// Collect fast!
-			checkForCollectibles ();
+			checkForCollectibles ().MoveNext ();
 		}
 	}
 

@@ -49,4 +49,7 @@ public class AttackHandler : MonoBehaviour
     {
         throw new NotImplementedException("combat: comes with its own issue");
     }
+
+    // Set while a skill (the charge) keeps the unit from attacking.
+    public bool preventAttacks;
 }

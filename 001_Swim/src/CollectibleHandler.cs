@@ -188,9 +188,9 @@ public class CollectibleHandler : MonoBehaviour, IResetable
                 if (sqrDistance < ATTRACT_DISTANCE * ATTRACT_DISTANCE)
                 {
                     collectibles[i].SetAttractedCollider(targetObject.GetComponent<Collider>());
+                    success = true;
                 }
 
-                success = true;
 
             }
         }

@@ -18,11 +18,11 @@ public class EquipWeapon : Activatable
             target = LevelController.Instance.player;
         }
 
-        ShootingHandler sh = target.GetComponent<ShootingHandler>();
+        PlayerShootingHandler sh = target.GetComponent<PlayerShootingHandler>();
 
         if (sh)
         {
-            sh.equipWeapon(ListConfig<WeaponSpecs, WeaponIds>.getSpecs(id));
+            sh.setActiveWeapon(ListConfig<WeaponSpecs, WeaponIds>.getSpecs(id));
         }
         else
         {

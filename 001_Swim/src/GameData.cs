@@ -207,6 +207,20 @@ public class GameData : MonoBehaviour
         return entry != null ? entry.value : 0;
     }
 
+    /// <summary>
+    /// The cards of a skill that the player holds toward its next upgrade.
+    /// </summary>
+    public int getTokenCount(string id)
+    {
+        PlayerData.StringIntEntry entry = _data.skillTokens.Find(x => x.key == id);
+        return entry != null ? entry.value : 0;
+    }
+
+    public bool isSkillBought(string id)
+    {
+        return _data.boughtSkillIds.Contains(id);
+    }
+
     public SkillIds[] getActiveSkills()
     {
         return _data.activeSkills.ToArray();

@@ -8,6 +8,8 @@ using UnityEngine;
 public class PioneerSkills : ScriptableObject
 {
     public List<Skill> Skills = new List<Skill>();
+    // The card of each pioneer class (its LimitedToClass is the class).
+    public List<Skill> PlayerClassSkills = new List<Skill>();
 
     // Categories (Skill.Category)
     public string WeaponSkill;
@@ -25,6 +27,7 @@ public class PioneerSkills : ScriptableObject
 
     // Skills named in code
     public Skill RobotSkillStandard;
+    public Skill Charge;
     public Skill HealthPack;
     public Skill Stimpack;
     public Skill PassiveStronghold;

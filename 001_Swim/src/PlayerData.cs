@@ -55,8 +55,13 @@ public class PlayerData
     public int rankPoints;
     public int pioneerClassEquipped;
     public WeaponIds activeWeapon = WeaponIds.WEAPON_PLAYER_DEFAULT;
-    public List<SkillIds> activeSkills = new List<SkillIds>();
+    // The three gear slots; a new player starts with the first three items.
+    public List<SkillIds> activeSkills = new List<SkillIds> { SkillIds.PLAYER_SKILL_GRENADE, SkillIds.PLAYER_SKILL_FREEZING_GRENADE, SkillIds.PLAYER_SKILL_FRAG_MINEFIELD };
     public List<StringIntEntry> skillLevels = new List<StringIntEntry>();
+    // Skill cards found and not yet spent on upgrades.
+    public List<StringIntEntry> skillTokens = new List<StringIntEntry>();
+    // Skills unlocked by being bought rather than by the player's level.
+    public List<string> boughtSkillIds = new List<string>();
 
     // Currencies
     public int coins;

@@ -21,6 +21,7 @@ public class PlayerShootingHandler : MonoBehaviour
 
     private GameObject _target;
     private float _customDamageMultiplier = 1f;
+    private WeaponSpecs _activeWeapon;
 
     public GameObject getTarget()
     {
@@ -44,7 +45,7 @@ public class PlayerShootingHandler : MonoBehaviour
 
     public void setActiveWeapon(WeaponSpecs weapon)
     {
-        throw new NotImplementedException("combat: comes with its own issue");
+        _activeWeapon = weapon;
     }
 
     public void setAutoAttack(bool autoAttack)

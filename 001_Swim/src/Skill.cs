@@ -22,6 +22,12 @@ public class Skill : ScriptableObject
     public string Category;
     public Sprite Icon;
     public int LevelRequirement;
+    // True when the player's level unlocks the skill; otherwise it is unlocked by being bought
+    // (UnlockConditionStringId says how).
+    public bool IsUnlockedByLevel = true;
+    public string UnlockConditionStringId;
+    // How many levels the skill has.
+    public int Levels = 1;
     public EPlayerClassType LimitedToClass = EPlayerClassType.PLAYER_CLASS_UNASSIGNED;
     public PriceListIds UpgradePrices;
     public List<Upgrade> Upgrades = new List<Upgrade>();
@@ -61,21 +67,36 @@ public class Skill : ScriptableObject
 
     public bool IsLocked()
     {
-        throw new NotImplementedException("shop: comes with its own issue");
+        if (IsUnlockedByLevel)
+        {
+            return GameData.Instance.getPlayerLevel() < LevelRequirement;
+        }
+        return !GameData.Instance.isSkillBought(Id);
     }
 
     public bool IsMaxLevel()
     {
-        throw new NotImplementedException("shop: comes with its own issue");
+        return GameData.Instance.getSkillLevel(Id) >= Levels - 1;
     }
 
+    /// <summary>True when the tokens held pay for every level the skill has left.</summary>
     public bool AreAllTokensFound()
     {
-        throw new NotImplementedException("shop: comes with its own issue");
+        return GetAmountOfMissingTokens() == 0;
     }
 
+    /// <summary>
+    /// The tokens still to be found to pay for every level left: each upgrade from the current
+    /// level up costs its price list's tokens at that level, less the tokens held.
+    /// </summary>
     public int GetAmountOfMissingTokens()
     {
-        throw new NotImplementedException("shop: comes with its own issue");
+        PriceListSpecs prices = ListConfig<PriceListSpecs, PriceListIds>.getSpecs(UpgradePrices);
+        int required = 0;
+        for (int level = GameData.Instance.getSkillLevel(Id); level < Levels - 1; level++)
+        {
+            required += prices.getRequiredTokensAtLevel(level);
+        }
+        return Mathf.Max(0, required - GameData.Instance.getTokenCount(Id));
     }
 }

@@ -14,14 +14,27 @@ public class SkillSpecs : PooledSpecs
     // Seconds the item stays; 0 or less for an item with no duration.
     public float duration;
     public SoundIds useSound;
+    // Seconds before a use's charge is free again.
+    public float cooldown;
+    // Uses that may be out at once (charges).
+    public int maxInstanceCount = 1;
 
+    /// <summary>
+    /// The item's cooldown, shortened by the owner's level of the item's skill when the skill has a
+    /// DecreaseItemsCooldownUpgrade (a percentage: 25 turns 20 s into 15 s).
+    /// </summary>
     public float getCooldown(PlayerSkillsData skillsData)
     {
-        throw new NotImplementedException("combat: an item's cooldown comes with its own issue");
+        SkillUpgradeType cooldownUpgrade = GameData.Instance.getSkills().DecreaseItemsCooldownUpgrade;
+        if (skill.HasUpgradeType(cooldownUpgrade))
+        {
+            return cooldown * (1f - skillsData.getSkillValue(skill.Id, 0, cooldownUpgrade) / 100f);
+        }
+        return cooldown;
     }
 
     public int getMaxInstanceCount()
     {
-        throw new NotImplementedException("combat: how many of an item may stand at once comes with its own issue");
+        return maxInstanceCount;
     }
 }

@@ -13,6 +13,8 @@ public class TapToMove : MonoBehaviour
     protected Vector3? movementVector;
     protected Vector3 _facingDirection;
     protected float _draggingTime;
+    // Power-ups scale the speed by this factor (1 = none).
+    private float _movementSpeedModifier = 1f;
 
     protected virtual void Start()
     {
@@ -63,11 +65,27 @@ public class TapToMove : MonoBehaviour
     protected void Move(Vector3 direction, bool forceMove)
     {
         _facingDirection = direction.normalized;
-        _controller.Move(_facingDirection, false, false, forceMove, speed * Time.deltaTime);
+        _controller.Move(_facingDirection, false, false, forceMove, speed * _movementSpeedModifier * Time.deltaTime);
     }
 
     protected void lookAtTheNearestTarget()
     {
         throw new System.NotImplementedException("combat: comes with its own issue");
+    }
+
+    public float getMovementSpeedModifier()
+    {
+        return _movementSpeedModifier;
+    }
+
+    public void setMovementSpeedModifier(float modifier)
+    {
+        _movementSpeedModifier = modifier;
+    }
+
+    /// <summary>Turns tap movement off (the character stays where a skill moves it) or back on.</summary>
+    public void setEnabled(bool value)
+    {
+        enabled = value;
     }
 }

@@ -7,13 +7,18 @@ public class TargetChaseHandler : MonoBehaviour
     public float minDistance;
     public float maxDistance;
 
+    private GameObject _target;
+    private Vector3? _targetPosition;
+
     public void setTarget(GameObject target)
     {
-        throw new NotImplementedException("combat: comes with its own issue");
+        _target = target;
+        _targetPosition = null;
     }
 
     public void setTarget(Vector3 target)
     {
-        throw new NotImplementedException("combat: comes with its own issue");
+        _target = null;
+        _targetPosition = target;
     }
 }

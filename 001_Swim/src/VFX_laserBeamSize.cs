@@ -63,15 +63,15 @@ public class VFX_laserBeamSize : MonoBehaviour {
 		impactSmall.gameObject.SetActive (true);
 		explosion.gameObject.SetActive (true);
 		if (mainCamera) {
-			mainCamera.shake (0.1f, 1f);
+			mainCamera.shake (0.1f, 1f, transform.position);
 		}
+		_coroutineStarted = false;
 
 		// The explosion sound plays at most once per playSoundDelay, which is 1 s, however many
 		// strikes land in that time.
 		if (Time.time - soundTimeStamp > playSoundDelay) {
 			AudioManager.Instance.playSound (SoundIds.SOUND_ORBITAL_STRIKE_EXPLOSION);
 			soundTimeStamp = Time.time;
-			_coroutineStarted = false;
 		}
 	}
 }

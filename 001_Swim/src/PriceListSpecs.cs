@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// The upgrade price list of one card rarity: the tokens (cards) each level's upgrade takes.
+/// </summary>
+[Serializable]
+public class PriceListSpecs
+{
+    // Index = the skill's zero-based level; levels past the list take its last entry.
+    public List<int> requiredTokens = new List<int>();
+
+    /// <summary>The tokens the upgrade from skillLevel to the next level takes.</summary>
+    public int getRequiredTokensAtLevel(int skillLevel)
+    {
+        return requiredTokens[Math.Min(skillLevel, requiredTokens.Count - 1)];
+    }
+}
