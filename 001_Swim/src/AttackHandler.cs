@@ -231,4 +231,5 @@ public class AttackHandler : MonoBehaviour, IResetable
         _target = null;
         _attackTarget = null;
     }
+
 }
