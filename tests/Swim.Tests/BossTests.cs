@@ -42,12 +42,12 @@ public class BossTests : GameDataTest
         controller.registerPlayer(player);
     }
 
-    // The Rhino: 1000 health, 6 units away facing the player, turning at speed 5.
+    // The Rhino: 1000 health, 12 units away facing the player, turning at speed 5.
     static GameObject Rhino(params BossAction[] actions)
     {
         GameObject boss = new GameObject("Rhino");
         boss.SetActive(false);
-        boss.transform.position = new Vector3(0, 0, 6);
+        boss.transform.position = new Vector3(0, 0, 12);
         boss.transform.rotation = Quaternion.LookRotation(new Vector3(0, 0, -1));
         boss.AddComponent<Animator>();
         boss.AddComponent<Rigidbody>();
@@ -111,8 +111,8 @@ public class BossTests : GameDataTest
 
     float PlayerHealth { get { return player.GetComponent<HealthHandler>().getHealth(); } }
 
-    // J6: the boss, already within reach, skips its walk, idles, charges into the player (20 damage,
-    // recoil), is stunned (hits on it doubled), then breathes fire on the player.
+    // J6: the boss walks to within 8 units of the player (speed 4, 1 s), idles, charges into the player
+    // (20 damage, recoil), is stunned (hits on it doubled), then breathes fire on the player.
     [Fact]
     public void RhinoRunsItsActionsAgainstThePlayer()
     {
@@ -122,6 +122,12 @@ public class BossTests : GameDataTest
         idle.IdeTimeMin = idle.IdleTimeMax = 0.2f;
         GameObject boss = Rhino(move, idle, Charge(2, 1, 0.5f), Breath());
         HealthHandler bossHealth = boss.GetComponent<HealthHandler>();
+
+        TestScene.Run(0.5f, 0.01f);
+        Assert.True(boss.GetComponent<Animator>().GetBool("IsMoving"));
+        RunUntil(() => !boss.GetComponent<Animator>().GetBool("IsMoving"), 1f);
+        Assert.InRange(boss.transform.position.z, 7.9f, 8.01f);
+        Assert.Null(boss.GetComponent<TargetChaseHandler>());
 
         RunUntil(() => PlayerHealth < 100, 2f);
         Assert.Equal(80, PlayerHealth);

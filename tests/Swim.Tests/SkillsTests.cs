@@ -257,6 +257,50 @@ public class SkillsTests : GameDataTest
         return drone;
     }
 
+    // The energy turret's TurretAI finds a hostile within range and the turret fires its beam: the beam
+    // shows, clipped where its sphere cast meets the hostile (5 units, 1.25 more into a unit with health),
+    // its shot and loop sounds play, and each attack (0.5 s) hits for its damage. With no hostile in range
+    // the beam goes and the loop stops.
+    [Fact]
+    public void EnergyTurretFiresItsBeamAtAHostileInRange()
+    {
+        Level();
+        GameObject enemy = Unit("Enemy", HealthType.TYPE_HOSTILE, new Vector3(5, 0, 5));
+        GameObject turret = new GameObject("EnergyTurret");
+        turret.SetActive(false);
+        turret.transform.position = new Vector3(5, 0, 0);
+        GameObject beam = new GameObject("Beam");
+        beam.transform.SetParent(turret.transform, false);
+        beam.AddComponent<ParticleSystemRenderer>().material = new Material();
+        EnergyTurretShootingHandler gun = turret.AddComponent<EnergyTurretShootingHandler>();
+        gun.particleSystem = beam.AddComponent<ParticleSystem>();
+        gun.shootingEffect = beam;
+        gun.bulletSpawns = new[] { turret.transform };
+        gun.EnergyTurretShot = SoundIds.SOUND_EXPLOSION;
+        foreach (AudioClip clip in ListConfig<SoundSpecs, SoundIds>.getSpecs(SoundIds.SOUND_EXPLOSION).sounds) clip.length = 1f;
+        AudioSource loop = gun.LoopedEnergySoundAudioSourceRef = turret.AddComponent<AudioSource>();
+        loop.clip = new AudioClip();
+        loop.loop = true;
+        TestScene.Set(gun, "_specs", new AttackHandler.AttackSpecs { damage = 10, range = 6, attackInterval = 0.5f });
+        TestScene.Set(gun, "_contactDelay", 0.5f);
+        turret.AddComponent<TurretAI>();
+        turret.SetActive(true);
+
+        TestScene.Run(0.3f);
+        Assert.Same(enemy, gun.getTarget());
+        Assert.True(gun.isFiring() && beam.activeSelf);
+        Assert.Equal(6.25f, Get<float>(gun, "_particleClipDistance"), 3);
+        Assert.Contains(ListConfig<SoundSpecs, SoundIds>.getSpecs(SoundIds.SOUND_EXPLOSION).sources, a => a.isPlaying);
+        Assert.True(loop.isPlaying);
+
+        TestScene.Run(1f);
+        Assert.Equal(80f, enemy.GetComponent<HealthHandler>().getHealth());
+
+        enemy.transform.position = new Vector3(5, 0, 20);
+        TestScene.Run(0.6f);
+        Assert.False(gun.isFiring() || beam.activeSelf || loop.isPlaying);
+    }
+
     // The orbital strike: as its ring shrinks to 0.5 the shot shows 0.35 s before the explosion, which
     // shakes the camera and plays its sound.
     [Fact]
@@ -367,6 +411,44 @@ public class SkillsTests : GameDataTest
         Assert.Equal(1f, item.transform.position.x, 3);
     }
 
+
+    // The other power-ups, each collected as the game does (the item drifts to the player and is
+    // collected): health gives back 33% of max health; damage triples the player's attack for 15 s;
+    // cooldown reset frees every skill slot of the level.
+    [Fact]
+    public void HealthDamageAndCooldownPowerUpsActOnTheCollector()
+    {
+        Level();
+        ItemPrefabs(SkillIds.PLAYER_SKILL_AIR_STRIKE, false);
+        SkillSlot[] slots = { Slot(SkillIds.PLAYER_SKILL_AIR_STRIKE), Slot(SkillIds.PLAYER_SKILL_AIR_STRIKE) };
+        TestScene.Set(LevelController.Instance, "_skillSlots", slots);
+        foreach (SkillSlot slot in slots) slot.activated();
+        Assert.True(slots[0].isInCooldown() && slots[1].isInCooldown());
+        HealthHandler health = player.GetComponent<HealthHandler>();
+        health.setHealth(50);
+
+        PowerUp<ItemHealth>(new Vector3(1, 0, 0));
+        PowerUp<ItemDamage>(new Vector3(-1, 0, 0));
+        PowerUp<ItemCooldownReset>(new Vector3(0, 0, 1));
+        TestScene.Run(1.5f);
+        Assert.Equal(83f, health.getHealth(), 3);
+        Assert.Equal(3f, player.GetComponent<AttackHandler>().dmgModifier, 3);
+        Assert.False(slots[0].isInCooldown() || slots[1].isInCooldown());
+
+        player.transform.position = new Vector3(0, 0, -50);           // away from the items as they respawn
+        TestScene.Run(15f);
+        Assert.Equal(1f, player.GetComponent<AttackHandler>().dmgModifier, 3);
+    }
+
+    static void PowerUp<T>(Vector3 position) where T : RespawnableItem
+    {
+        GameObject item = new GameObject(typeof(T).Name);
+        item.SetActive(false);
+        item.transform.position = position;
+        item.AddComponent<CapsuleCollider>().radius = 0.5f;
+        item.AddComponent<T>();
+        item.SetActive(true);
+    }
     #endregion
 
     #region cardsOff
