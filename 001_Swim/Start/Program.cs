@@ -16,23 +16,26 @@ public static class Program
 
     public static int Main(string[] args)
     {
-        Run(Console.In, true);
+        Run(Console.In, true, args.Length > 0 ? args[0] : "MainMenu");
         return 0;
     }
 
     /// <summary>
-    /// Runs the game until the input ends; with realTime the frames keep pace with the wall clock.
+    /// Runs the game until the input ends; with realTime the frames keep pace with the wall clock. The game loads
+    /// firstScene after the first scene, as it loads the main menu; naming another scene plays that one, as Unity's
+    /// editor plays the scene that is open.
     /// </summary>
-    public static void Run(TextReader input, bool realTime)
+    public static void Run(TextReader input, bool realTime, string firstScene = "MainMenu")
     {
         if (Environment.GetEnvironmentVariable("UNITY_RESOURCES_PATH") == null)
         {
             EngineHost.ResourcesPath = FindResources();
         }
         EngineHost.RegisterScene("MainMenu", CreateMainMenuScene);
+        EngineHost.RegisterScene("Game", GameScene.Create);
         CreateFirstScene();
         EngineHost.Step(0f);
-        TransitionManager.Instance.transitionTo("MainMenu");
+        TransitionManager.Instance.transitionTo(firstScene);
         EngineHost.Step(FrameSeconds);
 
         BlockingCollection<string> lines = new BlockingCollection<string>();
@@ -91,8 +94,10 @@ public static class Program
     public static void CreateFirstScene()
     {
         GameObject core = new GameObject("GameCore");
-        // The skills asset that the scene sets on GameData; its skill data comes with the combat area.
-        core.AddComponent<GameData>().skills = Resources.Load<PioneerSkills>("Config/Skills/PioneerSkills");
+        // The skills and campaign assets that the scene sets on GameData.
+        GameData gameData = core.AddComponent<GameData>();
+        gameData.skills = Resources.Load<PioneerSkills>("Config/Skills/PioneerSkills");
+        gameData.campaign = Resources.Load<GalaxyCampaign>("Config/Galaxy/GalaxyCampaign");
         AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
         audio.AudioMixerRef = new AudioMixer();
         new GameObject("TransitionManager").AddComponent<TransitionManager>();

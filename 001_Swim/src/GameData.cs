@@ -706,6 +706,22 @@ public class GameData : MonoBehaviour
         _sessionCollectibles[key] = collected + currencyAmount;
     }
 
+    /// <summary>
+    /// The currency picked up during play, from every source.
+    /// </summary>
+    public int getSessionCollected(GameCurrency currencyType)
+    {
+        int total = 0;
+        foreach (KeyValuePair<KeyValuePair<GameCurrency, CoinsSources>, int> collected in _sessionCollectibles)
+        {
+            if (collected.Key.Key == currencyType)
+            {
+                total += collected.Value;
+            }
+        }
+        return total;
+    }
+
     public void SetPlayerHealthAtTheEndOfMission(float healthPercentage)
     {
         _playerHealthAtTheEndOfMission = healthPercentage;

@@ -51,6 +51,17 @@ public class MissionController : MonoBehaviour
         OnObjectivesStatusChanged();
     }
 
+    /// <summary>The player's death fails the mission.</summary>
+    void Update()
+    {
+        GameObject player = LevelController.Instance.player;
+        if (_mission != null && !_levelEnded && player.activeSelf && player.GetComponent<HealthHandler>().isDead())
+        {
+            _levelEnded = true;
+            LevelController.Instance.endGame(FailedEndDelay);
+        }
+    }
+
     public void OnObjectivesStatusChanged()
     {
         if (ObjectivesStatusChanged != null)

@@ -18,6 +18,20 @@ public class PlayerController : MonoBehaviour
     private bool _showingEndResults;
     private bool _autoTargeting;
 
+    /// <summary>Once in the level, the player (or a ghost) is counted among its players and announced.</summary>
+    void Start()
+    {
+        LevelController level = LevelController.Instance;
+        if (level != null)
+        {
+            level.registerPlayer(gameObject);
+            if (level.PlayerSpawnCallback != null)
+            {
+                level.PlayerSpawnCallback(this);
+            }
+        }
+    }
+
     public void setPlayerName(string playerName)
     {
         playerNameText.text = playerName;
