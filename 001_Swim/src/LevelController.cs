@@ -816,7 +816,7 @@ public class LevelController : MonoBehaviour
             string starType = "n/a";
             string result2 = "n/a";
 
-            if (mission && i < mission.starConditionsList.Count)
+            if (mission && i < mission.starConditionsList.Count && mission.starConditionsList[i] != null)
             {
                 starType = mission.starConditionsList[i].starConditionScript.name;
                 if (GameData.Instance.isMissionStarObtained(level, i)) {

@@ -89,4 +89,17 @@ public class SessionTests : GameDataTest
         Assert.Equal(success, Results().successPanel.activeSelf);
         Assert.Equal(success ? 0 : -1, GameData.Instance.getHighestCompletedLevel());
     }
+
+    // S22: an empty star condition slot of the mission is reported "n/a" and the mission's end is still recorded.
+    [Fact]
+    public void EmptyStarConditionSlotDoesNotStopTheMissionsEnd()
+    {
+        GameData.Instance.startFirstLevel();
+        TestScene.Run(2f);
+        GameData.Instance.GetCurrentMission().starConditionsList = new System.Collections.Generic.List<StarCondition> { null };
+        ConsoleCommandManager.RunConsoleCommand("debugcompletemissions");
+        TestScene.Run(6f);
+
+        Assert.Equal(0, GameData.Instance.getHighestCompletedLevel());
+    }
 }
