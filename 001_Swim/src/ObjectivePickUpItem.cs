@@ -27,21 +27,25 @@ public class ObjectivePickUpItem : MonoBehaviour, IObjectiveHandler
 
     protected virtual void Update()
     {
-        if (!_isActive || _pickUpProgress >= 1f)
+        if (!_isActive)
         {
             return;
         }
-        if (_objectiveCircle.isActivated())
+        // A picked-up item stays picked up; the objective may still wait on its linked items.
+        if (_pickUpProgress < 1f)
         {
-            _pickUpProgress = Mathf.Min(_pickUpProgress + Time.deltaTime / pickUpTime, 1f);
-            if (_pickUpProgress >= 1f)
+            if (_objectiveCircle.isActivated())
             {
-                _objectiveCircle.Shrink();
+                _pickUpProgress = Mathf.Min(_pickUpProgress + Time.deltaTime / pickUpTime, 1f);
+                if (_pickUpProgress >= 1f)
+                {
+                    _objectiveCircle.Shrink();
+                }
             }
-        }
-        else
-        {
-            _pickUpProgress = Mathf.Max(_pickUpProgress - Time.deltaTime / pickUpTime, 0f);
+            else
+            {
+                _pickUpProgress = Mathf.Max(_pickUpProgress - Time.deltaTime / pickUpTime, 0f);
+            }
         }
         // The item the others are linked to reports the objective once all of them are picked up.
         if (!_isLinked && !_completionReported && IsFinished())
