@@ -25,13 +25,6 @@ public class ObjectiveTests : GameDataTest
         GameData data = new GameObject("GameCore").AddComponent<GameData>();
         data.campaign = Resources.Load<GalaxyCampaign>("Config/Galaxy/GalaxyCampaign");
         data.skills = Resources.Load<PioneerSkills>("Config/Skills/PioneerSkills");
-        // The two skills the objectives name, which the shipped skills data does not hold yet: the
-        // faster completion passive, not bought, and the light robot.
-        data.skills.PassiveFasterObjectiveCompletion = ScriptableObject.CreateInstance<Skill>();
-        data.skills.PassiveFasterObjectiveCompletion.Id = "PASSIVE_FASTER_OBJECTIVE_COMPLETION";
-        data.skills.PassiveFasterObjectiveCompletion.IsUnlockedByLevel = false;
-        data.skills.RobotSkillLight = ScriptableObject.CreateInstance<Skill>();
-        data.skills.RobotSkillLight.Id = "PASSIVE_ROBOT_LIGHT";
         new GameObject("AudioManager").AddComponent<AudioManager>().AudioMixerRef = new AudioMixer();
 
         player = new GameObject("player");
