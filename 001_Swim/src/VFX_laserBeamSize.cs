@@ -63,7 +63,7 @@ public class VFX_laserBeamSize : MonoBehaviour {
 		impactSmall.gameObject.SetActive (true);
 		explosion.gameObject.SetActive (true);
 		if (mainCamera) {
-			mainCamera.shake (0.1f, 1f, transform.position);
+			mainCamera.shake (0.1f, 1f);
 		}
 		_coroutineStarted = false;
 
