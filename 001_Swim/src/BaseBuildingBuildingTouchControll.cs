@@ -28,7 +28,7 @@ public class BaseBuildingBuildingTouchControll : MonoBehaviour
 
         // Requires the first controller mode, a slot that holds a building, an assigned handler,
         // and no tutorial tap lock.
-        if (BaseController.ControllerMode == BaseController.BaseControllerMode.ControllerMode_First && ParentSlotId > -1 && BaseController.SlotList[ParentSlotId].BuildingType != BaseBuildingType.BUILDING_NONE && SlotActivityHandler != null && !BaseController.GetIsTutorialTapLocked())
+        if (BaseController.ControllerMode == BaseControllerMode.MODE_GAME && ParentSlotId > -1 && BaseController.SlotList[ParentSlotId].BuildingType != BaseBuildingType.BUILDING_NONE && SlotActivityHandler != null && !BaseController.GetIsTutorialTapLocked())
         {
             bool InputClicked = false;
             // Check for both controlls

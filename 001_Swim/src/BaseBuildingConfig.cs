@@ -35,6 +35,7 @@ public class BaseBuildingConfig : MonoBehaviour
 
 	public int TutorialStandardSlotId = -1;
 	public int TutorialSecondStandardSlotId = -1;
+	public AnimationCurve DefenceXpRewardCurve;
 
 	private static BaseBuildingConfig instance = null;
 	public static BaseBuildingConfig Instance

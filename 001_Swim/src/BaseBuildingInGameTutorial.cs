@@ -616,13 +616,13 @@ public class BaseBuildingInGameTutorial : InGameTutorial
     }
 
     /// <summary>
-    /// Advances only while waiting in 208 or 220, and only for a MINING_STANDARD slot. A configured
+    /// Advances only while waiting in 208 or 220, and only for a TYPE_STANDARD slot. A configured
     /// slot id of -1 accepts any such slot; otherwise only the configured slot counts. Returns
     /// whether the state advanced.
     /// </summary>
     public bool SwitchStateOnSlotFound(BaseSlotType SlotType, int SlotId)
     {
-        if (_tutorialState == 208 && SlotType == BaseSlotType.MINING_STANDARD)
+        if (_tutorialState == 208 && SlotType == BaseSlotType.TYPE_STANDARD)
         {
             if (BaseBuildingConfig.Instance.TutorialStandardSlotId == -1 || SlotId == BaseBuildingConfig.Instance.TutorialStandardSlotId)
             {
@@ -631,7 +631,7 @@ public class BaseBuildingInGameTutorial : InGameTutorial
             }
         }
 
-        if (_tutorialState == 220 && SlotType == BaseSlotType.MINING_STANDARD)
+        if (_tutorialState == 220 && SlotType == BaseSlotType.TYPE_STANDARD)
         {
             if (BaseBuildingConfig.Instance.TutorialSecondStandardSlotId == -1 || SlotId == BaseBuildingConfig.Instance.TutorialSecondStandardSlotId)
             {

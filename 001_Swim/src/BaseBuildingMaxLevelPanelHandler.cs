@@ -29,7 +29,7 @@ public class BaseBuildingMaxLevelPanelHandler : MonoBehaviour
 		{
 			BaseSlotActivityHandler SlotActivity = Slot.Object.gameObject.GetComponentInChildren<BaseSlotActivityHandler>();
 
-			if (Slot.BuildingType != BuildingType.TYPE_EMPTY)
+			if (Slot.BuildingType != BaseBuildingType.BUILDING_NONE)
 			{
 				BuildingConfig Config = BaseBuildingConfig.Instance.BuildingsConfigurationDictionary[Slot.BuildingType];
 

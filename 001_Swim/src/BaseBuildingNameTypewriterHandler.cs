@@ -12,7 +12,7 @@ public class BaseBuildingNameTypewriterHandler : MonoBehaviour
     {
         // The handler is subscribed only in main mode, and OnDestroy uses the same condition so it
         // unsubscribes exactly what was added.
-        if (BaseController != null && BuildingTypewriter != null && BaseController.ControllerMode == BaseController.ControllerModes.MODE_MAIN)
+        if (BaseController != null && BuildingTypewriter != null && BaseController.ControllerMode == BaseControllerMode.MODE_GAME)
         {
             BaseController.OnBuildingTypewriterUpdateAction += TypewriterUpdate;
         }
@@ -20,7 +20,7 @@ public class BaseBuildingNameTypewriterHandler : MonoBehaviour
 
     void OnDestroy()
     {
-        if (BaseController != null && BuildingTypewriter != null && BaseController.ControllerMode == BaseController.ControllerModes.MODE_MAIN)
+        if (BaseController != null && BuildingTypewriter != null && BaseController.ControllerMode == BaseControllerMode.MODE_GAME)
         {
             BaseController.OnBuildingTypewriterUpdateAction -= TypewriterUpdate;
         }
@@ -35,7 +35,7 @@ public class BaseBuildingNameTypewriterHandler : MonoBehaviour
         {
             BaseSlot Slot = BaseController.SlotList[BaseController.GetSlotIndexSelectedByPlayer()];
 
-            if (Slot.BuildingType == BuildingType.TYPE_EMPTY)
+            if (Slot.BuildingType == BaseBuildingType.BUILDING_NONE)
             {
                 return;
             }

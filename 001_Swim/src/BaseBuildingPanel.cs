@@ -770,7 +770,7 @@ public class BaseBuildingPanel : MonoBehaviour
                 {
                     // The current capacity comes from BaseController, not from this config's
                     // StorageLevels.
-                    int CrystalCapacityLevelOld = BaseController.GetMaximumStorageCapacity();
+                    int CrystalCapacityLevelOld = BaseController.GetMaximumStorageCapacity(BuildingResourceType.RESOURCE_CRYSTAL);
                     _UpgradeDescription += string.Format(Localizer.text("BASE_BUILD_CRYSTALS_CAPBONUS"), CrystalCapacityLevelOld);
 
                     int CrystalCapacityLevelNew = 0;

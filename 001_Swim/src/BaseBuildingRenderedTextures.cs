@@ -49,7 +49,7 @@ public class BaseBuildingRenderedTextures : MonoBehaviour
 
         foreach (var item in BaseBuildingConfig.Instance.BuildingsConfiguration)
         {
-            if (item.Enabled && item.Type != BaseBuildingType.TYPE_DEFAULT && ActiveBuildingTypes.Contains(item.Type) == false)
+            if (item.Enabled && item.Type != BaseBuildingType.BUILDING_NONE && ActiveBuildingTypes.Contains(item.Type) == false)
             {
                 ActiveBuildingTypes.Add(item.Type);
             }

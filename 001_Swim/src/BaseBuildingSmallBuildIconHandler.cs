@@ -43,7 +43,7 @@ public class BaseBuildingSmallBuildIconHandler : MonoBehaviour
 			// The slot-change subscription exists only in Normal controller mode, and OnDestroy
 			// unsubscribes under the same condition.
 			BC = GameObject.Find("BaseController").GetComponent<BaseController>();
-			if (BC.ControllerMode == BaseControllerMode.Normal)
+			if (BC.ControllerMode == BaseControllerMode.MODE_GAME)
 			{
 				BC.OnActiveSlotHaveChangedAction += ActiveSlotHaveChanged;
 			}
@@ -53,7 +53,7 @@ public class BaseBuildingSmallBuildIconHandler : MonoBehaviour
 
 	public void OnDestroy()
 	{
-		if (BC != null && BC.ControllerMode == BaseControllerMode.Normal)
+		if (BC != null && BC.ControllerMode == BaseControllerMode.MODE_GAME)
 		{
 			BC.OnActiveSlotHaveChangedAction -= ActiveSlotHaveChanged;
 		}

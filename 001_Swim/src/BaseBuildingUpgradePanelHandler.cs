@@ -33,7 +33,7 @@ public class BaseBuildingUpgradePanelHandler : MonoBehaviour
                 BaseSlotActivityHandler SlotActivityHandler = Slot.Object.gameObject.GetComponentInChildren<BaseSlotActivityHandler>();
                 SlotActivityHandler.SetIsSelected(true);
 
-                if (Slot.BuildingType != EBuildingType.BUILDING_TYPE_NONE)
+                if (Slot.BuildingType != BaseBuildingType.BUILDING_NONE)
                 {
                     BuildingConfig Config = BaseBuildingConfig.Instance.BuildingsConfigurationDictionary[Slot.BuildingType];
 

@@ -19,7 +19,7 @@ public enum BaseControllerMode
 /// Runs the space base in game, menu and spectator modes: slots, building and upgrading, grinding
 /// payouts, gem purchases, crate crafting, menu hints and console commands.
 /// </summary>
-public class BaseController : MonoBehaviour
+public partial class BaseController : MonoBehaviour
 {
 	private int InterruptedPauseSeconds = 300;
 	private Dictionary<BuildingResourceType, int> DefaultMaximumResourceCapacityDict = new Dictionary<BuildingResourceType, int>();
@@ -1216,7 +1216,7 @@ public class BaseController : MonoBehaviour
 		}
 		foreach (BaseSlot slot in SlotList)
 		{
-			if (slot.Type == BaseBuildingType.BUILDING_NONE)
+			if (slot.Type == BaseSlotType.TYPE_STANDARD)
 			{
 				slot.Object = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(BaseBuildingConfig.Instance.StandardSlotPrefabPath));
 			}
@@ -2069,7 +2069,7 @@ public class BaseController : MonoBehaviour
 			{
 				foreach (BaseSlot slot2 in SlotList)
 				{
-					if (slot2.Type == BaseBuildingType.BUILDING_NONE && slot2.State == BaseSlotState.STATE_EMPTY && !list.Contains(slot2.Id))
+					if (slot2.Type == BaseSlotType.TYPE_STANDARD && slot2.State == BaseSlotState.STATE_EMPTY && !list.Contains(slot2.Id))
 					{
 						num = slot2.Id;
 						break;

@@ -244,7 +244,7 @@ public class BaseDetailsPopupHandler : MonoBehaviour {
 	private void ShowBuildingBeingBuilt(BuildingBeingBuilt buildInfo){
 		if (BuildingPresent == false) {
 			BuildingConfig Config = new BuildingConfig ();
-			if (buildInfo.BuildingType != Building_Type.None) {
+			if (buildInfo.BuildingType != BaseBuildingType.BUILDING_NONE) {
 				BuildingConfig tmp = BaseBuildingConfig.Instance.BuildingsConfigurationDictionary [buildInfo.BuildingType];
 				Config = tmp;
 			}
@@ -322,7 +322,7 @@ public class BaseDetailsPopupHandler : MonoBehaviour {
 			CurrentRandomBuilding.transform.eulerAngles = Hello.Rotation;
 			CurrentRandomBuilding.transform.localScale = Hello.Scale;
 
-			if (Hello.BuildingType != Building_Type.None) {
+			if (Hello.BuildingType != BaseBuildingType.BUILDING_NONE) {
 				BuildingConfig Config = BaseBuildingConfig.Instance.BuildingsConfigurationDictionary [Hello.BuildingType];
 				RandomBuildingNameText.text = Localizer.text (Config.Name);
 				RandomBuildingDescriptionText.text = Localizer.text (Config.Description);
@@ -423,7 +423,7 @@ public class BaseDetailsPopupHandler : MonoBehaviour {
 				BuildingBeingBuilt BuildInConstruction = BaseControllerRef.GetBuildingBeingBuilt();
 				// Under construction, the random preview is hidden. The timer text is refreshed
 				// every pass, while the model is built only once.
-				if(BuildInConstruction.BuildingType != Building_Type.None){
+				if(BuildInConstruction.BuildingType != BaseBuildingType.BUILDING_NONE){
 					BuildingTimerText.text = string.Format(Localizer.text("BASE_BUILDING_TIME_LEFT"),
 						Utils.timeInSecondsToDHMS(BuildInConstruction.TimeLeft, 3, false));
 					BaseBuildingRawImage.gameObject.SetActive(false);

@@ -11,7 +11,7 @@ public class BaseSetUiVisibilityStateOnEnableDisable : MonoBehaviour
 
     public void OnEnable()
     {
-        if (BaseBuildingController != null && BaseBuildingController.ControllerMode == UnitBuildingMode.BasedBuilding)
+        if (BaseBuildingController != null && BaseBuildingController.ControllerMode == BaseControllerMode.MODE_GAME)
         {
             // Reports only in BasedBuilding mode; with no BaseController found in Awake, opening
             // and closing the panel are both ignored.
@@ -21,7 +21,7 @@ public class BaseSetUiVisibilityStateOnEnableDisable : MonoBehaviour
 
     public void OnDisable()
     {
-        if (BaseBuildingController != null && BaseBuildingController.ControllerMode == UnitBuildingMode.BasedBuilding)
+        if (BaseBuildingController != null && BaseBuildingController.ControllerMode == BaseControllerMode.MODE_GAME)
         {
             BaseBuildingController.SetOnUiPanelIsShownAction(false);
         }

@@ -41,8 +41,8 @@ public class BaseShpPanelSnapHandler : MonoBehaviour{
 			BlackBackgroundClickable.GetComponent<Image> ().color = col;
 		}
 
-		if (!ShopManager.Instance.IsInitialized ()) {
-			ShopManager.Instance.ForceShopInitialize ();
+		if (!ShopManager.Instance.IsShopInitialized) {
+			ShopManager.Instance.ForceShopInitialize (false);
 		}
 	}
 

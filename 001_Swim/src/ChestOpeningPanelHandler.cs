@@ -17,6 +17,9 @@ public class ChestOpeningPanelHandler : MonoBehaviour
     /// <summary>Run when the continue button is pressed.</summary>
     public Action ContinueButtonAction;
 
+    /// <summary>Leaves out the button that doubles the chest, for the next opening only.</summary>
+    public bool SkipDoubleChestButtonOnce;
+
     /// <summary>The scene to load when the panel closes.</summary>
     public string SceneToLoad;
 }

@@ -46,6 +46,8 @@ public class GameData : MonoBehaviour
     private SessionType _sessionType = SessionType.MISSION;
     private LiveEvent _sessionLiveEvent;
     private int _sessionLevel;
+    // A mission given by the scene itself (the base's defence mission) instead of the campaign's.
+    private Mission _sessionMission;
     private List<SessionPlayerGhostData> _sessionGhosts = new List<SessionPlayerGhostData>();
     private float _sessionStartTime;
     private int _sessionKillCount;
@@ -427,6 +429,24 @@ public class GameData : MonoBehaviour
         _androidBackButtonDisabled = true;
     }
 
+    /// <summary>
+    /// Runs the back action that is set, if any. True when the back key was dealt with: by the
+    /// action, or swallowed while the back button is disabled.
+    /// </summary>
+    public bool executeAndroidBackButtonAction()
+    {
+        if (_androidBackButtonDisabled)
+        {
+            return true;
+        }
+        if (_androidBackButtonAction != null)
+        {
+            _androidBackButtonAction();
+            return true;
+        }
+        return false;
+    }
+
     #endregion
 
     #region Session
@@ -435,6 +455,7 @@ public class GameData : MonoBehaviour
     {
         _sessionType = type;
         _sessionLiveEvent = liveEvent;
+        _sessionMission = null;
         _sessionGhosts = new List<SessionPlayerGhostData>();
         _sessionFailureCount = 0;
     }
@@ -548,6 +569,10 @@ public class GameData : MonoBehaviour
         if (isLiveEventSession())
         {
             return null;
+        }
+        if (_sessionMission != null)
+        {
+            return _sessionMission;
         }
         int missionNumber = getTotalMissionNo();
         int chapterNumber = campaign.GetMissionChapterNumber(missionNumber);
@@ -849,6 +874,7 @@ public class GameData : MonoBehaviour
         _sessionGhosts = new List<SessionPlayerGhostData>();
         _sessionFailureCount = 0;
         _sessionLevel = 0;
+        _sessionMission = null;
         TransitionManager.Instance.transitionTo("Game");
     }
 
@@ -1411,6 +1437,178 @@ public class GameData : MonoBehaviour
     public void addCrystals(int amount, string source)
     {
         _data.crystals += amount;
+    }
+
+    #endregion
+    #region Base
+
+    // The in-mission bonuses of the base's buildings, worked out again by BaseController on every
+    // load and save of the base.
+    [HideInInspector]
+    public float playerXPBoost;
+    [HideInInspector]
+    public float playerHPBoost;
+    [HideInInspector]
+    public int playerArmourTier = 1;
+    [HideInInspector]
+    public float robotDamageBoost;
+    [HideInInspector]
+    public float robotHPBoost;
+    [HideInInspector]
+    public int robotTier = 1;
+    [HideInInspector]
+    public float CoinsDropRateBoost;
+
+    /// <summary>Raised when the player's level changes.</summary>
+    public event Action PlayerLevelChanged;
+
+    // Open windows, the scene's root window first.
+    private List<GameObject> _windowStack = new List<GameObject>();
+
+    public BaseBuilderData GetBaseBuilderData()
+    {
+        return _data.baseBuilderData;
+    }
+
+    public int getCrystals()
+    {
+        return _data.crystals;
+    }
+
+    /// <summary>
+    /// Callers check getCrystals first; spending more than the player has is refused.
+    /// </summary>
+    public void spendCrystals(int amount)
+    {
+        if (amount < 0 || amount > _data.crystals)
+        {
+            throw new InvalidOperationException("Cannot spend " + amount + " crystals with " + _data.crystals + ".");
+        }
+        _data.crystals -= amount;
+    }
+
+    public void resetCrystals()
+    {
+        _data.crystals = 0;
+    }
+
+    public bool SawBaseBuildingUpgradeOffer1
+    {
+        get { return _data.sawBaseBuildingUpgradeOffer1; }
+        set { _data.sawBaseBuildingUpgradeOffer1 = value; }
+    }
+
+    /// <summary>Set by the menu's crate hint: the base opens crafting when entered.</summary>
+    public bool ShowCraftingMenuOnBaseEnter
+    {
+        get { return _data.showCraftingMenuOnBaseEnter; }
+        set { _data.showCraftingMenuOnBaseEnter = value; }
+    }
+
+    public bool getBaseUnlockedNotificationSeen()
+    {
+        return _data.baseUnlockedNotificationSeen;
+    }
+
+    public void setBaseUnlockedNotificationSeen(bool seen)
+    {
+        _data.baseUnlockedNotificationSeen = seen;
+    }
+
+    /// <summary>
+    /// The game's own tutorial: both tutorial missions played.
+    /// </summary>
+    public bool isTutorialCompleted()
+    {
+        return _data.tutorialFirstGameplayCompleted && _data.tutorialSecondGameplayCompleted;
+    }
+
+    public void exitToMenu()
+    {
+        TransitionManager.Instance.transitionTo("MainMenu");
+    }
+
+    /// <summary>
+    /// A mission session of the given level whose mission the scene gives (the base's defence).
+    /// </summary>
+    public void setSessionDataForLevel(int level, Mission mission)
+    {
+        _sessionType = SessionType.MISSION;
+        _sessionLiveEvent = null;
+        _sessionGhosts = new List<SessionPlayerGhostData>();
+        _sessionFailureCount = 0;
+        _sessionLevel = level;
+        _sessionMission = mission;
+    }
+
+    /// <summary>
+    /// The scene's main window: the stack of open windows starts again from it.
+    /// </summary>
+    public void setRootWindowOnStack(GameObject window)
+    {
+        _windowStack.Clear();
+        _windowStack.Add(window);
+    }
+
+    public void pushWindowOnStack(GameObject window)
+    {
+        _windowStack.Add(window);
+    }
+
+    /// <summary>
+    /// Takes the last opened window off the stack; the root window stays.
+    /// </summary>
+    public void popLastWindowFromStack()
+    {
+        if (_windowStack.Count > 1)
+        {
+            _windowStack.RemoveAt(_windowStack.Count - 1);
+        }
+    }
+
+    /// <summary>Coins dropped by enemies and picked up in this session.</summary>
+    public int getSessionEnemyCoins()
+    {
+        int coins;
+        _sessionCollectibles.TryGetValue(new KeyValuePair<GameCurrency, CoinsSources>(GameCurrency.COINS, CoinsSources.SOURCE_ENEMY), out coins);
+        return coins;
+    }
+
+    // The player's experience: the game holds no XP per level nor XP given by enemies, so the
+    // base-defence results cannot work it out.
+    public int getSessionEnemyXp()
+    {
+        throw new NotImplementedException("base: the game has no XP given by enemies (issue 7)");
+    }
+
+    public int getPlayerXp()
+    {
+        throw new NotImplementedException("base: the game has no player XP (issue 7)");
+    }
+
+    public void addXp(int xp)
+    {
+        throw new NotImplementedException("base: the game has no XP per player level (issue 7)");
+    }
+
+    public int GetExperienceToLevel(int level)
+    {
+        throw new NotImplementedException("base: the game has no XP per player level (issue 7)");
+    }
+
+    public int getPlayerLevelAfterAdd(int xp, int level, int xpRest)
+    {
+        throw new NotImplementedException("base: the game has no XP per player level (issue 7)");
+    }
+
+    public int getPlayerRestXPAfterAdd(int xp, int level, int xpRest)
+    {
+        throw new NotImplementedException("base: the game has no XP per player level (issue 7)");
+    }
+
+    public float getPlayerLevelProgressAfterAdd(int xp, int level, int xpRest)
+    {
+        throw new NotImplementedException("base: the game has no XP per player level (issue 7)");
     }
 
     #endregion

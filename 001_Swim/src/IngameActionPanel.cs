@@ -5,4 +5,5 @@ using UnityEngine;
 /// </summary>
 public class IngameActionPanel : MonoBehaviour
 {
+    public GameObject actionButtons;
 }

@@ -30,6 +30,16 @@ public class IngameTextHandler : MonoBehaviour
         textBase.text = text;
     }
 
+    /// <summary>Changes the text, and shows it when show is set.</summary>
+    public void setText(string text, bool show)
+    {
+        setText(text);
+        if (show)
+        {
+            textBase.gameObject.SetActive(true);
+        }
+    }
+
     public void hideText()
     {
         StopAllCoroutines();

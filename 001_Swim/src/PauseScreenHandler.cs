@@ -16,6 +16,23 @@ public class PauseScreenHandler : MonoBehaviour
         return _isPaused;
     }
 
+    /// <summary>
+    /// Marks the screen paused or not and shows or hides its panel, without touching the level.
+    /// </summary>
+    public void SetIsPaused(bool paused)
+    {
+        _isPaused = paused;
+        if (pausePanel != null)
+        {
+            pausePanel.SetActive(_isPaused);
+        }
+    }
+
+    public void resumeGame()
+    {
+        LevelController.Instance.resumeGame();
+    }
+
     public void togglePause()
     {
         _isPaused = !_isPaused;

@@ -146,4 +146,10 @@ public class PlayerData
     // Crystals: the balance, and the crystal slots of each level already collected (key: level, value: slot)
     public int crystals;
     public List<IntEntry> collectedCrystals = new List<IntEntry>();
+
+    // Space base: its slots, crafting and tutorial, the offer and hint flags of the menu
+    public BaseBuilderData baseBuilderData = new BaseBuilderData();
+    public bool sawBaseBuildingUpgradeOffer1;
+    public bool showCraftingMenuOnBaseEnter;
+    public bool baseUnlockedNotificationSeen;
 }

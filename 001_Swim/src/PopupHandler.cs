@@ -11,6 +11,8 @@ public class PopupHandler : MonoBehaviour
     public Text messageText;
     public Text firstButtonText;
     public Text secondButtonText;
+    // When false, the buttons leave the popup open and their actions close it.
+    public bool AutoCloseOnButtonClick = true;
 
     private Action _firstButtonAction;
     private Action _secondButtonAction;
@@ -42,20 +44,26 @@ public class PopupHandler : MonoBehaviour
         gameObject.SetActive(false);
     }
 
-    /// <summary>Called by the first button: closes the popup and runs its action.</summary>
+    /// <summary>Called by the first button: closes the popup (see AutoCloseOnButtonClick) and runs its action.</summary>
     public void FirstButtonPressed()
     {
-        ClosePopup();
+        if (AutoCloseOnButtonClick)
+        {
+            ClosePopup();
+        }
         if (_firstButtonAction != null)
         {
             _firstButtonAction();
         }
     }
 
-    /// <summary>Called by the second button: closes the popup and runs its action.</summary>
+    /// <summary>Called by the second button: closes the popup (see AutoCloseOnButtonClick) and runs its action.</summary>
     public void SecondButtonPressed()
     {
-        ClosePopup();
+        if (AutoCloseOnButtonClick)
+        {
+            ClosePopup();
+        }
         if (_secondButtonAction != null)
         {
             _secondButtonAction();

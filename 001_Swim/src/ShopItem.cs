@@ -13,4 +13,12 @@ public class ShopItem : ScriptableObject
     public bool IsNonConsumable;
     public string PurchaseSource;
     public bool SendCurrencyGivenEvent;
+    // An exchange of gems for crystals: GemsCost gems give CrystalsAmount crystals.
+    public int GemsCost;
+    public int CrystalsAmount;
+
+    public string GetLocalizedName()
+    {
+        return Localizer.text(Name);
+    }
 }

@@ -78,10 +78,15 @@ public static class TrophiesManager
         throw new NotImplementedException("social: comes with its own issue");
     }
 
-    /// <summary>Completes the base-building trophies that the player's base already deserves.</summary>
+    /// <summary>
+    /// Completes the base-building trophies that the player's base already deserves, when buildings
+    /// are put in the base at once (BaseController.AddBuildingAtLevel). The trophy collection holds
+    /// no trophy earned by the buildings a base has: its base trophies (ClaimCrystals,
+    /// ExchangeGemsForCoins) are completed by their own actions when they happen, so there is none
+    /// to catch up on.
+    /// </summary>
     public static void RetroactivelyActivateBaseBuildingTrophies()
     {
-        throw new NotImplementedException("base: comes with its own issue");
     }
 
     private static void trophyCompleted(Trophy trophy, Dictionary<string, string> parameters)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// Helpers shared by the game. Timestamps are whole seconds since 1970-01-01 UTC.
@@ -46,6 +47,64 @@ public static class Utils
             text.Append(parts[i]).Append(units[i]);
         }
         return text.ToString();
+    }
+
+    /// <summary>
+    /// As timeInSecondsToDHMS(seconds), with at most maxParts parts from the largest shown, e.g.
+    /// 90061 with 2 parts gives "1d 1h". With skipZeroParts, parts that are 0 after the first are
+    /// left out ("1d 5s" rather than "1d 0h 0m 5s").
+    /// </summary>
+    public static string timeInSecondsToDHMS(long seconds, int maxParts, bool skipZeroParts)
+    {
+        if (seconds < 0)
+        {
+            seconds = 0;
+        }
+        long[] parts = { seconds / 86400, (seconds % 86400) / 3600, (seconds % 3600) / 60, seconds % 60 };
+        string[] units = { "d", "h", "m", "s" };
+
+        StringBuilder text = new StringBuilder();
+        int shown = 0;
+        bool started = false;
+        for (int i = 0; i < parts.Length && shown < maxParts; i++)
+        {
+            if (!started && parts[i] == 0 && i < parts.Length - 1)
+            {
+                continue;
+            }
+            if (started && skipZeroParts && parts[i] == 0)
+            {
+                continue;
+            }
+            if (text.Length > 0)
+            {
+                text.Append(' ');
+            }
+            text.Append(parts[i]).Append(units[i]);
+            started = true;
+            shown++;
+        }
+        return text.ToString();
+    }
+
+    /// <summary>
+    /// The seconds part (0 to 59) of a duration in seconds, as a clock's seconds hand shows it.
+    /// </summary>
+    public static int secondsPartofHMS(long seconds)
+    {
+        return (int)(seconds % 60);
+    }
+
+    /// <summary>
+    /// A tap that moves a few pixels is still a tap: the event system's drag threshold is set to
+    /// half a centimetre of the screen (when the screen's density is known).
+    /// </summary>
+    public static void FixTapSwipeProblem()
+    {
+        if (EventSystem.current != null && Screen.dpi > 0f)
+        {
+            EventSystem.current.pixelDragThreshold = (int)(0.5f * Screen.dpi / 2.54f);
+        }
     }
 
     /// <summary>

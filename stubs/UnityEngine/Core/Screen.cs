@@ -12,12 +12,14 @@ namespace UnityEngine
 	{
 		internal static int s_Width = 1080;
 		internal static int s_Height = 1920;
+		internal static float s_Dpi;
 		private static ScreenOrientation s_Orientation = ScreenOrientation.Portrait;
 
 		internal static void Clear()
 		{
 			s_Width = 1080;
 			s_Height = 1920;
+			s_Dpi = 0f;
 			s_Orientation = ScreenOrientation.Portrait;
 		}
 
@@ -29,6 +31,13 @@ namespace UnityEngine
 		public static int height
 		{
 			get { return s_Height; }
+		}
+
+		// The screen's density in dots per inch; 0 when it is not known, as Unity reports on a
+		// device that does not tell it. The host may set it (EngineHost.SetScreenDpi).
+		public static float dpi
+		{
+			get { return s_Dpi; }
 		}
 
 		public static ScreenOrientation orientation

@@ -36,6 +36,12 @@ namespace UnityEngine
             set { m_Extents = value * 0.5f; }
         }
 
+        // Whether the point is inside the box or on its surface.
+        public bool Contains(Vector3 point)
+        {
+            return Math.Abs(point.x - m_Center.x) <= m_Extents.x && Math.Abs(point.y - m_Center.y) <= m_Extents.y && Math.Abs(point.z - m_Center.z) <= m_Extents.z;
+        }
+
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_Center, m_Extents);

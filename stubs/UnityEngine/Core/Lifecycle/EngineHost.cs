@@ -183,6 +183,11 @@ namespace UnityEngine
 			Screen.s_Height = height;
 		}
 
+		public static void SetScreenDpi(float dpi)
+		{
+			Screen.s_Dpi = dpi;
+		}
+
 		public static NetworkReachability InternetReachability
 		{
 			get { return Application.s_Reachability; }

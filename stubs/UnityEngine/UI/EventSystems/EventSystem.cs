@@ -43,6 +43,9 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
+		// How far (in pixels) a pointer moves before a press becomes a drag; Unity's default is 10.
+		public int pixelDragThreshold { get; set; } = 10;
+
 		// No UI is drawn, so no pointer is ever over a UI object.
 		public bool IsPointerOverGameObject()
 		{
