@@ -1377,6 +1377,20 @@ public class GameData : MonoBehaviour
         return new List<string>(_data.seenSpecialOfferIds);
     }
 
+    public void AddSeenOfferPopup(string offerIdSuffix)
+    {
+        if (!_data.seenOfferPopups.Contains(offerIdSuffix))
+        {
+            _data.seenOfferPopups.Add(offerIdSuffix);
+        }
+    }
+
+    /// <summary>The name of the offer being bought, kept from the buy button until the purchase's verification.</summary>
+    public string CurrentOfferName { get; set; }
+
+    /// <summary>The items of the offer being bought.</summary>
+    public List<ShopItem> CurrentOfferItems { get; set; }
+
     public List<string> GetVerifiedPurchasesIds()
     {
         return new List<string>(_data.verifiedPurchasesIds);

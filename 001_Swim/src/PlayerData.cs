@@ -52,6 +52,8 @@ public class PlayerData
     // Player
     public string playerName = string.Empty;
     public int playerLevel = 1;
+    // XP gathered towards the next level.
+    public int playerXp;
     public int rankPoints;
     public int pioneerClassEquipped;
     public WeaponIds activeWeapon = WeaponIds.WEAPON_PLAYER_DEFAULT;
@@ -142,6 +144,8 @@ public class PlayerData
     public List<string> verifiedPurchasesIds = new List<string>();
     public List<string> restoredPurchasesIds = new List<string>();
     public List<string> achievementsForOffer = new List<string>();
+    // Offers whose popup the player has seen (their suffixes).
+    public List<string> seenOfferPopups = new List<string>();
 
     // Crystals: the balance, and the crystal slots of each level already collected (key: level, value: slot)
     public int crystals;

@@ -10,7 +10,7 @@ public class ShopOfferPopupHandler : MonoBehaviour
 {
     public GameObject MainObject;
     public Text BuyNowForText;
-    public ShopPurchaser ActivePurchaser;
+    public Purchaser ActivePurchaser;
 
     public RenderedToTextureObjectHandler RenderedToTextureObjectHandler;
     public Shop3DOfferUIHandler Shop3DOfferUIHandler;
@@ -32,9 +32,9 @@ public class ShopOfferPopupHandler : MonoBehaviour
 
         // The fade covers the screen from purchase start until the purchase either completes or
         // fails.
-        ActivePurchaser.OnPurchaseStarted.AddListener(activateFade);
-        ActivePurchaser.OnPurchaseComplete.AddListener((product) => deactivateFade());
-        ActivePurchaser.OnPurchaseFailed.AddListener((product, reason) => deactivateFade());
+        ActivePurchaser.onPurchaseStarted.AddListener(activateFade);
+        ActivePurchaser.onPurchaseComplete.AddListener((product) => deactivateFade());
+        ActivePurchaser.onPurchaseFailed.AddListener((product, reason) => deactivateFade());
     }
 
     private void activateFade()
@@ -103,7 +103,7 @@ public class ShopOfferPopupHandler : MonoBehaviour
         ActivePurchaser.ChangeProductID(ShopManager.GetProductIdPrefix() + displayedOffer.TransactionIdSuffix);
         bool isNonConsumalbe = ShopOffersManager.Instance.IsOfferNonConsumable(displayedOffer);
         // One non-consumable item makes the whole offer non-consumable.
-        ActivePurchaser.TypeOfProduct = isNonConsumalbe ? ProductType.NonConsumable : ProductType.Consumable;
+        ActivePurchaser.typeOfProduct = isNonConsumalbe ? ProductType.NonConsumable : ProductType.Consumable;
 
         if (LoadingIndicator != null)
         {

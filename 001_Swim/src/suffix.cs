@@ -16,5 +16,8 @@ public enum suffix
     ext_off_11,
     cards_off_01,
     cards_off_2,
-    cards_off_3
+    cards_off_3,
+    // The base's building-upgrade offer: BaseController shows it until this id is among the
+    // verified purchases.
+    ext_off_5
 }
