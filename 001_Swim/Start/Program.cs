@@ -33,6 +33,7 @@ public static class Program
         }
         EngineHost.RegisterScene("MainMenu", CreateMainMenuScene);
         EngineHost.RegisterScene("Game", GameScene.Create);
+        EngineHost.RegisterScene("BaseBuilding", BaseScene.Create);
         CreateFirstScene();
         EngineHost.Step(0f);
         TransitionManager.Instance.transitionTo(firstScene);
