@@ -204,6 +204,9 @@ public static class BaseScene
         tutorial.BaseBuildingExitButton = UI<Button>("ExitButton", ui).gameObject;
         tutorial.BaseBuildingExitButton.GetComponent<Button>().onClick.AddListener(controller.ShowExitToMenuPopup);
 
+        // The building-upgrade offer's popup.
+        controller.OfferPopup = CreateOfferPopup(ui);
+
         tutorialObject.SetActive(true);
         ui.SetActive(true);
         go.SetActive(true);
@@ -353,6 +356,28 @@ public static class BaseScene
             slot.CrateCraftingChestDetailsPanelHandlerRef = details;
             popup.CrateSlots[i] = slot;
         }
+        return popup;
+    }
+
+    // The offer popup: the offer's 3D model (shown by its own render rig), its header, and the buy button, whose
+    // purchaser buys the offer's product and shows its price; a completed purchase reaches the popup.
+    static ShopOfferPopupHandler CreateOfferPopup(GameObject parent)
+    {
+        GameObject popupObject = Child("OfferPopup", parent);
+        popupObject.SetActive(false);
+        ShopOfferPopupHandler popup = popupObject.AddComponent<ShopOfferPopupHandler>();
+        popup.MainObject = popupObject;
+        popup.RenderedToTextureObjectHandler = new GameObject("OfferRenderRig").AddComponent<RenderedToTextureObjectHandler>();
+        popup.Shop3DOfferUIHandler = Child("OfferTexts", popupObject).AddComponent<Shop3DOfferUIHandler>();
+        popup.Shop3DOfferUIHandler.HeaderText = UI<Text>("Header", popup.Shop3DOfferUIHandler.gameObject);
+        popup.LoadingIndicator = Child("LoadingIndicator", popupObject);
+        Button buy = UI<Button>("BuyButton", popupObject);
+        popup.BuyNowForText = UI<Text>("Text", buy.gameObject);
+        popup.ActivePurchaser = buy.gameObject.AddComponent<Purchaser>();
+        buy.onClick.AddListener(popup.ButtonBuyClicked);
+        buy.onClick.AddListener(popup.ActivePurchaser.BuyProduct);
+        popup.ActivePurchaser.onPurchaseComplete.AddListener(product => popup.PurchaseCompleted());
+        UI<Button>("CloseButton", popupObject).onClick.AddListener(popup.ClosePopup);
         return popup;
     }
 

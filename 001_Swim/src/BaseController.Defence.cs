@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// What the base-defence results screen asks of the controller.
 /// </summary>
@@ -7,11 +5,12 @@ public partial class BaseController
 {
 	/// <summary>
 	/// The reward of the live attack on the base. No code of the game runs an attack on the base
-	/// (BaseIsUnderRealtimeAttack is never set), so no reward is ever earned to give here.
+	/// (BaseIsUnderRealtimeAttack is never set), so the reward is the inactive, empty one: no
+	/// coins and no crystals.
 	/// </summary>
 	public BaseAttackReward GetLiveAttackReward()
 	{
-		throw new NotImplementedException("base: no code of the game runs an attack on the base, so it earns no reward (issue 7)");
+		return new BaseAttackReward();
 	}
 
 	/// <summary>

@@ -276,8 +276,8 @@ public class BaseMissionResultsScreenHandler : MonoBehaviour
         StartCoroutine(increaseVisualXp(0.5f, _totalXp));
 
         // Read before addXp so the bar animates from the old values.
-        _baseXp = GameData.Instance.getPlayerXp();
-        _visualLevel = GameData.Instance.getPlayerLevel();
+        _baseXp = prevXpRest = GameData.Instance.getPlayerXp();
+        _visualLevel = prevLevel = GameData.Instance.getPlayerLevel();
 
         setLevelProgress(0);
 

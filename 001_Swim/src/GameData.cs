@@ -41,6 +41,7 @@ public class GameData : MonoBehaviour
     private static GameData instance = null;
 
     private PlayerData _data;
+    private PlayerExperienceConfig _experienceConfig;
 
     // Session
     private SessionType _sessionType = SessionType.MISSION;
@@ -1588,41 +1589,80 @@ public class GameData : MonoBehaviour
         return coins;
     }
 
-    // The player's experience: the game holds no XP per level nor XP given by enemies, so the
-    // base-defence results cannot work it out.
+    /// <summary>
+    /// The XP the session's enemies gave. No enemy of the game gives XP: the session counts the
+    /// kills and the coins enemies drop (getSessionEnemyCoins), and no XP, so there is none.
+    /// </summary>
     public int getSessionEnemyXp()
     {
-        throw new NotImplementedException("base: the game has no XP given by enemies (issue 7)");
+        return 0;
     }
 
+    /// <summary>The XP the player has gathered towards the next level.</summary>
     public int getPlayerXp()
     {
-        throw new NotImplementedException("base: the game has no player XP (issue 7)");
+        return _data.playerXp;
     }
 
+    /// <summary>
+    /// Adds XP to the saved level: each level the XP covers is reached, and PlayerLevelChanged is
+    /// raised when the level rises. The caller saves.
+    /// </summary>
     public void addXp(int xp)
     {
-        throw new NotImplementedException("base: the game has no XP per player level (issue 7)");
+        int level = _data.playerLevel;
+        _data.playerXp = addXpToLevel(_data.playerXp + xp, ref level);
+        if (level != _data.playerLevel)
+        {
+            _data.playerLevel = level;
+            if (PlayerLevelChanged != null)
+            {
+                PlayerLevelChanged();
+            }
+        }
     }
 
+    /// <summary>The XP that rising from level - 1 to level takes.</summary>
     public int GetExperienceToLevel(int level)
     {
-        throw new NotImplementedException("base: the game has no XP per player level (issue 7)");
+        if (_experienceConfig == null)
+        {
+            _experienceConfig = Resources.Load<PlayerExperienceConfig>("Config/PlayerExperience");
+        }
+        List<int> table = _experienceConfig.ExperienceToLevel;
+        return table[Mathf.Clamp(level - 2, 0, table.Count - 1)];
     }
 
+    // The ...AfterAdd queries: a player of this level with xpRest XP towards the next gains xp.
     public int getPlayerLevelAfterAdd(int xp, int level, int xpRest)
     {
-        throw new NotImplementedException("base: the game has no XP per player level (issue 7)");
+        addXpToLevel(xpRest + xp, ref level);
+        return level;
     }
 
     public int getPlayerRestXPAfterAdd(int xp, int level, int xpRest)
     {
-        throw new NotImplementedException("base: the game has no XP per player level (issue 7)");
+        return addXpToLevel(xpRest + xp, ref level);
     }
 
+    /// <summary>How far towards the next level the player gets, from 0 to 1.</summary>
     public float getPlayerLevelProgressAfterAdd(int xp, int level, int xpRest)
     {
-        throw new NotImplementedException("base: the game has no XP per player level (issue 7)");
+        int rest = addXpToLevel(xpRest + xp, ref level);
+        return (float)rest / GetExperienceToLevel(level + 1);
+    }
+
+    /// <summary>
+    /// Raises level for each next level that xp covers; returns the XP left over towards the next.
+    /// </summary>
+    private int addXpToLevel(int xp, ref int level)
+    {
+        while (xp >= GetExperienceToLevel(level + 1))
+        {
+            xp -= GetExperienceToLevel(level + 1);
+            level++;
+        }
+        return xp;
     }
 
     #endregion
