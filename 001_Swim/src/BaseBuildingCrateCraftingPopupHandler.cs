@@ -7,7 +7,7 @@ public class BaseBuildingCrateCraftingPopupHandler : MonoBehaviour {
     private int NumberOfCrateSlots = 3;
     
     private void GetSwrveConfiguration() {
-        string[] ConfigStringArray = SWRVE.GetResourceAttributeArray<string>("BaseBuilding", "CratePanelSlots", new string[] { string.Empty });
+        string[] ConfigStringArray = SWRVE.GetResourceAttributeArray<string>("BaseBuilding", "CratePanelSlots", new string[0]);
         bool[] IsDoubleChestEnabledArray = SWRVE.GetResourceAttributeArray<bool>("BaseBuilding", "CraftingDoubleChestsEnabled", new bool[] { false });
         if (ConfigStringArray.Length > 0) {
             // Only as many slots as both the config and the three slots allow are set up; slots

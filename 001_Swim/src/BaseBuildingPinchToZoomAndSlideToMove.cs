@@ -456,7 +456,7 @@ public class BaseBuildingPinchToZoomAndSlideToMove : MonoBehaviour
 
             //This section converts the location of the camera on Viewport, in a range between -1 -> 1, with this number we just
             //multiply it for the size of the camera that we want to have, on this case, 10 will be the * in the range -10 -> 10.
-            Vector3 ViewportMove = MainCamera.ScreenToViewportPoint(NextPosition) * 10.0f;
+            Vector3 ViewportMove = MainCamera.WorldToViewportPoint(NextPosition) * 10.0f;
             CameraSlidePosition = new Vector2(ViewportMove.x, ViewportMove.y);
         }
     }

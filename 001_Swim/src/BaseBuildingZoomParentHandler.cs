@@ -91,7 +91,7 @@ public class BaseBuildingZoomParentHandler : MonoBehaviour
     {
         if (SwipeZoomHandler != null)
         {
-            SwipeZoomHandler.OnCameraZoomAction += OnZoom;
+            SwipeZoomHandler.OnCameraZoomAction -= OnZoom;
         }
     }
 

@@ -143,7 +143,7 @@ public class BaseDetailsPopupHandler : MonoBehaviour {
 	void OnEnable(){
 		GameData.Instance.setAndroidBackButtonAction(CloseClicked);
 		//Check what's in the first button
-		string[] AllCrateSlots = SWRVE.GetResourceAttributeArray<string>("BaseBuilding", "CratePanelSlots", new string[]{""});
+		string[] AllCrateSlots = SWRVE.GetResourceAttributeArray<string>("BaseBuilding", "CratePanelSlots", new string[0]);
 		CurrentCrystalsAmount = GameData.Instance.getCrystals();
 		CratesPossibleToCraft = 0;
 		if(AllCrateSlots.Length > 0){

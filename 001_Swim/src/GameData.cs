@@ -221,6 +221,20 @@ public class GameData : MonoBehaviour
         return entry != null ? entry.value : 0;
     }
 
+    /// <summary>
+    /// Adds cards of a skill toward its next upgrade.
+    /// </summary>
+    public void addTokens(string id, int amount)
+    {
+        PlayerData.StringIntEntry entry = _data.skillTokens.Find(x => x.key == id);
+        if (entry == null)
+        {
+            entry = new PlayerData.StringIntEntry { key = id };
+            _data.skillTokens.Add(entry);
+        }
+        entry.value += amount;
+    }
+
     public bool isSkillBought(string id)
     {
         return _data.boughtSkillIds.Contains(id);

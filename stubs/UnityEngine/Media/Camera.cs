@@ -71,6 +71,13 @@ namespace UnityEngine
 			return new Vector3(viewportX * pixelWidth, viewportY * pixelHeight, z);
 		}
 
+		// World point to 0..1 across the camera's view; z as WorldToScreenPoint.
+		public Vector3 WorldToViewportPoint(Vector3 position)
+		{
+			Vector3 screen = WorldToScreenPoint(position);
+			return ScreenToViewportPoint(screen);
+		}
+
 		private static float Dot(Vector3 a, Vector3 b)
 		{
 			return a.x * b.x + a.y * b.y + a.z * b.z;
