@@ -67,6 +67,9 @@ public static class BaseScene
 
         controller.CrystalsCurrencyEffectsHandler = Child("CrystalsEffects", ui).AddComponent<BaseCurrencyEffectsHandler>();
         controller.GemsCurrencyEffectsHandler = Child("GemsEffects", ui).AddComponent<BaseCurrencyEffectsHandler>();
+        // The particles of currency spent (crates, gem shop).
+        controller.CrystalsCurrencyEffectsHandler.CurrencySpentParticles = Child("Spent", controller.CrystalsCurrencyEffectsHandler.gameObject).AddComponent<ParticleSystem>();
+        controller.GemsCurrencyEffectsHandler.CurrencySpentParticles = Child("Spent", controller.GemsCurrencyEffectsHandler.gameObject).AddComponent<ParticleSystem>();
         controller.CurrenciesPanelCrystalsImage = UI<Image>("CrystalsImage", ui);
         controller.BaseBuildingPopup = CreatePopup<BaseBuildingPopupHandler>("BaseBuildingPopup", ui);
         controller.BaseBuildingPopup.ResourcesInTheMiddle = Child("ResourcesInTheMiddle", controller.BaseBuildingPopup.gameObject);
