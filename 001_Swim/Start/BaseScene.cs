@@ -284,6 +284,14 @@ public static class BaseScene
         tile.CrystalsCurrencyEffectsHandler = controller.CrystalsCurrencyEffectsHandler;
         tile.SwrvePurchaseItemName = "Base_GemsToCrystals";
         UI<Button>("ExchangeButton", tileObject).onClick.AddListener(tile.ExchangeCurrency);
+
+        // The free gems tile: free once per interval, else for a rewarded video.
+        GameObject freeObject = Child("FreeGemsTile", snap.GemsFirstElement.gameObject);
+        BaseBuildingShopRewardedVideoTileHandler free = freeObject.AddComponent<BaseBuildingShopRewardedVideoTileHandler>();
+        free.TileFade = Child("Fade", freeObject);
+        free.TileFade.SetActive(false);
+        free.AddCurrencyEffectsHandler = controller.GemsCurrencyEffectsHandler;
+        UI<Button>("ClaimButton", freeObject).onClick.AddListener(free.ClaimButtonClicked);
         return shop;
     }
 

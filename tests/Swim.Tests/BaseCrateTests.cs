@@ -124,6 +124,152 @@ public class BaseCrateTests : GameDataTest
         Assert.Equal(1, Cards(PriceListIds.LIST_PRICE_EPIC));
     }
 
+    // J18: the gem shop's exchange tile gives its 310 crystals for 10 gems and saves; short of
+    // gems it spends nothing. (Opening the shop asks ShopManager to initialise, which comes with
+    // the shop: logged here, as the game goes on.)
+    [Fact]
+    public void GemShopTile_ExchangesGemsForCrystals()
+    {
+        BaseController controller = OpenBase(gems: 15);
+        EngineHost.RethrowExceptions = false;
+        controller.ShowGemsShop(1);
+        EngineHost.RethrowExceptions = true;
+        EngineHost.Step(0.05f);
+        BaseShopCrystalsForGemsTileHandler tile = controller.GemsShopPanel.GetComponentInChildren<BaseShopCrystalsForGemsTileHandler>();
+        Assert.Equal("310", tile.CrystalsText.text);
+        Button exchange = tile.GetComponentInChildren<Button>();
+
+        exchange.onClick.Invoke();
+        Assert.Equal(5, GameData.Instance.getGems());
+        Assert.Equal(310, GameData.Instance.getCrystals());
+        Assert.Contains("purchase Base_GemsToCrystals 10 HC x1", SWRVE.SentItems);
+
+        exchange.onClick.Invoke();
+        Assert.Equal(5, GameData.Instance.getGems());
+        Assert.Equal(310, GameData.Instance.getCrystals());
+        EngineHost.Reset();
+        Assert.Equal(310, new GameObject("GameCore").AddComponent<GameData>().getCrystals());
+    }
+
+    // J19: the free gems tile gives its gems once per interval; within it, a rewarded video gives
+    // them once more, but only when an ad is there (the ads have no fill unless the test loads one)
+    // and only one video per interval.
+    [Fact]
+    public void FreeGemsTile_FreeOncePerInterval_ThenOneRewardedVideo()
+    {
+        BaseController controller = OpenBase();
+        BaseBuildingShopRewardedVideoTileHandler tile = controller.GemsShopPanel.GetComponentsInChildren<BaseBuildingShopRewardedVideoTileHandler>(true)[0];
+        // The scene's values.
+        tile.IsFreeGems = true;
+        tile.currencyAmount = 5;
+        tile.FreeCurrencyInterval = 3600;
+
+        tile.ClaimButtonClicked();
+        Assert.Equal(5, GameData.Instance.getGems());
+        tile.ClaimButtonClicked();
+        Assert.Equal(5, GameData.Instance.getGems());
+
+        AdvertisementManager.Instance.TestOnlyLoadRewardedVideo();
+        tile.ClaimButtonClicked();
+        Assert.Equal(10, GameData.Instance.getGems());
+        Assert.Contains("event ads.rewardedClose {where=shopfreegems, rewarded=1}", SWRVE.SentItems);
+        AdvertisementManager.Instance.TestOnlyLoadRewardedVideo();
+        tile.ClaimButtonClicked();
+        Assert.Equal(10, GameData.Instance.getGems());
+
+        // An hour later it is free again.
+        TestScene.Set(tile, "freeCurrencyClaimTimestamp", Utils.getSystemTimestamp() - 3601);
+        tile.ClaimButtonClicked();
+        Assert.Equal(15, GameData.Instance.getGems());
+        EngineHost.Reset();
+        Assert.Equal(15, new GameObject("GameCore").AddComponent<GameData>().getGems());
+    }
+
+    // J20: one finger drags both base cameras sideways by the viewport distance times the slide
+    // speed; two fingers moving apart zoom them in along their view, down to the zoom range.
+    [Fact]
+    public void DragPansAndPinchZoomsTheBaseCameras()
+    {
+        BaseController controller = OpenBase();
+        bool dragged = false;
+        controller.BaseBuildingPinchToZoomAndSlideToMove.OnCameraDragAction += () => dragged = true;
+        Camera camera = controller.BaseCamera;
+
+        EngineHost.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = new Vector2(540, 960) });
+        EngineHost.Step(0.05f);
+        EngineHost.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Moved, position = new Vector2(324, 960) });
+        EngineHost.Step(0.05f);
+        Assert.True(dragged);
+        // 216 px of 1080 is a fifth of the view: 0.2 x 0.5 world units.
+        Assert.Equal(0.1f, camera.transform.position.x, 3);
+        Assert.Equal(controller.MainCamera.transform.position, camera.transform.position);
+
+        EngineHost.SetTouches(new Touch { position = new Vector2(500, 960) }, new Touch { fingerId = 1, position = new Vector2(600, 960) });
+        EngineHost.Step(0.05f);
+        EngineHost.SetTouches(new Touch { position = new Vector2(400, 960) }, new Touch { fingerId = 1, position = new Vector2(700, 960) });
+        EngineHost.Step(0.05f);
+        // 200 px apart x 0.3 asks for -60, held at the range's -15; each frame closes 0.3 of the gap.
+        Assert.Equal(4.5f, camera.transform.position.z, 3);
+        EngineHost.SetTouches();
+        TestScene.Run(3f);
+        Assert.Equal(15f, camera.transform.position.z, 1);
+    }
+
+    // While a panel is open over the base the camera keeps still.
+    [Fact]
+    public void OpenPanel_KeepsTheCameraStill()
+    {
+        BaseController controller = OpenBase();
+        controller.SetOnUiPanelIsShownAction(true);
+        EngineHost.SetTouches(new Touch { phase = TouchPhase.Began, position = new Vector2(540, 960) });
+        EngineHost.Step(0.05f);
+        EngineHost.SetTouches(new Touch { phase = TouchPhase.Moved, position = new Vector2(324, 960) });
+        EngineHost.Step(0.05f);
+        Assert.Equal(Vector3.zero, controller.BaseCamera.transform.position);
+    }
+
+    // J26: console commands typed at the start of the base scene: a slot is cleared and saved, the
+    // crystals set to 500 and saved, and a pause start is saved.
+    [Fact]
+    public void ConsoleCommands_TypedAtTheStart()
+    {
+        GameData data = new GameObject("GameCore").AddComponent<GameData>();
+        data.GetBaseBuilderData().TutorialSeen = true;
+        data.GetBaseBuilderData().Slots.Add(new BaseBuilderSlotData { Id = 3, BuildingType = BaseBuildingType.BUILDING_STANDARD_A, Level = 1, State = BaseSlotState.STATE_COMPLETE });
+        data.addCrystals(20, "test");
+        data.savePlayerData();
+        EngineHost.Reset();
+        EngineHost.RethrowExceptions = false;
+
+        Program.Run(new System.IO.StringReader("resetbaseslot 3\nsetbasecrystals 500\npausebase\nlockbase\n"), false, "BaseBuilding");
+
+        EngineHost.Reset();
+        data = new GameObject("GameCore").AddComponent<GameData>();
+        Assert.Equal(500, data.getCrystals());
+        Assert.Equal(BaseSlotState.STATE_EMPTY, data.GetBaseBuilderData().Slots.Find(s => s.Id == 3).State);
+        Assert.InRange(Utils.getSystemTimestamp() - data.GetBaseBuilderData().PauseStart, 0, 5);
+        Assert.False(data.GetBaseBuilderData().TutorialSeen);
+    }
+
+    // restartbasetut: the tutorial is to be seen again with 100 crystals, and the base reloads.
+    [Fact]
+    public void RestartBaseTutorial_ResetsCrystalsAndReloadsTheBase()
+    {
+        GameData data = new GameObject("GameCore").AddComponent<GameData>();
+        data.GetBaseBuilderData().TutorialSeen = true;
+        data.addCrystals(700, "test");
+        data.savePlayerData();
+        EngineHost.Reset();
+        EngineHost.RethrowExceptions = false;
+
+        Program.Run(new System.IO.StringReader("restartbasetut\n"), false, "BaseBuilding");
+
+        Assert.Equal(100, GameData.Instance.getCrystals());
+        Assert.False(GameData.Instance.GetBaseBuilderData().TutorialSeen);
+        Assert.Equal("BaseBuilding", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.False(GameObject.Find("BaseController").GetComponent<BaseController>().GetTutorialSeen());
+    }
+
     // S1: the zoom indicator stops listening to the camera's zoom when it is disabled.
     [Fact]
     public void ZoomIndicator_Disabled_StopsListeningToZoom()
