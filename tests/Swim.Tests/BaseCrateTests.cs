@@ -270,6 +270,42 @@ public class BaseCrateTests : GameDataTest
         Assert.False(GameObject.Find("BaseController").GetComponent<BaseController>().GetTutorialSeen());
     }
 
+    // J21: on the first visit a Crystal Generator stands at level 1 and the tutorial welcomes the
+    // player, asks for a drag, moves the camera to its slot, opens the list on the tap and builds
+    // the Armory there for free.
+    [Fact]
+    public void FirstVisitTutorial_LeadsToAFreeArmory()
+    {
+        BaseController controller = OpenBase(tutorialSeen: false, crystals: 0, gems: 0);
+        BaseBuildingInGameTutorial tutorial = controller.TutorialHandler;
+        Assert.Contains(controller.SlotList, s => s.BuildingType == BaseBuildingType.BUILDING_STANDARD_B && s.Level == 1);
+        Assert.Equal(202, tutorial.GetTutorialState());
+
+        TestScene.Run(3.6f);
+        Assert.Equal(204, tutorial.GetTutorialState());
+        EngineHost.SetTouches(new Touch { phase = TouchPhase.Began, position = new Vector2(540, 960) });
+        EngineHost.Step(0.05f);
+        EngineHost.SetTouches(new Touch { phase = TouchPhase.Moved, position = new Vector2(324, 960) });
+        EngineHost.Step(0.05f);
+        EngineHost.SetTouches();
+        TestScene.Run(3.5f);
+        Assert.Equal(208, tutorial.GetTutorialState());
+
+        BaseSlot slot = controller.SlotList[BaseBuildingConfig.Instance.TutorialStandardSlotId];
+        slot.Object.GetComponent<BaseSlotActivityHandler>().AddressTapOnSlot();
+        TestScene.Run(0.2f);
+        Assert.True(controller.BuildingsScroll.activeSelf);
+        BaseBuildingPanel armory = System.Array.Find(controller.BuildingsScroll.GetComponentsInChildren<BaseBuildingPanel>(),
+            p => p.GetAssignedBuildingType() == BaseBuildingType.BUILDING_STANDARD_A);
+        armory.BuildPressed();
+        TestScene.Run(0.2f);
+        Assert.Equal(BaseSlotState.STATE_BUILDING, slot.State);
+
+        Assert.Equal(0, GameData.Instance.getCrystals());
+        // It now waits for the free Complete Now.
+        Assert.Equal(212, tutorial.GetTutorialState());
+    }
+
     // S1: the zoom indicator stops listening to the camera's zoom when it is disabled.
     [Fact]
     public void ZoomIndicator_Disabled_StopsListeningToZoom()
