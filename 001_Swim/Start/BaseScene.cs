@@ -67,6 +67,9 @@ public static class BaseScene
 
         controller.CrystalsCurrencyEffectsHandler = Child("CrystalsEffects", ui).AddComponent<BaseCurrencyEffectsHandler>();
         controller.GemsCurrencyEffectsHandler = Child("GemsEffects", ui).AddComponent<BaseCurrencyEffectsHandler>();
+        // The particles of currency spent (crates, gem shop).
+        controller.CrystalsCurrencyEffectsHandler.CurrencySpentParticles = Child("Spent", controller.CrystalsCurrencyEffectsHandler.gameObject).AddComponent<ParticleSystem>();
+        controller.GemsCurrencyEffectsHandler.CurrencySpentParticles = Child("Spent", controller.GemsCurrencyEffectsHandler.gameObject).AddComponent<ParticleSystem>();
         controller.CurrenciesPanelCrystalsImage = UI<Image>("CrystalsImage", ui);
         controller.BaseBuildingPopup = CreatePopup<BaseBuildingPopupHandler>("BaseBuildingPopup", ui);
         controller.BaseBuildingPopup.ResourcesInTheMiddle = Child("ResourcesInTheMiddle", controller.BaseBuildingPopup.gameObject);
@@ -284,6 +287,14 @@ public static class BaseScene
         tile.CrystalsCurrencyEffectsHandler = controller.CrystalsCurrencyEffectsHandler;
         tile.SwrvePurchaseItemName = "Base_GemsToCrystals";
         UI<Button>("ExchangeButton", tileObject).onClick.AddListener(tile.ExchangeCurrency);
+
+        // The free gems tile: free once per interval, else for a rewarded video.
+        GameObject freeObject = Child("FreeGemsTile", snap.GemsFirstElement.gameObject);
+        BaseBuildingShopRewardedVideoTileHandler free = freeObject.AddComponent<BaseBuildingShopRewardedVideoTileHandler>();
+        free.TileFade = Child("Fade", freeObject);
+        free.TileFade.SetActive(false);
+        free.AddCurrencyEffectsHandler = controller.GemsCurrencyEffectsHandler;
+        UI<Button>("ClaimButton", freeObject).onClick.AddListener(free.ClaimButtonClicked);
         return shop;
     }
 

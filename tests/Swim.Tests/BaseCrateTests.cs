@@ -1,0 +1,373 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The base's crates, its gem shop tiles, its camera, its first-visit tutorial and its console
+// commands (issue 7), played through the base scene (BaseScene) as the start joins it.
+public class BaseCrateTests : GameDataTest
+{
+    // The game's core, then the base scene, for a player who has (or has not) seen the base tutorial.
+    static BaseController OpenBase(bool tutorialSeen = true, int crystals = 0, int gems = 0)
+    {
+        Program.CreateFirstScene();
+        GameData.Instance.GetBaseBuilderData().TutorialSeen = tutorialSeen;
+        GameData.Instance.addCrystals(crystals, "test");
+        GameData.Instance.addGems(gems, "test", false);
+        // The first scene's LiveEventsController asks for tournaments, which this build lacks: logged, as in the game.
+        EngineHost.RethrowExceptions = false;
+        EngineHost.Step(0f);
+        EngineHost.RethrowExceptions = true;
+        BaseScene.Create();
+        EngineHost.Step(0.05f);
+        return GameObject.Find("BaseController").GetComponent<BaseController>();
+    }
+
+    static int Cards(PriceListIds rarity)
+    {
+        int cards = 0;
+        foreach (Skill skill in GameData.Instance.getSkills().Skills)
+        {
+            if (skill.UpgradePrices == rarity) cards += GameData.Instance.getTokenCount(skill.Id);
+        }
+        return cards;
+    }
+
+    // J16: with a Crate Builder the player opens the crate popup, crafts the first crate for its 100
+    // crystals; when its two hours are over it is claimed and opened: its cards and coins are the
+    // player's, and the saved base has no craft left.
+    [Fact]
+    public void CraftCrate_ClaimedWhenDone_OpensTheChest()
+    {
+        BaseController controller = OpenBase(crystals: 1000);
+        Assert.True(controller.AddBuildingAtLevel(BaseBuildingType.BUILDING_STANDARD_G, 1));
+        controller.OpenBaseBuildingCrateCraftingPopupFromButton();
+        BaseBuildingCrateSlotHandler slot = controller.BaseBuildingCrateCraftingPopup.CrateSlots[0];
+        Assert.True(slot.gameObject.activeInHierarchy);
+        Assert.Equal("CHEST_NAME_CRATECRAFT1", slot.GetChestConfig().ChestName);
+
+        slot.CraftButton.onClick.Invoke();
+        Assert.Equal(900, GameData.Instance.getCrystals());
+        Assert.Equal(0, controller.GetCrateCraftingSlotIndex());
+        Assert.InRange(controller.GetCrateCraftingEndTime() - Utils.getSystemTimestamp(), 7199, 7200);
+        Assert.Equal(0, GameData.Instance.GetBaseBuilderData().CrateCraftingSlotIndex);
+
+        // The two hours are taken as gone by ending the craft now.
+        controller.SetCrateCraftingEndTime(Utils.getSystemTimestamp());
+        TestScene.Run(1.1f);
+        Assert.Equal(0, controller.GetCrateClaimSlotIndex());
+        Assert.True(slot.ClaimButton.activeSelf);
+
+        int coins = GameData.Instance.getCoins();
+        slot.ClaimButton.GetComponent<Button>().onClick.Invoke();
+        Assert.True(slot.ChestOpeningPanel.gameObject.activeSelf);
+        Assert.Equal(coins + 50, GameData.Instance.getCoins());
+        Assert.Equal(5, Cards(PriceListIds.LIST_PRICE_COMMON));
+        Assert.Equal(-1, controller.GetCrateCraftingSlotIndex());
+
+        EngineHost.Reset();
+        GameData saved = new GameObject("GameCore").AddComponent<GameData>();
+        Assert.Equal(coins + 50, saved.getCoins());
+        Assert.Equal(-1, saved.GetBaseBuilderData().CrateCraftingSlotIndex);
+        Assert.Equal(-1, saved.GetBaseBuilderData().CrateClaimSlotIndex);
+    }
+
+    // J17: while the first crate crafts, choosing the second opens "finish current and start
+    // next": the gems for the time left are spent, the first crate opens and the second starts
+    // for its crystals.
+    [Fact]
+    public void FinishCurrentCrateForGems_OpensItAndStartsTheNext()
+    {
+        BaseController controller = OpenBase(crystals: 1000, gems: 500);
+        controller.AddBuildingAtLevel(BaseBuildingType.BUILDING_STANDARD_G, 1);
+        controller.OpenBaseBuildingCrateCraftingPopupFromButton();
+        BaseBuildingCrateSlotHandler first = controller.BaseBuildingCrateCraftingPopup.CrateSlots[0];
+        BaseBuildingCrateSlotHandler second = controller.BaseBuildingCrateCraftingPopup.CrateSlots[1];
+        first.CraftButton.onClick.Invoke();
+
+        second.StartCrafting();
+        CrateCraftingCompleteNowPanel panel = first.CrateCraftingCompleteNowPanelRef;
+        Assert.True(panel.gameObject.activeSelf);
+        Assert.Equal(900, GameData.Instance.getCrystals());
+        int price = controller.GetCraftingHCAmountFromSeconds((int)(controller.GetCrateCraftingEndTime() - Utils.getSystemTimestamp()));
+        Assert.Equal(30, price);
+
+        panel.Button.onClick.Invoke();
+        Assert.Equal(500 - price, GameData.Instance.getGems());
+        Assert.Equal(5, Cards(PriceListIds.LIST_PRICE_COMMON));
+        Assert.Equal(600, GameData.Instance.getCrystals());
+        Assert.Equal(1, controller.GetCrateCraftingSlotIndex());
+        Assert.Equal(1, GameData.Instance.GetBaseBuilderData().CrateCraftingSlotIndex);
+        Assert.False(panel.gameObject.activeSelf);
+    }
+
+    // J17, Craft Now on the crafting slot: the gems for the time left (a day: 260) are spent and the
+    // crate opens with its cards of each rarity. (Short of gems the gem shop opens, whose
+    // ShopManager comes with the shop.)
+    [Fact]
+    public void CraftNow_SpendsGemsForTheTimeLeftAndOpensTheCrate()
+    {
+        BaseController controller = OpenBase(crystals: 1000, gems: 300);
+        controller.AddBuildingAtLevel(BaseBuildingType.BUILDING_STANDARD_G, 1);
+        controller.OpenBaseBuildingCrateCraftingPopupFromButton();
+        BaseBuildingCrateSlotHandler slot = controller.BaseBuildingCrateCraftingPopup.CrateSlots[2];
+        slot.CraftButton.onClick.Invoke();
+        Assert.Equal(400, GameData.Instance.getCrystals());
+        int coins = GameData.Instance.getCoins();
+
+        slot.CraftNowClicked();
+        Assert.Equal(40, GameData.Instance.getGems());
+        Assert.Equal(-1, controller.GetCrateCraftingSlotIndex());
+        Assert.True(slot.ChestOpeningPanel.gameObject.activeSelf);
+        Assert.Equal(coins + 400, GameData.Instance.getCoins());
+        Assert.Equal(20, Cards(PriceListIds.LIST_PRICE_COMMON));
+        Assert.Equal(6, Cards(PriceListIds.LIST_PRICE_RARE));
+        Assert.Equal(1, Cards(PriceListIds.LIST_PRICE_EPIC));
+    }
+
+    // J18: the gem shop's exchange tile gives its 310 crystals for 10 gems and saves; short of
+    // gems it spends nothing. (Opening the shop asks ShopManager to initialise, which comes with
+    // the shop: logged here, as the game goes on.)
+    [Fact]
+    public void GemShopTile_ExchangesGemsForCrystals()
+    {
+        BaseController controller = OpenBase(gems: 15);
+        EngineHost.RethrowExceptions = false;
+        controller.ShowGemsShop(1);
+        EngineHost.RethrowExceptions = true;
+        EngineHost.Step(0.05f);
+        BaseShopCrystalsForGemsTileHandler tile = controller.GemsShopPanel.GetComponentInChildren<BaseShopCrystalsForGemsTileHandler>();
+        Assert.Equal("310", tile.CrystalsText.text);
+        Button exchange = tile.GetComponentInChildren<Button>();
+
+        exchange.onClick.Invoke();
+        Assert.Equal(5, GameData.Instance.getGems());
+        Assert.Equal(310, GameData.Instance.getCrystals());
+        Assert.Contains("purchase Base_GemsToCrystals 10 HC x1", SWRVE.SentItems);
+
+        exchange.onClick.Invoke();
+        Assert.Equal(5, GameData.Instance.getGems());
+        Assert.Equal(310, GameData.Instance.getCrystals());
+        EngineHost.Reset();
+        Assert.Equal(310, new GameObject("GameCore").AddComponent<GameData>().getCrystals());
+    }
+
+    // J19: the free gems tile gives its gems once per interval; within it, a rewarded video gives
+    // them once more, but only when an ad is there (the ads have no fill unless the test loads one)
+    // and only one video per interval.
+    [Fact]
+    public void FreeGemsTile_FreeOncePerInterval_ThenOneRewardedVideo()
+    {
+        BaseController controller = OpenBase();
+        BaseBuildingShopRewardedVideoTileHandler tile = controller.GemsShopPanel.GetComponentsInChildren<BaseBuildingShopRewardedVideoTileHandler>(true)[0];
+        // The scene's values.
+        tile.IsFreeGems = true;
+        tile.currencyAmount = 5;
+        tile.FreeCurrencyInterval = 3600;
+
+        tile.ClaimButtonClicked();
+        Assert.Equal(5, GameData.Instance.getGems());
+        tile.ClaimButtonClicked();
+        Assert.Equal(5, GameData.Instance.getGems());
+
+        AdvertisementManager.Instance.TestOnlyLoadRewardedVideo();
+        tile.ClaimButtonClicked();
+        Assert.Equal(10, GameData.Instance.getGems());
+        Assert.Contains("event ads.rewardedClose {where=shopfreegems, rewarded=1}", SWRVE.SentItems);
+        AdvertisementManager.Instance.TestOnlyLoadRewardedVideo();
+        tile.ClaimButtonClicked();
+        Assert.Equal(10, GameData.Instance.getGems());
+
+        // An hour later it is free again.
+        TestScene.Set(tile, "freeCurrencyClaimTimestamp", Utils.getSystemTimestamp() - 3601);
+        tile.ClaimButtonClicked();
+        Assert.Equal(15, GameData.Instance.getGems());
+        EngineHost.Reset();
+        Assert.Equal(15, new GameObject("GameCore").AddComponent<GameData>().getGems());
+    }
+
+    // J20: one finger drags both base cameras sideways by the viewport distance times the slide
+    // speed; two fingers moving apart zoom them in along their view, down to the zoom range.
+    [Fact]
+    public void DragPansAndPinchZoomsTheBaseCameras()
+    {
+        BaseController controller = OpenBase();
+        bool dragged = false;
+        controller.BaseBuildingPinchToZoomAndSlideToMove.OnCameraDragAction += () => dragged = true;
+        Camera camera = controller.BaseCamera;
+
+        EngineHost.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = new Vector2(540, 960) });
+        EngineHost.Step(0.05f);
+        EngineHost.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Moved, position = new Vector2(324, 960) });
+        EngineHost.Step(0.05f);
+        Assert.True(dragged);
+        // 216 px of 1080 is a fifth of the view: 0.2 x 0.5 world units.
+        Assert.Equal(0.1f, camera.transform.position.x, 3);
+        Assert.Equal(controller.MainCamera.transform.position, camera.transform.position);
+
+        EngineHost.SetTouches(new Touch { position = new Vector2(500, 960) }, new Touch { fingerId = 1, position = new Vector2(600, 960) });
+        EngineHost.Step(0.05f);
+        EngineHost.SetTouches(new Touch { position = new Vector2(400, 960) }, new Touch { fingerId = 1, position = new Vector2(700, 960) });
+        EngineHost.Step(0.05f);
+        // 200 px apart x 0.3 asks for -60, held at the range's -15; each frame closes 0.3 of the gap.
+        Assert.Equal(4.5f, camera.transform.position.z, 3);
+        EngineHost.SetTouches();
+        TestScene.Run(3f);
+        Assert.Equal(15f, camera.transform.position.z, 1);
+    }
+
+    // While a panel is open over the base the camera keeps still.
+    [Fact]
+    public void OpenPanel_KeepsTheCameraStill()
+    {
+        BaseController controller = OpenBase();
+        controller.SetOnUiPanelIsShownAction(true);
+        EngineHost.SetTouches(new Touch { phase = TouchPhase.Began, position = new Vector2(540, 960) });
+        EngineHost.Step(0.05f);
+        EngineHost.SetTouches(new Touch { phase = TouchPhase.Moved, position = new Vector2(324, 960) });
+        EngineHost.Step(0.05f);
+        Assert.Equal(Vector3.zero, controller.BaseCamera.transform.position);
+    }
+
+    // J26: console commands typed at the start of the base scene: a slot is cleared and saved, the
+    // crystals set to 500 and saved, and a pause start is saved.
+    [Fact]
+    public void ConsoleCommands_TypedAtTheStart()
+    {
+        GameData data = new GameObject("GameCore").AddComponent<GameData>();
+        data.GetBaseBuilderData().TutorialSeen = true;
+        data.GetBaseBuilderData().Slots.Add(new BaseBuilderSlotData { Id = 3, BuildingType = BaseBuildingType.BUILDING_STANDARD_A, Level = 1, State = BaseSlotState.STATE_COMPLETE });
+        data.addCrystals(20, "test");
+        data.savePlayerData();
+        EngineHost.Reset();
+        EngineHost.RethrowExceptions = false;
+
+        Program.Run(new System.IO.StringReader("resetbaseslot 3\nsetbasecrystals 500\npausebase\nlockbase\n"), false, "BaseBuilding");
+
+        EngineHost.Reset();
+        data = new GameObject("GameCore").AddComponent<GameData>();
+        Assert.Equal(500, data.getCrystals());
+        Assert.Equal(BaseSlotState.STATE_EMPTY, data.GetBaseBuilderData().Slots.Find(s => s.Id == 3).State);
+        Assert.InRange(Utils.getSystemTimestamp() - data.GetBaseBuilderData().PauseStart, 0, 5);
+        Assert.False(data.GetBaseBuilderData().TutorialSeen);
+    }
+
+    // restartbasetut: the tutorial is to be seen again with 100 crystals, and the base reloads.
+    [Fact]
+    public void RestartBaseTutorial_ResetsCrystalsAndReloadsTheBase()
+    {
+        GameData data = new GameObject("GameCore").AddComponent<GameData>();
+        data.GetBaseBuilderData().TutorialSeen = true;
+        data.addCrystals(700, "test");
+        data.savePlayerData();
+        EngineHost.Reset();
+        EngineHost.RethrowExceptions = false;
+
+        Program.Run(new System.IO.StringReader("restartbasetut\n"), false, "BaseBuilding");
+
+        Assert.Equal(100, GameData.Instance.getCrystals());
+        Assert.False(GameData.Instance.GetBaseBuilderData().TutorialSeen);
+        Assert.Equal("BaseBuilding", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.False(GameObject.Find("BaseController").GetComponent<BaseController>().GetTutorialSeen());
+    }
+
+    // J21: on the first visit a Crystal Generator stands at level 1 and the tutorial welcomes the
+    // player, asks for a drag, moves the camera to its slot, opens the list on the tap and builds
+    // the Armory there for free.
+    [Fact]
+    public void FirstVisitTutorial_LeadsToAFreeArmory()
+    {
+        BaseController controller = OpenBase(tutorialSeen: false, crystals: 0, gems: 0);
+        BaseBuildingInGameTutorial tutorial = controller.TutorialHandler;
+        Assert.Contains(controller.SlotList, s => s.BuildingType == BaseBuildingType.BUILDING_STANDARD_B && s.Level == 1);
+        Assert.Equal(202, tutorial.GetTutorialState());
+
+        TestScene.Run(3.6f);
+        Assert.Equal(204, tutorial.GetTutorialState());
+        EngineHost.SetTouches(new Touch { phase = TouchPhase.Began, position = new Vector2(540, 960) });
+        EngineHost.Step(0.05f);
+        EngineHost.SetTouches(new Touch { phase = TouchPhase.Moved, position = new Vector2(324, 960) });
+        EngineHost.Step(0.05f);
+        EngineHost.SetTouches();
+        TestScene.Run(3.5f);
+        Assert.Equal(208, tutorial.GetTutorialState());
+
+        BaseSlot slot = controller.SlotList[BaseBuildingConfig.Instance.TutorialStandardSlotId];
+        slot.Object.GetComponent<BaseSlotActivityHandler>().AddressTapOnSlot();
+        TestScene.Run(0.2f);
+        Assert.True(controller.BuildingsScroll.activeSelf);
+        BaseBuildingPanel armory = System.Array.Find(controller.BuildingsScroll.GetComponentsInChildren<BaseBuildingPanel>(),
+            p => p.GetAssignedBuildingType() == BaseBuildingType.BUILDING_STANDARD_A);
+        armory.BuildPressed();
+        TestScene.Run(0.2f);
+        Assert.Equal(BaseSlotState.STATE_BUILDING, slot.State);
+
+        Assert.Equal(0, GameData.Instance.getCrystals());
+        // It now waits for the free Complete Now.
+        Assert.Equal(212, tutorial.GetTutorialState());
+    }
+
+    // S1: the zoom indicator stops listening to the camera's zoom when it is disabled.
+    [Fact]
+    public void ZoomIndicator_Disabled_StopsListeningToZoom()
+    {
+        var pinch = new GameObject("Camera").AddComponent<BaseBuildingPinchToZoomAndSlideToMove>();
+        var go = new GameObject("ZoomParent");
+        go.SetActive(false);
+        go.AddComponent<CanvasGroup>();
+        go.AddComponent<BaseBuildingZoomParentHandler>().SwipeZoomHandler = pinch;
+        go.SetActive(true);
+        Assert.NotNull(pinch.OnCameraZoomAction);
+
+        go.SetActive(false);
+        Assert.Null(pinch.OnCameraZoomAction);
+    }
+
+    // S12: panning to a slot puts the camera's place on the main camera's view (0..1, times 10)
+    // into the slide position that the slide clamps start from.
+    [Fact]
+    public void PanToSlot_SlidePositionIsTheCameraOnTheMainView()
+    {
+        EngineHost.SetScreenSize(1000, 1000);
+        var main = new GameObject("MainCamera").AddComponent<Camera>();
+        main.orthographic = true;
+        main.orthographicSize = 5f;
+        var pinch = new GameObject("Pinch").AddComponent<BaseBuildingPinchToZoomAndSlideToMove>();
+        pinch.MainCamera = main;
+        pinch.CamerasToAffect = new[] { new GameObject("BaseCamera").AddComponent<Camera>() };
+
+        pinch.PanToSelectedSlotPosition(new Vector3(2f, 1f, 50f));
+
+        Assert.Equal(new Vector3(2f, 1f, 25f), pinch.CamerasToAffect[0].transform.position);
+        Assert.Equal(7f, pinch.CameraSlidePosition.x, 3);
+        Assert.Equal(6f, pinch.CameraSlidePosition.y, 3);
+    }
+
+    // S9: without remote crate slots the crate popup opens with its slots left as they are.
+    [Fact]
+    public void CratePopup_WithoutRemoteCrateSlots_Opens()
+    {
+        string resources = System.IO.Path.Combine(SaveFolder, "Resources");
+        System.IO.Directory.CreateDirectory(resources);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(resources, "SwrveResources.json"), "{\"BaseBuilding\": {}}");
+        EngineHost.ResourcesPath = resources;
+        new GameObject("GameCore").AddComponent<GameData>();
+        new GameObject("AndroidBackButtonManager").AddComponent<AndroidBackButtonManager>();
+        var popup = new GameObject("CrateCraftingPopup");
+        popup.SetActive(false);
+        var handler = popup.AddComponent<BaseBuildingCrateCraftingPopupHandler>();
+        handler.CrateSlots = new BaseBuildingCrateSlotHandler[3];
+        for (int i = 0; i < 3; i++)
+        {
+            var slot = new GameObject("CrateSlot" + i);
+            slot.SetActive(false);
+            handler.CrateSlots[i] = slot.AddComponent<BaseBuildingCrateSlotHandler>();
+            handler.CrateSlots[i].ChestRenderTargetImageRef = slot.AddComponent<RawImage>();
+            handler.CrateSlots[i].ChestCamera = slot.AddComponent<Camera>();
+        }
+
+        popup.SetActive(true);
+
+        Assert.True(popup.activeSelf);
+        Assert.Null(handler.CrateSlots[0].GetChestConfig());
+    }
+}
