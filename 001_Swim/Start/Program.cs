@@ -116,7 +116,8 @@ public static class Program
     }
 
     /// <summary>
-    /// The main menu: its settings screen, with the images and buttons the scene sets on it.
+    /// The main menu: its settings screen, with the images and buttons the scene sets on it; and the space base's
+    /// small model (a BaseController in MODE_MENU) with its badge, hint, crystal counter and the base's card.
     /// </summary>
     public static void CreateMainMenuScene()
     {
@@ -135,6 +136,147 @@ public static class Program
         settings.syncStateText = new GameObject("SyncState").AddComponent<Text>();
         settings.syncStateText.transform.SetParent(screen.transform, false);
         screen.SetActive(true);
+
+        CreateSpaceBaseInMenu();
+    }
+
+    /// <summary>
+    /// The main menu's space base: the base config object (it keeps itself across scenes and a later copy destroys
+    /// itself), the panel the base is shown on, the badge and hint, the crystal counter with the crystals that fly
+    /// to it on a claim, the base's card (BaseDetailsPopupHandler, closed until the base panel's button opens it)
+    /// and the BaseController in MODE_MENU under "SpaceBaseInMenu", whose position it moves to show and hide the model.
+    /// </summary>
+    static void CreateSpaceBaseInMenu()
+    {
+        GameObject Child(string name, GameObject parent)
+        {
+            GameObject child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+        T UI<T>(string name, GameObject parent) where T : Component
+        {
+            GameObject child = Child(name, parent);
+            child.AddComponent<RectTransform>();
+            return child.AddComponent<T>();
+        }
+
+        UnityEngine.Object.Instantiate(Resources.Load("Config/BaseBuildingConfig"));
+
+        GameObject menu = new GameObject("MenuCanvas");
+        menu.AddComponent<RectTransform>();
+        menu.AddComponent<Canvas>();
+        MenuPanelsManager panels = menu.AddComponent<MenuPanelsManager>();
+        MenuPanel basePanel = UI<MenuPanel>("SpaceBasePanel", menu);
+        panels.currentActivePanel = basePanel;
+
+        // The badge: a count text on its bubble, which the controller shows and hides.
+        Text badge = UI<Text>("Count", UI<Image>("SpaceBaseNotification", basePanel.gameObject).gameObject);
+        GameObject hintBubble = UI<Image>("SpaceBaseHint", basePanel.gameObject).gameObject;
+        hintBubble.SetActive(false);
+        BaseBuildingMenuNotificationHintHandler hint = basePanel.gameObject.AddComponent<BaseBuildingMenuNotificationHintHandler>();
+        hint.NotificationHint = hintBubble;
+        hint.NotificationHintText = UI<Text>("Text", hintBubble);
+
+        GameObject crystalsCounter = Child("CrystalsCounter", menu);
+        crystalsCounter.SetActive(false);
+        BaseBuildingMenuCrystalsAmountHandler crystals = crystalsCounter.AddComponent<BaseBuildingMenuCrystalsAmountHandler>();
+        crystals.CrystalsAmount = UI<Text>("Amount", crystalsCounter);
+        Image crystalsIcon = UI<Image>("Icon", crystalsCounter);
+        crystals.IconObject = crystalsIcon.gameObject;
+        crystalsCounter.SetActive(true);
+        GameObject flyingCrystal = EngineHost.CreatePrefab("FlyingCrystal");
+        flyingCrystal.AddComponent<RectTransform>();
+        flyingCrystal.AddComponent<ResourceFlyToTargetInMenuHandler>().ResourceAmountText = UI<Text>("Amount", flyingCrystal);
+
+        GameObject card = Child("BaseDetailsPopup", menu);
+        card.SetActive(false);
+        BaseDetailsPopupHandler details = card.AddComponent<BaseDetailsPopupHandler>();
+        details.PopupRoot = Child("Root", card);
+        GameObject root = details.PopupRoot;
+        details.BaseModePreviewRawImage = UI<RawImage>("Preview", root);
+        details.BaseBuildingRawImage = UI<RawImage>("BaseBuilding", root);
+        details.EnterBaseButton = UI<Button>("EnterButton", root);
+        details.EnterBaseButton.onClick.AddListener(details.EnterBaseClicked);
+        details.RandomBuildingWrapper = Child("RandomBuilding", root);
+        details.RandomBuildingRawImage = UI<RawImage>("Image", details.RandomBuildingWrapper);
+        details.RandomBuildingNameText = UI<Text>("Name", details.RandomBuildingWrapper);
+        details.RandomBuildingDescriptionText = UI<Text>("Description", details.RandomBuildingWrapper);
+        details.BuildingWrapper = Child("Building", root);
+        details.BuildingRawImage = UI<RawImage>("Image", details.BuildingWrapper);
+        details.BuildingNameText = UI<Text>("Name", details.BuildingWrapper);
+        details.BuildingLevelText = UI<Text>("Level", details.BuildingWrapper);
+        details.BuildingDescriptionText = UI<Text>("Description", details.BuildingWrapper);
+        details.BuildingTimerText = UI<Text>("Timer", details.BuildingWrapper);
+        // The decorative buildings: each building's first level.
+        details.RandomBuildingsPrefabPath = "Base/Buildings/";
+        details.RandomBuildings = new System.Collections.Generic.List<BaseDetails3dRandomBuilding>();
+        foreach (BaseBuildingType type in new[] { BaseBuildingType.BUILDING_STANDARD_A, BaseBuildingType.BUILDING_STANDARD_B, BaseBuildingType.BUILDING_STANDARD_C, BaseBuildingType.BUILDING_STANDARD_E, BaseBuildingType.BUILDING_STANDARD_F, BaseBuildingType.BUILDING_STANDARD_G })
+        {
+            BaseDetails3dRandomBuilding building = new BaseDetails3dRandomBuilding();
+            building.PrefabPath = "Building" + type.ToString().Substring(type.ToString().Length - 1) + "_1";
+            building.BuildingType = type;
+            building.Scale = Vector3.one;
+            details.RandomBuildings.Add(building);
+        }
+        // The card's 3d scene: a camera that renders the shown building into the card's image.
+        details.RandomBuilding3dSceneWrapper = new GameObject("BaseDetails3dScene");
+        details.RandomBuilding3dSceneWrapper.SetActive(false);
+        Child("Camera", details.RandomBuilding3dSceneWrapper).AddComponent<Camera>();
+        details.RandomBuilding3dSceneRoot = Child("Root", details.RandomBuilding3dSceneWrapper);
+        details.BuildingInProgressWrapper = Child("BuildingInProgress", root);
+        details.BuildingInProgressName = UI<Text>("Name", details.BuildingInProgressWrapper);
+        details.BuildingInProgressLevel = UI<Text>("Level", details.BuildingInProgressWrapper);
+        details.BuildingInProgressTimeLeft = UI<Text>("TimeLeft", details.BuildingInProgressWrapper);
+        details.ResourcesWrapper = Child("Resources", root);
+        details.ResourceAmountToClaim = UI<Text>("Amount", details.ResourcesWrapper);
+        details.ResourceWrapperTitleTextRef = UI<Text>("Title", details.ResourcesWrapper);
+        details.ResourcesAndChestImageRef = UI<Image>("Icon", details.ResourcesWrapper);
+        details.ResourcesIcon = new Sprite();
+        details.ChestIcons = new[] { new Sprite(), new Sprite(), new Sprite() };
+        details.ClaimButton = UI<DelayedButton>("ClaimButton", details.ResourcesWrapper);
+        details.ClaimButton.onClick.AddListener(details.ClaimResourcesClicked);
+        details.ResourceWrapperClaimButtonTextRef = UI<Text>("Text", details.ClaimButton.gameObject);
+        details.ClaimButtonBackgroundImage = details.ClaimButton.gameObject.AddComponent<Image>();
+        details.ClaimButtonTopImage = UI<Image>("Top", details.ClaimButton.gameObject);
+        details.ClaimButtonActiveBackgroundColor = Color.white;
+        details.ClaimButtonActiveTopColor = Color.white;
+        details.ClaimButtonDisabledBackgroundColor = Color.gray;
+        details.ClaimButtonDisabledTopColor = Color.gray;
+        details.PlayButtonWrapper = Child("Play", root);
+        details.PlayButton = UI<Button>("PlayButton", details.PlayButtonWrapper);
+        details.PlayButton.onClick.AddListener(details.EnterBaseClicked);
+        details.PlayButtonSprite = UI<Image>("Sprite", details.PlayButton.gameObject).gameObject;
+        details.LockIcon = UI<Image>("Lock", root).gameObject;
+        details.HintWrapper = Child("Hint", root);
+        details.HintText = UI<Text>("Text", details.HintWrapper);
+        details.checkInternetConnection = card.AddComponent<CheckInternetConnection>();
+        details.checkInternetConnection.popup = Child("NoInternetPopup", menu);
+        details.checkInternetConnection.popup.SetActive(false);
+        Button retry = UI<Button>("Retry", details.checkInternetConnection.popup);
+        retry.onClick.AddListener(details.checkInternetConnection.retry);
+        // The base panel's button opens the card.
+        Button openCard = UI<Button>("SpaceBaseButton", basePanel.gameObject);
+        openCard.onClick.AddListener(() => card.SetActive(true));
+
+        GameObject spaceBase = new GameObject("SpaceBaseInMenu");
+        GameObject baseObject = Child("BaseController", spaceBase);
+        baseObject.SetActive(false);
+        BaseController controller = baseObject.AddComponent<BaseController>();
+        controller.ControllerMode = BaseControllerMode.MODE_MENU;
+        controller.MenuNotificationCount = badge;
+        controller.MenuSpaceBaseNotificationHint = hintBubble;
+        controller.SmallNotificationHintHandler = hint;
+        controller.PanelsManager = panels;
+        controller.SpaceBasePanel = basePanel;
+        controller.SpaceBaseSunWrapper = Child("SpaceBaseSun", spaceBase);
+        controller.CrystalsCounter = crystals;
+        controller.CrystalsPanelCrystalsImage = crystalsIcon;
+        controller.CrystalsTransportObjectStartPositionReference = details.ResourcesAndChestImageRef.transform;
+        controller.FlyingCrystalsPrefab = flyingCrystal;
+        controller.BaseDetailsPopupHandlerRef = details;
+        details.BaseControllerRef = controller;
+        baseObject.SetActive(true);
     }
 
     static Image CreateImage(string name, GameObject parent)
