@@ -469,8 +469,9 @@ public class BaseBuildingConfig : MonoBehaviour
     }
 
     /// <summary>
-    /// Disabled buildings are skipped. A building is updated only when its remote array has exactly
-    /// MaximumBuildLevel entries.
+    /// Disabled buildings are skipped. A building is updated only when its remote array has more
+    /// than one entry (a one-entry array is the default of an absent attribute, as for the other
+    /// readers) and exactly MaximumBuildLevel entries.
     /// </summary>
     private void ReadStorageGrindAndCraftingLevels()
     {
@@ -482,7 +483,7 @@ public class BaseBuildingConfig : MonoBehaviour
             BuildingConfig BuildingCfg = BaseBuildingConfig.Instance.BuildingsConfiguration[i];
             if( !BuildingCfg.Enabled )
                 continue;
-            if (BuildingCfg.Type == BaseBuildingType.BUILDING_STANDARD_F && StorageLevels.Length == BuildingCfg.MaximumBuildLevel)
+            if (BuildingCfg.Type == BaseBuildingType.BUILDING_STANDARD_F && StorageLevels.Length > 1 && StorageLevels.Length == BuildingCfg.MaximumBuildLevel)
             {
                 // New levels copy the last entry's capacity. A negative count adds nothing.
                 int NewLevelsCount = BuildingCfg.MaximumBuildLevel - BuildingCfg.StorageLevels.Count;
@@ -507,7 +508,7 @@ public class BaseBuildingConfig : MonoBehaviour
                     BuildingCfg.StorageLevels[LevelIndex] = NewLevelConfig;
                 }
             }
-            else if (BuildingCfg.Type == BaseBuildingType.BUILDING_STANDARD_B && GrindLevels.Length == BuildingCfg.MaximumBuildLevel)
+            else if (BuildingCfg.Type == BaseBuildingType.BUILDING_STANDARD_B && GrindLevels.Length > 1 && GrindLevels.Length == BuildingCfg.MaximumBuildLevel)
             {
                 int NewLevelsCount = BuildingCfg.MaximumBuildLevel - BuildingCfg.GrindLevels.Count;
                 BuildingGrindConfig CurrentHighestLevelConfig = BuildingCfg.GrindLevels[BuildingCfg.GrindLevels.Count - 1];
@@ -537,7 +538,7 @@ public class BaseBuildingConfig : MonoBehaviour
                     BuildingCfg.GrindLevels[LevelIndex] = NewLevelConfig;
                 }
             }
-            else if (BuildingCfg.Type == BaseBuildingType.BUILDING_STANDARD_G && CraftLevels.Length == BuildingCfg.MaximumBuildLevel)
+            else if (BuildingCfg.Type == BaseBuildingType.BUILDING_STANDARD_G && CraftLevels.Length > 1 && CraftLevels.Length == BuildingCfg.MaximumBuildLevel)
             {
                 // Pads and then replaces, as storage does. The remote float becomes the crafting
                 // time decrease factor.

@@ -1735,6 +1735,9 @@ public partial class BaseController : MonoBehaviour
 		case TimeUnit.TIMEUNIT_HOUR:
 			num = 3600 * TimeUnitsAmount;
 			break;
+		case TimeUnit.TIMEUNIT_DAY:
+			num = 86400 * TimeUnitsAmount;
+			break;
 		}
 		return AmountPerTimeUnit / (float)num;
 	}
@@ -1762,9 +1765,9 @@ public partial class BaseController : MonoBehaviour
 
 	/// <summary>
 	/// Starts from the configured default capacity, or 100 when the type is not configured. Returns
-	/// 0 when BaseBuildingConfig.Instance is null. A slot adds storage only when its storage table
-	/// length equals MaximumBuildLevel and the entry at Level - 1 matches the slot's level and
-	/// type.
+	/// 0 when BaseBuildingConfig.Instance is null. A slot adds storage only when it is built (Level 1
+	/// or more), its storage table length equals MaximumBuildLevel and the entry at Level - 1
+	/// matches the slot's level and type.
 	/// </summary>
 	public int GetMaximumStorageCapacity(BuildingResourceType GrindType)
 	{
@@ -1784,7 +1787,7 @@ public partial class BaseController : MonoBehaviour
 				continue;
 			}
 			BuildingConfig buildingConfig = BaseBuildingConfig.Instance.BuildingsConfigurationDictionary[slot.BuildingType];
-			if (buildingConfig.MaximumBuildLevel != buildingConfig.StorageLevels.Count)
+			if (buildingConfig.MaximumBuildLevel != buildingConfig.StorageLevels.Count || slot.Level < 1)
 			{
 				continue;
 			}
@@ -2772,7 +2775,7 @@ public partial class BaseController : MonoBehaviour
 					num9 = (int)((float)GrindAmountPerSecond(bldCfg.GrindLevelsAsArray[GrindCfgLevel - 1].TimeUnit, bldCfg.GrindLevelsAsArray[GrindCfgLevel - 1].TimeUnitsAmount, bldCfg.GrindLevelsAsArray[GrindCfgLevel - 1].AmountPerTime) * (float)num10);
 					slot.IsGrinding = false;
 					int num11 = TimeUnitToSeconds(bldCfg.GrindLevelsAsArray[GrindCfgLevel - 1].TimeUnit, bldCfg.GrindLevelsAsArray[GrindCfgLevel - 1].TimeUnitsAmount);
-					long num12 = systemTimestamp - num11 * num9;
+					long num12 = lastBuildTimeEnd + (long)(num11 * num9 / bldCfg.GrindLevelsAsArray[GrindCfgLevel - 1].AmountPerTime);
 					slot.GrindStartOverride = num12;
 					slot.GrindEndOverride = num12 + TimeUnitToSeconds(bldCfg.GrindLevelsAsArray[GrindCfgLevel - 1].TimeUnit, bldCfg.GrindLevelsAsArray[GrindCfgLevel - 1].TimeUnitsAmount);
 					lastBuildTimeEnd = -1L;
@@ -2784,12 +2787,11 @@ public partial class BaseController : MonoBehaviour
 					Debug.LogError("Wrong Configuration of BuildTimes...");
 				}
 			}
-			// Every slot counted leaves the loop not grinding, with its start time and overrides
-			// cleared. A later GetGrindedOffline therefore returns 0 for it.
+			// Every slot counted leaves the loop not grinding, with its start time cleared. A later
+			// GetGrindedOffline therefore returns 0 for it. The overrides keep the part of a cycle
+			// not yet paid, where the slot's next run starts.
 			slot.IsGrinding = false;
 			slot.GrindTimeStart = -1L;
-			slot.GrindStartOverride = -1L;
-			slot.GrindEndOverride = -1L;
 		}
 		// The payout is capped at storage capacity; anything above is not added.
 		num = Mathf.Min(GetMaximumStorageCapacity(BuildingResourceType.RESOURCE_CRYSTAL), num);
@@ -2820,7 +2822,7 @@ public partial class BaseController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Uses the grind rate of the last BUILDING_STANDARD_B slot found. Example: capacity 500, 200
+	/// Uses the grind rate of the last built BUILDING_STANDARD_B slot found. Example: capacity 500, 200
 	/// already produced, 3 per hour gives 300 / (3 / 3600) = 360000 s.
 	/// </summary>
 	public int SecondsLeftToFullResourceCapacity()
@@ -2833,7 +2835,7 @@ public partial class BaseController : MonoBehaviour
 			if (slot.BuildingType == BaseBuildingType.BUILDING_STANDARD_B)
 			{
 				BuildingConfig buildingConfig = BaseBuildingConfig.Instance.BuildingsConfigurationDictionary[slot.BuildingType];
-				if (buildingConfig.MaximumBuildLevel == buildingConfig.BuildLevels.Count && buildingConfig.Type == slot.BuildingType)
+				if (buildingConfig.MaximumBuildLevel == buildingConfig.BuildLevels.Count && buildingConfig.Type == slot.BuildingType && slot.Level >= 1)
 				{
 					num = GrindAmountPerSecond(buildingConfig.GrindLevelsAsArray[slot.Level - 1].TimeUnit, buildingConfig.GrindLevelsAsArray[slot.Level - 1].TimeUnitsAmount, buildingConfig.GrindLevelsAsArray[slot.Level - 1].AmountPerTime);
 				}
@@ -3029,7 +3031,7 @@ public partial class BaseController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Returns 0 without a BUILDING_STANDARD_G; otherwise uses the first such slot's level.
+	/// Returns 0 without a built BUILDING_STANDARD_G; otherwise uses the first such slot's level.
 	/// </summary>
 	public float GetCraftingDecreeseTimeFactor()
 	{
@@ -3039,7 +3041,7 @@ public partial class BaseController : MonoBehaviour
 			if (slot.BuildingType == BaseBuildingType.BUILDING_STANDARD_G)
 			{
 				BuildingConfig buildingConfig = BaseBuildingConfig.Instance.BuildingsConfigurationDictionary[slot.BuildingType];
-				if (buildingConfig.Type == BaseBuildingType.BUILDING_STANDARD_G)
+				if (buildingConfig.Type == BaseBuildingType.BUILDING_STANDARD_G && slot.Level >= 1)
 				{
 					return buildingConfig.CraftLevelsAsArray[slot.Level - 1].CraftingTimeDecreseFactorAmount;
 				}

@@ -500,7 +500,8 @@ public class BaseSlotActivityHandler : MonoBehaviour
 
 	/// <summary>
 	/// Menu mode: a slot that produces but stopped grinding (its crystals were claimed) starts a
-	/// new run, so production goes on counting for the next claim.
+	/// new run, so production goes on counting for the next claim. The run starts where the claim
+	/// left the part of a cycle it did not pay (GrindStartOverride), else now.
 	/// </summary>
 	public void SimpleGrindingUpdate()
 	{
@@ -516,7 +517,7 @@ public class BaseSlotActivityHandler : MonoBehaviour
 		{
 			return;
 		}
-		StartGrinding(Slot, Config, Utils.getSystemTimestamp());
+		StartGrinding(Slot, Config, Slot.GrindStartOverride != -1 ? Slot.GrindStartOverride : Utils.getSystemTimestamp());
 		BaseController.SaveBaseData();
 	}
 

@@ -169,7 +169,8 @@ namespace UnityEngine
 		{
 			string typeName = JsonUtility.ReadTypeMember(json);
 			Type named = typeName == null ? null : FindType(typeName);
-			if (named != null && (wanted == null || wanted.IsAssignableFrom(named)))
+			// A prefab asked for as a GameObject is made with the component its file names.
+			if (named != null && (wanted == null || wanted.IsAssignableFrom(named) || (wanted == typeof(GameObject) && typeof(Component).IsAssignableFrom(named))))
 			{
 				return named;
 			}
