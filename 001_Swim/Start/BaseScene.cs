@@ -65,8 +65,8 @@ public static class BaseScene
         objectivePopup.ContentsText = UI<Text>("Contents", objective);
         controller.BaseBuildingObjectivePopup = objective;
 
-        controller.CrystalsCurrencyEffectsHandler = Child("CrystalsEffects", ui).AddComponent<BaseCurrencyEffectsHandler>();
-        controller.GemsCurrencyEffectsHandler = Child("GemsEffects", ui).AddComponent<BaseCurrencyEffectsHandler>();
+        controller.CrystalsCurrencyEffectsHandler = CreateCurrencyEffects("CrystalsEffects", ui);
+        controller.GemsCurrencyEffectsHandler = CreateCurrencyEffects("GemsEffects", ui);
         controller.CurrenciesPanelCrystalsImage = UI<Image>("CrystalsImage", ui);
         controller.BaseBuildingPopup = CreatePopup<BaseBuildingPopupHandler>("BaseBuildingPopup", ui);
         controller.BaseBuildingPopup.ResourcesInTheMiddle = Child("ResourcesInTheMiddle", controller.BaseBuildingPopup.gameObject);
@@ -91,8 +91,10 @@ public static class BaseScene
         listHandler.BuildingsContainer = Child("BuildingsContainer", list);
         listHandler.BuildingsContainerNoElementsText = UI<Text>("NoElements", list);
         listHandler.CloseButton = UI<Button>("CloseButton", list).gameObject;
+        // The tile prefab; a tile's build button calls its BuildPressed.
         listHandler.BuildingsContainerElementPrefab = EngineHost.CreatePrefab("BuildingTile");
         CreateBuildingPanel(listHandler.BuildingsContainerElementPrefab);
+        listHandler.CloseButton.GetComponent<Button>().onClick.AddListener(controller.HideBuildingListByClickingOutside);
         listHandler.BuildingsOrder = new System.Collections.Generic.List<BaseBuildingType>
         {
             BaseBuildingType.BUILDING_STANDARD_A, BaseBuildingType.BUILDING_STANDARD_B, BaseBuildingType.BUILDING_STANDARD_C,
@@ -106,11 +108,14 @@ public static class BaseScene
         upgrade.SetActive(false);
         BaseBuildingPanel upgradePanel = CreateBuildingPanel(upgrade);
         upgrade.AddComponent<BaseBuildingUpgradePanelHandler>().BaseController = controller;
+        upgradePanel.BuildUpgradeButton.onClick.AddListener(upgradePanel.UpgradePressed);
+        upgradePanel.InstantUpgradeButton.onClick.AddListener(upgradePanel.InstantUpgradePressed);
+        upgradePanel.CloseButton.onClick.AddListener(controller.HideUpgradePanelByClickingOutside);
         controller.UpgradeBuildingPanel = upgrade;
 
         GameObject max = Child("MaxBuildingPanel", ui);
         max.SetActive(false);
-        CreateBuildingPanel(max);
+        CreateBuildingPanel(max).CloseButton.onClick.AddListener(controller.HideMaxPanel);
         max.AddComponent<BaseBuildingMaxLevelPanelHandler>().BaseController = controller;
         controller.MaxBuildingPanel = max;
 
@@ -235,13 +240,22 @@ public static class BaseScene
         panel.StandardUpgradeButtonTextHeader = UI<Text>("Text", panel.BuildUpgradeButton.gameObject);
         panel.InstantUpgradeButton = UI<Button>("InstantUpgradeButton", panelObject);
         panel.InstantUpgradeButtonTextHeader = UI<Text>("Text", panel.InstantUpgradeButton.gameObject);
-        panel.InstantUpgradeButton.onClick.AddListener(panel.InstantUpgradePressed);
         panel.CloseButton = UI<Button>("CloseButton", panelObject);
         panel.FakeButton = UI<Button>("FakeButton", panelObject);
         // Unset in the scene: empty.
         panel.RobotLevels2And3 = new GameObject[0];
         panel.ArmourLevels2And3 = new GameObject[0];
         return panel;
+    }
+
+    static BaseCurrencyEffectsHandler CreateCurrencyEffects(string name, GameObject parent)
+    {
+        BaseCurrencyEffectsHandler effects = Child(name, parent).AddComponent<BaseCurrencyEffectsHandler>();
+        effects.CurrencyGainedParticles = Child("Gained", effects.gameObject).AddComponent<ParticleSystem>();
+        effects.CurrencySpentParticles = Child("Spent", effects.gameObject).AddComponent<ParticleSystem>();
+        effects.NotEnoughCurrencyParticles = Child("NotEnough", effects.gameObject).AddComponent<ParticleSystem>();
+        effects.CurrencyFlyEndSpecialParticles = Child("FlyEnd", effects.gameObject).AddComponent<ParticleSystem>();
+        return effects;
     }
 
     static T CreatePopup<T>(string name, GameObject parent) where T : PopupHandler
@@ -251,8 +265,12 @@ public static class BaseScene
         T popup = popupObject.AddComponent<T>();
         popup.titleText = UI<Text>("Title", popupObject);
         popup.messageText = UI<Text>("Message", popupObject);
-        popup.firstButtonText = UI<Text>("FirstButton", popupObject);
-        popup.secondButtonText = UI<Text>("SecondButton", popupObject);
+        Button first = UI<Button>("FirstButton", popupObject);
+        first.onClick.AddListener(popup.FirstButtonPressed);
+        popup.firstButtonText = UI<Text>("Text", first.gameObject);
+        Button second = UI<Button>("SecondButton", popupObject);
+        second.onClick.AddListener(popup.SecondButtonPressed);
+        popup.secondButtonText = UI<Text>("Text", second.gameObject);
         return popup;
     }
 

@@ -73,7 +73,8 @@ public class BaseBuildingCompleteNowPanel : MonoBehaviour {
 
         AndroidBackButtonManager.Instance.SetAndroidBackButton(null);
         CompleteNowJustHaveBeenUsed = true;
-        BaseController.CompleteBuildingNow();
+        // The panel is for another slot's build, already paid here: no second charge.
+        BaseController.CompleteBuildingNow(true);
         this.gameObject.SetActive(false);
     }
 

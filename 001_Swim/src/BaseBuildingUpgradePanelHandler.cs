@@ -59,9 +59,9 @@ public class BaseBuildingUpgradePanelHandler : MonoBehaviour
                             SwrveTimeUnit = TimeUnit.TIMEUNIT_HOUR;
                             SwrveTimeUnitAmount = 1;
                         }
-                        // TimeConfigItem is 1-based, hence the -1 index; if the lookup gives -1
-                        // the array is indexed at -2.
-                        if (Config.BuildTimesAsArray.Length > 0 && TimeConfigItem <= Config.BuildTimesAsArray.Length)
+                        // TimeConfigItem is 1-based, hence the -1 index; a lookup of -1 keeps the
+                        // one-hour fallback.
+                        if (Config.BuildTimesAsArray.Length > 0 && TimeConfigItem >= 1 && TimeConfigItem <= Config.BuildTimesAsArray.Length)
                         {
                             BuildTimeInSecs = BaseController.TimeUnitToSeconds(Config.BuildTimesAsArray[TimeConfigItem - 1].TimeUnit, Config.BuildTimesAsArray[TimeConfigItem - 1].TimeUnitsAmount);
                             SwrveTimeUnit = Config.BuildTimesAsArray[TimeConfigItem - 1].TimeUnit;
@@ -84,7 +84,7 @@ public class BaseBuildingUpgradePanelHandler : MonoBehaviour
                         int BuildPriceItem = 0;
                         SlotActivityHandler.FindBuildPriceCfgLevel(out BuildPriceItem, Slot.Level);
                         // BuildPriceItem is also 1-based, so entry N is read at index N-1.
-                        if (Config.BuildPricesAsArray.Length > 0 && BuildPriceItem <= Config.BuildPricesAsArray.Length)
+                        if (Config.BuildPricesAsArray.Length > 0 && BuildPriceItem >= 1 && BuildPriceItem <= Config.BuildPricesAsArray.Length)
                         {
                             CrystalsAmount = Config.BuildPricesAsArray[BuildPriceItem - 1].CrystalAmount;
                             CoinsAmount = Config.BuildPricesAsArray[BuildPriceItem - 1].CoinAmount;
@@ -170,9 +170,8 @@ public class BaseBuildingUpgradePanelHandler : MonoBehaviour
 
     public void RefreshUpgradePanel()
     {
-        // Only refreshes when the panel reference has not been cached yet; once ShowUpgradePanel
-        // has set it, this does nothing.
-        if (BaseController.GetUpgradePanelIsActive() && BuildingUpgradePanelScript == null)
+        // Refreshes the open panel, whose reference ShowUpgradePanel has cached.
+        if (BaseController.GetUpgradePanelIsActive() && BuildingUpgradePanelScript != null)
         {
             BuildingUpgradePanelScript = gameObject.GetComponent<BaseBuildingPanel>();
             BuildingUpgradePanelScript.RefreshCoinAndResourceBuildingAvailability();

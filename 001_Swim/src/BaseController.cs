@@ -1098,7 +1098,7 @@ public partial class BaseController : MonoBehaviour
 						int CoinAmount = 0;
 						int BuildPriceCfgLevel = 0;
 						componentInChildren.FindBuildPriceCfgLevel(out BuildPriceCfgLevel, SlotList[SlotIndexSelectedByPlayer].Level);
-						if (buildingConfig.BuildPricesAsArray.Length > 0 && BuildPriceCfgLevel <= buildingConfig.BuildPricesAsArray.Length)
+						if (buildingConfig.BuildPricesAsArray.Length > 0 && BuildPriceCfgLevel >= 1 && BuildPriceCfgLevel <= buildingConfig.BuildPricesAsArray.Length)
 						{
 							CrystalAmount = buildingConfig.BuildPricesAsArray[BuildPriceCfgLevel - 1].CrystalAmount;
 							CoinAmount = buildingConfig.BuildPricesAsArray[BuildPriceCfgLevel - 1].CoinAmount;
@@ -1546,7 +1546,7 @@ public partial class BaseController : MonoBehaviour
 			BaseSlotActivityHandler componentInChildren = SlotList[SlotIndexSelectedByPlayer].Object.gameObject.GetComponentInChildren<BaseSlotActivityHandler>();
 			int BuildPriceCfgLevel = 0;
 			componentInChildren.FindBuildPriceCfgLevel(out BuildPriceCfgLevel, LevelToCheck);
-			if (BuildingCfg.BuildPricesAsArray.Length > 0 && BuildPriceCfgLevel <= BuildingCfg.BuildPricesAsArray.Length)
+			if (BuildingCfg.BuildPricesAsArray.Length > 0 && BuildPriceCfgLevel >= 1 && BuildPriceCfgLevel <= BuildingCfg.BuildPricesAsArray.Length)
 			{
 				if (coins >= BuildingCfg.BuildPricesAsArray[BuildPriceCfgLevel - 1].CoinAmount && crystals >= BuildingCfg.BuildPricesAsArray[BuildPriceCfgLevel - 1].CrystalAmount)
 				{
@@ -1945,7 +1945,7 @@ public partial class BaseController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Resets player and robot boosts to defaults, then applies them per building level. A disabled
+	/// Resets player, robot and coin-drop boosts to defaults, then applies them per building level. A disabled
 	/// building still counts unless DisabilityAffectsIngameParameters is set. With several slots of
 	/// one type, the last one wins.
 	/// </summary>
@@ -1957,6 +1957,7 @@ public partial class BaseController : MonoBehaviour
 		GameData.Instance.robotDamageBoost = 0f;
 		GameData.Instance.robotHPBoost = 0f;
 		GameData.Instance.robotTier = 1;
+		GameData.Instance.CoinsDropRateBoost = 0f;
 		foreach (BaseSlot item in SlotList)
 		{
 			if (item.BuildingType == BaseBuildingType.BUILDING_NONE)
@@ -2047,8 +2048,8 @@ public partial class BaseController : MonoBehaviour
 		int num = -1;
 		if (Level > 0)
 		{
-			BuildingConfig buildingConfig = BaseBuildingConfig.Instance.BuildingsConfigurationDictionary[BuildingType];
-			if (buildingConfig.Type == BuildingType && !buildingConfig.Enabled)
+			BuildingConfig buildingConfig;
+			if (!BaseBuildingConfig.Instance.BuildingsConfigurationDictionary.TryGetValue(BuildingType, out buildingConfig) || buildingConfig.Type == BuildingType && !buildingConfig.Enabled)
 			{
 				return false;
 			}
