@@ -102,7 +102,10 @@ public static class Program
         AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
         audio.AudioMixerRef = new AudioMixer();
         new GameObject("TransitionManager").AddComponent<TransitionManager>();
-        new GameObject("FadeManager").AddComponent<FadeManager>();
+        FadeManager fade = new GameObject("FadeManager").AddComponent<FadeManager>();
+        fade.Fade = new GameObject("Fade");
+        fade.Fade.transform.SetParent(fade.transform, false);
+        fade.Fade.SetActive(false);
         new GameObject("AndroidBackButtonManager").AddComponent<AndroidBackButtonManager>();
         new GameObject("InternetConnectionManager").AddComponent<InternetConnectionManager>();
         new GameObject("PushNotificationsManager").AddComponent<PushNotificationsManager>();

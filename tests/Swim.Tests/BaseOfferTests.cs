@@ -23,10 +23,9 @@ public class BaseOfferTests : GameDataTest
         EngineHost.Reset();
         StandInStoreForTests.Reset();
 
-        // The first scene, with what it sets: the fade and the offers list, the base's offer at 7.
+        // The first scene, with the offers list it sets: the base's offer at 7.
         EngineHost.RethrowExceptions = false;
         Program.CreateFirstScene();
-        FadeManager.Instance.Fade = new GameObject("Fade");
         ShopItem crystals = ScriptableObject.CreateInstance<ShopItem>();
         crystals.CrystalsAmount = 500;
         var offers = new ShopOffer[8];
