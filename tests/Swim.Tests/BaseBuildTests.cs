@@ -106,14 +106,6 @@ public class BaseBuildTests : GameDataTest, IDisposable
 
     BaseBuildingButtonsHandler buttons;
 
-    // The shop's store is not in this build (ShopManager): opening the gem shop logs its exception, as in the game.
-    void ShopMayOpen(Action tap)
-    {
-        EngineHost.RethrowExceptions = false;
-        tap();
-        EngineHost.RethrowExceptions = true;
-    }
-
     // J1, J15: the saved base comes back (buildings, levels, the build in progress); a pause the game was closed in
     // ends at most 300 s after it began and moves the build on by its length; the buildings' bonuses are set for
     // missions.
@@ -225,7 +217,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.True(controller.BaseBuildingPopup.IsOpened());
         Assert.Equal("30", controller.BaseBuildingPopup.ResourcesInTheMiddleText.text);
 
-        ShopMayOpen(() => Click(controller.BaseBuildingPopup.firstButtonText.transform.parent.gameObject));
+        Click(controller.BaseBuildingPopup.firstButtonText.transform.parent.gameObject);
 
         Assert.False(controller.BaseBuildingPopup.IsOpened());
         Assert.Equal(gemsAfter, GameData.Instance.getGems());
@@ -289,7 +281,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         int price = int.Parse(buttons.CNButton.GetComponentInChildren<Text>().text);
         Assert.True(price > 1);
 
-        ShopMayOpen(() => Click(buttons.CNButton));
+        Click(buttons.CNButton);
 
         Assert.Equal(done ? gems - price : gems, GameData.Instance.getGems());
         Assert.Equal(done ? 2 : 1, controller.SlotList[2].Level);
@@ -375,7 +367,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Click(repair.BuildUpgradeButton.gameObject);
         if (gems > 0)
         {
-            ShopMayOpen(() => Click(controller.BaseBuildingPopup.firstButtonText.transform.parent.gameObject));
+            Click(controller.BaseBuildingPopup.firstButtonText.transform.parent.gameObject);
         }
 
         Assert.Equal(crystalsAfter, GameData.Instance.getCrystals());
