@@ -200,6 +200,7 @@ public static class BaseScene
         tutorial.BaseBuildingScrollistContent = listHandler.BuildingsContainer;
         tutorial.BuildingUpgradePanel = upgradePanel;
         GameObject complete = Child("TutorialCompleteScreen", ui);
+        complete.SetActive(false);
         BaseBuildingTutorialCompleteScreenHandler completeScreen = complete.AddComponent<BaseBuildingTutorialCompleteScreenHandler>();
         completeScreen.AllElementsButParticles = Child("Elements", complete);
         tutorial.TutorialCompleteScreenHandler = completeScreen;

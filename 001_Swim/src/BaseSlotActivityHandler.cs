@@ -22,6 +22,7 @@ public class BaseSlotActivityHandler : MonoBehaviour
 	private BaseBuildingType BuildingObjectType = BaseBuildingType.BUILDING_NONE;
 	private int BuildingObjectLevel = -1;
 	private bool IsSelected;
+	private UnityEngine.UI.Text DebugText;
 
 	public bool IsActivated { get; private set; }
 
@@ -297,6 +298,12 @@ public class BaseSlotActivityHandler : MonoBehaviour
 		}
 		BaseController.SaveBaseData();
 		Refresh();
+		// The finished building is let go of, so that no panel opens over it by itself (the base
+		// tutorial waits for the player's own tap to open the upgrade panel).
+		if (BaseController.ControllerMode == BaseControllerMode.MODE_GAME && BaseController.GetSlotIndexSelectedByPlayer() == Id)
+		{
+			FakeTapOnSlotToUnselect();
+		}
 	}
 
 	/// <summary>
@@ -619,6 +626,7 @@ public class BaseSlotActivityHandler : MonoBehaviour
 		{
 			return;
 		}
+		RefreshDebugInfo(Slot);
 		int ModelLevel = Mathf.Max(Slot.Level, 1);
 		if (Slot.BuildingType == BuildingObjectType && ModelLevel == BuildingObjectLevel && (BuildingObject != null) == (Slot.BuildingType != BaseBuildingType.BUILDING_NONE))
 		{
@@ -653,6 +661,26 @@ public class BaseSlotActivityHandler : MonoBehaviour
 		}
 		Touch.SetParentSlotId(Id);
 		Touch.SetSlotActivityHandler(this);
+	}
+
+	/// <summary>
+	/// With the base's debug info on (console "showbasedebug true"), a label on the slot shows its
+	/// id, building, level, state and timers.
+	/// </summary>
+	private void RefreshDebugInfo(BaseSlot Slot)
+	{
+		if (DebugText == null)
+		{
+			if (!BaseController.ShowBaseDebugInfo)
+			{
+				return;
+			}
+			GameObject Label = new GameObject("DebugInfo");
+			Label.transform.SetParent(transform, false);
+			DebugText = Label.AddComponent<UnityEngine.UI.Text>();
+		}
+		DebugText.gameObject.SetActive(BaseController.ShowBaseDebugInfo);
+		DebugText.text = "Slot " + Id + " " + Slot.BuildingType + " L" + Slot.Level + " " + Slot.State + " build end " + Slot.BuildTimeEnd + (Slot.IsGrinding ? " grinding to " + Slot.GrindTimeEnd : string.Empty);
 	}
 
 	#endregion

@@ -229,26 +229,61 @@ public class BaseCrateTests : GameDataTest
     }
 
     // J26: console commands typed at the start of the base scene: a slot is cleared and saved, the
-    // crystals set to 500 and saved, and a pause start is saved.
+    // crystals set to 500 and saved, a pause start saved, the tutorial marked unseen and saved; then
+    // unlocked in memory only (+50 crystals), the slots' debug info shown, and the whole base cleared
+    // in memory only (the debug info follows).
     [Fact]
     public void ConsoleCommands_TypedAtTheStart()
     {
         GameData data = new GameObject("GameCore").AddComponent<GameData>();
         data.GetBaseBuilderData().TutorialSeen = true;
         data.GetBaseBuilderData().Slots.Add(new BaseBuilderSlotData { Id = 3, BuildingType = BaseBuildingType.BUILDING_STANDARD_A, Level = 1, State = BaseSlotState.STATE_COMPLETE });
+        data.GetBaseBuilderData().Slots.Add(new BaseBuilderSlotData { Id = 4, BuildingType = BaseBuildingType.BUILDING_STANDARD_C, Level = 1, State = BaseSlotState.STATE_COMPLETE });
         data.addCrystals(20, "test");
         data.savePlayerData();
         EngineHost.Reset();
         EngineHost.RethrowExceptions = false;
 
-        Program.Run(new System.IO.StringReader("resetbaseslot 3\nsetbasecrystals 500\npausebase\nlockbase\n"), false, "BaseBuilding");
+        Program.Run(new System.IO.StringReader("resetbaseslot 3\nsetbasecrystals 500\npausebase\nlockbase\nunlockbase\nshowbasedebug true\nresetbase\n"), false, "BaseBuilding");
+
+        BaseController controller = GameObject.Find("BaseController").GetComponent<BaseController>();
+        Assert.True(controller.GetTutorialSeen());
+        Assert.Equal(550, GameData.Instance.getCrystals());
+        Assert.True(controller.ShowBaseDebugInfo);
+        Text debug = controller.SlotList[4].Object.GetComponentInChildren<Text>();
+        Assert.True(debug.gameObject.activeInHierarchy);
+        Assert.StartsWith("Slot 4 BUILDING_NONE L0 STATE_EMPTY", debug.text);
+        Assert.All(controller.SlotList, s => Assert.Equal(BaseBuildingType.BUILDING_NONE, s.BuildingType));
+        Assert.Empty(controller.AlreadyBuilt);
 
         EngineHost.Reset();
         data = new GameObject("GameCore").AddComponent<GameData>();
         Assert.Equal(500, data.getCrystals());
         Assert.Equal(BaseSlotState.STATE_EMPTY, data.GetBaseBuilderData().Slots.Find(s => s.Id == 3).State);
+        Assert.Equal(BaseBuildingType.BUILDING_STANDARD_C, data.GetBaseBuilderData().Slots.Find(s => s.Id == 4).BuildingType);
         Assert.InRange(Utils.getSystemTimestamp() - data.GetBaseBuilderData().PauseStart, 0, 5);
         Assert.False(data.GetBaseBuilderData().TutorialSeen);
+    }
+
+    // J26: resumebase closes the pause that pausebase opened (the next update ends it and saves);
+    // resetbasecrystals empties the crystals and saves.
+    [Fact]
+    public void ConsoleCommands_ResumeClosesThePause_CrystalsReset()
+    {
+        GameData data = new GameObject("GameCore").AddComponent<GameData>();
+        data.GetBaseBuilderData().TutorialSeen = true;
+        data.addCrystals(20, "test");
+        data.savePlayerData();
+        EngineHost.Reset();
+        EngineHost.RethrowExceptions = false;
+
+        Program.Run(new System.IO.StringReader("pausebase\nresumebase\nresetbasecrystals\n"), false, "BaseBuilding");
+
+        EngineHost.Reset();
+        data = new GameObject("GameCore").AddComponent<GameData>();
+        Assert.Equal(0, data.getCrystals());
+        Assert.Equal(-1, data.GetBaseBuilderData().PauseStart);
+        Assert.Equal(-1, data.GetBaseBuilderData().PauseEnd);
     }
 
     // restartbasetut: the tutorial is to be seen again with 100 crystals, and the base reloads.
@@ -272,13 +307,17 @@ public class BaseCrateTests : GameDataTest
 
     // J21: on the first visit a Crystal Generator stands at level 1 and the tutorial welcomes the
     // player, asks for a drag, moves the camera to its slot, opens the list on the tap and builds
-    // the Armory there for free.
+    // the Armory there, then the Crate Builder at the second slot, each completed now for free;
+    // it then upgrades the Generator for free, shows the completion screen, unlocks the base
+    // (+50 crystals) and is gone.
     [Fact]
-    public void FirstVisitTutorial_LeadsToAFreeArmory()
+    public void FirstVisitTutorial_BuildsAndUpgradesForFreeThenUnlocksTheBase()
     {
         BaseController controller = OpenBase(tutorialSeen: false, crystals: 0, gems: 0);
         BaseBuildingInGameTutorial tutorial = controller.TutorialHandler;
-        Assert.Contains(controller.SlotList, s => s.BuildingType == BaseBuildingType.BUILDING_STANDARD_B && s.Level == 1);
+        Button completeNow = tutorial.TapCompleteNowButton.GetComponent<Button>();
+        BaseSlot generator = controller.SlotList.Find(s => s.BuildingType == BaseBuildingType.BUILDING_STANDARD_B);
+        Assert.Equal(1, generator.Level);
         Assert.Equal(202, tutorial.GetTutorialState());
 
         TestScene.Run(3.6f);
@@ -291,19 +330,56 @@ public class BaseCrateTests : GameDataTest
         TestScene.Run(3.5f);
         Assert.Equal(208, tutorial.GetTutorialState());
 
-        BaseSlot slot = controller.SlotList[BaseBuildingConfig.Instance.TutorialStandardSlotId];
-        slot.Object.GetComponent<BaseSlotActivityHandler>().AddressTapOnSlot();
-        TestScene.Run(0.2f);
-        Assert.True(controller.BuildingsScroll.activeSelf);
-        BaseBuildingPanel armory = System.Array.Find(controller.BuildingsScroll.GetComponentsInChildren<BaseBuildingPanel>(),
-            p => p.GetAssignedBuildingType() == BaseBuildingType.BUILDING_STANDARD_A);
-        armory.BuildPressed();
-        TestScene.Run(0.2f);
-        Assert.Equal(BaseSlotState.STATE_BUILDING, slot.State);
+        // The Armory at the tutorial slot, then (after 4 s of info and the camera move) the Crate
+        // Builder at the second: a tap opens the list, the tile builds, Complete Now finishes it.
+        BaseSlot armory = controller.SlotList[BaseBuildingConfig.Instance.TutorialStandardSlotId];
+        BaseSlot crates = controller.SlotList[BaseBuildingConfig.Instance.TutorialSecondStandardSlotId];
+        foreach (var step in new[] { new { Slot = armory, Type = BaseBuildingType.BUILDING_STANDARD_A, Waits = 212 },
+                                     new { Slot = crates, Type = BaseBuildingType.BUILDING_STANDARD_G, Waits = 224 } })
+        {
+            step.Slot.Object.GetComponent<BaseSlotActivityHandler>().AddressTapOnSlot();
+            TestScene.Run(0.2f);
+            Assert.True(controller.BuildingsScroll.activeSelf);
+            System.Array.Find(controller.BuildingsScroll.GetComponentsInChildren<BaseBuildingPanel>(),
+                p => p.GetAssignedBuildingType() == step.Type).BuildPressed();
+            TestScene.Run(0.2f);
+            Assert.Equal(BaseSlotState.STATE_BUILDING, step.Slot.State);
+            Assert.Equal(step.Waits, tutorial.GetTutorialState());
 
+            completeNow.onClick.Invoke();
+            Assert.Equal(BaseSlotState.STATE_COMPLETE, step.Slot.State);
+            Assert.Equal(1, step.Slot.Level);
+            Assert.False(controller.UpgradeBuildingPanel.activeSelf);
+            TestScene.Run(5.8f);
+        }
+
+        // The camera is at the Generator: its tap opens the upgrade panel, whose upgrade is free.
+        Assert.Equal(233, tutorial.GetTutorialState());
+        generator.Object.GetComponent<BaseSlotActivityHandler>().AddressTapOnSlot();
+        TestScene.Run(0.1f);
+        Assert.True(controller.UpgradeBuildingPanel.activeSelf);
+        controller.UpgradeBuildingPanel.GetComponent<BaseBuildingPanel>().BuildUpgradeButton.onClick.Invoke();
+        TestScene.Run(0.1f);
+        Assert.Equal(BaseSlotState.STATE_BUILDING, generator.State);
+        Assert.Equal(237, tutorial.GetTutorialState());
+        completeNow.onClick.Invoke();
+        TestScene.Run(0.1f);
+        Assert.Equal(2, generator.Level);
         Assert.Equal(0, GameData.Instance.getCrystals());
-        // It now waits for the free Complete Now.
-        Assert.Equal(212, tutorial.GetTutorialState());
+        Assert.Equal(0, GameData.Instance.getGems());
+        Assert.True(tutorial.TutorialCompleteScreenHandler.gameObject.activeSelf);
+        Assert.False(controller.GetTutorialSeen());
+
+        // 6 s after the completion screen the base is unlocked; 7 s later the tutorial is gone.
+        TestScene.Run(6.1f);
+        Assert.True(controller.GetTutorialSeen());
+        Assert.Equal(50, GameData.Instance.getCrystals());
+        Assert.False(tutorial.TutorialCompleteScreenHandler.gameObject.activeSelf);
+        Assert.True(tutorial.BaseBuildingExitButton.activeSelf);
+        TestScene.Run(7.1f);
+        Assert.True(tutorial == null);
+        Assert.Equal(BaseBuildingType.BUILDING_NONE, controller.TypeToLimitTap);
+        Assert.Contains("event basetutorial.complete", SWRVE.SentItems);
     }
 
     // S1: the zoom indicator stops listening to the camera's zoom when it is disabled.

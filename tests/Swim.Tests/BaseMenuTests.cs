@@ -176,6 +176,24 @@ public class BaseMenuTests : GameDataTest
         Assert.Equal(6, new GameObject("GameCore").AddComponent<GameData>().getCrystals());
     }
 
+    // J23: reaching the base's unlock level (7) through XP schedules the "base unlocked" notification a day ahead;
+    // entering the base (its tutorial) cancels it.
+    [Fact]
+    public void ReachingUnlockLevel_SchedulesBaseUnlockedNotification_EnteringTheBaseCancelsIt()
+    {
+        Save(6, 0);
+        BaseController menu = OpenMenu();
+
+        GameData.Instance.addXp(GameData.Instance.GetExperienceToLevel(7));
+        Assert.Equal(7, GameData.Instance.getPlayerLevel());
+        Assert.InRange(Scheduled(LocalPushNotificationIds.NOTIFY_BASE_UNLOCKED).Value, DateTime.Now.AddDays(1).AddSeconds(-10), DateTime.Now.AddDays(1));
+
+        OpenCard(menu).EnterBaseButton.onClick.Invoke();
+        TestScene.Run(0.1f);
+        Assert.NotNull(Base());
+        Assert.Null(Scheduled(LocalPushNotificationIds.NOTIFY_BASE_UNLOCKED));
+    }
+
     // S7: a run in which the generator was upgraded half an hour ago pays each side at its level's rate (the half
     // hour at 5 an hour makes 2) and the next run starts after the time those 2 took (1440 s), not 2 hours back.
     [Fact]
