@@ -125,15 +125,12 @@ public class BaseCrateTests : GameDataTest
     }
 
     // J18: the gem shop's exchange tile gives its 310 crystals for 10 gems and saves; short of
-    // gems it spends nothing. (Opening the shop asks ShopManager to initialise, which comes with
-    // the shop: logged here, as the game goes on.)
+    // gems it spends nothing.
     [Fact]
     public void GemShopTile_ExchangesGemsForCrystals()
     {
         BaseController controller = OpenBase(gems: 15);
-        EngineHost.RethrowExceptions = false;
         controller.ShowGemsShop(1);
-        EngineHost.RethrowExceptions = true;
         EngineHost.Step(0.05f);
         BaseShopCrystalsForGemsTileHandler tile = controller.GemsShopPanel.GetComponentInChildren<BaseShopCrystalsForGemsTileHandler>();
         Assert.Equal("310", tile.CrystalsText.text);
