@@ -312,14 +312,18 @@ public class GameData : MonoBehaviour
         _data.gems -= amount;
     }
 
+    /// <summary>
+    /// Called when a spend is refused for want of coins: the shop tells the player how many are
+    /// missing and offers to open the shop.
+    /// </summary>
     public void notEnoughCoinsForPurchase(int missingCoins)
     {
-        throw new NotImplementedException("shop: comes with its own issue");
+        ShopManager.Instance.ShowNotEnoughCurrencyPopup("NOT_ENOUGH_COINS", missingCoins);
     }
 
     public void notEnoughGemsForPurchase(int missingGems)
     {
-        throw new NotImplementedException("shop: comes with its own issue");
+        ShopManager.Instance.ShowNotEnoughCurrencyPopup("NOT_ENOUGH_GEMS", missingGems);
     }
 
     #endregion
@@ -1414,6 +1418,58 @@ public class GameData : MonoBehaviour
     public List<string> GetRestoredPurchasesIds()
     {
         return new List<string>(_data.restoredPurchasesIds);
+    }
+
+    /// <summary>
+    /// Records a verified store purchase: its product suffix joins the verified purchases (so offers
+    /// of it are not shown again) and its dollar price the purchase costs the average is taken of.
+    /// </summary>
+    public void AddVerifiedPurchase(string productIdSuffix, float productDollarPrice)
+    {
+        _data.verifiedPurchasesIds.Add(productIdSuffix);
+        _data.verifiedPurchasesDollarPrices.Add(productDollarPrice);
+    }
+
+    /// <summary>The dollar prices of the verified purchases, in the order they were made.</summary>
+    public List<float> GetVerifiedPurchasesDollarPrices()
+    {
+        return new List<float>(_data.verifiedPurchasesDollarPrices);
+    }
+
+    public void increaseTotalNumberOfPurchasedIAPS()
+    {
+        _data.totalNumberOfPurchasedIAPS++;
+    }
+
+    public int getTotalNumberOfPurchasedIAPS()
+    {
+        return _data.totalNumberOfPurchasedIAPS;
+    }
+
+    public float getTotalUSDSpent()
+    {
+        return _data.totalUSDSpent;
+    }
+
+    public void setTotalUSDSpent(float uSDSpent)
+    {
+        _data.totalUSDSpent = uSDSpent;
+    }
+
+    public void setLastIAPTimestamp(long lastIAPTimestamp)
+    {
+        _data.lastIAPTimestamp = lastIAPTimestamp;
+    }
+
+    /// <summary>Whether the items of this store transaction were already granted.</summary>
+    public bool IsPurchaseTransactionConsumed(string transactionId)
+    {
+        return _data.consumedTransactionIds.Contains(transactionId);
+    }
+
+    public void AddConsumedPurchaseTransaction(string transactionId)
+    {
+        _data.consumedTransactionIds.Add(transactionId);
     }
 
     /// <summary>

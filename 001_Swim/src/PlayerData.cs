@@ -144,6 +144,12 @@ public class PlayerData
     public List<string> verifiedPurchasesIds = new List<string>();
     public List<string> restoredPurchasesIds = new List<string>();
     public List<string> achievementsForOffer = new List<string>();
+    // Store purchases: how many and how many dollars, when the last was, and the store transactions whose items were granted
+    public int totalNumberOfPurchasedIAPS;
+    public float totalUSDSpent;
+    public long lastIAPTimestamp;
+    public List<float> verifiedPurchasesDollarPrices = new List<float>();
+    public List<string> consumedTransactionIds = new List<string>();
     // Offers whose popup the player has seen (their suffixes).
     public List<string> seenOfferPopups = new List<string>();
 

@@ -132,7 +132,58 @@ public static class SWRVE
 
     public static void SendUserAttributes(bool forceSend = false)
     {
-        record("userAttributes" + (forceSend ? " forced" : string.Empty));
+        record("userAttributes" + (forceSend ? " forced" : string.Empty) + userPropertiesBuilder.takeChanged());
+    }
+
+    /// <summary>
+    /// User properties for the next SendUserAttributes: a property is sent only when its value
+    /// differs from the one last sent.
+    /// </summary>
+    public class UserPropertiesBuilder
+    {
+        private Dictionary<string, string> sentValues = new Dictionary<string, string>();
+        private List<KeyValuePair<string, string>> changed = new List<KeyValuePair<string, string>>();
+
+        public void SetUserPropertiesToSendIfChanged(string name, object value)
+        {
+            string text = Convert.ToString(value, CultureInfo.InvariantCulture);
+            string sent;
+            changed.RemoveAll(x => x.Key == name);
+            if (!sentValues.TryGetValue(name, out sent) || sent != text)
+            {
+                changed.Add(new KeyValuePair<string, string>(name, text));
+            }
+        }
+
+        // The changed properties as " {name=value, ...}", now counted as sent; empty when none changed.
+        internal string takeChanged()
+        {
+            if (changed.Count == 0)
+            {
+                return string.Empty;
+            }
+            StringBuilder text = new StringBuilder(" {");
+            for (int i = 0; i < changed.Count; i++)
+            {
+                text.Append(i > 0 ? ", " : string.Empty).Append(changed[i].Key).Append('=').Append(changed[i].Value);
+                sentValues[changed[i].Key] = changed[i].Value;
+            }
+            changed.Clear();
+            return text.Append('}').ToString();
+        }
+    }
+
+    public static UserPropertiesBuilder userPropertiesBuilder = new UserPropertiesBuilder();
+
+    /// <summary>
+    /// A store purchase: quantity, product, local price and currency, the store's receipt data,
+    /// signature and transaction id, and what the purchase gave.
+    /// </summary>
+    public static void SendIAPEvent(int quantity, string productId, float localPrice, string currency, string receipt,
+                                    string signature, string transactionId, IapRewards rewards)
+    {
+        record("iap " + productId + " x" + quantity + " " + localPrice.ToString(CultureInfo.InvariantCulture) + " " + currency
+               + " transaction=" + transactionId + " rewards=" + rewards);
     }
 
     private static void record(string item)

@@ -8,6 +8,7 @@ public class ShopItem : ScriptableObject
 {
     public string Name;
     public int CoinsAmount;
+    public int GemsAmount;
     public List<string> SkillCards;
     public int ValueInCents;
     public bool IsNonConsumable;

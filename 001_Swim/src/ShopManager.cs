@@ -29,6 +29,14 @@ public class ShopManager : MonoBehaviour, IStoreListener
     /// <summary>Set while purchases are being restored.</summary>
     public bool isRestore;
 
+    /// <summary>
+    /// The message popup the shop tells the player with (store unavailable, no internet, not
+    /// enough currency), and the shop panel its "not enough" message opens; set by the scene that
+    /// shows the shop. Without them the message is only logged.
+    /// </summary>
+    public PopupHandler Popup;
+    public GameObject ShopPanel;
+
     /// <summary>Whether the store has finished initializing.</summary>
     public bool IsShopInitialized { get; private set; }
 
@@ -40,6 +48,8 @@ public class ShopManager : MonoBehaviour, IStoreListener
     private IStoreController storeController;
 
     private PotentialPurchaseOffer potentialPurchaseOffer;
+
+    private PurchaseEventArgs purchaseArgs;
 
     private void Awake()
     {
@@ -92,9 +102,72 @@ public class ShopManager : MonoBehaviour, IStoreListener
         Debug.LogError("ShopManager: the store did not initialize: " + error);
     }
 
+    /// <summary>
+    /// A paid purchase from the store. Its receipt is validated locally (ShopLocalVerification); a
+    /// receipt that fails is the failed path and grants nothing. A valid one is recorded as a
+    /// verified purchase and granted (ProcessPurchaseInternal). A transaction whose items were
+    /// already granted, delivered again, grants nothing.
+    /// </summary>
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
     {
-        throw new NotImplementedException("shop: comes with its own issue");
+        Product product = e.purchasedProduct;
+        if (GameData.Instance.IsPurchaseTransactionConsumed(product.transactionID))
+        {
+            Debug.Log("ShopManager: transaction " + product.transactionID + " was already granted");
+            return PurchaseProcessingResult.Complete;
+        }
+
+        string productIdSuffix = GetProductIdSuffix(product.definition.id);
+        List<ShopItem> items;
+        if (potentialPurchaseOffer != null && potentialPurchaseOffer.Id == product.definition.id)
+        {
+            items = potentialPurchaseOffer.Offer != null ? potentialPurchaseOffer.Offer.ShopItems : GameData.Instance.CurrentOfferItems;
+        }
+        else
+        {
+            items = GetProductItems(productIdSuffix);
+        }
+
+        if (!ShopLocalVerification.VerifyPurchase(e, items))
+        {
+            Debug.LogWarning("ShopManager: the receipt of " + product.definition.id + " did not validate");
+            OnPurchaseFailed(product, PurchaseFailureReason.SignatureInvalid);
+            return PurchaseProcessingResult.Complete;
+        }
+
+        GameData.Instance.AddVerifiedPurchase(productIdSuffix, GetProductDollarPrice(product.definition.id));
+        ProcessPurchaseInternal(e, isRestore);
+        return PurchaseProcessingResult.Complete;
+    }
+
+    /// <summary>
+    /// Grants a verified purchase: a product with items of its own (a gem pack) gives them, then
+    /// the buttons of the product take taps again and hear of the completion; an offer's popup
+    /// grants the offer's items there (ConsumeItems).
+    /// </summary>
+    public void ProcessPurchaseInternal(PurchaseEventArgs args, bool isRestoreTransaction)
+    {
+        purchaseArgs = args;
+        Product product = args.purchasedProduct;
+        List<ShopItem> productItems = GetProductItems(GetProductIdSuffix(product.definition.id));
+        if (productItems.Count > 0)
+        {
+            ConsumeItems(product, productItems);
+        }
+
+        IsNormalPurchase = false;
+        if (isRestoreTransaction)
+        {
+            isRestore = false;
+        }
+        foreach (Purchaser purchaser in purchasers.ToArray())
+        {
+            if (purchaser.ProductID == product.definition.id)
+            {
+                purchaser.IsPurchaserReady = true;
+                purchaser.onPurchaseComplete.Invoke(product);
+            }
+        }
     }
 
     /// <summary>
@@ -207,43 +280,173 @@ public class ShopManager : MonoBehaviour, IStoreListener
         GameData.Instance.CurrentOfferItems = items;
     }
 
+    /// <summary>The last verified purchase (null before one), whose product the completion handlers grant.</summary>
     public PurchaseEventArgs GetPurchaseArgs()
     {
-        throw new NotImplementedException("shop: comes with its own issue");
+        return purchaseArgs;
     }
 
+    /// <summary>
+    /// Grants the items once per store transaction: gems, coins, crystals and skill cards (each
+    /// card "SKILL_ID amount" adds that many tokens), then saves. A product without a transaction
+    /// (not paid) or whose transaction was already granted gives nothing.
+    /// </summary>
     public void ConsumeItems(Product product, List<ShopItem> items)
     {
-        throw new NotImplementedException("shop: comes with its own issue");
+        if (product == null || string.IsNullOrEmpty(product.transactionID) || GameData.Instance.IsPurchaseTransactionConsumed(product.transactionID))
+        {
+            return;
+        }
+        GameData.Instance.AddConsumedPurchaseTransaction(product.transactionID);
+        foreach (ShopItem item in items)
+        {
+            string source = string.IsNullOrEmpty(item.PurchaseSource) ? product.definition.id : item.PurchaseSource;
+            if (item.GemsAmount > 0)
+            {
+                GameData.Instance.addGems(item.GemsAmount, source, item.SendCurrencyGivenEvent);
+            }
+            if (item.CoinsAmount > 0)
+            {
+                GameData.Instance.addCoins(item.CoinsAmount, source, item.SendCurrencyGivenEvent);
+            }
+            if (item.CrystalsAmount > 0)
+            {
+                GameData.Instance.addCrystals(item.CrystalsAmount, source);
+            }
+            if (item.SkillCards != null)
+            {
+                foreach (string card in item.SkillCards)
+                {
+                    string[] parts = card.Split(' ');
+                    GameData.Instance.addTokens(parts[0], parts.Length > 1 ? int.Parse(parts[1]) : 1);
+                }
+            }
+        }
+        GameData.Instance.savePlayerData();
     }
 
     public void ShowPopupShopIsNotInitialized()
     {
-        throw new NotImplementedException("shop: comes with its own issue");
+        ShowMessage("SHOP_NOT_INITIALIZED", "SHOP_NOT_INITIALIZED_DESC");
     }
 
     public void ShowNoInternetPopup()
     {
-        throw new NotImplementedException("shop: comes with its own issue");
+        ShowMessage("NO_INTERNET_CONNECTION", "NO_INTERNET_CONNECTION_DESC");
     }
 
+    /// <summary>
+    /// The purchase of that button could not start. When the store is up but lacks its product,
+    /// the button had already been blocked for the purchase: it takes taps again.
+    /// </summary>
     public void ShowPopupShopIsNotInitialized(Purchaser purchaser)
     {
-        throw new NotImplementedException("shop: comes with its own issue");
+        IsNormalPurchase = false;
+        Product product = GetProduct(purchaser.ProductID);
+        if (IsShopInitialized && (product == null || !product.availableToPurchase))
+        {
+            purchaser.IsPurchaserReady = true;
+        }
+        ShowPopupShopIsNotInitialized();
     }
 
+    /// <summary>
+    /// Tells the player that missing more of a currency are needed (titleKey names it); the
+    /// popup's first button opens the shop.
+    /// </summary>
+    public void ShowNotEnoughCurrencyPopup(string titleKey, int missing)
+    {
+        if (Popup == null)
+        {
+            Debug.Log("ShopManager: " + titleKey + " " + missing);
+            return;
+        }
+        Popup.ShowPopup(Localizer.text(titleKey), missing.ToString(), titleKey, Localizer.text("SHOP"), Localizer.text("CANCEL"),
+            string.Empty, string.Empty, false, false, false,
+            () =>
+            {
+                if (ShopPanel != null)
+                {
+                    ShopPanel.SetActive(true);
+                }
+            },
+            null);
+    }
+
+    private void ShowMessage(string titleKey, string messageKey)
+    {
+        if (Popup == null)
+        {
+            Debug.Log("ShopManager: " + titleKey);
+            return;
+        }
+        Popup.ShowPopup(Localizer.text(titleKey), Localizer.text(messageKey), titleKey, Localizer.text("OK"), string.Empty,
+            string.Empty, string.Empty, false, false, false, null, null);
+    }
+
+    /// <summary>The average dollar price of the player's verified purchases; 0 before the first.</summary>
     public float GetAverageDollarPurchaseCost()
     {
-        throw new NotImplementedException("shop: comes with its own issue");
+        List<float> prices = GameData.Instance.GetVerifiedPurchasesDollarPrices();
+        if (prices.Count == 0)
+        {
+            return 0f;
+        }
+        float total = 0f;
+        foreach (float price in prices)
+        {
+            total += price;
+        }
+        return total / prices.Count;
     }
 
+    /// <summary>
+    /// Dollars per unit of the store's local currency, from the first product whose local price
+    /// the store knows (its dollar price over its local price). While the store knows no price,
+    /// local prices are taken as dollars (1).
+    /// </summary>
     public float GetLocalCurrencyToDollarConversionRate()
     {
-        throw new NotImplementedException("shop: comes with its own issue");
+        foreach (suffix productSuffix in Enum.GetValues(typeof(suffix)))
+        {
+            float localPrice = GetProductLocalizedPrice(productSuffix.ToString());
+            float dollarPrice = GetProductDollarPrice(GetProductIdPrefix() + productSuffix);
+            if (localPrice > 0f && dollarPrice > 0f)
+            {
+                return dollarPrice / localPrice;
+            }
+        }
+        return 1f;
     }
 
+    /// <summary>The store's price of the product with that suffix in the local currency; 0 while unknown.</summary>
     public float GetProductLocalizedPrice(string transactionIdSuffix)
     {
-        throw new NotImplementedException("shop: comes with its own issue");
+        Product product = GetProduct(GetProductIdPrefix() + transactionIdSuffix);
+        return product != null ? (float)product.metadata.localizedPrice : 0f;
+    }
+
+    /// <summary>The product's price in dollars from its product data; 0 for a product without data.</summary>
+    public float GetProductDollarPrice(string productId)
+    {
+        ShopProduct data = GetProductData(GetProductIdSuffix(productId));
+        return data != null ? data.DollarPrice : 0f;
+    }
+
+    private static string GetProductIdSuffix(string productId)
+    {
+        string prefix = GetProductIdPrefix();
+        return productId.StartsWith(prefix) ? productId.Substring(prefix.Length) : productId;
+    }
+
+    private List<ShopItem> GetProductItems(string productIdSuffix)
+    {
+        ShopProduct data = GetProductData(productIdSuffix);
+        return data != null && data.Items != null ? data.Items : new List<ShopItem>();
+    }
+
+    private static ShopProduct GetProductData(string productIdSuffix)
+    {
+        return Resources.Load<ShopProduct>("Config/ShopProducts/" + productIdSuffix);
     }
 }

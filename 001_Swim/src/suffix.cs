@@ -1,5 +1,5 @@
 /// <summary>
-/// Store product-id suffixes of the shop offers; a product id is the shop prefix plus one of
+/// Store product-id suffixes of the shop offers and gem packs; a product id is the shop prefix plus one of
 /// these names.
 /// </summary>
 public enum suffix
@@ -19,5 +19,12 @@ public enum suffix
     cards_off_3,
     // The base's building-upgrade offer: BaseController shows it until this id is among the
     // verified purchases.
-    ext_off_5
+    ext_off_5,
+    // The shop's gem packs, bought with their Purchaser buttons; each grants the items of its
+    // product data (Config/ShopProducts/<suffix>).
+    small_hc,
+    medium_hc,
+    large_hc,
+    huge_hc,
+    collosal_hc
 }
