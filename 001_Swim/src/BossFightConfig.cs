@@ -7,4 +7,6 @@ using UnityEngine;
 public class BossFightConfig : ScriptableObject
 {
     public List<BossActionContainer> ActionContainers = new List<BossActionContainer>();
+    // The enemy fought; the planet details preview shows its model.
+    public EnemyIds EnemyType;
 }

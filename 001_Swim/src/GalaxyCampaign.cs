@@ -173,11 +173,10 @@ public class GalaxyCampaign : ScriptableObject
 		}
 		else
 		{
-			// Looks up the last authored chapter's start, not the sentinel, so chapter Count+1
-			// here would be offset by one chapter; that key is always present though, so this
-			// branch only serves chapters beyond it.
-			int chapterstoSkip = chapternumber - GetDefinedChaptersAmount();
-			int lastDefinedMissionNumber = chaptersFirstMissionsNumbers[GetDefinedChaptersAmount()];
+			// Counts generated chapters of 8 from the sentinel, the first mission after the
+			// authored ones, as GetMissionChapterNumber does.
+			int chapterstoSkip = chapternumber - GetDefinedChaptersAmount() - 1;
+			int lastDefinedMissionNumber = chaptersFirstMissionsNumbers[GetDefinedChaptersAmount() + 1];
 			int chapterfirstmissionnumber = lastDefinedMissionNumber + (chapterstoSkip * 8);
 			return chapterfirstmissionnumber;
 		}

@@ -119,6 +119,20 @@ public class GameData : MonoBehaviour
             loaded = JsonUtility.FromJson<PlayerData>(File.ReadAllText(path));
         }
         _data = loaded != null ? loaded : new PlayerData();
+        addTrophiesFromConfig();
+    }
+
+    /// <summary>
+    /// A record without trophies (a new player's) starts with the game's trophies
+    /// (Resources/Config/Trophies), none progressed.
+    /// </summary>
+    private void addTrophiesFromConfig()
+    {
+        TrophiesConfig config = Resources.Load<TrophiesConfig>("Config/Trophies");
+        if (config != null && _data.trophies.TrophiesDictionary.Count == 0)
+        {
+            _data.trophies = JsonUtility.FromJson<TrophiesCollection>(JsonUtility.ToJson(config.Trophies));
+        }
     }
 
     public void savePlayerData()
@@ -254,6 +268,21 @@ public class GameData : MonoBehaviour
     public TrophiesCollection getTrophies()
     {
         return _data.trophies;
+    }
+
+    /// <summary>The player's progress on the trophy of trophy's id; 0 for one the record lacks.</summary>
+    public int GetTrophyProgress(Trophy trophy)
+    {
+        Trophy saved;
+        return _data.trophies.TrophiesDictionary.TryGetValue(trophy.Id, out saved) ? saved.Progress : 0;
+    }
+
+    /// <summary>
+    /// Sends the player's skill state (cards and levels) to analytics as user attributes.
+    /// </summary>
+    public void SendSkillStatusEvent()
+    {
+        SWRVE.SendUserAttributes();
     }
 
     #endregion
@@ -673,6 +702,11 @@ public class GameData : MonoBehaviour
         _sessionLowestHealthPercentage = 100f;
         _sessionAttackButtonUse = 0;
         _sessionShotFromGun = false;
+        if (!isLiveEventSession() && _sessionMission == null)
+        {
+            LastMissionNumberPlayedThisSession = getTotalMissionNo();
+            CompletedCurrentLevelFirstTime = false;
+        }
     }
 
     /// <summary>
@@ -815,6 +849,22 @@ public class GameData : MonoBehaviour
 
     #region Campaign progress
 
+    private int _lastMissionNumberPlayedThisSession = -1;
+
+    /// <summary>
+    /// The campaign mission last played since the game started; -1 before any.
+    /// </summary>
+    public int LastMissionNumberPlayedThisSession
+    {
+        get { return _lastMissionNumberPlayedThisSession; }
+        set { _lastMissionNumberPlayedThisSession = value; }
+    }
+
+    /// <summary>
+    /// Whether the mission last played was completed, for the first time.
+    /// </summary>
+    public bool CompletedCurrentLevelFirstTime { get; set; }
+
     public GalaxyCampaign getCampaign()
     {
         return campaign;
@@ -832,6 +882,7 @@ public class GameData : MonoBehaviour
 
     public void setLevelAsCompleted(int level)
     {
+        CompletedCurrentLevelFirstTime = level > _data.highestCompletedLevel;
         if (level > _data.highestCompletedLevel)
         {
             _data.highestCompletedLevel = level;
@@ -921,6 +972,20 @@ public class GameData : MonoBehaviour
     {
         get { return _data.tutorialDailyRewardsCompleted; }
         set { _data.tutorialDailyRewardsCompleted = value; }
+    }
+
+    #endregion
+
+    #region Cheating
+
+    /// <summary>
+    /// Flags (or clears) the player as one an anti-cheat detector caught; the flag is saved with
+    /// the record at once.
+    /// </summary>
+    public void SetInfoAboutIsCheatingPlayer(bool isCheating)
+    {
+        _data.isCheatingPlayer = isCheating;
+        savePlayerData();
     }
 
     #endregion

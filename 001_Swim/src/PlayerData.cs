@@ -109,6 +109,8 @@ public class PlayerData
 
     // Trophies (their progress; TrophiesManager counts it)
     public TrophiesCollection trophies = new TrophiesCollection();
+    // Set when an anti-cheat detector caught the player (HackAlert)
+    public bool isCheatingPlayer;
 
     // Live events and tournaments
     public long liveEventEndTimestamp;

@@ -72,10 +72,13 @@ public static class TrophiesManager
         }
     }
 
-    /// <summary>The share of all players who have the trophy, from the server's statistics.</summary>
+    /// <summary>
+    /// The share (in percent) of all players who have the trophy, as remote config publishes it
+    /// (resource "TrophiesStatistics", one attribute per trophy id); 0 while it publishes none.
+    /// </summary>
     public static float GetPercentageOfPlayersThatHaveTrophy(string id)
     {
-        throw new NotImplementedException("social: comes with its own issue");
+        return SWRVE.GetResourceAttribute("TrophiesStatistics", id, 0f);
     }
 
     /// <summary>

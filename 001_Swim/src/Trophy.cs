@@ -16,10 +16,15 @@ public class Trophy
         public string value;
     }
 
+    // Set once the completed trophy's reward was claimed (TrophyRoomPanelHandler).
+    public bool Claimed;
     public string Id;
     public int TargetValueProgress;
     public int Progress;
     public List<Condition> Conditions = new List<Condition>();
+    // The trophy's tier (emblem, name, text colour) and icon, shown when its reward is claimed.
+    public TrophyTier Tier;
+    public UnityEngine.Sprite Icon;
 
     public bool IsProgressCompleted()
     {
