@@ -143,6 +143,7 @@ public static class Program
 
         CreateSpaceBaseInMenu();
         ShopMenu.Create();
+        GalaxyMenu.Create();
     }
 
     /// <summary>
