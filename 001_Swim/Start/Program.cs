@@ -142,6 +142,7 @@ public static class Program
         screen.SetActive(true);
 
         CreateSpaceBaseInMenu();
+        DailyRewardsMenu.Create();
     }
 
     /// <summary>

@@ -156,8 +156,10 @@ public class DailyReward {
         reward.genericRewardColor = genericRewardColor;
 
         if (swrveData.Length > 8) {
-            // A failed parse here sets the cost to 0, with no fallback value.
-            int.TryParse(swrveData[8], out reward.calendarCost);
+            // A failed parse falls back to 30, as in the short format.
+            if (!int.TryParse(swrveData[8], out reward.calendarCost)) {
+                reward.calendarCost = 30;
+            }
         }
 
         return reward;

@@ -86,15 +86,16 @@ public class DailyRewardCalendar {
         // - 259200.
         calendar.showTime = calendar.startTime - int.Parse(swrveData[index++]) * 86400;
 
-        // An empty field keeps the default and does not advance the index, so the next value is
-        // read from the same position.
+        // An empty or missing field keeps the default; the index still moves to the next field.
         if (swrveData[index] != string.Empty) {
-            calendar.banerid = int.Parse(swrveData[index++]);
+            calendar.banerid = int.Parse(swrveData[index]);
         }
+        index++;
 
-        if (swrveData[index] != string.Empty) {
-            calendar.inRow = int.Parse(swrveData[index++]);
+        if (swrveData.Length > index && swrveData[index] != string.Empty) {
+            calendar.inRow = int.Parse(swrveData[index]);
         }
+        index++;
 
         if (swrveData.Length > index && swrveData[index] != string.Empty) {
             calendar.rows = int.Parse(swrveData[index++]);

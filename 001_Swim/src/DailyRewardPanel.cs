@@ -178,9 +178,8 @@ public class DailyRewardPanel : MonoBehaviour {
     IEnumerator GenerateRewards() {
         yield return null;
         var currentRewards = GetRewardsList();
-        // Restarts at the last existing index, so that entry is instantiated again alongside the
-        // new ones.
-        for (int i = rewardsList.Count == 0 ? 0 : (rewardsList.Count - 1); i < currentRewards.Count; i++) {
+        // Starts after the last existing tile, so only the new entries are instantiated.
+        for (int i = rewardsList.Count; i < currentRewards.Count; i++) {
             CreateReward(currentRewards[i]);
         }
 

@@ -87,9 +87,9 @@ public class DailyRewardTile : MonoBehaviour
 
 		bool unlocked = false;
 		//In case the reward it's shown means it hasn't been collected, so check if the skill is unlocked, and if this is the case, show the other reward
-		if (isCalendar && dailyReward.GetRewardAmount() == 0)
+		if (isCalendar && dailyReward.GetRewardAmount(false) == 0)
 		{
-			unlocked = dailyReward.GetRewardType().IsSkillUnlocked(dailyReward.GetReward());
+			unlocked = dailyReward.GetRewardType(false).IsSkillUnlocked(dailyReward.GetReward(false));
 		}
 		else if (isCalendar == false)
 		{
@@ -99,7 +99,7 @@ public class DailyRewardTile : MonoBehaviour
 		}
 
 		// Rewards whose tokens are all found also switch to the alternative.
-		if (unlocked == false && dailyReward.GetRewardType().CanGetTokens(dailyReward.GetReward()) == false)
+		if (unlocked == false && dailyReward.GetRewardType(false).CanGetTokens(dailyReward.GetReward(false)) == false)
 		{
 			unlocked = true;
 		}

@@ -439,6 +439,12 @@ public class GameData : MonoBehaviour
         _androidBackButtonDisabled = false;
     }
 
+    /// <summary>The back action set now (null when none).</summary>
+    public Action getAndroidBackButton()
+    {
+        return _androidBackButtonAction;
+    }
+
     public void disableAndroidBackButton()
     {
         _androidBackButtonDisabled = true;
@@ -1677,6 +1683,159 @@ public class GameData : MonoBehaviour
             level++;
         }
         return xp;
+    }
+
+    #endregion
+
+    #region Daily rewards
+
+    // Set as the scene would: the daily rewards and their calendars, and the daily task calendars.
+    public DailyRewards dailyRewardsDatabase;
+    public DailyTasks dailyTasksDatabase;
+
+    /// <summary>Raised after a day of the daily list is collected.</summary>
+    public event Action DailyRewarCollected;
+
+    /// <summary>Raised after a day of the event calendar is collected.</summary>
+    public event Action DailyCalendarRewarCollected;
+
+    /// <summary>
+    /// The last collected day of the daily list; -1 before the first and after the list's last
+    /// day, when the list starts again.
+    /// </summary>
+    public int GetLastDailyReward()
+    {
+        return _data.lastDailyReward;
+    }
+
+    /// <summary>When the last day was collected, in system time.</summary>
+    public long GetLastDailyRewardTimestap()
+    {
+        return _data.lastDailyRewardTimestamp;
+    }
+
+    /// <summary>System time minus player time when the last day was collected.</summary>
+    public long GetPlayerTimeDiff()
+    {
+        return _data.playerTimeDiff;
+    }
+
+    /// <summary>How many times the whole daily list was collected.</summary>
+    public int GetLastDailyRewardEndedTimes()
+    {
+        return _data.lastDailyRewardEndedTimes;
+    }
+
+    /// <summary>Days collected in a row toward the daily bonus chest.</summary>
+    public int GetDailyChestCount()
+    {
+        return _data.dailyChestCount;
+    }
+
+    public void ResetDailyChest()
+    {
+        _data.dailyChestCount = 0;
+    }
+
+    /// <summary>
+    /// Records the next day of the daily list as collected now and saves: the chest series goes on
+    /// if the last collect was the day before (else starts again), and after the list's last day
+    /// the list starts again and counts as completed once more.
+    /// </summary>
+    public void CollectDailyReward()
+    {
+        DailyRewardChest.ValidateChestSeries();
+        _data.dailyChestCount++;
+        _data.lastDailyReward++;
+        _data.lastDailyRewardTimestamp = Utils.getSystemTimestamp();
+        _data.playerTimeDiff = Utils.getSystemTimestamp() - Utils.getPlayerTimestamp();
+        if (_data.lastDailyReward >= dailyRewardsDatabase.dailyRewardsList.Count - 1)
+        {
+            _data.lastDailyReward = -1;
+            _data.lastDailyRewardEndedTimes++;
+        }
+        savePlayerData();
+        if (DailyRewarCollected != null)
+        {
+            DailyRewarCollected();
+        }
+    }
+
+    /// <summary>
+    /// After the daily list was loaded again: a last collected day at or past the list's (now
+    /// shorter) end starts the list again.
+    /// </summary>
+    public void ValidateDailyRewards()
+    {
+        if (_data.lastDailyReward >= dailyRewardsDatabase.dailyRewardsList.Count - 1)
+        {
+            _data.lastDailyReward = -1;
+        }
+    }
+
+    public bool IsCalendarCollected(string day)
+    {
+        return _data.collectedCalendarDays.Contains(day);
+    }
+
+    /// <summary>Collected days of the current calendar.</summary>
+    public int GetCalendarCollectedCount()
+    {
+        return _data.collectedCalendarDays.Count;
+    }
+
+    public void CollectCalendarDailyReward(int day)
+    {
+        if (!_data.collectedCalendarDays.Contains(day.ToString()))
+        {
+            _data.collectedCalendarDays.Add(day.ToString());
+        }
+        savePlayerData();
+        if (DailyCalendarRewarCollected != null)
+        {
+            DailyCalendarRewarCollected();
+        }
+    }
+
+    /// <summary>
+    /// The calendar being shown. Collected days are kept by day number, so a calendar other than
+    /// the last one starts with none collected.
+    /// </summary>
+    public void SetLastCollectedCalendar(string calendarName)
+    {
+        if (_data.lastCollectedCalendar != calendarName)
+        {
+            _data.lastCollectedCalendar = calendarName;
+            _data.collectedCalendarDays.Clear();
+            savePlayerData();
+        }
+    }
+
+    /// <summary>The calendar whose announcement popup the player closed last.</summary>
+    public void setLastSawCalendarPopup(string calendarName)
+    {
+        _data.lastSawCalendarPopup = calendarName;
+    }
+
+    public string getLastSawCalendarPopup()
+    {
+        return _data.lastSawCalendarPopup;
+    }
+
+    /// <summary>
+    /// Sends the player's skill state (cards and levels) to analytics as user attributes.
+    /// </summary>
+    public void SendSkillStatusEvent()
+    {
+        SWRVE.SendUserAttributes();
+    }
+
+    public void AddBoughtSkillId(string id)
+    {
+        if (!_data.boughtSkillIds.Contains(id))
+        {
+            _data.boughtSkillIds.Add(id);
+        }
     }
 
     #endregion

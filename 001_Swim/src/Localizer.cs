@@ -26,4 +26,12 @@ public class Localizer
     {
         return key;
     }
+
+    /// <summary>
+    /// Whether the language data holds a text for the key; with no language data, none does.
+    /// </summary>
+    public bool hasLocalizationFor(string key)
+    {
+        return false;
+    }
 }

@@ -80,4 +80,7 @@ public class PioneerSkills : ScriptableObject
     // Skills named by the objectives
     public Skill PassiveFasterObjectiveCompletion;
     public Skill RobotSkillLight;
+
+    // The heavy class's robot skill, shown with its robot in the reward panel.
+    public Skill RobotSkillHeavy;
 }

@@ -127,6 +127,19 @@ public class PlayerData
     public int tournament1stPlaceCount;
     public List<LeaderboardLayoutEntry> leaderboardLayouts = new List<LeaderboardLayoutEntry>();
 
+    // Daily rewards: the last collected day of the daily list (-1 before the first), when it was
+    // collected (system time) with the difference of system and player time then, how often the
+    // list was completed, the days collected in a row toward the bonus chest.
+    public int lastDailyReward = -1;
+    public long lastDailyRewardTimestamp;
+    public long playerTimeDiff;
+    public int lastDailyRewardEndedTimes;
+    public int dailyChestCount;
+    // Event calendar: the calendar last shown, its collected days, the calendar whose popup was seen.
+    public string lastCollectedCalendar = string.Empty;
+    public List<string> collectedCalendarDays = new List<string>();
+    public string lastSawCalendarPopup = string.Empty;
+
     // Shop offers
     public long customOfferTimestamp;
     public int displayedCustomOfferIndex;

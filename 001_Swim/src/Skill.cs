@@ -37,6 +37,14 @@ public class Skill : ScriptableObject
         return Localizer.text(NameStringId);
     }
 
+    // The text key of what the skill does.
+    public string DescriptionStringId;
+
+    public string GetDescription()
+    {
+        return Localizer.text(DescriptionStringId);
+    }
+
     /// <summary>True when the skill is for every class or for the given one.</summary>
     public bool IsClassEquipped(EPlayerClassType playerClass)
     {

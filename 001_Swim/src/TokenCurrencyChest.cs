@@ -17,4 +17,8 @@ public class TokenCurrencyChest : ScriptableObject
     public RewardScaling[] RewardsScalling;
     public int CoinsAmount;
     public int GemsAmount;
+    // What the chest costs in coins.
+    public int CoinsCost;
+    // Opened without showing the chest itself (a daily reward gives its cards straight away).
+    public bool isNotShowingChest;
 }

@@ -20,6 +20,9 @@ public class Trophy
     public int TargetValueProgress;
     public int Progress;
     public List<Condition> Conditions = new List<Condition>();
+    // The trophy's tier (emblem, name, text colour) and icon, shown when its reward is claimed.
+    public TrophyTier Tier;
+    public UnityEngine.Sprite Icon;
 
     public bool IsProgressCompleted()
     {

@@ -15,6 +15,16 @@ public static class Utils
         return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
     }
 
+    /// <summary>
+    /// The player's clock: the system time shifted by the device's time zone, so whole days of it
+    /// turn at the player's midnight.
+    /// </summary>
+    public static long getPlayerTimestamp()
+    {
+        DateTimeOffset now = DateTimeOffset.UtcNow;
+        return now.ToUnixTimeSeconds() + (long)TimeZoneInfo.Local.GetUtcOffset(now).TotalSeconds;
+    }
+
     public static DateTime getDateTimeFromTimestamp(long timestamp)
     {
         return DateTimeOffset.FromUnixTimeSeconds(timestamp).UtcDateTime;

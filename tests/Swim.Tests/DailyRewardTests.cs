@@ -1,0 +1,237 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Daily rewards as the main menu holds them (DailyRewardsMenu): the daily login panel, the event calendar panel
+// and the calendar popup, with the rewards and calendars of remote config and the player's save in a temp folder.
+// Days turn on the wall clock: tests move the saved collect time into the past, and a test calendar starts two
+// days before today.
+public class DailyRewardTests : GameDataTest
+{
+    static PlayerData Data { get { return (PlayerData)typeof(GameData).GetField("_data", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameData.Instance); } }
+
+    // The start: the first scene, then the main menu, as Program.Run loads them.
+    static void OpenMenu()
+    {
+        // The first scene's LiveEventsController asks for tournaments, which this build lacks: logged, as in the game.
+        EngineHost.RethrowExceptions = false;
+        EngineHost.RegisterScene("MainMenu", Program.CreateMainMenuScene);
+        Program.CreateFirstScene();
+        EngineHost.Step(0f);
+        TransitionManager.Instance.transitionTo("MainMenu");
+        TestScene.Run(0.1f);
+        EngineHost.RethrowExceptions = true;
+    }
+
+    static DailyRewardPanel OpenPanel(string button, string panel)
+    {
+        GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+        TestScene.Run(0.1f);
+        return GameObject.Find(panel).GetComponent<DailyRewardPanel>();
+    }
+
+    static GameObject Under(Component root, string name)
+    {
+        foreach (Transform child in root.transform)
+        {
+            if (child.name == name) return child.gameObject;
+            GameObject found = Under(child, name);
+            if (found != null) return found;
+        }
+        return null;
+    }
+
+    static void Tap(Component root, string button)
+    {
+        Under(root, button).GetComponent<Button>().onClick.Invoke();
+    }
+
+    // The game's resources with a remote-config calendar "TestEvent" of five days that started two days ago.
+    void CalendarStartedTwoDaysAgo(string deeplink = "")
+    {
+        string resources = Path.Combine(SaveFolder, "Resources");
+        foreach (string file in Directory.GetFiles(EngineHost.ResourcesPath, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(resources, Path.GetRelativePath(EngineHost.ResourcesPath, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        DateTime start = Utils.getDateTimeFromTimestamp(Utils.getPlayerTimestamp()).AddDays(-2);
+        string swrve = File.ReadAllText(Path.Combine(resources, "SwrveResources.json")).Trim().TrimEnd('}');
+        swrve += ", \"DailyRewardsCalendar\": {\"Count\": 1, \"DailyCalendar_0\": \"TestEvent, TEST_EVENT, TEST_TAB, 5, " + start.ToString("dd-MM") + ", TestChest, " + deeplink + ", 1, , 5, 1\"},"
+            + " \"DailyRewardsCalendarConfig\": {\"TestEvent_0\": \"Coins, COINS, 100, #FFD700FF, 10\", \"TestEvent_1\": \"Coins, COINS, 150, #FFD700FF, 10\","
+            + " \"TestEvent_2\": \"Gems, GEMS, 7, #3FA9F5FF, 10\", \"TestEvent_3\": \"Coins, COINS, 300, #FFD700FF, 10\", \"TestEvent_4\": \"Gems, GEMS, 9, #3FA9F5FF, 10\"}}";
+        File.WriteAllText(Path.Combine(resources, "SwrveResources.json"), swrve);
+        EngineHost.ResourcesPath = resources;
+    }
+
+    // J5: a new player opens the daily rewards, claims day 1's 100 coins (no ad to double it), and day 2 waits.
+    [Fact]
+    public void DailyReward_Claim_GivesCoinsAndMovesToTomorrow()
+    {
+        OpenMenu();
+        DailyRewardPanel panel = OpenPanel("DailyRewardsButton", "DailyRewardsPanel");
+        Assert.Equal(7, panel.rewardsPanels.childCount);
+        Assert.Equal("TODAY_REWARD", panel.rewardClaimTile.ribbonText.text);
+        Assert.False(panel.rewardClaimTile.rewardedVideoButton.activeSelf);
+
+        Tap(panel, "ClaimButton");
+
+        Assert.Equal(100, GameData.Instance.getCoins());
+        Assert.Equal(0, GameData.Instance.GetLastDailyReward());
+        Assert.Equal("TOMORROW_REWARD", panel.rewardClaimTile.ribbonText.text);
+        Assert.False(panel.rewardClaimTile.claimPanel.activeSelf);
+    }
+
+    // J6: the calendar opens on today (day 3); today is claimed, then the missed day 1 is bought back with gems.
+    [Fact]
+    public void Calendar_ClaimToday_ThenBuyBackMissedDay()
+    {
+        CalendarStartedTwoDaysAgo();
+        OpenMenu();
+        DailyRewardPanel panel = OpenPanel("EventRewardsButton", "EventRewardsPanel");
+        Assert.Equal("TODAY_REWARD", panel.rewardClaimTile.ribbonText.text);
+        Tap(panel, "ClaimButton");
+        Assert.Equal(7, GameData.Instance.getGems());
+        Assert.True(GameData.Instance.IsCalendarCollected("2"));
+
+        GameData.Instance.addGems(5, "test", false);
+        panel.rewardsPanels.GetChild(0).GetComponent<DailyRewardTile>().Select();
+        Assert.Equal("MISSED_REWARD", panel.rewardClaimTile.ribbonText.text);
+        Assert.Equal("10", panel.rewardClaimTile.gemsAmount.text);
+        Tap(panel, "ClaimButton");
+
+        Assert.Equal(2, GameData.Instance.getGems());
+        Assert.Equal(100, GameData.Instance.getCoins());
+        Assert.True(GameData.Instance.IsCalendarCollected("0"));
+        Assert.Contains("event dailyLogin.dailyCalendarMiss {day=0, calendar=TestEvent}", SWRVE.SentItems);
+    }
+
+    // J7: the calendar's popup announces it; OK saves it as seen, closes and opens the calendar by its deeplink.
+    [Fact]
+    public void CalendarPopup_Ok_SavesSeenAndOpensCalendar()
+    {
+        CalendarStartedTwoDaysAgo();
+        OpenMenu();
+        GameObject popup = Under(GameObject.Find("DailyRewardsCanvas").transform, "DailyCalendarPopup");
+        popup.SetActive(true);
+        TestScene.Run(0.1f);
+        DailyCalendarPopupUIHandler handler = popup.GetComponent<DailyCalendarPopupUIHandler>();
+        Assert.Equal("CALENDAR_REWARDS_EVENT_POPUP_TITLE", handler.titleText.text);
+        Assert.False(handler.loadingIndicator.activeSelf);
+
+        Tap(popup.transform, "OkButton");
+        TestScene.Run(0.1f);
+
+        Assert.True(popup == null);
+        Assert.Equal("TestEvent", GameData.Instance.getLastSawCalendarPopup());
+        Assert.True(GameObject.Find("EventRewardsPanel").activeSelf);
+    }
+
+    // The next day turns active after the player's midnight, or 24 h after the last collect; not before.
+    [Fact]
+    public void DailyReward_NextDay_ActiveOnlyAfterDayChange()
+    {
+        OpenMenu();
+        OpenPanel("DailyRewardsButton", "DailyRewardsPanel");
+        GameData.Instance.CollectDailyReward();
+        Assert.Equal(DailyRewardState.COLLECTED, DailyReward.GetDailyRewardStatus(0));
+        Assert.Equal(DailyRewardState.TO_COLLECT, DailyReward.GetDailyRewardStatus(1));
+
+        Data.lastDailyRewardTimestamp -= 86400;
+        Assert.Equal(DailyRewardState.ACTIVE, DailyReward.GetDailyRewardStatus(1));
+        Assert.Equal(DailyRewardState.TO_COLLECT, DailyReward.GetDailyRewardStatus(2));
+    }
+
+    // A test's own ad doubles the day's coins; the chest series goes on for a collect the next day and starts
+    // again after a missed day.
+    [Fact]
+    public void DailyReward_VideoDoubles_ChestSeriesBreaksOnMissedDay()
+    {
+        OpenMenu();
+        AdvertisementManager.Instance.TestOnlyLoadRewardedVideo();
+        DailyRewardPanel panel = OpenPanel("DailyRewardsButton", "DailyRewardsPanel");
+        Assert.True(panel.rewardClaimTile.rewardedVideoButton.activeSelf);
+        Tap(panel, "VideoButton");
+        Assert.Equal(200, GameData.Instance.getCoins());
+
+        Data.lastDailyRewardTimestamp -= 86400;
+        GameData.Instance.CollectDailyReward();
+        Assert.Equal(2, GameData.Instance.GetDailyChestCount());
+        Data.lastDailyRewardTimestamp -= 3 * 86400;
+        GameData.Instance.CollectDailyReward();
+        Assert.Equal(1, GameData.Instance.GetDailyChestCount());
+    }
+
+    // A skill day grants the cards and reveals the skill from a chest; Continue marks the skill owned. After the
+    // list's last day it starts again on generic rewards.
+    [Fact]
+    public void DailyReward_SkillDayRevealsCard_ListEndStartsAgainGeneric()
+    {
+        OpenMenu();
+        Data.lastDailyReward = 2;
+        DailyRewardPanel panel = OpenPanel("DailyRewardsButton", "DailyRewardsPanel");
+        Tap(panel, "ClaimButton");
+        Assert.Equal(5, GameData.Instance.getTokenCount("GEAR_GRENADE"));
+        RewardPanelHandler reveal = GameObject.Find("RewardPanel").GetComponent<RewardPanelHandler>();
+        TestScene.Run(0.5f);
+        reveal.TapToOpenButton.GetComponent<Button>().onClick.Invoke();
+        TestScene.Run(2f);
+        Assert.Equal(GameData.Instance.getSkills().SkillsDictionary["GEAR_GRENADE"].GetName(), reveal.RewardHeaderText.text);
+        Assert.True(reveal.ContinueButton.activeSelf);
+        reveal.ContinueButton.GetComponent<Button>().onClick.Invoke();
+        Assert.True(GameData.Instance.isSkillBought("GEAR_GRENADE"));
+        Assert.False(reveal.gameObject.activeSelf);
+
+        Data.lastDailyReward = 5;
+        Data.lastDailyRewardTimestamp -= 86400;
+        GameData.Instance.CollectDailyReward();
+        Assert.Equal(-1, GameData.Instance.GetLastDailyReward());
+        Assert.Equal(1, GameData.Instance.GetLastDailyRewardEndedTimes());
+        Data.lastDailyReward = 2;
+        panel.SelectDay(3);
+        Assert.Equal("+500", panel.rewardClaimTile.amountText.text);
+    }
+
+    // Slip 9: a list that grew while the panel was closed gets one tile per new day, no second tile of the last.
+    [Fact]
+    public void DailyRewardPanel_ListGrows_OneTilePerDay()
+    {
+        OpenMenu();
+        DailyRewardPanel panel = OpenPanel("DailyRewardsButton", "DailyRewardsPanel");
+        panel.gameObject.SetActive(false);
+        List<DailyReward> list = GameData.Instance.dailyRewardsDatabase.dailyRewardsList;
+        list.Add(DailyReward.Deserialize(new[] { "Coins", "COINS", "900", "#FFD700FF" }, 7, GameData.Instance.dailyRewardsDatabase.GetDailyRewardTypeDict()));
+
+        panel = OpenPanel("DailyRewardsButton", "DailyRewardsPanel");
+
+        Assert.Equal(8, panel.rewardsPanels.childCount);
+    }
+
+    // Slip 10: an empty banner field leaves the per-row and rows fields in their places; a 9-field calendar with a
+    // banner parses.
+    [Fact]
+    public void Calendar_BannerField_KeepsLaterFieldsInPlace()
+    {
+        OpenMenu();
+        Dictionary<string, DailyRewardType> types = GameData.Instance.dailyRewardsDatabase.GetDailyRewardTypeDict();
+        DailyRewardCalendar calendar = DailyRewardCalendar.Deserialize(new[] { "C", "L", "T", "1", "01-03", "Chest", "", "0", "", "5", "2" }, types);
+        Assert.Equal(5, calendar.inRow);
+        Assert.Equal(2, calendar.rows);
+        Assert.Equal(4, DailyRewardCalendar.Deserialize(new[] { "C", "L", "T", "1", "01-03", "Chest", "", "0", "4" }, types).banerid);
+    }
+
+    // Slip 11: a long-format day with an unreadable cost costs 30 gems to buy back, not nothing.
+    [Fact]
+    public void DailyReward_LongFormatBadCost_Costs30()
+    {
+        OpenMenu();
+        Dictionary<string, DailyRewardType> types = GameData.Instance.dailyRewardsDatabase.GetDailyRewardTypeDict();
+        DailyReward day = DailyReward.Deserialize(new[] { "Coins", "COINS", "10", "#FFD700FF", "Gems", "GEMS", "2", "#3FA9F5FF", "x" }, 0, types);
+        Assert.Equal(30, day.calendarCost);
+    }
+}
