@@ -144,6 +144,7 @@ public static class Program
         CreateSpaceBaseInMenu();
         ShopMenu.Create();
         GalaxyMenu.Create();
+        DailyRewardsMenu.Create();
     }
 
     /// <summary>
