@@ -114,7 +114,8 @@ public static class Program
         new GameObject("AdvertisementManager").AddComponent<AdvertisementManager>();
         new GameObject("SWIMManager").AddComponent<SWIMManager>();
         new GameObject("ShopManager").AddComponent<ShopManager>();
-        new GameObject("ShopOffersManager").AddComponent<ShopOffersManager>();
+        // The offers manager with its item lists and offers list, as the scene sets them.
+        UnityEngine.Object.Instantiate(Resources.Load("Config/Shop/ShopOffersManager")).name = "ShopOffersManager";
         new GameObject("LeaderboardController").AddComponent<LeaderboardController>();
         new GameObject("LiveEventsController").AddComponent<LiveEventsController>();
     }
@@ -142,6 +143,7 @@ public static class Program
         screen.SetActive(true);
 
         CreateSpaceBaseInMenu();
+        OffersMenu.Create();
     }
 
     /// <summary>

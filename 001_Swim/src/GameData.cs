@@ -1425,6 +1425,39 @@ public class GameData : MonoBehaviour
         {
             _data.achievementsForOffer.Add(achievementId);
         }
+        // The shop shows one achievement offer at a time, for its duration from now (the shop's
+        // tile drops an offer already seen: bought or expired).
+        if (string.IsNullOrEmpty(_data.currentlyDisplayedAchievementOffer))
+        {
+            _data.currentlyDisplayedAchievementOffer = achievementId;
+            _data.achievementOfferTimestamp = Utils.getSystemTimestamp();
+        }
+    }
+
+    /// <summary>The achievement offer the shop's tile shows; empty when none.</summary>
+    public string CurrentlyDisplayedAchievementOffer
+    {
+        get { return _data.currentlyDisplayedAchievementOffer; }
+        set { _data.currentlyDisplayedAchievementOffer = value; }
+    }
+
+    /// <summary>When the shown achievement offer started (0: none running).</summary>
+    public long AchievementOfferTimestamp
+    {
+        get { return _data.achievementOfferTimestamp; }
+        set { _data.achievementOfferTimestamp = value; }
+    }
+
+    public bool SawWelcomeOfferPopup1
+    {
+        get { return _data.sawWelcomeOfferPopup1; }
+        set { _data.sawWelcomeOfferPopup1 = value; }
+    }
+
+    public bool SawWelcomeOfferPopup3
+    {
+        get { return _data.sawWelcomeOfferPopup3; }
+        set { _data.sawWelcomeOfferPopup3 = value; }
     }
 
     #endregion

@@ -146,6 +146,11 @@ public class PlayerData
     public List<string> achievementsForOffer = new List<string>();
     // Offers whose popup the player has seen (their suffixes).
     public List<string> seenOfferPopups = new List<string>();
+    // The welcome offer popups closed by the player; the achievement offer shown in the shop and when it started.
+    public bool sawWelcomeOfferPopup1;
+    public bool sawWelcomeOfferPopup3;
+    public string currentlyDisplayedAchievementOffer = string.Empty;
+    public long achievementOfferTimestamp;
 
     // Crystals: the balance, and the crystal slots of each level already collected (key: level, value: slot)
     public int crystals;

@@ -26,7 +26,7 @@ public class ShopAchievementOfferTileHandler : MonoBehaviour
     public GameObject LoadingIndicator;
 
     [SerializeField]
-    private ShopPurchaser activePurchaser;
+    private Purchaser activePurchaser;
     private ShopOffer displayedOffer;
     private bool isHidden;
     private bool updateCoroutineWasNotStarted = false;
@@ -100,9 +100,9 @@ public class ShopAchievementOfferTileHandler : MonoBehaviour
 
     protected virtual void Start()
     {
-        activePurchaser.OnPurchaseStarted.AddListener(activateFade);
-        activePurchaser.OnPurchaseComplete.AddListener(delegate (Product product) { deactivateFade(); });
-        activePurchaser.OnPurchaseFailed.AddListener(delegate (Product product, PurchaseFailureReason reason) { deactivateFade(); });
+        activePurchaser.onPurchaseStarted.AddListener(activateFade);
+        activePurchaser.onPurchaseComplete.AddListener(delegate (Product product) { deactivateFade(); });
+        activePurchaser.onPurchaseFailed.AddListener(delegate (Product product, PurchaseFailureReason reason) { deactivateFade(); });
 
         // Remote value overrides the inspector default of 86400 seconds, one day.
         AchievementOfferDuration = SWRVE.GetResourceAttribute("AchievementOffers", "AchievementOfferDurationSeconds", AchievementOfferDuration);
@@ -209,7 +209,7 @@ public class ShopAchievementOfferTileHandler : MonoBehaviour
 
         updateCoroutineWasNotStarted = false;
         // Starting a coroutine on an inactive object fails, so the start is left to Update.
-        if ((gameObject.activeSelf == false) && (gameObject.activeInHierarchy == false))
+        if ((gameObject.activeSelf == false) || (gameObject.activeInHierarchy == false))
         {
             updateCoroutineWasNotStarted = true;
         }
@@ -221,7 +221,7 @@ public class ShopAchievementOfferTileHandler : MonoBehaviour
         activePurchaser.GenerateListOfProducts();
         activePurchaser.ChangeProductID(ShopManager.GetProductIdPrefix() + displayedOffer.TransactionIdSuffix);
         bool isNonConsumable = ShopOffersManager.Instance.IsOfferNonConsumable(displayedOffer);
-        activePurchaser.TypeOfProduct = isNonConsumable ? ProductType.NonConsumable : ProductType.Consumable;
+        activePurchaser.typeOfProduct = isNonConsumable ? ProductType.NonConsumable : ProductType.Consumable;
 
         // No prefab name means no 3D preview; the loading indicator then stays as set by
         // ShowLoadingIndicator.

@@ -26,6 +26,9 @@ public class ShopManager : MonoBehaviour, IStoreListener
     /// <summary>Set while a purchase started from a store button is going on.</summary>
     public bool IsNormalPurchase;
 
+    /// <summary>Set when an offer's buy button is pressed: an offer purchase is going on.</summary>
+    public bool IsPurchase;
+
     /// <summary>Set while purchases are being restored.</summary>
     public bool isRestore;
 

@@ -62,6 +62,18 @@ public class ShopOffersManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The welcome offer (wel_off_1 or wel_off_3) of ShopOffersList whose store product the last
+    /// purchase bought; null when the last purchase was no welcome offer.
+    /// </summary>
+    public ShopOffer GetWelcomeOffer()
+    {
+        UnityEngine.Purchasing.PurchaseEventArgs purchase = ShopManager.Instance.GetPurchaseArgs();
+        string boughtProductId = purchase != null ? purchase.purchasedProduct.definition.id : null;
+        return ShopOffersList.FirstOrDefault(x => (x.ProductSuffix == suffix.wel_off_1 || x.ProductSuffix == suffix.wel_off_3)
+            && ShopManager.GetProductIdPrefix() + x.TransactionIdSuffix == boughtProductId);
+    }
+
     public ShopOffer GenerateCardsBundleOffer()
     {
         return shopCardsBundleOfferGenerator.GenerateCardsBundleOffer();

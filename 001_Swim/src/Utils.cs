@@ -88,6 +88,27 @@ public static class Utils
     }
 
     /// <summary>
+    /// A countdown as hours, minutes and seconds, e.g. 82800 gives "23:00:00" and 3725 gives
+    /// "01:02:05". A negative duration counts as 0.
+    /// </summary>
+    public static string timeInSecondsToHMS(long seconds)
+    {
+        return timeInSecondsToHMS(seconds, true);
+    }
+
+    /// <summary>
+    /// As timeInSecondsToHMS(seconds); without padHours the hours have no leading zero ("1:02:05").
+    /// </summary>
+    public static string timeInSecondsToHMS(long seconds, bool padHours)
+    {
+        if (seconds < 0)
+        {
+            seconds = 0;
+        }
+        return (seconds / 3600).ToString(padHours ? "00" : "0") + ":" + ((seconds % 3600) / 60).ToString("00") + ":" + (seconds % 60).ToString("00");
+    }
+
+    /// <summary>
     /// The seconds part (0 to 59) of a duration in seconds, as a clock's seconds hand shows it.
     /// </summary>
     public static int secondsPartofHMS(long seconds)

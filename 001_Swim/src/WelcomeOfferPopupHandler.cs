@@ -223,9 +223,9 @@ public class WelcomeOfferPopupHandler : MonoBehaviour
 
 		// Items are granted only when purchase arguments exist; otherwise the connection check
 		// either reports the uninitialized shop or cancels the purchase.
-		if (ShopManager.Instance.GetLastPurchaseArgs () != null)
+		if (ShopManager.Instance.GetPurchaseArgs () != null)
 		{
-			ShopManager.Instance.BuyItem (potentialPurchaseOffer.Id, ShopManager.Instance.GetLastPurchaseArgs (), ShopOffersManager.Instance.GetWelcomeOffer().ShopItems);
+			ShopManager.Instance.ConsumeItems (ShopManager.Instance.GetPurchaseArgs ().purchasedProduct, ShopOffersManager.Instance.GetWelcomeOffer().ShopItems);
 			// Completing a purchase restarts the special offer timestamp, even for the custom
 			// offer type.
 			GameData.Instance.SpecialOfferTimestamp = Utils.getSystemTimestamp();

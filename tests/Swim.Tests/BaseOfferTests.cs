@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -23,19 +22,9 @@ public class BaseOfferTests : GameDataTest
         EngineHost.Reset();
         StandInStoreForTests.Reset();
 
-        // The first scene, with the offers list it sets: the base's offer at 7.
+        // The first scene, with the offers list it loads (Config/Shop/ShopOffersManager): the base's offer at 7.
         EngineHost.RethrowExceptions = false;
         Program.CreateFirstScene();
-        ShopItem crystals = ScriptableObject.CreateInstance<ShopItem>();
-        crystals.CrystalsAmount = 500;
-        var offers = new ShopOffer[8];
-        for (int i = 0; i < 8; i++) offers[i] = new ShopOffer { ProductSuffix = suffix.spe_off_s, TransactionIdSuffix = "spe_off_s" };
-        offers[7] = new ShopOffer
-        {
-            ProductSuffix = suffix.ext_off_5, TransactionIdSuffix = "ext_off_5", Name = "BASE_UPGRADE_OFFER",
-            Rendered3DPrefabName = "3dBaseUpgradeOffer", ShopItems = new List<ShopItem> { crystals }
-        };
-        ShopOffersManager.Instance.ShopOffersList = offers;
         EngineHost.Step(0f);
         EngineHost.RethrowExceptions = true;
         string productId = ShopManager.GetProductIdPrefix() + "ext_off_5";

@@ -1,0 +1,141 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+// The shop's limited-time offers (J2), the welcome offer popups (J3) and the achievement offer tile (J4), as the start
+// holds them in the main menu (OffersMenu) with the offers list its first scene loads; the save in a temp folder.
+public class OfferTests : GameDataTest
+{
+    static long Now { get { return Utils.getSystemTimestamp(); } }
+    static string Product(string suffix) { return ShopManager.GetProductIdPrefix() + suffix; }
+
+    // A returning player's save, changed by edit before the game loads it.
+    static void Save(Action<GameData, PlayerData> edit)
+    {
+        GameData data = new GameObject("GameCore").AddComponent<GameData>();
+        edit(data, (PlayerData)typeof(GameData).GetField("_data", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(data));
+        data.savePlayerData();
+        EngineHost.Reset();
+    }
+
+    // The start: the first scene, then the main menu, as Program.Run loads them.
+    static void OpenMenu()
+    {
+        StandInStoreForTests.Reset();
+        // The first scene's LiveEventsController asks for tournaments, which this build lacks: logged, as in the game.
+        EngineHost.RethrowExceptions = false;
+        EngineHost.RegisterScene("MainMenu", Program.CreateMainMenuScene);
+        Program.CreateFirstScene();
+        EngineHost.Step(0f);
+        TransitionManager.Instance.transitionTo("MainMenu");
+        TestScene.Run(0.1f);
+        EngineHost.RethrowExceptions = true;
+    }
+
+    // The record as saved.
+    PlayerData Saved()
+    {
+        string[] files = System.IO.Directory.GetFiles(SaveFolder, "*", System.IO.SearchOption.AllDirectories);
+        return JsonUtility.FromJson<PlayerData>(System.IO.File.ReadAllText(files[0]));
+    }
+
+    static void OpenShop()
+    {
+        GameObject.Find("ShopButton").GetComponent<Button>().onClick.Invoke();
+        TestScene.Run(0.1f);
+    }
+
+    static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+    static WelcomeOfferPopupHandler Welcome(WelcomeOfferType type)
+    {
+        return Array.Find(UnityEngine.Object.FindObjectsOfType<WelcomeOfferPopupHandler>(), p => p.TypeOfWelcomeOffer == type);
+    }
+
+    // J2: a new player's special offer tile shows the first welcome offer, and a tap opens it in the offer popup
+    // (its product, header, the popup marked seen). A day later the offer has expired: it is marked seen, the period
+    // restarts where the day ended and the tile shows the next offer of the chain (ext_off_11).
+    [Fact]
+    public void SpecialOffer_ChosenShownAndExpired()
+    {
+        OpenMenu();
+        OpenShop();
+        ShopSpecialOfferTileHandler tile = Find<ShopSpecialOfferTileHandler>();
+        ShopOfferPopupHandler popup = tile.OfferPopup;
+        Assert.Equal("WELCOME_OFFER", tile.HeaderText.text);
+
+        tile.GetComponent<Button>().onClick.Invoke();
+        TestScene.Run(0.1f);
+        Assert.True(popup.MainObject.activeSelf);
+        Assert.Equal(Product("wel_off_1"), popup.ActivePurchaser.ProductID);
+        Assert.Equal("WELCOME_OFFER", popup.Shop3DOfferUIHandler.HeaderText.text);
+
+        long dayEnded = Now - 3600;
+        GameData.Instance.SpecialOfferTimestamp = dayEnded - 86400;
+        TestScene.Run(0.1f);
+        Assert.Contains("wel_off_1", GameData.Instance.GetSeenSpecialOfferIds());
+        Assert.InRange(GameData.Instance.SpecialOfferTimestamp, dayEnded - 1, dayEnded + 1);
+        Assert.Equal("SPECIAL_OFFER", tile.HeaderText.text);
+        tile.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("SPECIAL_OFFER", popup.Shop3DOfferUIHandler.HeaderText.text);
+    }
+
+    // J3: a new player sees the first welcome popup: its coins pack, the store's price on the buy button; its day
+    // starts at the first showing. Closing it records that it was seen; once its day is over the popup hides.
+    [Fact]
+    public void WelcomeOffer_ShowsCountsDownAndCloses()
+    {
+        OpenMenu();
+        StandInStoreForTests.SetPrice(Product("wel_off_1"), 1.99m, "USD");
+        WelcomeOfferPopupHandler popup = Welcome(WelcomeOfferType.WelcomeOffer1);
+        TestScene.Run(0.6f);
+        Assert.True(popup.MainObject.activeSelf);
+        Assert.Equal("9000", popup.CoinsAmountText.text);
+        Assert.Equal("BUY_NOW_FOR", popup.BuyNowForText.text);
+        Assert.Equal(Product("wel_off_1"), popup.ActivePurchaser.ProductID);
+        Assert.InRange(GameData.Instance.SpecialOfferTimestamp, Now - 2, Now);
+
+        GameData.Instance.SpecialOfferTimestamp = Now - 86399;
+        TestScene.Run(0.1f);
+        Assert.True(popup.MainObject.activeSelf);
+        GameData.Instance.SpecialOfferTimestamp = Now - 86400;
+        TestScene.Run(0.1f);
+        Assert.False(popup.MainObject.activeSelf);
+
+        WelcomeOfferPopupHandler third = Welcome(WelcomeOfferType.WelcomeOffer3);
+        third.ClosePopup();
+        Assert.False(third.MainObject.activeSelf);
+        Assert.True(GameData.Instance.SawWelcomeOfferPopup3);
+        Assert.False(GameData.Instance.SawWelcomeOfferPopup1);
+    }
+
+    // J4: an achievement offer registered by a top-3 tournament finish shows its tile in the shop (the offer's
+    // header, product and price); when its duration is over it is marked seen, cleared and saved, and the tile leaves
+    // the row, moving the other tiles left by its width and the gap.
+    [Fact]
+    public void AchievementOffer_TileShownThenExpires()
+    {
+        Save((data, saved) => data.RegisterAchievementForOffer("AchievementOfferEventTop3"));
+        OpenMenu();
+        StandInStoreForTests.SetPrice(Product("spe_off_s"), 2.99m, "USD");
+        OpenShop();
+        ShopAchievementOfferTileHandler tile = Find<ShopAchievementOfferTileHandler>();
+        TestScene.Run(0.6f);
+        Assert.Same(tile.ParentForActiveState, tile.transform.parent);
+        Assert.Equal("SPECIAL_OFFER", tile.HeaderText.text);
+        Assert.Equal(Product("spe_off_s"), tile.BuyNowForText.GetComponentInParent<Purchaser>().ProductID);
+        Assert.Equal("BUY_NOW_FOR", tile.BuyNowForText.text);
+        float specialX = tile.ElementsToMove[0].localPosition.x;
+
+        GameData.Instance.AchievementOfferTimestamp = Now - 86400;
+        TestScene.Run(0.1f);
+        Assert.Same(tile.ParentForInactiveState, tile.transform.parent);
+        Assert.Equal(specialX - 350, tile.ElementsToMove[0].localPosition.x);
+        Assert.Contains("AchievementOfferEventTop3", GameData.Instance.GetSeenSpecialOfferIds());
+        Assert.Equal(string.Empty, GameData.Instance.CurrentlyDisplayedAchievementOffer);
+        Assert.Equal(0, Saved().achievementOfferTimestamp);
+    }
+}
