@@ -8,21 +8,18 @@ using UnityEngine.UI;
 public static class OffersMenu
 {
     /// <summary>
-    /// The shop (opened by the menu's shop button) with its offer tiles in their scrolled row: the special offer and the custom ("Galactic") offer, each
+    /// The shop panel's offer tiles in their scrolled row: the special offer and the custom ("Galactic") offer, each
     /// opening the offer popup, and the achievement offer tile with its own buy button, shown by its enabler while
     /// an achievement offer runs; the shop's notification badges; and the two welcome offer popups (wel_off_1 and
     /// wel_off_3), open while the player has not closed them.
     /// </summary>
     public static void Create()
     {
-        // Closed until the shop button opens it.
-        GameObject shop = new GameObject("ShopOffers");
-        shop.SetActive(false);
-        shop.AddComponent<RectTransform>();
-        shop.AddComponent<Canvas>();
-        RectTransform content = UI<RectTransform>("Content", Child("ScrollView", shop));
+        // In the shop panel (ShopMenu), closed until the menu's shop button opens it.
+        GameObject shop = ShopManager.Instance.ShopPanel;
+        RectTransform content = UI<RectTransform>("OffersContent", Child("OffersScrollView", shop));
         content.sizeDelta = new Vector2(1050, 400);
-        GameObject hiddenTiles = Child("HiddenTiles", shop);
+        GameObject hiddenTiles = Child("HiddenOfferTiles", shop);
         hiddenTiles.SetActive(false);
         ShopOfferPopupHandler popup = CreateOfferPopup(shop);
 
@@ -47,7 +44,7 @@ public static class OffersMenu
         achievement.TimeLeftText = UI<Text>("TimeLeft", achievement.gameObject);
         achievement.ScrollContent = content;
         achievement.ElementsToMove = new List<RectTransform> { (RectTransform)special.transform, (RectTransform)custom.transform };
-        achievement.NotificationCounter = shop.AddComponent<NotificationCounter>();
+        achievement.NotificationCounter = content.gameObject.AddComponent<NotificationCounter>();
         achievement.RenderedToTextureObjectHandler = new GameObject("AchievementOfferRenderRig").AddComponent<RenderedToTextureObjectHandler>();
         achievement.Shop3DOfferUIHandler = Child("OfferTexts", achievement.gameObject).AddComponent<Shop3DOfferUIHandler>();
         achievement.Shop3DOfferUIHandler.HeaderText = UI<Text>("Title", achievement.Shop3DOfferUIHandler.gameObject);
@@ -61,13 +58,8 @@ public static class OffersMenu
         buy.onClick.AddListener(achievement.ButtonBuyClicked);
         buy.onClick.AddListener(purchaser.BuyProduct);
         purchaser.onPurchaseComplete.AddListener(product => achievement.AchievementOfferPurchaseCompleted());
-        shop.AddComponent<ShopAchievementTileEnabler>().ShopAchievementTile = achievement;
-
-        // The shop opens from the menu's shop button and closes with its own.
-        GameObject shopButton = new GameObject("ShopButton");
-        shopButton.AddComponent<RectTransform>();
-        shopButton.AddComponent<Button>().onClick.AddListener(() => shop.SetActive(true));
-        UI<Button>("CloseButton", shop).onClick.AddListener(() => shop.SetActive(false));
+        // Each time the shop opens, the tile shows the running achievement offer or leaves the row.
+        content.parent.gameObject.AddComponent<ShopAchievementTileEnabler>().ShopAchievementTile = achievement;
 
         CreateWelcomeOfferPopup(WelcomeOfferType.WelcomeOffer1, Purchaser.ProductList.WEL_OFF_1, !GameData.Instance.SawWelcomeOfferPopup1, special, null);
         CreateWelcomeOfferPopup(WelcomeOfferType.WelcomeOffer3, Purchaser.ProductList.WEL_OFF_3, !GameData.Instance.SawWelcomeOfferPopup3, null, custom);

@@ -143,6 +143,7 @@ public static class Program
         screen.SetActive(true);
 
         CreateSpaceBaseInMenu();
+        ShopMenu.Create();
         OffersMenu.Create();
     }
 

@@ -138,4 +138,26 @@ public class OfferTests : GameDataTest
         Assert.Equal(string.Empty, GameData.Instance.CurrentlyDisplayedAchievementOffer);
         Assert.Equal(0, Saved().achievementOfferTimestamp);
     }
+
+    // Slip 4.1 #14: an offer given to the tile while its row is hidden (the tile active, its parent not) gets its
+    // price once the row shows; the tile used to start the price lookup while inactive, which fails, and the buy
+    // button kept the plain label.
+    [Fact]
+    public void AchievementOffer_ShownWhileRowHidden_GetsItsPriceWhenShown()
+    {
+        Save((data, saved) => data.RegisterAchievementForOffer("AchievementOfferEventTop3"));
+        OpenMenu();
+        OpenShop();
+        ShopAchievementOfferTileHandler tile = Find<ShopAchievementOfferTileHandler>();
+        TestScene.Run(3.5f);
+        Assert.Equal("BUY_BUTTON", tile.BuyNowForText.text);
+        StandInStoreForTests.SetPrice(Product("spe_off_s"), 2.99m, "USD");
+        GameObject row = tile.ScrollContent.gameObject;
+        row.SetActive(false);
+
+        tile.Show("AchievementOfferEventTop3");
+        row.SetActive(true);
+        TestScene.Run(0.1f);
+        Assert.Equal("BUY_NOW_FOR", tile.BuyNowForText.text);
+    }
 }
