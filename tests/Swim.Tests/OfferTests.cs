@@ -160,4 +160,100 @@ public class OfferTests : GameDataTest
         TestScene.Run(0.1f);
         Assert.Equal("BUY_NOW_FOR", tile.BuyNowForText.text);
     }
+
+    // J2 bought: the test pays the special offer bought from its popup: its items are granted (9000 coins, 10
+    // grenade cards) and saved, it is marked seen and bought, its period restarts, the popup closes and the tile shows
+    // the next offer.
+    [Fact]
+    public void SpecialOffer_BoughtGrantsItsItemsAndShowsTheNext()
+    {
+        OpenMenu();
+        OpenShop();
+        ShopSpecialOfferTileHandler tile = Find<ShopSpecialOfferTileHandler>();
+        tile.GetComponent<Button>().onClick.Invoke();
+        TestScene.Run(0.6f);
+        GameData.Instance.SpecialOfferTimestamp = Now - 3600;
+        StandInStoreForTests.PayNextPurchase(Product("wel_off_1"));
+        tile.OfferPopup.ActivePurchaser.GetComponent<Button>().onClick.Invoke();
+        TestScene.Run(0.1f);
+
+        Assert.Equal(9000, GameData.Instance.getCoins());
+        Assert.Equal(10, GameData.Instance.getTokenCount("GEAR_GRENADE"));
+        Assert.Equal(9000, Saved().coins);
+        Assert.Contains("wel_off_1", GameData.Instance.GetVerifiedPurchasesIds());
+        Assert.Contains("wel_off_1", GameData.Instance.GetSeenSpecialOfferIds());
+        Assert.InRange(GameData.Instance.SpecialOfferTimestamp, Now - 2, Now);
+        Assert.False(tile.OfferPopup.MainObject.activeSelf);
+        Assert.Equal("SPECIAL_OFFER", tile.HeaderText.text);
+    }
+
+    // J3 bought: the test pays the second welcome offer (wel_off_3) bought from its popup: the welcome offer of that
+    // product is granted (9000 coins, 25 air strike cards), it is marked seen, the popup closes and the custom offer
+    // tile moves on to the next offer of its chain (cards_off_2).
+    [Fact]
+    public void WelcomeOffer_BoughtGrantsThatOffersItems()
+    {
+        OpenMenu();
+        OpenShop();
+        WelcomeOfferPopupHandler popup = Welcome(WelcomeOfferType.WelcomeOffer3);
+        TestScene.Run(0.6f);
+        StandInStoreForTests.PayNextPurchase(Product("wel_off_3"));
+        popup.ActivePurchaser.GetComponent<Button>().onClick.Invoke();
+        TestScene.Run(0.1f);
+
+        Assert.Equal(9000, GameData.Instance.getCoins());
+        Assert.Equal(25, GameData.Instance.getTokenCount("GEAR_AIR_STRIKE"));
+        Assert.Equal(0, GameData.Instance.getTokenCount("GEAR_GRENADE"));
+        Assert.Contains("wel_off_3", GameData.Instance.GetSeenSpecialOfferIds());
+        Assert.False(popup.MainObject.activeSelf);
+        Find<ShopCustomOfferTileHandler>().GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(Product("cards_off_2"), popup.CustomOfferTile.OfferPopup.ActivePurchaser.ProductID);
+    }
+
+    // J4 bought: the test pays the achievement offer bought on its tile: its three coin packs are granted once, it
+    // is marked seen and cleared, and the tile leaves the row.
+    [Fact]
+    public void AchievementOffer_BoughtGrantsItsItemsAndLeaves()
+    {
+        Save((data, saved) => data.RegisterAchievementForOffer("AchievementOfferEventTop3"));
+        OpenMenu();
+        OpenShop();
+        ShopAchievementOfferTileHandler tile = Find<ShopAchievementOfferTileHandler>();
+        TestScene.Run(0.6f);
+        StandInStoreForTests.PayNextPurchase(Product("spe_off_s"));
+        tile.BuyNowForText.GetComponentInParent<Button>().onClick.Invoke();
+        TestScene.Run(0.1f);
+
+        Assert.Equal(27000, GameData.Instance.getCoins());
+        Assert.Contains("AchievementOfferEventTop3", GameData.Instance.GetSeenSpecialOfferIds());
+        Assert.Equal(string.Empty, Saved().currentlyDisplayedAchievementOffer);
+        Assert.Same(tile.ParentForInactiveState, tile.transform.parent);
+    }
+
+    // The fixed offers come first while neither seen nor bought, a restored purchase counting as bought: with the
+    // first welcome offer restored and ext_off_11 seen, the special slot shows cards_off_01. Past the custom slot's
+    // fixed offers the custom offer is a cards bundle of three of the player's skills, kept for the next showing.
+    [Fact]
+    public void FixedOffersFirst_RestoredCountsAsBought_ThenCustomOfferFromCards()
+    {
+        Save((data, saved) =>
+        {
+            saved.restoredPurchasesIds.Add("wel_off_1");
+            foreach (string seen in new[] { "ext_off_11", "wel_off_3", "cards_off_2", "cards_off_3" }) data.AddSeenSpecialOfferId(seen);
+        });
+        OpenMenu();
+        OpenShop();
+        Find<ShopSpecialOfferTileHandler>().GetComponent<Button>().onClick.Invoke();
+        ShopOfferPopupHandler popup = Find<ShopSpecialOfferTileHandler>().OfferPopup;
+        Assert.Equal(Product("cards_off_01"), popup.ActivePurchaser.ProductID);
+
+        ShopCustomOfferTileHandler custom = Find<ShopCustomOfferTileHandler>();
+        Assert.StartsWith("CARDS_BUNDLE_", custom.HeaderText.text);
+        string[] cards = GameData.Instance.SavedCardsBundleOfferCards.ToArray();
+        Assert.Equal(3, cards.Length);
+        string shown = custom.HeaderText.text;
+        custom.ChangeDisplayedOffer();
+        Assert.Equal(shown, custom.HeaderText.text);
+        Assert.Equal(cards, GameData.Instance.SavedCardsBundleOfferCards);
+    }
 }
