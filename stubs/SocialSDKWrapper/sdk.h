@@ -1,0 +1,96 @@
+/* Stand-in for the native half of the social-server SDK (libSocialSDKWrapper) and the server behind it, written
+ * from the managed side's calls (001_Swim/src/Swim/Social). It is not the real SDK or server: it keeps what the
+ * server keeps in memory and answers each request through the callback the managed side passed, from Tick.
+ *
+ * This header is the core that every area file shares: handles, arrays, strings, the callback queue and the seed
+ * data file. Exports use the C ABI with 4-byte BOOLs and ANSI strings, as the managed DllImports expect. */
+#ifndef SDK_H
+#define SDK_H
+
+#include <stddef.h>
+#include <stdint.h>
+
+#define SDK_EXPORT __attribute__((visibility("default")))
+
+typedef int32_t BOOL32;
+
+/* Every handle given to the managed side starts with a pointer to its type. */
+typedef struct sdk_type
+{
+	const char *name;
+	/* Frees what the object owns (not the object itself); may be NULL. */
+	void (*destroy)(void *obj);
+	/* A new, independent object with the same content; the managed side owns it. */
+	void *(*copy)(const void *obj);
+} sdk_type;
+
+typedef struct sdk_obj
+{
+	const sdk_type *type;
+} sdk_obj;
+
+/* A zeroed object of the given size and type, counted as live until sdk_release. */
+void *sdk_alloc(const sdk_type *type, size_t size);
+/* Destroys and frees any handle; NULL is tolerated. Thread-safe (the managed finalizer releases). */
+void sdk_release(void *handle);
+/* A handle's type, or NULL for a NULL handle. */
+const sdk_type *sdk_type_of(const void *handle);
+
+/* An array of owned elements of one type. */
+typedef struct sdk_array
+{
+	sdk_obj hdr;
+	const sdk_type *elem_type;
+	int32_t length;
+	int32_t capacity;
+	void **items;
+} sdk_array;
+
+extern const sdk_type SDK_ARRAY_TYPE;
+sdk_array *sdk_array_new(const sdk_type *elem_type);
+/* Appends an element the array then owns. */
+void sdk_array_push(sdk_array *array, void *owned_item);
+/* The array's element at index, or NULL (the array may be a NULL handle). */
+void *sdk_array_at(const void *array, int32_t index);
+int32_t sdk_array_length(const void *array);
+
+/* A read-only array of strings (SCStringArray). */
+typedef struct sdk_strings
+{
+	sdk_obj hdr;
+	int32_t count;
+	char **items;
+} sdk_strings;
+
+sdk_strings *sdk_strings_new(void);
+void sdk_strings_push(sdk_strings *strings, const char *value);
+
+/* A heap copy of s ("" for NULL). */
+char *sdk_strdup(const char *s);
+/* Replaces *field with a copy of value. */
+void sdk_set_string(char **field, const char *value);
+
+/* Queues fn(ctx) to run in the next Tick, on the thread that calls Tick. ctx is freed with free_ctx after the
+ * call (free_ctx may be NULL). Thread-safe. */
+typedef void (*sdk_thunk)(void *ctx);
+void sdk_post(sdk_thunk fn, void *ctx, void (*free_ctx)(void *));
+/* Runs the queued callbacks (from Tick); new posts made by them wait for the next call. */
+void sdk_deliver_pending(void);
+/* Drops the queued callbacks without running them. */
+void sdk_drop_pending(void);
+
+/* The path of the seed data file, from the environment variable SWIM_SOCIAL_STANDIN_DATA, or NULL. Its lines are
+ * "section key value..." records; each area reads its own sections with sdk_seed_each. */
+const char *sdk_seed_path(void);
+/* Calls fn for each line of the seed file whose first word is section, with the rest of the line split on
+ * whitespace (at most 16 words; a word may not contain spaces). */
+void sdk_seed_each(const char *section, void (*fn)(int argc, char **argv, void *user), void *user);
+
+/* The server's clock in whole seconds since 1970 (UTC). */
+int64_t sdk_now(void);
+
+/* The account id of the player checked in on this device (0 before a check-in). */
+int32_t sdk_current_account(void);
+void sdk_set_current_account(int32_t account_id);
+
+#endif
