@@ -93,4 +93,63 @@ int64_t sdk_now(void);
 int32_t sdk_current_account(void);
 void sdk_set_current_account(int32_t account_id);
 
+/* The server's players (players_table.c), kept for the life of the process. The seed file's lines
+ * "player <account> <name> [<network type> <network id>]..." add players before the first use. */
+typedef struct sdk_network_link
+{
+	uint8_t type;
+	char *id;
+} sdk_network_link;
+
+typedef struct sdk_player
+{
+	int32_t account_id;
+	/* The device the account last checked in from (0: none). */
+	int32_t device_id;
+	char *name;
+	char *state;
+	char *custom_data;
+	char *package;
+	BOOL32 present;
+	int32_t network_count;
+	sdk_network_link *networks;
+} sdk_player;
+
+/* The player with this account id, or NULL. */
+sdk_player *sdk_player_get(int32_t account);
+/* A new player with the next free account id. */
+sdk_player *sdk_player_new(void);
+int32_t sdk_player_count(void);
+sdk_player *sdk_player_at(int32_t index);
+/* The player linked to this network identity, or NULL. */
+sdk_player *sdk_player_find_network(uint8_t type, const char *id);
+/* The player's id for a network type, or NULL. */
+const char *sdk_player_network_id(const sdk_player *player, uint8_t type);
+/* Links the identity to the player, replacing the player's id of that type. */
+void sdk_player_add_network(sdk_player *player, uint8_t type, const char *id);
+/* Unlinks the identity; false when the player did not have it. */
+BOOL32 sdk_player_remove_network(sdk_player *player, uint8_t type, const char *id);
+
+/* SCPlayerData: a handle holding a copy of a player record (accessors in the players area). */
+typedef struct sdk_player_data
+{
+	sdk_obj hdr;
+	sdk_player player;
+} sdk_player_data;
+extern const sdk_type SDK_PLAYER_DATA_TYPE;
+/* A new SCPlayerData handle with a copy of the record (an empty record for NULL). */
+sdk_player_data *sdk_player_data_new(const sdk_player *player);
+
+/* SCNetworkData: a handle holding one network identity. */
+typedef struct sdk_network_data
+{
+	sdk_obj hdr;
+	uint8_t type;
+	char *id;
+} sdk_network_data;
+extern const sdk_type SDK_NETWORK_DATA_TYPE;
+sdk_network_data *sdk_network_data_new(uint8_t type, const char *id);
+/* A new array (SDK_ARRAY_TYPE of SCNetworkData) of the player's network identities. */
+sdk_array *sdk_player_networks_array(const sdk_player *player);
+
 #endif
