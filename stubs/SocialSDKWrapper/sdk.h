@@ -152,4 +152,8 @@ sdk_network_data *sdk_network_data_new(uint8_t type, const char *id);
 /* A new array (SDK_ARRAY_TYPE of SCNetworkData) of the player's network identities. */
 sdk_array *sdk_player_networks_array(const sdk_player *player);
 
+/* Listeners (Register* exports) are dropped by ClearListeners: an area that keeps listeners registers here,
+ * once, the function that forgets them (lifecycle.c). */
+void sdk_add_listener_clearer(void (*clear)(void));
+
 #endif

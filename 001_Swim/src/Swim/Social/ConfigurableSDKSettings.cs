@@ -32,9 +32,6 @@ namespace Swim.Social
 		
 		public bool DebugMode;
 
-		/// <summary>
-		/// SilentReconnectEnabled is not copied into Data here, unlike every other field.
-		/// </summary>
 		public void FillSDKSettingsData(SDKSettingsData Data)
 		{
 			Data.GameVersion = GameVersion;
@@ -49,6 +46,7 @@ namespace Swim.Social
 
 			Data.ConnectionTimeout = ConnectionTimeout;
 			
+			Data.SilentReconnectEnabled = SilentReconnectEnabled;
 			Data.QuickReconnectionsPeriod = QuickReconnectionsPeriod;
 			Data.QuickReconnectionsAmount = QuickReconnectionsAmount;
 

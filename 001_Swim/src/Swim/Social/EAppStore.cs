@@ -5,5 +5,9 @@ namespace Swim.Social
 	/// </summary>
 	public enum EAppStore
 	{
+		Unknown = 0,
+		GooglePlay = 1,
+		AppleAppStore = 2,
+		AmazonAppStore = 3
 	}
 }

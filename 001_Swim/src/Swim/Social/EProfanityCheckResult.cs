@@ -5,5 +5,7 @@ namespace Swim.Social
 	/// </summary>
 	public enum EProfanityCheckResult
 	{
+		Clean = 0,
+		ContainsProfanity = 1
 	}
 }

@@ -71,7 +71,7 @@ namespace Swim.Social
 				RedisCommandInvokeAsk Ask = SocialSDK.Instance.Asks.FindAndRemoveAskWithID<RedisCommandInvokeAsk>(AskID);
 				if ( Ask == null )
 				{
-					Debug.LogError("Callback_OnEchoComplete: Ask not found with id: " + AskID);
+					Debug.LogError("Callback_OnRedisCommandInvokeComplete: Ask not found with id: " + AskID);
 				}
 				else
 				{
