@@ -140,23 +140,23 @@ void session_check_in(BOOL32 with_network, uint8_t network_type, const char *net
 	check_in_as(player);
 }
 
-void session_resume_check_in(void)
+BOOL32 session_resume_check_in(void)
 {
-	sdk_player *player = sdk_player_get(g_session.account_id);
+	sdk_player *player = sdk_player_get(device_for(g_session.settings)->account_id);
 	if (player == NULL)
 	{
-		g_session.account_id = 0;
-		return;
+		return 0;
 	}
 	if (player->device_id != g_session.device_id)
 	{
-		int32_t other_device = player->device_id;
+		device_for(g_session.settings)->account_id = 0;
 		g_session.account_id = 0;
 		sdk_set_current_account(0);
-		session_error_another_device(other_device);
-		return;
+		session_error_another_device(player->device_id);
+		return 1;
 	}
 	check_in_as(player);
+	return 1;
 }
 
 SDK_EXPORT void CheckIn(const char *with_user_name)

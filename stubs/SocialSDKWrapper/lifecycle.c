@@ -372,11 +372,11 @@ static void finish_connect(void)
 	s_server_offset = sdk_now() - (int64_t)time(NULL);
 	s_time_actual = 1;
 	session_set_state(STATE_CONNECTED, "Connected", g_session.device_id);
-	if (g_session.account_id != 0)
+	if (session_resume_check_in())
 	{
-		session_resume_check_in();
+		return;
 	}
-	else if (g_session.auto_checkin)
+	if (g_session.auto_checkin)
 	{
 		BOOL32 with_network = g_session.auto_network_id != NULL && g_session.auto_network_id[0] != '\0';
 		session_check_in(with_network, g_session.auto_network_type, g_session.auto_network_id,

@@ -67,8 +67,8 @@ void session_log(int32_t level, const char *format, ...);
 /* Checks in (once connected) as the account found for the network identity (network_id NULL: the device's
  * own account), creating one when none is found. */
 void session_check_in(BOOL32 with_network, uint8_t network_type, const char *network_id, const char *user_name);
-/* Resumes the device's check-in after a reconnection. */
-void session_resume_check_in(void);
+/* After connecting: checks in again as the account the device last checked in with; false when it has none. */
+BOOL32 session_resume_check_in(void);
 /* The server's id of the device the settings name (their provided device id, else their UDID). */
 int32_t session_device_for(const sdk_settings *settings);
 /* Critical errors found at check-in. */
