@@ -152,4 +152,29 @@ sdk_network_data *sdk_network_data_new(uint8_t type, const char *id);
 /* A new array (SDK_ARRAY_TYPE of SCNetworkData) of the player's network identities. */
 sdk_array *sdk_player_networks_array(const sdk_player *player);
 
+/* Players' requests and data objects (players.c). */
+/* Queues a request's answer for the next Tick: fn(ask_id, label, succeeded), or fn(ask_id, label, data, succeeded)
+ * handing the handle data over to the managed side (released if the answer is dropped). */
+void sdk_answer_status(void *fn, uint32_t ask_id, const char *label, BOOL32 succeeded);
+void sdk_answer_data(void *fn, uint32_t ask_id, const char *label, void *data, BOOL32 succeeded);
+/* The checked-in player, or NULL before a check-in. */
+sdk_player *sdk_checked_in_player(void);
+/* A new array of SCPlayerData: the known players with these account ids or linked to the identities of the
+ * SCNetworkData array networks (which may be NULL), each once. */
+sdk_array *sdk_players_of_request(const int32_t *account_ids, int32_t count, const void *networks);
+/* SCPlayerDataMap: a new, empty map handle, and a copy of a player put into it. */
+void *sdk_player_map_new(void);
+void sdk_player_map_add(void *map, const sdk_player *player);
+
+/* Friends (friends.c): friendships are mutual. */
+BOOL32 sdk_are_friends(int32_t account, int32_t other);
+/* Tell the checked-in player's friend listeners that this account came online or went offline (its present flag
+ * already changed), or changed its state; nothing happens unless it is a friend of the checked-in player. */
+void sdk_friends_presence_changed(int32_t account);
+void sdk_friends_state_changed(int32_t account);
+
+/* Messages (messages.c): a message from account from (0: the server) to account to. A durable one waits in the
+ * recipient's inbox until deleted; every one reaches the message listener when to is the checked-in player. */
+void sdk_message_send(int32_t to, int32_t from, const char *title, const char *body, BOOL32 durable);
+
 #endif

@@ -45,7 +45,7 @@ namespace Swim.Social
 			DeleteMessagesAsk Ask = SocialSDK.Instance.Asks.FindAndRemoveAskWithID<DeleteMessagesAsk>(AskID);
 			if (Ask == null)
 			{
-				UnityEngine.Debug.LogError("Callback_OnGetFriendsComplete: Ask not found with id: " + AskID);
+				UnityEngine.Debug.LogError("Callback_OnDeleteMessagesComplete: Ask not found with id: " + AskID);
 			}
 			else
 			{

@@ -34,7 +34,7 @@ namespace Swim.Social
 			SetNameAsk Ask = SocialSDK.Instance.Asks.FindAndRemoveAskWithID<SetNameAsk>(AskID);
 			if (Ask == null)
 			{
-				Debug.LogError("Callback_OnSetStateComplete: Ask not found with id: " + AskID);
+				Debug.LogError("Callback_OnSetNameComplete: Ask not found with id: " + AskID);
 			}
 			else
 			{
