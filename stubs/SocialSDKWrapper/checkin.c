@@ -204,7 +204,7 @@ SDK_EXPORT void *GetNetworks(void)
 	return sdk_player_networks_array(g_session.state == STATE_CHECKED_IN ? sdk_player_get(g_session.account_id) : NULL);
 }
 
-/* Network identities and state: answers */
+/* Network identities: answers */
 
 typedef struct network_answer
 {
@@ -314,15 +314,4 @@ SDK_EXPORT void RemoveNetwork(uint32_t ask, int32_t network_type, const char *ne
 {
 	BOOL32 removed = sdk_player_remove_network(checked_in_player(), (uint8_t)network_type, network_id);
 	post_network_answer((void *)on_complete, ANSWER_COMPLETE, ask, "", removed);
-}
-
-/* The checked-in player's presence state, as its friends see it. */
-SDK_EXPORT void SetState(uint32_t ask, const char *label, complete_fn on_complete, const char *state)
-{
-	sdk_player *player = checked_in_player();
-	if (player != NULL)
-	{
-		sdk_set_string(&player->state, state);
-	}
-	post_network_answer((void *)on_complete, ANSWER_COMPLETE, ask, label, player != NULL);
 }

@@ -219,6 +219,7 @@ public class CoreSdkTests : GameDataTest, System.IDisposable
     public void AddNetwork_Duplicate_Conflict_Remove()
     {
         CheckedIn();
+        int owner = sdk.AccountID;
         string first = "fb-" + Guid.NewGuid().ToString("N"), second = "fb-" + Guid.NewGuid().ToString("N");
         var add = Run(Link(first));
         Assert.Equal(AddNetworkAsk.CalledDelegateType.Complete, add.Result_CalledDelegateType);
@@ -235,7 +236,7 @@ public class CoreSdkTests : GameDataTest, System.IDisposable
         EngineHost.Step(0.05f);
         add = Run(Link(second));
         Assert.Equal(AddNetworkAsk.CalledDelegateType.FailedConflict, add.Result_CalledDelegateType);
-        Assert.NotNull(add.Result_ConflictedPlayer);
+        Assert.Equal((uint)owner, add.Result_ConflictedPlayer.AccountId);
         add = Run(Link(second, forceAdd: true));
         Assert.Equal(AddNetworkAsk.CalledDelegateType.Complete, add.Result_CalledDelegateType);
 

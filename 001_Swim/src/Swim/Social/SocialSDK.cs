@@ -53,6 +53,10 @@ namespace Swim.Social
 		private static readonly NativeCoreFunctions.ErrorCheckInFromAnotherDeviceDelegate s_OnCheckInFromAnotherDevice = Callback_OnCheckInFromAnotherDevice;
 		private static readonly NativeCoreFunctions.ErrorPlayerBanned s_OnPlayerBanned = Callback_OnPlayerBanned;
 		private static readonly NativeLogFunctions.LogDelegate s_OnLog = Callback_OnLog;
+		private static readonly NativeFriendsFunctions.OnFriendBecameOnlineCompleteDelegate s_OnFriendOnline = Callback_OnFriendBecameOnline;
+		private static readonly NativeFriendsFunctions.OnFriendBecameOfflineCompleteDelegate s_OnFriendOffline = Callback_OnFriendBecameOffline;
+		private static readonly NativeFriendsFunctions.OnFriendStateModifiedCompleteDelegate s_OnFriendState = Callback_OnFriendStateModified;
+		private static readonly NativeMessageFunctions.OnGetMessagesListenerCompleteDelegate s_OnMessage = Callback_OnMessageReceived;
 
 		private SocialSDKTicker ticker;
 
@@ -73,6 +77,12 @@ namespace Swim.Social
 		public event Action<string, string, string, int> PlayerBanned;
 		/// <summary>Each log line of the native side.</summary>
 		public event Action<string> LogReceived;
+		/// <summary>Listeners: a friend (account id) came online, went offline, or changed its state.</summary>
+		public event Action<int> FriendBecameOnline;
+		public event Action<int> FriendBecameOffline;
+		public event Action<int, string> FriendStateModified;
+		/// <summary>Listeners: a message sent to the checked-in player; the handler owns it.</summary>
+		public event Action<SCMessage> MessageReceived;
 
 		/// <summary>The last social event the server sent (0: none yet).</summary>
 		public int LastSocialEvent { get; private set; }
@@ -115,6 +125,7 @@ namespace Swim.Social
 			NativeLogFunctions.SetLogDelegate(LogLevel, s_OnLog);
 			NativeCoreFunctions.Setup(Data, s_OnConnectionStateChanged, s_OnSocialEvent);
 			NativeCoreFunctions.SetCriticalErrorsDelegates(s_OnVersionTooOld, s_OnMaintenanceMode, s_OnCheckInFromAnotherDevice, s_OnPlayerBanned);
+			RegisterListeners();
 			if (ticker == null)
 			{
 				GameObject TickerObject = new GameObject("SocialSDK");
@@ -198,6 +209,15 @@ namespace Swim.Social
 		{
 			NativeCoreFunctions.ClearPendingAsks();
 			Asks = new AskManager();
+		}
+
+		/// <summary>Registers the friends' presence and the messages listeners (Setup does it once).</summary>
+		public void RegisterListeners()
+		{
+			NativeFriendsFunctions.RegisterFriendBecameOnline(string.Empty, s_OnFriendOnline);
+			NativeFriendsFunctions.RegisterFriendBecameOffline(string.Empty, s_OnFriendOffline);
+			NativeFriendsFunctions.RegisterFriendStateModified(string.Empty, s_OnFriendState);
+			NativeMessageFunctions.RegisterGetMessagesListener(string.Empty, s_OnMessage);
 		}
 
 		public void ClearListeners()
@@ -416,6 +436,52 @@ namespace Swim.Social
 			if (Handler != null)
 			{
 				Handler(Line);
+			}
+		}
+
+		[MonoPInvokeCallback(typeof(NativeFriendsFunctions.OnFriendBecameOnlineCompleteDelegate))]
+		private static void Callback_OnFriendBecameOnline(string Label, int AccountID, bool Succeded)
+		{
+			Action<int> Handler = Instance.FriendBecameOnline;
+			if (Succeded && Handler != null)
+			{
+				Handler(AccountID);
+			}
+		}
+
+		[MonoPInvokeCallback(typeof(NativeFriendsFunctions.OnFriendBecameOfflineCompleteDelegate))]
+		private static void Callback_OnFriendBecameOffline(string Label, int AccountID, bool Succeded)
+		{
+			Action<int> Handler = Instance.FriendBecameOffline;
+			if (Succeded && Handler != null)
+			{
+				Handler(AccountID);
+			}
+		}
+
+		[MonoPInvokeCallback(typeof(NativeFriendsFunctions.OnFriendStateModifiedCompleteDelegate))]
+		private static void Callback_OnFriendStateModified(string Label, int AccountID, string NewState, bool Succeded)
+		{
+			Action<int, string> Handler = Instance.FriendStateModified;
+			if (Succeded && Handler != null)
+			{
+				Handler(AccountID, NewState);
+			}
+		}
+
+		[MonoPInvokeCallback(typeof(NativeMessageFunctions.OnGetMessagesListenerCompleteDelegate))]
+		private static void Callback_OnMessageReceived(string Label, IntPtr MessagePtr, bool Succeded)
+		{
+			// The message handle is the managed side's: wrapped first, released when no one takes it.
+			SCMessage Message = new SCMessage(MessagePtr);
+			Action<SCMessage> Handler = Instance.MessageReceived;
+			if (Succeded && Handler != null)
+			{
+				Handler(Message);
+			}
+			else
+			{
+				Message.Dispose();
 			}
 		}
 	}
