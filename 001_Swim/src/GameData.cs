@@ -190,17 +190,32 @@ public class GameData : MonoBehaviour
 
     public void addPlayerRankPoints(int rankPointsEarned)
     {
+        int rankLevel = getPlayerRankLevel();
         _data.rankPoints += rankPointsEarned;
+        if (getPlayerRankLevel() > rankLevel)
+        {
+            _rankUpToShow = true;
+        }
     }
 
+    /// <summary>The rank level that the player's rank points reach (LeaderboardController's levels).</summary>
     public int getPlayerRankLevel()
     {
-        throw new NotImplementedException("leaderboards: comes with its own issue");
+        return LeaderboardController.getRankLevel(_data.rankPoints);
     }
 
+    // True from a rank-up until the rank-up popup is asked for.
+    private bool _rankUpToShow;
+
+    /// <summary>
+    /// True once after rank points raised the player's rank level: the caller shows the rank-up
+    /// popup, and later calls answer false until the next rank-up.
+    /// </summary>
     public bool shouldShowRankUpPopup()
     {
-        throw new NotImplementedException("leaderboards: comes with its own issue");
+        bool show = _rankUpToShow;
+        _rankUpToShow = false;
+        return show;
     }
 
     public int GetPioneerClassEquipped()

@@ -35,5 +35,13 @@ namespace Swim.Social
 		{
 			Asks = new AskManager();
 		}
+
+		/// <summary>
+		/// A new ask of type T, registered so that its callback finds it; the caller sets its inputs and starts it.
+		/// </summary>
+		public T CreateAsk<T>() where T : Ask, new()
+		{
+			return Asks.CreateAsk<T>();
+		}
 	}
 }
