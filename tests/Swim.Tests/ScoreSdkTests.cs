@@ -9,15 +9,18 @@ using Xunit;
 // stand-in, with the server's seed data of stubs/SocialSDKWrapper/server-data.txt; and the start's live events.
 public class ScoreSdkTests : GameDataTest
 {
-    // The native server reads its seed file once, on first use: the test run names the shipped one before any test.
+    // The native server reads its seed file once, on first use: the test run names the shipped one before any test,
+    // in the process environment that the native side reads (Environment.SetEnvironmentVariable does not reach it).
+    [System.Runtime.InteropServices.DllImport("libc")]
+    static extern int setenv(string name, string value, int overwrite);
+
     [System.Runtime.CompilerServices.ModuleInitializer]
     internal static void NameServerData()
     {
-        if (Environment.GetEnvironmentVariable("SWIM_SOCIAL_STANDIN_DATA") != null) return;
         for (var dir = new System.IO.DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
         {
             string file = System.IO.Path.Combine(dir.FullName, "stubs", "SocialSDKWrapper", "server-data.txt");
-            if (System.IO.File.Exists(file)) { Environment.SetEnvironmentVariable("SWIM_SOCIAL_STANDIN_DATA", file); return; }
+            if (System.IO.File.Exists(file)) { setenv("SWIM_SOCIAL_STANDIN_DATA", file, 0); return; }
         }
     }
 
