@@ -15,7 +15,7 @@
  *   Position(positions)        the rows at those positions (decimal text);
  *   Friend                     the player's and the player's friends' rows;
  *   ScoresRange(from, to, count) the first count rows whose score lies between from and to.
- * The players map of the answer holds the players of every row returned. Submitting and reading need a checked-in
+ * The players map of the answer holds the players (players area) of every row returned. Submitting and reading need a checked-in
  * account; before a check-in the request answers unsuccessful with no data.
  *
  * Seed data (the file named by SWIM_SOCIAL_STANDIN_DATA), words without spaces:
@@ -26,27 +26,6 @@
 
 #include <stdlib.h>
 #include <string.h>
-
-/* The players area's map of players (SCPlayerDataMap) and friends list; these defaults, for a library built
- * without them, give an empty map and no friends. */
-__attribute__((weak)) void *sdk_player_map_new(void)
-{
-	return NULL;
-}
-
-__attribute__((weak)) void sdk_player_map_add(void *map, int32_t account)
-{
-	(void)map;
-	(void)account;
-}
-
-__attribute__((weak)) int32_t sdk_friend_ids(int32_t account, int32_t *ids, int32_t max)
-{
-	(void)account;
-	(void)ids;
-	(void)max;
-	return 0;
-}
 
 /* The server's boards */
 
@@ -751,7 +730,11 @@ static void add_row(board_data *data, const board *b, int32_t index, void *map, 
 	}
 	*accounts = (int32_t *)realloc(*accounts, sizeof(int32_t) * (size_t)(*account_count + 1));
 	(*accounts)[(*account_count)++] = entry->account;
-	sdk_player_map_add(map, entry->account);
+	const sdk_player *player = sdk_player_get(entry->account);
+	if (player != NULL)
+	{
+		sdk_player_map_add(map, player);
+	}
 }
 
 /* The rows one entry asks for on one board. */
@@ -782,23 +765,14 @@ static void fill_board(board_data *data, const board *b, const scores_ask *ask, 
 		}
 		break;
 	case ASK_FRIENDS:
-	{
-		int32_t friends[256];
-		int32_t friend_count = sdk_friend_ids(account, friends, 256);
 		for (int32_t i = 0; i < b->count; i++)
 		{
-			int wanted = b->entries[i].account == account;
-			for (int32_t f = 0; f < friend_count && !wanted; f++)
-			{
-				wanted = b->entries[i].account == friends[f];
-			}
-			if (wanted)
+			if (b->entries[i].account == account || sdk_are_friends(account, b->entries[i].account))
 			{
 				add_row(data, b, i, map, accounts, account_count);
 			}
 		}
 		break;
-	}
 	case ASK_SCORES_RANGE:
 	{
 		int64_t low = ask->from < ask->to ? ask->from : ask->to;

@@ -183,6 +183,22 @@ public class ScoreSdkTests : GameDataTest
     }
 
     [Fact]
+    public void A9_AnEventsAnswerNoAskWaitsForIsLoggedUnderItsOwnCallback()
+    {
+        CheckIn();
+        var log = new System.IO.StringWriter();
+        var console = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            new GetEventsAsk().StartExecution();
+            TestScene.Run(0.1f);
+        }
+        finally { Console.SetOut(console); }
+        Assert.Contains("Callback_OnGetEventsComplete: Ask not found", log.ToString());
+    }
+
+    [Fact]
     public void A9_RankPointsReachingTheServersNextRankLevelShowTheRankUpPopupOnce()
     {
         CheckIn();
@@ -204,7 +220,10 @@ public class ScoreSdkTests : GameDataTest
     {
         CheckIn();
         Program.CreateFirstScene();
-        TestScene.Run(0.5f);
-        Assert.True(LiveEventsController.Instance.isRequestTournamentsCompleted());
+        EngineHost.Step(0f);
+        // A live event that ended before the start: its progress is cleared when the tournaments come back.
+        GameData.Instance.setLiveEventEndTimestamp(Utils.getSystemTimestamp() - 60);
+        TestScene.Run(0.3f);
+        Assert.Equal(0, GameData.Instance.getLiveEventEndTimestamp());
     }
 }

@@ -46,7 +46,7 @@ namespace Swim.Social
 			GetEventsAsk Ask = SocialSDK.Instance.Asks.FindAndRemoveAskWithID<GetEventsAsk>(AskID);
 			if (Ask == null)
 			{
-				UnityEngine.Debug.LogError("Callback_OnGetConfigsComplete: Ask not found with id: " + AskID);
+				UnityEngine.Debug.LogError("Callback_OnGetEventsComplete: Ask not found with id: " + AskID);
 			}
 			else
 			{
