@@ -43,6 +43,9 @@ public class ScoreSdkTests : GameDataTest
     static T Run<T>(T ask) where T : Ask
     {
         ask.StartExecution();
+        // The answer comes from a later Tick: the callback the native side holds must outlive a collection.
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
         for (int i = 0; i < 10 && !ask.IsFinished; i++) EngineHost.Step(0.05f);
         Assert.True(ask.IsFinished);
         return ask;

@@ -28,7 +28,7 @@ namespace Swim.Social
 			// The array and its length are passed separately because native code gets no managed
 			// length; an empty list sends a count of 0.
 			String[] namesArray = Names.ToArray();
-			NativeConfigsAndEventsFunctions.GetConfigs(AskID, Utils.NotNullString(Label), (NativeConfigsAndEventsFunctions.OnGetConfigsCompleteDelegate)Callback_OnGetConfigsComplete, namesArray, namesArray.Length);
+			NativeConfigsAndEventsFunctions.GetConfigs(AskID, Utils.NotNullString(Label), m_cachedCallback_OnGetConfigsComplete, namesArray, namesArray.Length);
 		}
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace Swim.Social
 		protected override void OnExecutionStart()
 		{
 			// EndTime defaults to 0 if never set.
-			NativeConfigsAndEventsFunctions.GetEvents(AskID, Utils.NotNullString(Label), EndTime, (NativeConfigsAndEventsFunctions.OnGetEventsCompleteDelegate)Callback_OnGetEventsComplete);
+			NativeConfigsAndEventsFunctions.GetEvents(AskID, Utils.NotNullString(Label), EndTime, m_cachedCallback_OnGetEventsComplete);
 		}
 
 		/// <summary>

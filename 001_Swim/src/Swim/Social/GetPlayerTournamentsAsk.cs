@@ -8,11 +8,14 @@ namespace Swim.Social
 	public class GetPlayerTournamentsAsk : ListTournamentsBaseAsk
 	{
 		#region Internal and native  
+		// A static reference keeps the delegate, and the native entry made for it, alive until the answer comes.
+		private static readonly Internal.NativeScoreAndTournamentFunctions.GetPlayerTournamentsDelegate m_cachedCallback_OnGetPlayerTournaments = Callback_OnGetPlayerTournaments;
+
 		protected override void OnExecutionStart()
 		{
 			// Label is never passed as null, and the same label comes back with the reply.
 			Internal.NativeScoreAndTournamentFunctions.GetPlayerTournaments(
-				AskID, Internal.Utils.NotNullString(Label), Callback_OnGetPlayerTournaments);
+				AskID, Internal.Utils.NotNullString(Label), m_cachedCallback_OnGetPlayerTournaments);
 		}
 
 		[MonoPInvokeCallback(typeof(Internal.NativeScoreAndTournamentFunctions.GetPlayerTournamentsDelegate))]

@@ -27,7 +27,7 @@ namespace Swim.Social
 
 		protected override void OnExecutionStart()
 		{
-			NativeScoreAndTournamentFunctions.GetScores(AskID, Utils.NotNullString(Label), (NativeScoreAndTournamentFunctions.GetScoreCompleteDelegate)Callback_OnGetScoresComplete, RequestCollection);
+			NativeScoreAndTournamentFunctions.GetScores(AskID, Utils.NotNullString(Label), m_cachedCallback_OnGetScoresComplete, RequestCollection);
 		}
 
 		/// <summary>

@@ -22,7 +22,7 @@ namespace Swim.Social
 
 		protected override void OnExecutionStart()
 		{
-			NativeScoreAndTournamentFunctions.GetTournament(AskID, Utils.NotNullString(Label), (NativeScoreAndTournamentFunctions.GetTournamentDelegate)Callback_OnGetTournament, TournamentID);
+			NativeScoreAndTournamentFunctions.GetTournament(AskID, Utils.NotNullString(Label), m_cachedCallback_OnGetTournament, TournamentID);
 		}
 
 		/// <summary>

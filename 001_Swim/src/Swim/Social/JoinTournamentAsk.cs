@@ -21,7 +21,7 @@ namespace Swim.Social
 		protected override void OnExecutionStart()
 		{
 			// Both IDs default to 0 if never set.
-			NativeScoreAndTournamentFunctions.JoinTournament(AskID, Utils.NotNullString(Label), (NativeScoreAndTournamentFunctions.JoinTournamentDelegate)Callback_OnJoinTournament, TournamentID, LeagueID);
+			NativeScoreAndTournamentFunctions.JoinTournament(AskID, Utils.NotNullString(Label), m_cachedCallback_OnJoinTournament, TournamentID, LeagueID);
 		}
 
 		/// <summary>

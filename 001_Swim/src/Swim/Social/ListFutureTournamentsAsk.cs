@@ -14,10 +14,13 @@ namespace Swim.Social
 		/// </summary>
 		public int Amount { get; set; }
 
+		// A static reference keeps the delegate, and the native entry made for it, alive until the answer comes.
+		private static readonly Internal.NativeScoreAndTournamentFunctions.ListFutureTournamentsDelegate m_cachedCallback_OnListFutureTournaments = Callback_OnListFutureTournaments;
+
 		protected override void OnExecutionStart()
 		{
 			Internal.NativeScoreAndTournamentFunctions.ListFutureTournaments(
-				AskID, Internal.Utils.NotNullString(Label), Callback_OnListFutureTournaments, Amount);
+				AskID, Internal.Utils.NotNullString(Label), m_cachedCallback_OnListFutureTournaments, Amount);
 		}
 
 		[MonoPInvokeCallback(typeof(Internal.NativeScoreAndTournamentFunctions.ListFutureTournamentsDelegate))]

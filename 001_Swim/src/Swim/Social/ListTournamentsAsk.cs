@@ -9,12 +9,15 @@ namespace Swim.Social
 	public class ListTournamentsAsk : ListTournamentsBaseAsk
 	{
 		#region Internal and native   
+		// A static reference keeps the delegate, and the native entry made for it, alive until the answer comes.
+		private static readonly Internal.NativeScoreAndTournamentFunctions.ListTournamentsDelegate m_cachedCallback_OnListTournaments = Callback_OnListTournaments;
+
 		protected override void OnExecutionStart()
 		{
 			// This is the same pattern as the player tournaments Ask, only with a different native
 			// entry point and callback.
 			Internal.NativeScoreAndTournamentFunctions.ListTournaments(
-				AskID, Internal.Utils.NotNullString(Label), Callback_OnListTournaments);
+				AskID, Internal.Utils.NotNullString(Label), m_cachedCallback_OnListTournaments);
 		}
 
 		[MonoPInvokeCallback(typeof(Internal.NativeScoreAndTournamentFunctions.ListTournamentsDelegate))]

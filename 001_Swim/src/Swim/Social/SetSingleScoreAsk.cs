@@ -17,7 +17,7 @@ namespace Swim.Social
 
 		protected override void OnExecutionStart()
 		{
-			NativeScoreAndTournamentFunctions.SetScore(AskID, Utils.NotNullString(Label), (NativeScoreAndTournamentFunctions.AddOrSetScoreCompleteDelegate) AddScoresAskBase.Callback_OnAddOrSetScoreComplete, BoardKey, Score);
+			NativeScoreAndTournamentFunctions.SetScore(AskID, Utils.NotNullString(Label), m_cachedCallback_OnAddOrSetScoreComplete, BoardKey, Score);
 		}
 	}
 }

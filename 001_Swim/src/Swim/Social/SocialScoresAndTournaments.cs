@@ -22,7 +22,7 @@ namespace Swim.Social {
 			}
 
 			NativeScoreAndTournamentFunctions.AddScores(AskID, Utils.NotNullString(Label),
-				Callback_OnAddOrSetScoreComplete, Scores);
+				m_cachedCallback_OnAddOrSetScoreComplete, Scores);
 		}
 	}
 
@@ -36,7 +36,7 @@ namespace Swim.Social {
 		protected override void OnExecutionStart() {
 			// Submits one score for one board, without building an array.
 			NativeScoreAndTournamentFunctions.AddScore(AskID, Utils.NotNullString(Label),
-				Callback_OnAddOrSetScoreComplete, BoardKey, Score);
+				m_cachedCallback_OnAddOrSetScoreComplete, BoardKey, Score);
 		}
 	}
 
@@ -54,7 +54,7 @@ namespace Swim.Social {
 			}
 
 			NativeScoreAndTournamentFunctions.SetScores(AskID, Utils.NotNullString(Label),
-				Callback_OnAddOrSetScoreComplete, Scores);
+				m_cachedCallback_OnAddOrSetScoreComplete, Scores);
 		}
 	}
 
@@ -74,6 +74,9 @@ namespace Swim.Social {
 
 		public bool Result_Succeded { get; private set; }
 		public DataArray<SCAddScoreData> Result_Scores { get; set; }
+
+		// A static reference keeps the delegate, and the native entry made for it, alive until the answer comes.
+		private protected static readonly NativeScoreAndTournamentFunctions.AddOrSetScoreCompleteDelegate m_cachedCallback_OnAddOrSetScoreComplete = Callback_OnAddOrSetScoreComplete;
 
 		/// <summary>
 		/// Shared by all three score asks. The lookup uses the base type, so any subclass matches
