@@ -152,6 +152,10 @@ sdk_network_data *sdk_network_data_new(uint8_t type, const char *id);
 /* A new array (SDK_ARRAY_TYPE of SCNetworkData) of the player's network identities. */
 sdk_array *sdk_player_networks_array(const sdk_player *player);
 
+/* Listeners (Register* exports) are dropped by ClearListeners: an area that keeps listeners registers here,
+ * once, the function that forgets them (lifecycle.c). */
+void sdk_add_listener_clearer(void (*clear)(void));
+
 /* Players' requests and data objects (players.c). */
 /* Queues a request's answer for the next Tick: fn(ask_id, label, succeeded), or fn(ask_id, label, data, succeeded)
  * handing the handle data over to the managed side (released if the answer is dropped). */
