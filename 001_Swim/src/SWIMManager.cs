@@ -1,4 +1,5 @@
 using System;
+using Swim.Social;
 using UnityEngine;
 
 /// <summary>
@@ -58,7 +59,44 @@ public class SWIMManager : MonoBehaviour
     /// <summary>Asks the server for the player's messages (tournament results among them).</summary>
     public static void RequestGetMessages()
     {
-        throw new NotImplementedException("social: comes with its own issue");
+        // Each message the server sends the player is a tournament's end; it is kept in the saved
+        // profile, and deleted on the server once kept.
+        GetMessagesAsk getMessages = SocialSDK.Instance.CreateAsk<GetMessagesAsk>();
+        getMessages.OnFinished += finished =>
+        {
+            if (!getMessages.Result_Succeded)
+            {
+                return;
+            }
+            for (int i = 0; i < getMessages.Result_Messages.Length; i++)
+            {
+                using (SCMessage message = getMessages.Result_Messages.GetArrayElementCopy(i))
+                {
+                    TournamentEndMessage tournamentResult = ReadTournamentEndMessage(message.Body);
+                    if (tournamentResult != null)
+                    {
+                        GameData.Instance.AddTournamentEndMessage(tournamentResult);
+                    }
+                }
+            }
+            getMessages.Result_Messages.Dispose();
+            GameData.Instance.savePlayerData();
+            SocialSDK.Instance.CreateAsk<DeleteMessagesAsk>().StartExecution();
+        };
+        getMessages.StartExecution();
+    }
+
+    /// <summary>The tournament result a message's body holds (JSON), or null when it holds none.</summary>
+    private static TournamentEndMessage ReadTournamentEndMessage(string body)
+    {
+        try
+        {
+            return JsonUtility.FromJson<TournamentEndMessage>(body);
+        }
+        catch (ArgumentException)
+        {
+            return null;
+        }
     }
 
     /// <summary>Connects to the server again after a lost connection.</summary>
@@ -75,13 +113,49 @@ public class SWIMManager : MonoBehaviour
     /// <summary>Stores the player's profile (Base64 text) on the server.</summary>
     public void UploadProfileToRemote(string profileData, Action onSuccess, Action onFailure)
     {
-        throw new NotImplementedException("social: comes with its own issue");
+        // The profile is the account's data package.
+        SendPackageStringAsk sendPackage = SocialSDK.Instance.CreateAsk<SendPackageStringAsk>();
+        sendPackage.PackageContents = profileData;
+        sendPackage.OnFinished += finished =>
+        {
+            if (sendPackage.Result_Succeded)
+            {
+                onSuccess();
+            }
+            else
+            {
+                onFailure();
+            }
+        };
+        sendPackage.StartExecution();
     }
 
     /// <summary>Reads the player's profile (Base64 text, empty when none) from the server.</summary>
     public void DownloadRemoteProfile(Action<string> onSuccess, Action onFailure)
     {
-        throw new NotImplementedException("social: comes with its own issue");
+        GetPackagesAsk getPackages = SocialSDK.Instance.CreateAsk<GetPackagesAsk>();
+        getPackages.AccountIDs.Add(SocialSDK.Instance.AccountID);
+        getPackages.OnFinished += finished =>
+        {
+            if (!getPackages.Result_Succeded)
+            {
+                onFailure();
+                return;
+            }
+            string profile = string.Empty;
+            using (DataArray<SCPackageData> packages = getPackages.Result_Packages)
+            {
+                if (packages.Length > 0)
+                {
+                    using (SCPackageData package = packages.GetArrayElementCopy(0))
+                    {
+                        profile = package.Package;
+                    }
+                }
+            }
+            onSuccess(profile);
+        };
+        getPackages.StartExecution();
     }
 
     /// <summary>The debug overlay's data, kept up to date by UpdateDebugInfo until unregistered.</summary>

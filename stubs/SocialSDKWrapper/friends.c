@@ -125,8 +125,22 @@ static listener s_online;
 static listener s_offline;
 static listener s_state_modified;
 
+/* ClearListeners forgets them. */
+static void listeners_clear(void)
+{
+	s_online.fn = NULL;
+	s_offline.fn = NULL;
+	s_state_modified.fn = NULL;
+}
+
 static void listener_set(listener *target, const char *label, void *fn)
 {
+	static int s_clearer_added;
+	if (!s_clearer_added)
+	{
+		s_clearer_added = 1;
+		sdk_add_listener_clearer(listeners_clear);
+	}
 	sdk_set_string(&target->label, label);
 	target->fn = fn;
 }

@@ -324,8 +324,20 @@ SDK_EXPORT void DeleteMessages(uint32_t ask_id, const char *label, void *callbac
 	sdk_answer_status(callback, ask_id, label, player != NULL);
 }
 
+/* ClearListeners forgets it. */
+static void listener_clear(void)
+{
+	s_listener = NULL;
+}
+
 SDK_EXPORT void RegisterGetMessagesListener(const char *label, void *callback)
 {
+	static int s_clearer_added;
+	if (!s_clearer_added)
+	{
+		s_clearer_added = 1;
+		sdk_add_listener_clearer(listener_clear);
+	}
 	sdk_set_string(&s_listener_label, label);
 	s_listener = callback;
 }
