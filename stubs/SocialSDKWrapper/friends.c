@@ -112,9 +112,6 @@ SDK_EXPORT void GetFriends(uint32_t ask_id, const char *label, void *callback)
 
 /* Listeners */
 
-typedef void (*presence_listener)(const char *label, int32_t account_id, BOOL32 succeeded);
-typedef void (*state_listener)(const char *label, int32_t account_id, const char *new_state, BOOL32 succeeded);
-
 typedef struct listener
 {
 	char *label;
@@ -158,68 +155,4 @@ SDK_EXPORT void RegisterFriendBecameOffline(const char *label, void *callback)
 SDK_EXPORT void RegisterFriendStateModified(const char *label, void *callback)
 {
 	listener_set(&s_state_modified, label, callback);
-}
-
-/* One notification, with copies of what it tells, for the next Tick. */
-typedef struct notification
-{
-	listener *to;
-	int32_t account_id;
-	char *state;
-} notification;
-
-static void notification_free(void *ctx)
-{
-	free(((notification *)ctx)->state);
-	free(ctx);
-}
-
-static void deliver_presence(void *ctx)
-{
-	notification *n = (notification *)ctx;
-	if (n->to->fn != NULL)
-	{
-		((presence_listener)n->to->fn)(n->to->label, n->account_id, 1);
-	}
-}
-
-static void deliver_state(void *ctx)
-{
-	notification *n = (notification *)ctx;
-	if (n->to->fn != NULL)
-	{
-		((state_listener)n->to->fn)(n->to->label, n->account_id, n->state, 1);
-	}
-}
-
-static void notify(listener *to, sdk_thunk deliver, int32_t account_id, const char *state)
-{
-	int32_t current = sdk_current_account();
-	if (to->fn == NULL || current == 0 || !sdk_are_friends(current, account_id))
-	{
-		return;
-	}
-	notification *n = (notification *)calloc(1, sizeof(notification));
-	n->to = to;
-	n->account_id = account_id;
-	n->state = sdk_strdup(state);
-	sdk_post(deliver, n, notification_free);
-}
-
-void sdk_friends_presence_changed(int32_t account)
-{
-	sdk_player *player = sdk_player_get(account);
-	if (player != NULL)
-	{
-		notify(player->present ? &s_online : &s_offline, deliver_presence, account, NULL);
-	}
-}
-
-void sdk_friends_state_changed(int32_t account)
-{
-	sdk_player *player = sdk_player_get(account);
-	if (player != NULL)
-	{
-		notify(&s_state_modified, deliver_state, account, player->state);
-	}
 }

@@ -1,19 +1,20 @@
 /* Stand-in of the native social SDK's library and of its server, written from the managed side's calls
  * (Wrapper.cs, NativePlayerProfileFunctions.cs, SetState in NativeCheckInFunctions.cs). It is a plain stand-in of a
  * game's server, not a rebuild: it keeps in memory what the server keeps for players (the players table of
- * checkin.c, and each account's data package here) and answers each request once, from Tick, through the callback
- * the managed side passed, with results computed from the requests it was given.
+ * players_table.c: names, states, custom data, data packages, presence, network links) and answers each request
+ * once, from Tick, through the callback the managed side passed, with results computed from the requests it was
+ * given.
  *
  * Data objects: SCPackageData, SCPlayerData (with its networks map), SCNetworkData, SCPlayerDataMap.
  * Requests: SetUserName, SetCustomData, GetCustomData, SetState, GetPlayerData, SendPackage, GetPackages, GetPackage.
  * Every request needs a checked-in account; before a check-in it answers unsuccessful with no data.
  *
- * Seed data (the file named by SWIM_SOCIAL_STANDIN_DATA), one player per line, words without spaces:
- *   player <account> <name> [online|offline] [state] [custom-data]
- *   network <account> <network-type> <network-id>
- * e.g. "player 2 Bob online playing {"level":3}" and "network 2 1 fb-1002": account 2, named Bob, present, in state
- * "playing", with that custom data and a Facebook (type 1) link. Omitted words leave the player offline with empty
- * state and custom data. */
+ * Players come from check-ins (each new account or network identity a new player) and from the seed data file
+ * named by SWIM_SOCIAL_STANDIN_DATA, read once before the table's first use, one player a line (words without
+ * spaces):
+ *   player <account> <name> [<network type> <network id>]...
+ * e.g. "player 2 Bob 1 fb-1002": account 2, named Bob, linked to the Facebook (type 1) id fb-1002. A seeded player
+ * is offline, with empty state, custom data and package, until a device checks in as it. */
 #include "sdk.h"
 
 #include <stdlib.h>
@@ -431,7 +432,6 @@ SDK_EXPORT void SetState(uint32_t ask_id, const char *label, void *callback, con
 	if (player != NULL)
 	{
 		sdk_set_string(&player->state, state);
-		sdk_friends_state_changed(player->account_id);
 	}
 	sdk_answer_status(callback, ask_id, label, player != NULL);
 }

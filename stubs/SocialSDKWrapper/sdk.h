@@ -172,10 +172,6 @@ void sdk_player_map_add(void *map, const sdk_player *player);
 
 /* Friends (friends.c): friendships are mutual. */
 BOOL32 sdk_are_friends(int32_t account, int32_t other);
-/* Tell the checked-in player's friend listeners that this account came online or went offline (its present flag
- * already changed), or changed its state; nothing happens unless it is a friend of the checked-in player. */
-void sdk_friends_presence_changed(int32_t account);
-void sdk_friends_state_changed(int32_t account);
 
 /* Messages (messages.c): a message from account from (0: the server) to account to. A durable one waits in the
  * recipient's inbox until deleted; every one reaches the message listener when to is the checked-in player. */
