@@ -455,7 +455,7 @@ SDK_EXPORT void SendPackage(uint32_t ask_id, const char *label, void *callback, 
 	sdk_answer_status(callback, ask_id, label, player != NULL);
 }
 
-/* The packages of these accounts; an account that never sent one (or is unknown) is left out. */
+/* The packages of these accounts (empty for one that never sent any; unknown accounts left out). */
 SDK_EXPORT void GetPackages(uint32_t ask_id, const char *label, void *callback, const int32_t *account_ids,
 	int32_t account_count)
 {
@@ -464,7 +464,7 @@ SDK_EXPORT void GetPackages(uint32_t ask_id, const char *label, void *callback, 
 	for (int32_t i = 0; packages != NULL && account_ids != NULL && i < account_count; i++)
 	{
 		sdk_player *owner = sdk_player_get(account_ids[i]);
-		if (owner != NULL && owner->package[0] != '\0')
+		if (owner != NULL)
 		{
 			sdk_array_push(packages, package_new((uint32_t)owner->account_id, owner->package));
 		}

@@ -92,6 +92,7 @@ public class PlayerSdkTests : GameDataTest, IDisposable
         int bea = NewPlayer("Bea", out _);
         var lookup = sdk.CreateAsk<GetPlayerDataAsk>();
         lookup.AccountIDs.Add(bea);
+        lookup.AccountIDs.Add(bea);
         lookup.AccountIDs.Add(999999);
         lookup.Networks = SCNetworkData.ConstructArray(1);
         using (var network = SCNetworkData.Construct())
