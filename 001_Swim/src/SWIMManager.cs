@@ -59,8 +59,8 @@ public class SWIMManager : MonoBehaviour
     /// <summary>Asks the server for the player's messages (tournament results among them).</summary>
     public static void RequestGetMessages()
     {
-        // Each message the server sends the player is a tournament's end; it is kept in the saved
-        // profile, and deleted on the server once kept.
+        // The game's messages are tournament results (a TournamentEndMessage as JSON): each one is
+        // kept in the saved profile, and the messages read are then deleted on the server.
         GetMessagesAsk getMessages = SocialSDK.Instance.CreateAsk<GetMessagesAsk>();
         getMessages.OnFinished += finished =>
         {
