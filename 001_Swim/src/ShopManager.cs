@@ -54,7 +54,13 @@ public class ShopManager : MonoBehaviour, IStoreListener
 
     private PurchaseEventArgs purchaseArgs;
 
-    private void Awake()
+    /// <summary>
+    /// Set when the shop's component is ShopVerificationOnSWIM: purchases are then verified by the
+    /// social server instead of locally.
+    /// </summary>
+    protected ShopVerificationOnSWIM VerificationOnSWIM;
+
+    protected virtual void Awake()
     {
         // The first instance wins and survives scene loads; any later copy destroys itself.
         if (!instance)
@@ -106,8 +112,8 @@ public class ShopManager : MonoBehaviour, IStoreListener
     }
 
     /// <summary>
-    /// A paid purchase from the store. Its receipt is validated locally (ShopLocalVerification); a
-    /// receipt that fails is the failed path and grants nothing. A valid one is recorded as a
+    /// A paid purchase from the store. Its receipt is validated locally (ShopLocalVerification), or
+    /// by the social server when the shop is a ShopVerificationOnSWIM; a receipt that fails is the failed path and grants nothing. A valid one is recorded as a
     /// verified purchase and granted (ProcessPurchaseInternal). A transaction whose items were
     /// already granted, delivered again, grants nothing.
     /// </summary>
@@ -129,6 +135,14 @@ public class ShopManager : MonoBehaviour, IStoreListener
         else
         {
             items = GetProductItems(productIdSuffix);
+        }
+
+        if (VerificationOnSWIM != null)
+        {
+            // The server's answer decides: the coroutine grants (ProcessPurchaseInternal) and
+            // consumes a verified purchase, or fails it.
+            StartCoroutine(VerificationOnSWIM.PurchaseVerification(e, isRestore, productIdSuffix, GetProductDollarPrice(product.definition.id), items));
+            return PurchaseProcessingResult.Complete;
         }
 
         if (!ShopLocalVerification.VerifyPurchase(e, items))

@@ -73,7 +73,7 @@ public class ShopVerificationOnSWIM : ShopManager
 			if (IsPurchase == false && GameData.Instance.CurrentOfferItems != null && !string.IsNullOrEmpty(GameData.Instance.CurrentOfferName))
 			{
 				IsPurchase = true;
-				ShopManager.Instance.gameObject.GetComponent<ShopPurchaser>().IsPurchaserReady = true;
+				ShopManager.Instance.gameObject.GetComponent<Purchaser>().IsPurchaserReady = true;
 				isRestoreTransaction = false; // Trying to consume manually.
 				didValidate = true;
 			}
@@ -91,7 +91,7 @@ public class ShopVerificationOnSWIM : ShopManager
 		}
 		else
 		{
-			ShopManager.Instance.gameObject.GetComponent<ShopPurchaser>().IsPurchaserReady = IsPurchase;
+			ShopManager.Instance.gameObject.GetComponent<Purchaser>().IsPurchaserReady = IsPurchase;
 			IsPurchase = isRestoreTransaction ? false : true;
 			didValidate = true;
 		}
@@ -123,8 +123,8 @@ public class ShopVerificationOnSWIM : ShopManager
 	{
 		var rewards = new IapRewards();
 		var itemsCount = new Dictionary<string, int>();
-		var gemsAmount = items.Sum(x => x.GemsAmount);
-		var coinsAmount = items.Sum(x => x.CoinsAmount);
+		var gemsAmount = items != null ? items.Sum(x => x.GemsAmount) : 0;
+		var coinsAmount = items != null ? items.Sum(x => x.CoinsAmount) : 0;
 		
 		if (items != null)
 		{

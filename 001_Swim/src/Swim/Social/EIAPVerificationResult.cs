@@ -5,5 +5,7 @@ namespace Swim.Social
 	/// </summary>
 	public enum EIAPVerificationResult
 	{
+		Invalid = 0,
+		Valid = 1
 	}
 }

@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
+using Swim.Social;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+// Server-side IAP verification and consumption (A10): the shop as ShopVerificationOnSWIM, the billing stand-in
+// (unpaid unless the test pays) and the social SDK's native stand-in, which verifies receipts from their text.
+public class IapSdkTests : GameDataTest
+{
+    [DllImport("SocialSDKWrapper")]
+    static extern void sdk_deliver_pending();
+
+    static string Id(string productSuffix) { return ShopManager.GetProductIdPrefix() + productSuffix; }
+
+    // Frames of the game, each with the SDK's tick that delivers the server's answers.
+    static void Run(float seconds)
+    {
+        for (float t = 0; t < seconds - 1e-4f; t += 0.05f)
+        {
+            sdk_deliver_pending();
+            EngineHost.Step(0.05f);
+        }
+    }
+
+    static T Answer<T>(T ask) where T : Ask
+    {
+        Run(0.1f);
+        Assert.True(ask.IsFinished);
+        return ask;
+    }
+
+    static PurchaseEventArgs Delivery(Product product, string receipt, string transactionId)
+    {
+        typeof(Product).GetProperty("receipt").SetValue(product, receipt);
+        typeof(Product).GetProperty("transactionID").SetValue(product, transactionId);
+        return (PurchaseEventArgs)Activator.CreateInstance(typeof(PurchaseEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { product }, null);
+    }
+
+    readonly ShopVerificationOnSWIM shop;
+    readonly Purchaser button;
+    PurchaseFailureReason? failure;
+    int completions;
+
+    // The scene: the game's core, SWIMManager with server verification on, and the shop object with its
+    // verification on SWIM and the small gem pack's buy button.
+    public IapSdkTests()
+    {
+        StandInStoreForTests.Reset();
+        StandInStoreForTests.SetPrice(Id("small_hc"), 1.99m, "USD");
+        new GameObject("GameCore").AddComponent<GameData>();
+        new GameObject("SWIMManager").AddComponent<SWIMManager>().UseSwimIAPVerificationResults = true;
+        GameObject shopObject = new GameObject("ShopManager");
+        shop = shopObject.AddComponent<ShopVerificationOnSWIM>();
+        button = shopObject.AddComponent<Purchaser>();
+        button.ChangeProductID(Id("small_hc"));
+        button.onPurchaseFailed.AddListener((product, reason) => failure = reason);
+        button.onPurchaseComplete.AddListener(product => completions++);
+        Run(0.6f);
+    }
+
+    PurchaseEventArgs BuyPaidSmallPack()
+    {
+        StandInStoreForTests.PayNextPurchase(Id("small_hc"));
+        button.BuyProductID(button.ProductID);
+        Run(0.2f);
+        return ShopManager.Instance.GetPurchaseArgs();
+    }
+
+    // A10: a paid purchase is verified by the server, its 100 gems granted and recorded, and its transaction
+    // consumed there; the same transaction verified again is a consumed duplicate, and the shop refuses it (its
+    // verification run with no items, which threw before the null check, slip jobs-meta 4.1 #13).
+    [Fact]
+    public void PaidPurchase_VerifiedOnServerGrantedAndConsumed_RepeatRefused()
+    {
+        PurchaseEventArgs paid = BuyPaidSmallPack();
+
+        Assert.Equal(1, completions);
+        Assert.Null(failure);
+        Assert.Equal(100, GameData.Instance.getGems());
+        Assert.Equal(new List<string> { "small_hc" }, GameData.Instance.GetVerifiedPurchasesIds());
+        IAPVerificationAsk again = Answer(SocialSDK.Instance.IAPVerification(paid, paid.purchasedProduct.transactionID));
+        Assert.Equal(EIAPVerificationResult.Valid, again.Result_Code);
+        Assert.True(again.Result_IsDuplicate);
+        Assert.True(again.Result_IsConsumed);
+        Assert.Equal(paid.purchasedProduct.transactionID, again.Result_TransactionID);
+
+        shop.StartCoroutine(shop.PurchaseVerification(paid, false, "small_hc", 1.99f, null));
+        Run(0.2f);
+
+        Assert.Equal(PurchaseFailureReason.DuplicateTransaction, failure);
+        Assert.Equal(1, completions);
+        Assert.Equal(100, GameData.Instance.getGems());
+        Assert.Single(GameData.Instance.GetVerifiedPurchasesIds());
+    }
+
+    // An unpaid purchase gets no receipt and never reaches the server: it fails and grants nothing.
+    [Fact]
+    public void UnpaidPurchase_FailsWithNothingGranted()
+    {
+        button.BuyProductID(button.ProductID);
+        Run(0.2f);
+
+        Assert.Equal(PurchaseFailureReason.PaymentDeclined, failure);
+        Assert.Equal(0, completions);
+        Assert.Equal(0, GameData.Instance.getGems());
+    }
+
+    // The server refuses (Invalid, no duplicate) a receipt that is not the one of the paid purchase asked about:
+    // a receipt edited into another product's (its signature no longer matches), one with its signature dropped,
+    // the paid receipt asked as another transaction or as another product.
+    [Theory]
+    [InlineData("edited")]
+    [InlineData("unsigned")]
+    [InlineData("otherTransaction")]
+    [InlineData("otherProduct")]
+    public void ReceiptNotOfThePaidPurchase_IsInvalid(string kind)
+    {
+        PurchaseEventArgs paid = BuyPaidSmallPack();
+        Product product = paid.purchasedProduct;
+        string receipt = product.receipt;
+        string transaction = product.transactionID;
+        switch (kind)
+        {
+            case "edited":
+                product = ShopManager.Instance.GetProduct(Id("huge_hc"));
+                receipt = receipt.Replace("small_hc", "huge_hc");
+                break;
+            case "unsigned": receipt = Regex.Replace(receipt, "signature\\\\\":\\\\\"[0-9a-f]+", "signature\\\":\\\""); break;
+            case "otherTransaction": transaction = "GPA.STANDIN.999999"; break;
+            case "otherProduct": product = ShopManager.Instance.GetProduct(Id("medium_hc")); break;
+        }
+
+        IAPVerificationAsk ask = Answer(SocialSDK.Instance.IAPVerification(Delivery(product, receipt, transaction), transaction));
+
+        Assert.Equal(EIAPVerificationResult.Invalid, ask.Result_Code);
+        Assert.False(ask.Result_IsDuplicate);
+    }
+
+    // Consumption is once per verified transaction: the paid purchase the shop consumed, a transaction the server
+    // never verified, and no transaction at all are not consumed.
+    [Fact]
+    public void Consume_OnlyOnceAndOnlyVerifiedTransactions()
+    {
+        string consumed = BuyPaidSmallPack().purchasedProduct.transactionID;
+
+        Assert.False(Answer(SocialSDK.Instance.IAPConsume(EAppStore.GooglePlay, consumed)).Result_Succeded);
+        Assert.False(Answer(SocialSDK.Instance.IAPConsume(EAppStore.GooglePlay, "GPA.STANDIN.999999")).Result_Succeded);
+        Assert.False(Answer(SocialSDK.Instance.IAPConsume(EAppStore.GooglePlay, null)).Result_Succeded);
+    }
+}
