@@ -1,12 +1,13 @@
 namespace Swim.Social
 {
 	/// <summary>
-	/// The store a purchase was made in; it is sent to the native side as its int value. The names are
-	/// those a Unity IAP receipt gives as its "Store".
+	/// The store a purchase was made in; it is sent to the native side as its int value.
 	/// </summary>
 	public enum EAppStore
 	{
 		Unknown = 0,
-		GooglePlay = 1
+		GooglePlay = 1,
+		AppleAppStore = 2,
+		AmazonAppStore = 3
 	}
 }
