@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using Swim.Social;
 using UnityEngine;
@@ -10,22 +9,12 @@ using Xunit;
 
 // Server-side IAP verification and consumption (A10): the shop as ShopVerificationOnSWIM, the billing stand-in
 // (unpaid unless the test pays) and the social SDK's native stand-in, which verifies receipts from their text.
-public class IapSdkTests : GameDataTest
+public class IapSdkTests : GameDataTest, IDisposable
 {
-    [DllImport("SocialSDKWrapper")]
-    static extern void sdk_deliver_pending();
-
     static string Id(string productSuffix) { return ShopManager.GetProductIdPrefix() + productSuffix; }
 
-    // Frames of the game, each with the SDK's tick that delivers the server's answers.
-    static void Run(float seconds)
-    {
-        for (float t = 0; t < seconds - 1e-4f; t += 0.05f)
-        {
-            sdk_deliver_pending();
-            EngineHost.Step(0.05f);
-        }
-    }
+    // Frames of the game; the SDK's ticker delivers the server's answers in each.
+    static void Run(float seconds) { TestScene.Run(seconds); }
 
     static T Answer<T>(T ask) where T : Ask
     {
@@ -50,6 +39,12 @@ public class IapSdkTests : GameDataTest
     // verification on SWIM and the small gem pack's buy button.
     public IapSdkTests()
     {
+        ConfigurableSDKSettings settings = ScriptableObject.CreateInstance<ConfigurableSDKSettings>();
+        settings.AppId = 42;
+        settings.ServerAddress = "localhost";
+        SocialSDK.Instance.CleanUp();
+        SocialSDK.Instance.Setup(settings);
+        SocialSDK.Instance.Start(true);
         StandInStoreForTests.Reset();
         StandInStoreForTests.SetPrice(Id("small_hc"), 1.99m, "USD");
         new GameObject("GameCore").AddComponent<GameData>();
@@ -61,6 +56,12 @@ public class IapSdkTests : GameDataTest
         button.onPurchaseFailed.AddListener((product, reason) => failure = reason);
         button.onPurchaseComplete.AddListener(product => completions++);
         Run(0.6f);
+    }
+
+    public new void Dispose()
+    {
+        SocialSDK.Instance.CleanUp();
+        base.Dispose();
     }
 
     PurchaseEventArgs BuyPaidSmallPack()
