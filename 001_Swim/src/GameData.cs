@@ -171,6 +171,23 @@ public class GameData : MonoBehaviour
     }
 
     /// <summary>
+    /// Stores the player's name and saves.
+    /// </summary>
+    public void setPlayerName(string playerName)
+    {
+        _data.playerName = playerName;
+        savePlayerData();
+    }
+
+    /// <summary>
+    /// The Facebook id the player signed in with; empty when the player never signed in.
+    /// </summary>
+    public string GetPlayerFaceBookID()
+    {
+        return _data.facebookId;
+    }
+
+    /// <summary>
     /// Names for computer-played opponents.
     /// </summary>
     public List<string> getPlayerNames()

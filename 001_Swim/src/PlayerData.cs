@@ -51,6 +51,8 @@ public class PlayerData
 
     // Player
     public string playerName = string.Empty;
+    // The Facebook account the player signed in with (empty when never signed in).
+    public string facebookId = string.Empty;
     public int playerLevel = 1;
     // XP gathered towards the next level.
     public int playerXp;

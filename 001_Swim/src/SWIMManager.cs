@@ -105,9 +105,10 @@ public class SWIMManager : MonoBehaviour
         throw new NotImplementedException("social: comes with its own issue");
     }
 
+    /// <summary>The server's clock (UTC).</summary>
     public DateTime GetCurrentServerTime()
     {
-        throw new NotImplementedException("social: comes with its own issue");
+        return Utils.getDateTimeFromTimestamp((long)SocialSDK.Instance.GetServerTime(false));
     }
 
     /// <summary>Stores the player's profile (Base64 text) on the server.</summary>
@@ -162,20 +163,49 @@ public class SWIMManager : MonoBehaviour
     public void RegisterDebugInfo(SWIMDebugInfo debugInfo)
     {
         _debugInfo = debugInfo;
+        SocialSDK.Instance.LogReceived -= AddDebugLogLine;
+        SocialSDK.Instance.LogReceived += AddDebugLogLine;
     }
 
     public void UnregisterDebugInfo()
     {
         _debugInfo = null;
+        SocialSDK.Instance.LogReceived -= AddDebugLogLine;
     }
 
+    /// <summary>Reads the SDK's settings, ids, clock and connection into the debug overlay's data.</summary>
     public void UpdateDebugInfo()
     {
         if (_debugInfo == null)
         {
             return;
         }
-        throw new NotImplementedException("social: comes with its own issue");
+        SocialSDK sdk = SocialSDK.Instance;
+        if (sdk.Settings != null)
+        {
+            _debugInfo.UDID = sdk.Settings.UDID;
+            _debugInfo.ServerAddress = sdk.Settings.ServerAddress;
+            _debugInfo.ServerPort = sdk.Settings.ServerPort;
+        }
+        _debugInfo.AccountID = sdk.AccountID;
+        _debugInfo.DeviceID = sdk.DeviceID.ToString();
+        _debugInfo.ServerTime = GetCurrentServerTime();
+        _debugInfo.SWIMConnectionState = sdk.ConnectionState.ToString();
+        _debugInfo.LastSWIMSocialEvent = sdk.LastSocialEvent.ToString();
+    }
+
+    /// <summary>Keeps the SDK's log lines for the debug overlay, the newest MaxLogMessageCount of them.</summary>
+    private void AddDebugLogLine(string line)
+    {
+        if (_debugInfo == null)
+        {
+            return;
+        }
+        _debugInfo.SWIMLog.Add(line);
+        if (_debugInfo.SWIMLog.Count > _debugInfo.MaxLogMessageCount)
+        {
+            _debugInfo.SWIMLog.RemoveAt(0);
+        }
     }
 
     /// <summary>Connection state and its events.</summary>
@@ -191,6 +221,27 @@ public class SWIMManager : MonoBehaviour
     /// <summary>Login of the player's account.</summary>
     public class SWIMLoginService
     {
+        /// <summary>The network type that Facebook identities are linked under on the server.</summary>
+        private const byte FacebookNetworkType = 1;
+
+        /// <summary>
+        /// Signs in with a Facebook id: ContinueWithRemoteProfile checks in as the account linked to
+        /// it (linking it to this device's account when none is); ContinueWithLocalProfile links it
+        /// to the checked-in account, whose profile is kept.
+        /// </summary>
+        public void LoginWithFacebook(LoginType loginType, string facebookId)
+        {
+            if (loginType == LoginType.ContinueWithRemoteProfile)
+            {
+                SocialSDK.Instance.CheckInWithNetwork(FacebookNetworkType, facebookId, GameData.Instance.getPlayerName());
+                return;
+            }
+            AddNetworkAsk addNetwork = SocialSDK.Instance.CreateAsk<AddNetworkAsk>();
+            addNetwork.NetworkType = FacebookNetworkType;
+            addNetwork.NetworkID = facebookId;
+            addNetwork.StartExecution();
+        }
+
         /// <summary>Logs in again from the start; onRestarted runs when done.</summary>
         public void Restart(Action onRestarted)
         {

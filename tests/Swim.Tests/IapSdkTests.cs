@@ -153,4 +153,59 @@ public class IapSdkTests : GameDataTest, IDisposable
         Assert.False(Answer(SocialSDK.Instance.IAPConsume(EAppStore.GooglePlay, "GPA.STANDIN.999999")).Result_Succeded);
         Assert.False(Answer(SocialSDK.Instance.IAPConsume(EAppStore.GooglePlay, null)).Result_Succeded);
     }
+
+    // B1: the SWIM debug overlay. Opening it switches game input off and registers its data, which its
+    // once-a-second refresh fills from the SDK; its buttons' calls (the engine never calls OnGUI, so they are
+    // made here): Facebook sign-in, which never signs in; adding the fake Facebook id as a network and checking in
+    // with it; sending the local profile; downloading it, which after the countdown replaces the local profile
+    // and goes back to the main menu.
+    [Fact]
+    public void DebugOverlay_ShowsTheSessionAndItsActionsReachTheServer()
+    {
+        Run(0.1f);
+        GameData.Instance.setPlayerName("Ann");
+        JoystickHandler joystick = new GameObject("Joystick").AddComponent<JoystickHandler>();
+        SWIMDebugOnGUI overlay = new GameObject("SWIMDebug").AddComponent<SWIMDebugOnGUI>();
+        Run(1.2f);
+
+        Assert.False(joystick.enabled);
+        SWIMDebugInfo info = (SWIMDebugInfo)typeof(SWIMDebugOnGUI).GetField("debugInfo", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        Assert.Equal("CheckedIn", info.SWIMConnectionState);
+        Assert.Equal(SocialSDK.Instance.AccountID, info.AccountID);
+        Assert.NotEqual(0, info.AccountID);
+        Assert.Equal("localhost", info.ServerAddress);
+
+        FBManager.FBlogin();
+        Run(0.1f);
+        string facebookId = (string)typeof(SWIMDebugOnGUI).GetField("FBUserID", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(overlay);
+        Assert.False(FBManager.IsLoggedIn);
+        Assert.Equal(Mathf.Abs((long)"Ann".GetHashCode()).ToString("####################"), facebookId);
+        int account = SocialSDK.Instance.AccountID;
+        SWIMManager.Instance.LoginService.LoginWithFacebook(LoginType.ContinueWithLocalProfile, facebookId);
+        Run(0.1f);
+        SWIMManager.Instance.LoginService.LoginWithFacebook(LoginType.ContinueWithRemoteProfile, facebookId);
+        Run(0.1f);
+        Assert.Equal(account, SocialSDK.Instance.AccountID);
+        using (DataArray<SCNetworkData> networks = SocialSDK.Instance.GetNetworks())
+        {
+            Assert.Equal(1, networks.Length);
+            using (SCNetworkData network = networks.GetArrayElementCopy(0)) Assert.Equal(facebookId, network.NetworkId);
+        }
+
+        bool sent = false;
+        SWIMManager.Instance.UploadProfileToRemote(GameData.Instance.getPlayerDataAsBase64(), () => sent = true, () => { });
+        Run(0.1f);
+        Assert.True(sent);
+        GameData.Instance.addGems(50, "test", false);
+        new GameObject("TransitionManager").AddComponent<TransitionManager>();
+        MethodInfo reset = typeof(SWIMDebugOnGUI).GetMethod("UpdateLocalProfileRoutine", BindingFlags.NonPublic | BindingFlags.Instance);
+        SWIMManager.Instance.DownloadRemoteProfile(profile => overlay.StartCoroutine((System.Collections.IEnumerator)reset.Invoke(overlay, new object[] { profile })), () => { });
+        Run(3f);
+        Assert.Equal(50, GameData.Instance.getGems());
+        Run(1.5f);
+
+        Assert.Equal(0, GameData.Instance.getGems());
+        Assert.Equal("Ann", GameData.Instance.getPlayerName());
+        Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
 }
