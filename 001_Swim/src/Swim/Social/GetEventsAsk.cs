@@ -20,7 +20,7 @@ namespace Swim.Social
 		protected override void OnExecutionStart()
 		{
 			// EndTime defaults to 0 if never set.
-			NativeConfigsAndEventsFunctions.GetEvents(AskID, Utils.NotNullString(Label), EndTime, (NativeConfigsAndEventsFunctions.OnGetEventsCompleteDelegate)Callback_OnGetEventsComplete);
+			NativeConfigsAndEventsFunctions.GetEvents(AskID, Utils.NotNullString(Label), EndTime, m_cachedCallback_OnGetEventsComplete);
 		}
 
 		/// <summary>
@@ -46,7 +46,7 @@ namespace Swim.Social
 			GetEventsAsk Ask = SocialSDK.Instance.Asks.FindAndRemoveAskWithID<GetEventsAsk>(AskID);
 			if (Ask == null)
 			{
-				UnityEngine.Debug.LogError("Callback_OnGetConfigsComplete: Ask not found with id: " + AskID);
+				UnityEngine.Debug.LogError("Callback_OnGetEventsComplete: Ask not found with id: " + AskID);
 			}
 			else
 			{
