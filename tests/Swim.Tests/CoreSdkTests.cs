@@ -23,7 +23,8 @@ public class CoreSdkTests : GameDataTest, System.IDisposable
 
     public new void Dispose()
     {
-        unsetenv("SWIM_SOCIAL_STANDIN_DATA");
+        // Later tests read the shipped server data.
+        setenv("SWIM_SOCIAL_STANDIN_DATA", ScoreSdkTests.ShippedServerData(), 1);
         sdk.ConnectionStateChanged -= OnState;
         sdk.CleanUp();
         base.Dispose();
@@ -45,13 +46,13 @@ public class CoreSdkTests : GameDataTest, System.IDisposable
 
     // The stand-in reads its seed file from the process environment (native getenv).
     [DllImport("libc")] static extern int setenv(string name, string value, int overwrite);
-    [DllImport("libc")] static extern int unsetenv(string name);
 
     void Seed(string text)
     {
         string file = Path.Combine(SaveFolder, "seed.txt");
         Directory.CreateDirectory(SaveFolder);
-        File.WriteAllText(file, text);
+        // The shipped server data stays: a part of the server that reads its seed first now finds it too.
+        File.WriteAllText(file, File.ReadAllText(ScoreSdkTests.ShippedServerData()) + "\n" + text);
         setenv("SWIM_SOCIAL_STANDIN_DATA", file, 1);
     }
 

@@ -17,11 +17,18 @@ public class ScoreSdkTests : GameDataTest
     [System.Runtime.CompilerServices.ModuleInitializer]
     internal static void NameServerData()
     {
+        setenv("SWIM_SOCIAL_STANDIN_DATA", ShippedServerData(), 0);
+    }
+
+    // The shipped seed file, found by walking up from the test assembly.
+    internal static string ShippedServerData()
+    {
         for (var dir = new System.IO.DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
         {
             string file = System.IO.Path.Combine(dir.FullName, "stubs", "SocialSDKWrapper", "server-data.txt");
-            if (System.IO.File.Exists(file)) { setenv("SWIM_SOCIAL_STANDIN_DATA", file, 0); return; }
+            if (System.IO.File.Exists(file)) return file;
         }
+        return null;
     }
 
     // The SDK set up and checked in (as the game connects), ticked from the frames.

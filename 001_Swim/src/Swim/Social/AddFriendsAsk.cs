@@ -31,7 +31,7 @@ namespace Swim.Social {
 			}
 
 			NativeFriendsFunctions.AddFriends(AskID, Utils.NotNullString(Label),
-				Callback_OnAddFriendsComplete, NetworkIDArray,
+				m_cachedCallback_OnAddFriendsComplete, NetworkIDArray,
 				AccountIDs.Count, Networks);
 		}
 
@@ -50,6 +50,8 @@ namespace Swim.Social {
 		/// The native side calls back through a static method, so the ask is found again by AskID
 		/// and removed from the registry.
 		/// </summary>
+		private static readonly NativeFriendsFunctions.OnAddFriendsCompleteDelegate m_cachedCallback_OnAddFriendsComplete = Callback_OnAddFriendsComplete;
+
 		[MonoPInvokeCallback(typeof(NativeFriendsFunctions.OnAddFriendsCompleteDelegate))]
 		private static void Callback_OnAddFriendsComplete(uint AskID,
 			[MarshalAs(UnmanagedType.LPStr)] string Label, IntPtr FriendsArrayPtr, bool Succeded) {

@@ -26,11 +26,11 @@ namespace Swim.Social {
 			// The explicit casts pick the delegate type each native parameter expects.
 			NativeCheckInFunctions.AddNetwork(AskID, NetworkType, Utils.NotNullString(NetworkID),
 				ForceAdd, ForceReplace,
-				((NativeCheckInFunctions.OnAddNetworkCompleteDelegate) Callback_OnAddNetworkComplete),
+				((NativeCheckInFunctions.OnAddNetworkCompleteDelegate) m_cachedCallback_OnAddNetworkComplete),
 				((NativeCheckInFunctions.OnAddNetworkFailedDuplicateDelegate)
-					Callback_OnAddNetworkFailedDuplicate),
+					m_cachedCallback_OnAddNetworkFailedDuplicate),
 				((NativeCheckInFunctions.OnAddNetworkFailedConflictDelegate)
-					Callback_OnAddNetworkFailedConflict));
+					m_cachedCallback_OnAddNetworkFailedConflict));
 		}
 
 		internal void OnAddNetworkComplete(string Label, bool Succeded) {
@@ -72,6 +72,8 @@ namespace Swim.Social {
 			FailedConflict
 		}
 
+		private static readonly NativeCheckInFunctions.OnAddNetworkCompleteDelegate m_cachedCallback_OnAddNetworkComplete = Callback_OnAddNetworkComplete;
+
 		[MonoPInvokeCallback(typeof(NativeCheckInFunctions.OnAddNetworkCompleteDelegate))]
 		private static void Callback_OnAddNetworkComplete(uint AskID,
 			[MarshalAs(UnmanagedType.LPStr)] string Label, bool Succeded) {
@@ -85,6 +87,8 @@ namespace Swim.Social {
 			}
 		}
 
+		private static readonly NativeCheckInFunctions.OnAddNetworkFailedDuplicateDelegate m_cachedCallback_OnAddNetworkFailedDuplicate = Callback_OnAddNetworkFailedDuplicate;
+
 		[MonoPInvokeCallback(typeof(NativeCheckInFunctions.OnAddNetworkFailedDuplicateDelegate))]
 		private static void Callback_OnAddNetworkFailedDuplicate(uint AskID,
 			[MarshalAs(UnmanagedType.LPStr)] string Label, byte NetworkType, bool Succeded) {
@@ -96,6 +100,8 @@ namespace Swim.Social {
 				TheAsk.OnAddNetworkFailedDuplicate(Label, NetworkType, Succeded);
 			}
 		}
+
+		private static readonly NativeCheckInFunctions.OnAddNetworkFailedConflictDelegate m_cachedCallback_OnAddNetworkFailedConflict = Callback_OnAddNetworkFailedConflict;
 
 		[MonoPInvokeCallback(typeof(NativeCheckInFunctions.OnAddNetworkFailedConflictDelegate))]
 		private static void Callback_OnAddNetworkFailedConflict(uint AskID,

@@ -21,7 +21,7 @@ namespace Swim.Social
 		protected override void OnExecutionStart()
 		{
 			// A null Label is replaced by NotNullString before crossing into native code.
-			NativeMessageFunctions.DeleteMessages(AskID, Utils.NotNullString(Label), (NativeMessageFunctions.SCOnDeleteMessagesCompleteDelegate) Callback_OnDeleteMessagesComplete);
+			NativeMessageFunctions.DeleteMessages(AskID, Utils.NotNullString(Label), m_cachedCallback_OnDeleteMessagesComplete);
 		}
 			
 		/// <summary>

@@ -22,7 +22,7 @@ namespace Swim.Social
         protected override void OnExecutionStart()
         {
             // Both strings go through NotNullString so the native side is never handed null.
-            NativeCoreFunctions.Echo(AskID, Utils.NotNullString(Label), (NativeCoreFunctions.EchoDelegate)Callback_OnEchoComplete, Utils.NotNullString(Message));
+            NativeCoreFunctions.Echo(AskID, Utils.NotNullString(Label), m_cachedCallback_OnEchoComplete, Utils.NotNullString(Message));
         }
 
         /// <summary>

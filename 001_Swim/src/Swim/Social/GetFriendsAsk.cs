@@ -21,7 +21,7 @@ namespace Swim.Social
 
 		protected override void OnExecutionStart()
 		{
-			NativeFriendsFunctions.GetFriends(AskID, Utils.NotNullString(Label), (NativeFriendsFunctions.OnGetFriendsCompleteDelegate)Callback_OnGetFriendsComplete);
+			NativeFriendsFunctions.GetFriends(AskID, Utils.NotNullString(Label), m_cachedCallback_OnGetFriendsComplete);
 		}
 
 		/// <summary>

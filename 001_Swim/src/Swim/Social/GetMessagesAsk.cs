@@ -21,7 +21,7 @@ namespace Swim.Social
 
 		protected override void OnExecutionStart()
 		{
-			NativeMessageFunctions.GetMessages(AskID, Utils.NotNullString(Label), (NativeMessageFunctions.SCOnGetMessagesCompleteDelegate) Callback_OnGetMessagesComplete);
+			NativeMessageFunctions.GetMessages(AskID, Utils.NotNullString(Label), m_cachedCallback_OnGetMessagesComplete);
 		}
 
 		/// <summary>

@@ -36,13 +36,13 @@ namespace Swim.Social
 			else if (AccountIDs.Count == 1)
 			{
 				// Exactly one ID uses the single-account call with no array.
-				NativePlayerProfileFunctions.GetPackage(AskID, Utils.NotNullString(Label), (NativePlayerProfileFunctions.OnGetPackagesCompleteDelegate)Callback_OnGetPackagesComplete, AccountIDs[0]);
+				NativePlayerProfileFunctions.GetPackage(AskID, Utils.NotNullString(Label), m_cachedPackageCallback_OnGetPackagesComplete, AccountIDs[0]);
 			}
 			else
 			{
 				// Two or more IDs are sent as an array with its explicit length.
 				int[] AccountIDArray = AccountIDs.ToArray();
-				NativePlayerProfileFunctions.GetPackages(AskID, Utils.NotNullString(Label), (NativePlayerProfileFunctions.OnGetPackagesCompleteDelegate)Callback_OnGetPackagesComplete, AccountIDArray, AccountIDArray.Length);
+				NativePlayerProfileFunctions.GetPackages(AskID, Utils.NotNullString(Label), m_cachedCallback_OnGetPackagesComplete, AccountIDArray, AccountIDArray.Length);
 			}
 		}
 

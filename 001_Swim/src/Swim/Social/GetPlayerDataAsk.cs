@@ -36,7 +36,7 @@ namespace Swim.Social
 				Networks = new DataArray<SCNetworkData>(IntPtr.Zero);
 			}
 
-			NativePlayerProfileFunctions.GetPlayerData(AskID, Utils.NotNullString(Label), (NativePlayerProfileFunctions.OnGetPlayerDataCompleteDelegate)Callback_OnGetPlayerDataComplete, AccountIDArray, AccountIDs.Count, Networks);
+			NativePlayerProfileFunctions.GetPlayerData(AskID, Utils.NotNullString(Label), m_cachedCallback_OnGetPlayerDataComplete, AccountIDArray, AccountIDs.Count, Networks);
 		}
 
 		/// <summary>

@@ -18,7 +18,7 @@ namespace Swim.Social
 		{
 			// The store enum goes to native code as its int value, and TransactionId is passed
 			// without a null substitute.
-			NativeIAPVerificationFunctions.IAPConsume(AskID, (NativeIAPVerificationFunctions.OnIAPConsumeComplete) Callback_OnIAPConsumeComplete, (int) AppStore, TransactionId);
+			NativeIAPVerificationFunctions.IAPConsume(AskID, m_cachedCallback_OnIAPConsumeComplete, (int) AppStore, TransactionId);
 		}
 
         /// <summary>

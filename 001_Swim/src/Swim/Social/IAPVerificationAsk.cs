@@ -40,11 +40,11 @@ namespace Swim.Social
       {
         // It is possible that C# marshalling will send a null string to objective C, therefore having a NullPointerException thrown.
         // Prevent this by sending an empty string instead
-        NativeIAPVerificationFunctions.IAPVerificationNoPrice (AskID, Callback_OnIAPVerificationComplete, (int)AppStore, Utils.NotNullString (ProductID), Quantity, Utils.NotNullString (Receipt), Utils.NotNullString (TransactionId), Utils.NotNullString (Signature), Utils.NotNullString (UserId));
+        NativeIAPVerificationFunctions.IAPVerificationNoPrice (AskID, m_cachedCallback_OnIAPVerificationComplete, (int)AppStore, Utils.NotNullString (ProductID), Quantity, Utils.NotNullString (Receipt), Utils.NotNullString (TransactionId), Utils.NotNullString (Signature), Utils.NotNullString (UserId));
       } else {
         // It is possible that C# marshalling will send a null string to objective C, therefore having a NullPointerException thrown.
         // Prevent this by sending an empty string instead
-        NativeIAPVerificationFunctions.IAPVerification (AskID, Callback_OnIAPVerificationComplete, (int)AppStore, Utils.NotNullString (ProductID), Price, Currency, Quantity, Utils.NotNullString (Receipt), Utils.NotNullString (TransactionId), Utils.NotNullString (Signature), Utils.NotNullString (UserId));
+        NativeIAPVerificationFunctions.IAPVerification (AskID, m_cachedCallback_OnIAPVerificationComplete, (int)AppStore, Utils.NotNullString (ProductID), Price, Currency, Quantity, Utils.NotNullString (Receipt), Utils.NotNullString (TransactionId), Utils.NotNullString (Signature), Utils.NotNullString (UserId));
       }
     }
 
@@ -77,6 +77,8 @@ namespace Swim.Social
     //
     // Callbacks fired by native code to deliver SWIM events to Unity
     //
+
+    private static readonly NativeIAPVerificationFunctions.OnIAPVerificationComplete m_cachedCallback_OnIAPVerificationComplete = Callback_OnIAPVerificationComplete;
 
     [MonoPInvokeCallback (typeof (NativeIAPVerificationFunctions.OnIAPVerificationComplete))]
     static void Callback_OnIAPVerificationComplete(uint AskID, [MarshalAs (UnmanagedType.LPStr)] string TransactionID, int Result, bool IsDuplicate, bool IsConsumed, bool Succeded)

@@ -16,7 +16,7 @@ namespace Swim.Social
 			// Label and StringToCheck go through NotNullString, but LanguageCode is passed exactly
 			// as it was set.
 			Internal.NativeCoreFunctions.ProfanityCheck(AskID, Internal.Utils.NotNullString(Label),
-				Callback_OnProfanityCheckComplete, Internal.Utils.NotNullString(StringToCheck),LanguageCode);
+				m_cachedCallback_OnProfanityCheckComplete, Internal.Utils.NotNullString(StringToCheck),LanguageCode);
 		}
 
 		internal void OnProfanityCheckComplete(string Label, int ProfanityCheckResult, string CensoredString, bool Succeded)
@@ -42,6 +42,8 @@ namespace Swim.Social
 		#endregion
 
 		#region Callbacks
+		private static readonly Internal.NativeCoreFunctions.ProfanityCheckDelegate m_cachedCallback_OnProfanityCheckComplete = Callback_OnProfanityCheckComplete;
+
 		[MonoPInvokeCallback(typeof(Internal.NativeCoreFunctions.ProfanityCheckDelegate))]
 		static void Callback_OnProfanityCheckComplete(uint AskID, [MarshalAs(UnmanagedType.LPStr)] string Label,
 			int ProfanityCheckResult,  [MarshalAs(UnmanagedType.LPStr)] string CensoredString, bool Status)

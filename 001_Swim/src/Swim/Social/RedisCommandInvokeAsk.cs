@@ -38,7 +38,7 @@ namespace Swim.Social
 			// This call always sends an empty label, so the Result_Label that comes back is
 			// whatever the native side returns for it.
 			Internal.NativeRedisFunctions.RedisCommandInvoke(
-				AskID, string.Empty, Callback_OnRedisCommandInvokeComplete, RedisID, Command, Key, Arguments, Arguments.Length);
+				AskID, string.Empty, m_cachedCallback_OnRedisCommandInvokeComplete, RedisID, Command, Key, Arguments, Arguments.Length);
 		}
 
 		internal void OnRedisCommandInvokeComplete(string Label, string[] ResultStrings, int ErrorCode, bool Succeded)
@@ -60,6 +60,8 @@ namespace Swim.Social
 		#endregion
 
 		#region Callbacks
+		private static readonly Internal.NativeRedisFunctions.RedisCommandInvokeDelegate m_cachedCallback_OnRedisCommandInvokeComplete = Callback_OnRedisCommandInvokeComplete;
+
 		[MonoPInvokeCallback(typeof(Internal.NativeRedisFunctions.RedisCommandInvokeDelegate))]
 		static void Callback_OnRedisCommandInvokeComplete(uint AskID, [MarshalAs(UnmanagedType.LPStr)] string Label, 
 			IntPtr ResultStrings, int ErrorCode, bool Succeded)

@@ -22,7 +22,7 @@ namespace Swim.Social
 			int[] AccountIDsArray = AccountIDs.ToArray();
 			// The array and its count travel together because the native side gets no managed list
 			// length; both are taken from the same snapshot of AccountIDs.
-			Internal.NativeFriendsFunctions.RemoveFriends(AskID, Internal.Utils.NotNullString(Label), Callback_OnRemoveFriendsComplete, AccountIDsArray, AccountIDs.Count);
+			Internal.NativeFriendsFunctions.RemoveFriends(AskID, Internal.Utils.NotNullString(Label), m_cachedCallback_OnRemoveFriendsComplete, AccountIDsArray, AccountIDs.Count);
 		}
 		internal void OnRemoveFriendsComplete(string Label, bool Succeded)
 		{
@@ -39,6 +39,8 @@ namespace Swim.Social
 		/// Static so native code can call it without a managed instance; the Ask is found again by
 		/// AskID and taken out of the pending table.
 		/// </summary>
+		private static readonly Internal.NativeFriendsFunctions.OnRemoveFriendsCompleteDelegate m_cachedCallback_OnRemoveFriendsComplete = Callback_OnRemoveFriendsComplete;
+
 		[MonoPInvokeCallback(typeof(Internal.NativeFriendsFunctions.OnRemoveFriendsCompleteDelegate))]
 		static void Callback_OnRemoveFriendsComplete(uint AskID, [MarshalAs(UnmanagedType.LPStr)] string Label, bool Succeded)
 		{

@@ -16,7 +16,7 @@ namespace Swim.Social
 		{
 			// NetworkType goes out as an int here, while the other network calls in
 			// NativeCheckInFunctions take a byte.
-			Internal.NativeCheckInFunctions.RemoveNetwork(AskID, NetworkType, Internal.Utils.NotNullString(NetworkID), Callback_OnRemoveNetworkComplete);
+			Internal.NativeCheckInFunctions.RemoveNetwork(AskID, NetworkType, Internal.Utils.NotNullString(NetworkID), m_cachedCallback_OnRemoveNetworkComplete);
 		}
 
 		/// <summary> This method is called when OnRemoveNetwork callback from the SocialSDK to say it completed </summary>
@@ -31,6 +31,8 @@ namespace Swim.Social
 		public bool Result_Succeded { get; private set; }
 
 		/// <summary> The callback from SocialSDK, this will lookup the ask and then call OnRemoveNetworkComplete on it. </summary>
+		private static readonly Internal.NativeCheckInFunctions.OnRemoveNetworkCompleteDelegate m_cachedCallback_OnRemoveNetworkComplete = Callback_OnRemoveNetworkComplete;
+
 		[MonoPInvokeCallback(typeof(Internal.NativeCheckInFunctions.OnRemoveNetworkCompleteDelegate))]
 		static void Callback_OnRemoveNetworkComplete(uint AskID, [MarshalAs(UnmanagedType.LPStr)] string Label, bool Succeded)
 		{

@@ -49,6 +49,8 @@ namespace Swim.Social
 		public bool Result_Succeded { get; protected set; }
 
 		#region Callbacks
+		private protected static readonly Internal.NativeMessageFunctions.SCOnSendMessagesCompleteDelegate m_cachedCallback_OnSendMessageComplete = Callback_OnSendMessageComplete;
+
 		[MonoPInvokeCallback(typeof(Internal.NativeMessageFunctions.SCOnSendMessagesCompleteDelegate))]
 		protected static void Callback_OnSendMessageComplete(uint AskID, [MarshalAs(UnmanagedType.LPStr)] string Label, bool Succeded)
 		{

@@ -10,7 +10,7 @@ namespace Swim.Social
 		{
 			// No recipients are given, because the native call itself targets the friends list.
 			Internal.NativeMessageFunctions.SendMessagesToFriends(
-				AskID, Internal.Utils.NotNullString(Label), Callback_OnSendMessageComplete, Messages);
+				AskID, Internal.Utils.NotNullString(Label), m_cachedCallback_OnSendMessageComplete, Messages);
 		}
 
 		#endregion

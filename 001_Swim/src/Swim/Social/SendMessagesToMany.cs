@@ -26,7 +26,7 @@ namespace Swim.Social
 			// moment in time.
 			int[] AccountIDsArray = AccountIDs.ToArray();
 			Internal.NativeMessageFunctions.SendMessages(AskID, AccountIDsArray, AccountIDs.Count,
-				Internal.Utils.NotNullString(Label), Callback_OnSendMessageComplete, Messages);
+				Internal.Utils.NotNullString(Label), m_cachedCallback_OnSendMessageComplete, Messages);
 		}
 		#endregion
 	}

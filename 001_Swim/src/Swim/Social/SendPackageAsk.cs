@@ -23,7 +23,7 @@ namespace Swim.Social
 		protected override void OnExecutionStart()
 		{
 			Internal.NativePlayerProfileFunctions.SendPackage(AskID, Internal.Utils.NotNullString(Label), 
-				Callback_OnSendPackageComplete, Internal.Utils.NotNullString(SerializedData));
+				m_cachedCallback_OnSendPackageComplete, Internal.Utils.NotNullString(SerializedData));
 		}
 
 		/// <summary> This method is called when OnSendPackageComplete callback from the SocialSDK to say it completed </summary>
@@ -39,6 +39,8 @@ namespace Swim.Social
 
 
 		/// <summary> The callback from SocialSDK, this will lookup the ask and then call OnSendPackageComplete on it. </summary>
+		private static readonly Internal.NativePlayerProfileFunctions.OnSendPackageCompleteDelegate m_cachedCallback_OnSendPackageComplete = Callback_OnSendPackageComplete;
+
 		[MonoPInvokeCallback(typeof(Internal.NativePlayerProfileFunctions.OnSendPackageCompleteDelegate))]
 		static void Callback_OnSendPackageComplete(uint AskID, [MarshalAs(UnmanagedType.LPStr)] string Label, bool Status)
 		{

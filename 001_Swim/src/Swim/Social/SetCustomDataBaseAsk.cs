@@ -14,7 +14,7 @@ namespace Swim.Social
 		{
 			// No label is sent for this call, and the argument order here differs from
 			// SendPackage: the data comes before the callback.
-			Internal.NativePlayerProfileFunctions.SetCustomData(AskID, Internal.Utils.NotNullString(SerializedData), Callback_OnSetCustomDataComplete);
+			Internal.NativePlayerProfileFunctions.SetCustomData(AskID, Internal.Utils.NotNullString(SerializedData), m_cachedCallback_OnSetCustomDataComplete);
 		}
 
 		/// <summary> This method is called when OnSetCustomDataComplete callback from the SocialSDK to say it completed </summary>
@@ -30,6 +30,8 @@ namespace Swim.Social
 
 
 		/// <summary> The callback from SocialSDK, this will lookup the ask and then call OnSetCustomDataCompleteComplete on it. </summary>
+		private static readonly Internal.NativePlayerProfileFunctions.OnSetNameCompleteDelegate m_cachedCallback_OnSetCustomDataComplete = Callback_OnSetCustomDataComplete;
+
 		[MonoPInvokeCallback(typeof(Internal.NativePlayerProfileFunctions.OnSetCustomDataCompleteDelegate))]
 		static void Callback_OnSetCustomDataComplete(uint AskID, [MarshalAs(UnmanagedType.LPStr)] string Label, bool Status)
 		{

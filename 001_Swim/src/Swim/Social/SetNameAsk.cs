@@ -13,7 +13,7 @@ namespace Swim.Social
 		protected override void OnExecutionStart()
 		{
 			// No label is sent, so Result_Label is whatever the native reply carries.
-			Internal.NativePlayerProfileFunctions.SetUserName(AskID, Internal.Utils.NotNullString(NewName), Callback_OnSetNameComplete);
+			Internal.NativePlayerProfileFunctions.SetUserName(AskID, Internal.Utils.NotNullString(NewName), m_cachedCallback_OnSetNameComplete);
 		}
 
 		/// <summary> This method is called when OnSetNameComplete callback from the SocialSDK to say it completed </summary>
@@ -28,6 +28,8 @@ namespace Swim.Social
 		public bool Result_Succeded { get; private set; }
 
 		/// <summary> The callback from SocialSDK, this will lookup the ask and then call OnSetNameComplete on it. </summary>
+		private static readonly Internal.NativePlayerProfileFunctions.OnSetNameCompleteDelegate m_cachedCallback_OnSetNameComplete = Callback_OnSetNameComplete;
+
 		[MonoPInvokeCallback(typeof(Internal.NativePlayerProfileFunctions.OnSetNameCompleteDelegate))]
 		static void Callback_OnSetNameComplete(uint AskID, [MarshalAs(UnmanagedType.LPStr)] string Label, bool Succeded)
 		{

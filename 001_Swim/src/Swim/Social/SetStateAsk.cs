@@ -24,7 +24,7 @@ namespace Swim.Social
 		{
 			// NewState is passed without NotNullString, so setting it to null after construction
 			// sends a null.
-			Internal.NativeCheckInFunctions.SetState(AskID, Internal.Utils.NotNullString(Label), Callback_OnSetStateComplete, NewState);
+			Internal.NativeCheckInFunctions.SetState(AskID, Internal.Utils.NotNullString(Label), m_cachedCallback_OnSetStateComplete, NewState);
 		}
 
 		/// <summary> This method is called when OnSetState callback from the SocialSDK to say it completed </summary>
@@ -40,6 +40,8 @@ namespace Swim.Social
 
 
 		/// <summary> The callback from SocialSDK, this will lookup the ask and then call OnSetStateComplete on it. </summary>
+		private static readonly Internal.NativeCheckInFunctions.OnSetStateCompleteDelegate m_cachedCallback_OnSetStateComplete = Callback_OnSetStateComplete;
+
 		[MonoPInvokeCallback(typeof(Internal.NativeCheckInFunctions.OnSetStateCompleteDelegate))]
 		static void Callback_OnSetStateComplete(uint AskID, [MarshalAs(UnmanagedType.LPStr)] string Label, bool Succeded)
 		{
