@@ -6,6 +6,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using Swim.Social;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
@@ -31,6 +32,7 @@ public static class Program
         {
             EngineHost.ResourcesPath = FindResources();
         }
+        NameServerData();
         EngineHost.RegisterScene("MainMenu", CreateMainMenuScene);
         EngineHost.RegisterScene("Game", GameScene.Create);
         EngineHost.RegisterScene("BaseBuilding", BaseScene.Create);
@@ -112,7 +114,12 @@ public static class Program
         new GameObject("BlockInputManager").AddComponent<BlockInputManager>();
         new GameObject("SocialManager").AddComponent<SocialManager>();
         new GameObject("AdvertisementManager").AddComponent<AdvertisementManager>();
-        new GameObject("SWIMManager").AddComponent<SWIMManager>();
+        // The SWIM manager connects in its Awake, with the settings asset the scene gives it: the server's stand-in on
+        // this machine.
+        GameObject swim = new GameObject("SWIMManager");
+        swim.SetActive(false);
+        swim.AddComponent<SWIMManager>().SDKSettings = Resources.Load<ConfigurableSDKSettings>("Config/SWIMSettings");
+        swim.SetActive(true);
         new GameObject("ShopManager").AddComponent<ShopManager>();
         // The offers manager with its item lists and offers list, as the scene sets them.
         UnityEngine.Object.Instantiate(Resources.Load("Config/Shop/ShopOffersManager")).name = "ShopOffersManager";
@@ -293,6 +300,26 @@ public static class Program
         GameObject image = new GameObject(name);
         image.transform.SetParent(parent.transform, false);
         return image.AddComponent<Image>();
+    }
+
+    [System.Runtime.InteropServices.DllImport("libc")]
+    static extern int setenv(string name, string value, int overwrite);
+
+    /// <summary>
+    /// Names the social server stand-in's seed data (stubs/SocialSDKWrapper/server-data.txt) in the process environment
+    /// that the native library reads, unless SWIM_SOCIAL_STANDIN_DATA already names a file.
+    /// </summary>
+    static void NameServerData()
+    {
+        for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+        {
+            string file = Path.Combine(dir.FullName, "stubs", "SocialSDKWrapper", "server-data.txt");
+            if (File.Exists(file))
+            {
+                setenv("SWIM_SOCIAL_STANDIN_DATA", file, 0);
+                return;
+            }
+        }
     }
 
     static string FindResources()

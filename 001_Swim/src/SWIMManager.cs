@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// The game's facade over the SWIM social server (Swim.Social): login, connection, profile
-/// storage and server messages. The server's part comes with the social issue.
+/// storage and server messages.
 /// </summary>
 public class SWIMManager : MonoBehaviour
 {
@@ -30,6 +30,9 @@ public class SWIMManager : MonoBehaviour
     /// <summary>When true, in-app purchases are granted from the server's receipt verification.</summary>
     public bool UseSwimIAPVerificationResults;
 
+    /// <summary>The server's settings asset, set by the scene.</summary>
+    public ConfigurableSDKSettings SDKSettings;
+
     private SWIMDebugInfo _debugInfo;
 
     private void Awake()
@@ -41,6 +44,7 @@ public class SWIMManager : MonoBehaviour
             DontDestroyOnLoad(gameObject);
             ConnectionService = new SWIMConnectionService();
             LoginService = new SWIMLoginService();
+            connect();
         }
         else
         {
@@ -53,7 +57,53 @@ public class SWIMManager : MonoBehaviour
         if (instance == this)
         {
             instance = null;
+            SocialSDK.Instance.CheckInFromAnotherDevice -= onCheckInFromAnotherDevice;
+            SocialSDK.Instance.VersionTooOld -= onVersionTooOld;
+            SocialSDK.Instance.MaintenanceMode -= onMaintenanceMode;
+            SocialSDK.Instance.PlayerBanned -= onPlayerBanned;
         }
+    }
+
+    /// <summary>
+    /// Sets the SDK up with the scene's settings and connects, checking in automatically; the
+    /// server's critical errors become the connection service's events and messages.
+    /// </summary>
+    private void connect()
+    {
+        if (SDKSettings == null)
+        {
+            return;
+        }
+        SocialSDK.Instance.CheckInFromAnotherDevice += onCheckInFromAnotherDevice;
+        SocialSDK.Instance.VersionTooOld += onVersionTooOld;
+        SocialSDK.Instance.MaintenanceMode += onMaintenanceMode;
+        SocialSDK.Instance.PlayerBanned += onPlayerBanned;
+        SocialSDK.Instance.Setup(SDKSettings);
+        SocialSDK.Instance.Start(true);
+        IsInitialized = true;
+    }
+
+    private void onCheckInFromAnotherDevice(int deviceId)
+    {
+        if (ConnectionService.LoginFromAnotherDevice != null)
+        {
+            ConnectionService.LoginFromAnotherDevice();
+        }
+    }
+
+    private void onVersionTooOld(string requiredVersion)
+    {
+        ConnectionService.ServerErrorMessage = "VERSION_TOO_OLD " + requiredVersion;
+    }
+
+    private void onMaintenanceMode(string message, long endTime, long actualTime)
+    {
+        ConnectionService.ServerErrorMessage = message;
+    }
+
+    private void onPlayerBanned(string reasonName, string reasonText, string reasonOther, int accountId)
+    {
+        ConnectionService.ServerErrorMessage = reasonText;
     }
 
     /// <summary>Asks the server for the player's messages (tournament results among them).</summary>
@@ -102,7 +152,7 @@ public class SWIMManager : MonoBehaviour
     /// <summary>Connects to the server again after a lost connection.</summary>
     public void StartReconnect()
     {
-        throw new NotImplementedException("social: comes with its own issue");
+        SocialSDK.Instance.ManuallyReconnect();
     }
 
     /// <summary>The server's clock (UTC).</summary>
@@ -245,7 +295,21 @@ public class SWIMManager : MonoBehaviour
         /// <summary>Logs in again from the start; onRestarted runs when done.</summary>
         public void Restart(Action onRestarted)
         {
-            throw new NotImplementedException("social: comes with its own issue");
+            Action<EConnectionState, string, int> onState = null;
+            onState = (state, line, code) =>
+            {
+                if (state == EConnectionState.CheckedIn)
+                {
+                    SocialSDK.Instance.ConnectionStateChanged -= onState;
+                    if (onRestarted != null)
+                    {
+                        onRestarted();
+                    }
+                }
+            };
+            SocialSDK.Instance.ConnectionStateChanged += onState;
+            SocialSDK.Instance.Stop();
+            SocialSDK.Instance.Start(true);
         }
     }
 

@@ -38,7 +38,7 @@ public class OfferTests : GameDataTest
     // The record as saved.
     PlayerData Saved()
     {
-        string[] files = System.IO.Directory.GetFiles(SaveFolder, "*", System.IO.SearchOption.AllDirectories);
+        string[] files = System.IO.Directory.GetFiles(SaveFolder, "playerdata.json", System.IO.SearchOption.AllDirectories);
         return JsonUtility.FromJson<PlayerData>(System.IO.File.ReadAllText(files[0]));
     }
 

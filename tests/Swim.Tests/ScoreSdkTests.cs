@@ -225,15 +225,25 @@ public class ScoreSdkTests : GameDataTest
         Assert.False(GameData.Instance.shouldShowRankUpPopup());
     }
 
+    // The start's SWIMManager connects and checks in with its settings asset; the live events' tournament request
+    // comes back from the server; the login restart (after a login from another device) checks in again.
     [Fact]
-    public void TheStartsLiveEventsTournamentRequestComesBackFromTheServer()
+    public void TheStartConnectsAndItsLiveEventsTournamentRequestComesBackFromTheServer()
     {
-        CheckIn();
+        SocialSDK.Instance.Stop();
         Program.CreateFirstScene();
         EngineHost.Step(0f);
         // A live event that ended before the start: its progress is cleared when the tournaments come back.
         GameData.Instance.setLiveEventEndTimestamp(Utils.getSystemTimestamp() - 60);
         TestScene.Run(0.3f);
+        Assert.True(SWIMManager.IsInitialized);
+        Assert.Equal(EConnectionState.CheckedIn, SocialSDK.Instance.ConnectionState);
         Assert.Equal(0, GameData.Instance.getLiveEventEndTimestamp());
+
+        bool restarted = false;
+        SWIMManager.Instance.LoginService.Restart(() => restarted = true);
+        TestScene.Run(0.2f);
+        Assert.True(restarted);
+        Assert.Equal(EConnectionState.CheckedIn, SocialSDK.Instance.ConnectionState);
     }
 }
