@@ -74,6 +74,8 @@ public static class GameScene
             mission.Objectives = new List<Objective> { CreateCaptureArea(spawn.transform.position) };
         }
         level.SetActive(true);
+        if (GameData.Instance.isLiveEventCoop()) CreateCoopMode(level, hud);
+        if (GameData.Instance.getSessionLiveEvent() != null && GameData.Instance.getSessionLiveEvent().eventType == "BOSSFIGHT") CreateBossFightMode(level, hud);
     }
 
     static GameObject CreatePlayer(GameObject hud)
@@ -157,6 +159,279 @@ public static class GameScene
         Objective objective = new Objective();
         objective.Handler = capture;
         return objective;
+    }
+
+    /// <summary>
+    /// A coop event's level: the map's ground and the generator the enemies go for (tagged "CoopGenerator", its
+    /// health switched on when the first wave starts); the mode controller with its objective, the enemy spawner
+    /// prefab it places at the map's spawners (their capsules are the map's art) and the revive circle it puts on each
+    /// player; the live event's HUD (the coop canvas with the generator's bar and the revive screen, the wave reward
+    /// strip, the team panel, the wave reward panel, the countdown, the timer) and the results screen.
+    /// </summary>
+    public static void CreateCoopMode(GameObject level, GameObject hud)
+    {
+        LiveEventLevelConfig map = GameData.Instance.getEventLevelConfig();
+        LayerMask.SetLayerName(TerrainLayer, "TerrainPlane");
+        GameObject ground = new GameObject("Terrain") { layer = TerrainLayer };
+        ground.transform.position = new Vector3(map.mapSize.x / 2f, -0.1f, map.mapSize.y / 2f);
+        ground.AddComponent<BoxCollider>().size = new Vector3(map.mapSize.x, 0.2f, map.mapSize.y);
+
+        GameObject generator = new GameObject("Generator");
+        generator.SetActive(false);
+        generator.tag = "CoopGenerator";
+        generator.transform.position = new Vector3(map.mapSize.x / 2f, 0f, map.mapSize.y / 2f);
+        generator.AddComponent<BoxCollider>().size = new Vector3(3f, 3f, 3f);
+        HealthHandler generatorHealth = generator.AddComponent<HealthHandler>();
+        generatorHealth.type = HealthType.TYPE_FRIENDLY;
+        generatorHealth.healthBase = 1000f;
+        generatorHealth.enabled = false;
+        generator.SetActive(true);
+
+        GameObject helperObject = Child("LiveEventsHelper", hud);
+        helperObject.tag = "LiveEventsHelper";
+        LiveEventsInGameHelper helper = helperObject.AddComponent<LiveEventsInGameHelper>();
+        GameObject canvas = Child("CoopMainCanvas", helperObject);
+        canvas.SetActive(false);
+        helper.coopMainCanvas = canvas.AddComponent<CoopMainCanvas>();
+        helper.coopMainCanvas.coopTimer = Child("CoopTimer", canvas);
+        helper.coopMainCanvas.generatorHealthBarObject = Child("GeneratorHealthBar", canvas);
+        helper.coopMainCanvas.generatorHealthBarImage = UI<Image>("Fill", helper.coopMainCanvas.generatorHealthBarObject);
+        helper.coopMainCanvas.coopRevivieScreen = Child("ReviveScreen", canvas).AddComponent<CoopRevivieScreen>();
+        helper.coopMainCanvas.coopRevivieScreen.gameObject.SetActive(false);
+        canvas.SetActive(true);
+        helper.endlesRewardsBar = CreateRewardStrip(helperObject);
+        helper.CoopTeamPanel = new[] { CreateTeamPanel("CoopTeamPanel", helperObject) };
+        helper.waveClearedPanelHandlerSmall = Child("WaveReward", helperObject).AddComponent<WaveClearedPanelHandler>();
+        helper.waveClearedPanelHandlerSmall.rewardAmountText = UI<Text>("Amount", helper.waveClearedPanelHandlerSmall.gameObject);
+        helper.waveClearedPanelHandlerSmall.killedPlayerText = UI<Text>("Killed", helper.waveClearedPanelHandlerSmall.gameObject);
+        helper.waveClearedPanelHandlerSmall.gameObject.SetActive(false);
+        helper.coopFullScreenCountDownHandler = Child("CountDown", helperObject).AddComponent<FullScreenCountDownHandler>();
+        helper.coopFullScreenCountDownHandler.counterText = UI<Text>("Counter", helper.coopFullScreenCountDownHandler.gameObject);
+        helper.coopFullScreenCountDownHandler.gameObject.SetActive(false);
+        LiveEventTimer timer = CreateLiveEventTimer(hud);
+
+        GameObject mode = Child("CoopMode", level);
+        mode.SetActive(false);
+        mode.AddComponent<CoopEventObjectiveHandler>();
+        CoopEventController coop = mode.AddComponent<CoopEventController>();
+        coop.ReviveCirclePrefab = EngineHost.CreatePrefab("ReviveCircle");
+        coop.ReviveCirclePrefab.AddComponent<RevivePlayerHandler>().progressFill = UI<Image>("Fill", coop.ReviveCirclePrefab);
+        coop.hordeSpawnerPrefab = EngineHost.CreatePrefab("CoopEnemySpawner").AddComponent<CoopEnemySpawner>();
+        mode.SetActive(true);
+
+        LiveEventResultsScreen results = CreateLiveEventResultsScreen(hud);
+        results.liveEventTimer = timer;
+        results.GetComponent<LiveEventSendLeaderboardScore>().liveEventTimer = timer;
+        level.GetComponent<LevelController>().liveEventResultsScreen = results;
+    }
+
+    // The coop wave reward strip: its five slots, each a reward with its icon, amount, bars and done markers.
+    static EndlesRewardsBar CreateRewardStrip(GameObject parent)
+    {
+        GameObject stripObject = Child("EndlesRewardsBar", parent);
+        stripObject.SetActive(false);
+        EndlesRewardsBar strip = stripObject.AddComponent<EndlesRewardsBar>();
+        strip.container = UI<RectTransform>("Container", stripObject).transform;
+        GameObject slot = EngineHost.CreatePrefab("RewardSlot");
+        slot.AddComponent<RectTransform>().sizeDelta = new Vector2(120f, 120f);
+        EndlesRewardsReward reward = slot.AddComponent<EndlesRewardsReward>();
+        reward.rewardGO = Child("Reward", slot);
+        reward.rewardBG = UI<Image>("Background", reward.rewardGO);
+        reward.rewardIcon = UI<Image>("Icon", reward.rewardGO);
+        reward.rewardAmount = UI<Text>("Amount", reward.rewardGO);
+        reward.rankingPointsAmount = UI<Text>("RankPoints", reward.rewardGO);
+        reward.doneStateGO = new[] { Child("Done", reward.rewardGO) };
+        reward.progressbar = UI<Image>("Progress", slot);
+        reward.emptyProgressbar = UI<Image>("EmptyProgress", slot);
+        strip.prefabToSpawn = reward;
+        stripObject.SetActive(true);
+        return strip;
+    }
+
+    // The HUD's run timer of a live event (hidden in versus).
+    static LiveEventTimer CreateLiveEventTimer(GameObject hud)
+    {
+        GameObject timerObject = Child("LiveEventTimer", hud);
+        timerObject.SetActive(false);
+        LiveEventTimer timer = timerObject.AddComponent<LiveEventTimer>();
+        timer.timerText = UI<Text>("Time", timerObject);
+        timerObject.SetActive(true);
+        return timer;
+    }
+
+    /// <summary>
+    /// A boss-fight event's level: the boss prefab the map names (the Rhino: animator, body, collider, health and
+    /// charge arrows; its actions come from the map's boss config), the mode controller with its objective at the
+    /// boss's place 15 units ahead of the player's spawn, the HUD's event reward bar (three rewards) and run timer,
+    /// and the results screen.
+    /// </summary>
+    public static void CreateBossFightMode(GameObject level, GameObject hud)
+    {
+        LiveEventLevelConfig map = GameData.Instance.getEventLevelConfig();
+        GameObject boss = EngineHost.CreatePrefab("Rhino");
+        boss.AddComponent<Animator>();
+        boss.AddComponent<Rigidbody>();
+        boss.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 3f);
+        HealthHandler bossHealth = boss.AddComponent<HealthHandler>();
+        bossHealth.type = HealthType.TYPE_HOSTILE;
+        ChargeIndicatorArrows arrows = boss.AddComponent<ChargeIndicatorArrows>();
+        arrows.RotateToTargetSpeed = 5f;
+        arrows.Arrows = Child("Arrows", boss);
+        boss.AddComponent<BossBehaviour>();
+        EngineHost.SetResource(map.bossPrefabPath, boss);
+
+        GameObject barObject = Child("BossFightRewardBar", hud);
+        barObject.SetActive(false);
+        barObject.AddComponent<RectTransform>().sizeDelta = new Vector2(400f, 40f);
+        BossFightEventRewardProgressBar bar = barObject.AddComponent<BossFightEventRewardProgressBar>();
+        bar.fillbar = UI<Image>("Fill", barObject);
+        bar.fillbar.GetComponent<RectTransform>().sizeDelta = new Vector2(400f, 40f);
+        for (int i = 0; i < 3; i++)
+        {
+            RewardProgressBar.RewardContainer container = new RewardProgressBar.RewardContainer();
+            container.rewardContainer = Child("Reward" + i, barObject);
+            container.rewardContainer.AddComponent<RectTransform>().sizeDelta = new Vector2(60f, 60f);
+            container.rewardBG = UI<Image>("Background", container.rewardContainer);
+            container.rewardIcon = UI<Image>("Icon", container.rewardContainer);
+            container.checkmark = Child("Checkmark", container.rewardContainer);
+            container.checkmark.SetActive(false);
+            container.archievedParticle = Child("Achieved", container.rewardContainer);
+            container.archievedParticle.SetActive(false);
+            bar.rewardContainers.Add(container);
+        }
+        barObject.SetActive(true);
+        LiveEventTimer timer = CreateLiveEventTimer(hud);
+
+        GameObject mode = Child("BossFightMode", level);
+        mode.SetActive(false);
+        mode.transform.position = level.GetComponent<LevelGenerator>()._spawns[0].transform.position + Vector3.forward * 15f;
+        mode.transform.rotation = Quaternion.LookRotation(Vector3.back);
+        mode.AddComponent<BossFightEventObjectiveHandler>();
+        mode.AddComponent<BossFightEventController>().rewardProgressBar = bar;
+        mode.SetActive(true);
+
+        LiveEventResultsScreen results = CreateLiveEventResultsScreen(hud);
+        results.liveEventTimer = timer;
+        results.GetComponent<LiveEventSendLeaderboardScore>().liveEventTimer = timer;
+        level.GetComponent<LevelController>().liveEventResultsScreen = results;
+    }
+
+    /// <summary>Ground layer of the live-event maps: ghosts (re)spawn where a cast down hits it.</summary>
+    public const int TerrainLayer = 8;
+
+    static LiveEventTopPlayers CreateBoard(string name, GameObject parent)
+    {
+        GameObject boardObject = Child(name, parent);
+        boardObject.SetActive(false);
+        LiveEventTopPlayers board = boardObject.AddComponent<LiveEventTopPlayers>();
+        board.stateColors = new[] { new Color(0f, 1f, 0f), Color.white, Color.red };
+        board.scoresToSpawn = 6;
+        board.canDownloadLeaderborad = false;
+        board.tittleObject = Child("Title", boardObject);
+        board.tittleObjectText = UI<Text>("Text", board.tittleObject);
+        GameObject row = EngineHost.CreatePrefab("BoardRow");
+        board.scorePrefab = row.AddComponent<LiveEventTopPlayerObject>();
+        board.scorePrefab.nick = UI<Text>("Nick", row);
+        board.scorePrefab.score = UI<Text>("Score", row);
+        board.scorePrefab.positionText = UI<Text>("Position", row);
+        board.scorePrefab.deathImage = Child("Dead", row);
+        board.scorePrefab.circle = UI<Image>("Circle", row);
+        boardObject.SetActive(true);
+        return board;
+    }
+
+    static LiveEventTeamPanel CreateTeamPanel(string name, GameObject parent)
+    {
+        LiveEventTeamPanel panel = Child(name, parent).AddComponent<LiveEventTeamPanel>();
+        panel.containerTransform = panel.transform;
+        panel.portraitPrefab = EngineHost.CreatePrefab("Portrait");
+        LiveEventPlayerPortrait portrait = panel.portraitPrefab.AddComponent<LiveEventPlayerPortrait>();
+        // One colour per team id a versus or coop team can have (0 to 15).
+        portrait.teamColor = new Color[16];
+        portrait.nameColors = new[] { Color.white, new Color(0f, 1f, 0f) };
+        portrait.playerImage = UI<Image>("Class", panel.portraitPrefab);
+        portrait.hpBarImage = UI<Image>("Health", panel.portraitPrefab);
+        portrait.bgImage = UI<Image>("Back", panel.portraitPrefab);
+        portrait.playerName = UI<Text>("Name", panel.portraitPrefab);
+        portrait.deathImage = Child("Dead", panel.portraitPrefab);
+        portrait.playerCircleImage = Child("Circle", panel.portraitPrefab);
+        return panel;
+    }
+
+    // The live event's results screen, hidden until the run ends: victory panel, failure screen, results panel
+    // with the scores, the rewards bar and rank points, the league board the score is sent to, and the buttons.
+    static LiveEventResultsScreen CreateLiveEventResultsScreen(GameObject hud)
+    {
+        GameObject screen = Child("LiveEventResultsScreen", hud);
+        screen.SetActive(false);
+        LiveEventResultsScreen results = screen.AddComponent<LiveEventResultsScreen>();
+        screen.AddComponent<PlayMusic>().enabled = false;
+        results.victoryPanel = UI<Button>("VictoryPanel", screen).gameObject;
+        results.victoryPanel.AddComponent<CanvasGroup>();
+        Child("Particles", results.victoryPanel).AddComponent<ParticleSystem>();
+        results.victoryPanel.SetActive(false);
+        results.failureScreen = Child("FailureScreen", screen).AddComponent<FailureScreenHandler>();
+        results.failureScreen.reviveButtons = Child("ReviveButtons", results.failureScreen.gameObject);
+        results.resultsPanel = UI<RectTransform>("ResultsPanel", screen).gameObject;
+        results.resultsPanel.SetActive(false);
+        GameObject panel = results.resultsPanel;
+        results.leaderboardsPopup = Child("LeaderboardsPopup", screen);
+        results.chestOpeningPanel = Child("ChestOpening", screen).AddComponent<ChestOpeningPanelHandler>();
+        results.chestOpeningPanel.gameObject.SetActive(false);
+        results.failureHeader = Child("FailureHeader", panel);
+        results.successHeader = Child("SuccessHeader", panel);
+        results.scoresContainer = Child("Scores", panel);
+        results.currentScoreContainer = Child("CurrentScore", results.scoresContainer);
+        results.currentScore = UI<Text>("Text", results.currentScoreContainer);
+        results.bestScoreContainer = Child("BestScore", results.scoresContainer);
+        results.bestScore = UI<Text>("Text", results.bestScoreContainer);
+        results.newHighScore = Child("NewHighScore", results.scoresContainer);
+        results.versusScoreContainer = CreateBoard("VersusScores", panel);
+        results.versusScoreContainer.isVersus = false;
+        results.bestScoreLabel = UI<Text>("BestScoreLabel", panel);
+        results.resultScreenLabelText = UI<Text>("Label", panel);
+        results.resultsScreenRewardsProgressBar = Child("Rewards", panel).AddComponent<RewardProgressBar>();
+        results.resultsScreenRewardsProgressBar.fillbar = UI<Image>("Fill", results.resultsScreenRewardsProgressBar.gameObject);
+        results.rankPointsHandler = Child("RankPoints", panel).AddComponent<RankPointsHandler>();
+        results.rankPointsHandler.rankPointsEarnedText = UI<Text>("Earned", results.rankPointsHandler.gameObject);
+        results.rankPointsHandler.rankLevelText = UI<Text>("Level", results.rankPointsHandler.gameObject);
+        results.rankPointsHandler.rankPointsText = UI<Text>("Points", results.rankPointsHandler.gameObject);
+        results.rankPointsEarnedContainer = results.rankPointsHandler.rankPointsEarnedText.gameObject;
+        results.LeaderboardsContainer = UI<RectTransform>("Leaderboards", panel);
+        results.leaderboardsFinishInfo = Child("FinishInfo", results.LeaderboardsContainer.gameObject);
+        results.leaderboardsTournamentOverInfo = Child("TournamentOver", results.LeaderboardsContainer.gameObject);
+        results.leaderboardsPanel = CreateLeaderboard(results.LeaderboardsContainer.gameObject);
+        results.backToMenuButton = UI<Button>("BackToMenu", panel).gameObject;
+        results.repeatButton = UI<Button>("Repeat", panel).gameObject;
+        results.continueButton = UI<Button>("Continue", panel).gameObject;
+        results.objectsToHide = new List<GameObject> { GameObject.Find("ActionButtons") };
+
+        LiveEventSendLeaderboardScore send = screen.AddComponent<LiveEventSendLeaderboardScore>();
+        send.leaderboardHandler = CreateLeaderboard(results.leaderboardsPopup);
+        send.leaderboardsResultPopup = results.leaderboardsPopup;
+        send.leaderboardsResultPopupScript = results.leaderboardsPopup.AddComponent<LeaderboardsResultPopup>();
+        send.leaderboardsResultPopupScript.leaderboardHandler = send.leaderboardHandler;
+        send.leaderboardsResultPopupScript.scoreObject = Child("Score", results.leaderboardsPopup);
+        send.leaderboardsResultPopupScript.currentScore = UI<Text>("Text", send.leaderboardsResultPopupScript.scoreObject);
+        send.leaderboardsResultPopupScript.scoreMiddelObject = Child("ScoreMiddle", results.leaderboardsPopup);
+        send.leaderboardsResultPopupScript.scoreMiddel = UI<Text>("Text", send.leaderboardsResultPopupScript.scoreMiddelObject);
+        send.leaderboardsTournamentOverInfo = results.leaderboardsTournamentOverInfo;
+        send.continueButton = results.continueButton.AddComponent<DelayedButton>();
+        send.continueButtonImage = results.continueButton.AddComponent<Image>();
+        send.continueButtonImageTop = UI<Image>("Top", results.continueButton);
+        return results;
+    }
+
+    static LeaderboardHandler CreateLeaderboard(GameObject parent)
+    {
+        GameObject boardObject = Child("Leaderboard", parent);
+        LeaderboardHandler board = boardObject.AddComponent<LeaderboardHandler>();
+        board.LocalLeaderboardParent = Child("Local", boardObject);
+        board.LocalLeaderboardPrefab = EngineHost.CreatePrefab("LocalLeaderboard");
+        LocalLeaderboardHandler local = board.LocalLeaderboardPrefab.AddComponent<LocalLeaderboardHandler>();
+        local.contentPanel = UI<RectTransform>("Content", board.LocalLeaderboardPrefab).transform;
+        board.Throbber = Child("Throbber", boardObject);
+        return board;
     }
 
     static GameObject Child(string name, GameObject parent)

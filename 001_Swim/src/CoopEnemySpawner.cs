@@ -297,7 +297,7 @@ public class CoopEnemySpawner : MonoBehaviour
             
             // After one use, eliteEnemy no longer has a valid ID. A later elite spawn resolves
             // ENEMY_NONE from the pool, so it counts as a failed spawn.
-            eliteEnemy.enemyId = EnemyIds.ENEMY_NONE; // elite can be spawned once, further elites will take random enemies
+            eliteEnemy = new CoopEventLevelConfig.CoopElite(eliteEnemy) { enemyId = EnemyIds.ENEMY_NONE }; // elite can be spawned once, further elites will take random enemies
         }
         
         // disable spawning collectibles (coins, gems)

@@ -467,7 +467,7 @@ public class CoopEventController : MonoBehaviour
             // eliteEnemy is null.
             enemySpawners[currentSpawnerId].spawnElite = spawnElites-- > 0;
             enemySpawners[currentSpawnerId].eliteEnemy = spawnElites >= 0 ? levelConfig.waves[curentWave].elites[spawnElites] : null;
-            enemySpawners[currentSpawnerId].capsulePrefab = levelConfig.spawners[i].capsulePrefab;
+            enemySpawners[currentSpawnerId].capsulePrefab = levelConfig.spawners[currentSpawnerId].capsulePrefab;
             enemySpawners[currentSpawnerId].initialize();
             enemySpawners[currentSpawnerId].startSpawner();
         }

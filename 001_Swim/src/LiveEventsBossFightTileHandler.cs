@@ -69,7 +69,7 @@ public class LiveEventsBossFightTileHandler : LiveEventsTileHandler
 		int num = 0;
 		foreach (LiveEventReward reward in _liveEvent.rewards)
 		{
-			RewardProgressBarHandler.addReward(reward.rewardType, reward.amount, (!(reward.chestName == string.Empty)) ? RewardChest : null);
+			RewardProgressBarHandler.addReward(reward.rewardType, reward.amount, (!(reward.chestName == string.Empty)) ? RewardChest : null, -1);
 			// RewardRankPoints and rankPointsRewards each need at least as many entries as
 			// rewards.
 			RewardRankPoints[num].text = "+" + _liveEvent.rankPointsRewards[num];

@@ -27,7 +27,7 @@ public class LiveEventsCoopInfoPanelHandler : LiveEventsInfoPanelHandler
         int containerIndex = 0;
         for (int i = StartOfRewardIndex; i < rewardAmountToShow; i++)
         {
-            int rankPointsIndex = Mathf.Min(StartOfRewardIndex + i, _liveEvent.rankPointsRewards.Count - 1);
+            int rankPointsIndex = Mathf.Min(i, _liveEvent.rankPointsRewards.Count - 1);
 
             progressBar.addReward(_liveEvent.rewards[i].rewardType,
                 _liveEvent.rewards[i].amount,

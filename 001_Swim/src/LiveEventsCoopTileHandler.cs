@@ -32,7 +32,7 @@ public class LiveEventsCoopTileHandler : LiveEventsTileHandler
         }
 
         namesTexts[0].text = GameData.Instance.getPlayerName();
-        classTexts[0].text = string.Format("{0} LVL {1}", Localizer.text(GameData.Instance.PlayerClassesAndSkills[GameData.Instance.GetPioneerClassEquipped()].PlayerClass.ClassName), GameData.Instance.getPlayerLevel());      
+        classTexts[0].text = string.Format("{0} LVL {1}", Localizer.text(GameData.Instance.getSkills().PlayerClassSkills[GameData.Instance.GetPioneerClassEquipped()].NameStringId), GameData.Instance.getPlayerLevel());      
 
         if (_playerRecords == null)
         {
@@ -262,7 +262,7 @@ public class LiveEventsCoopTileHandler : LiveEventsTileHandler
         SetGhostProfile(index, data, 0);
         // Teammate UI arrays are offset by one from loadingsObjects because slot 0 holds the
         // player.
-        classTexts[index + 1].text = string.Format("{0} LVL {1}", Localizer.text(GameData.Instance.PlayerClassesAndSkills[data.botClassType].PlayerClass.ClassName), data.botLevel);        
+        classTexts[index + 1].text = string.Format("{0} LVL {1}", Localizer.text(GameData.Instance.getSkills().PlayerClassSkills[data.botClassType].NameStringId), data.botLevel);        
         namesTexts[index + 1].gameObject.SetActive(true);
         namesTexts[index + 1].text = data.botName;       
         loadingsObjects[index].SetActive(false);
@@ -297,7 +297,7 @@ public class LiveEventsCoopTileHandler : LiveEventsTileHandler
 
         if (playersSpawnPositions != null)
         {
-            StartCoroutine(SpawnPlayer(GameData.Instance.PlayerClassesAndSkills[GameData.Instance.GetPioneerClassEquipped()].PlayerClass.Type, 0, 0));
+            StartCoroutine(SpawnPlayer(GameData.Instance.getSkills().PlayerClassSkills[GameData.Instance.GetPioneerClassEquipped()].LimitedToClass, 0, 0));
         }
     }
 

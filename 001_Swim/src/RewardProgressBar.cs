@@ -34,6 +34,10 @@ public class RewardProgressBar : MonoBehaviour
     public class RewardContainer
     {
         public GameObject rewardContainer;
+        public Image rewardBG;
+        public Image rewardIcon;
+        public GameObject checkmark;
+        public GameObject archievedParticle;
     }
 
     /// <summary>The places showing each reward, in reward order, set by the scene.</summary>
@@ -42,9 +46,28 @@ public class RewardProgressBar : MonoBehaviour
     /// <summary>The fill of the bar, set by the scene.</summary>
     public Image fillbar;
 
+    /// <summary>The material of a gained reward's icon, set by the scene.</summary>
+    [SerializeField]
+    protected Material _shineMaterial;
+
     protected List<RewardItem> _rewards = new List<RewardItem>();
     protected float _progress;
     protected int _numberOfGainedRewards;
+    // The widths of the bar and of one reward's place, read from their rects.
+    protected float _progressBarWidth;
+    protected float _rewardWidth;
+
+    protected virtual void Awake()
+    {
+        if (fillbar != null)
+        {
+            _progressBarWidth = fillbar.GetComponent<RectTransform>().rect.width;
+        }
+        if (rewardContainers.Count > 0 && rewardContainers[0].rewardContainer != null)
+        {
+            _rewardWidth = rewardContainers[0].rewardContainer.GetComponent<RectTransform>().rect.width;
+        }
+    }
 
     public void clearRewards()
     {
@@ -145,6 +168,15 @@ public class RewardProgressBar : MonoBehaviour
         }
 
         return sum;
+    }
+
+    /// <summary>Marks reward i as gained with its checkmark.</summary>
+    public void checkmarkReward(int i)
+    {
+        if (i < rewardContainers.Count && rewardContainers[i].checkmark != null)
+        {
+            rewardContainers[i].checkmark.SetActive(true);
+        }
     }
 
     /// <summary>Pops reward i's container in after delay seconds (hidden until then).</summary>
