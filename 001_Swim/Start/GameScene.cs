@@ -1,6 +1,7 @@
 // The "Game" scene as the start plays it: a campaign mission's level. In Unity the scene file holds these objects
 // and the mission's prefab holds its objective; this class creates them and sets the fields the scene sets.
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
@@ -74,6 +75,171 @@ public static class GameScene
             mission.Objectives = new List<Objective> { CreateCaptureArea(spawn.transform.position) };
         }
         level.SetActive(true);
+        if (GameData.Instance.isHordeSession()) CreateHordeMode(level, hud);
+    }
+
+    /// <summary>
+    /// A horde event's objects: the mode controller with its objective, the turret it places at the map's turret
+    /// positions, the HUD's horde timer and top three, and the horde results screen with its score sender.
+    /// </summary>
+    public static void CreateHordeMode(GameObject level, GameObject hud)
+    {
+        GameObject mode = Child("HordeMode", level);
+        mode.SetActive(false);
+        mode.AddComponent<HordeModeObjectiveHandler>();
+        HordeModeController horde = mode.AddComponent<HordeModeController>();
+        horde.turretPrefab = CreateTurret();
+        horde.resultsScreen = CreateHordeResultsScreen(hud);
+        mode.SetActive(true);
+
+        GameObject timer = Child("HordeTimer", hud);
+        timer.SetActive(false);
+        timer.AddComponent<HordeTimer>().timerText = UI<Text>("Time", timer);
+        timer.SetActive(true);
+
+        GameObject top = Child("HordeTopPlayers", hud);
+        top.SetActive(false);
+        GameObject[] rows = new GameObject[3];
+        for (int i = 0; i < rows.Length; i++)
+        {
+            rows[i] = Child("TopPlayer" + i, top);
+            HordeTopPlayerObject row = rows[i].AddComponent<HordeTopPlayerObject>();
+            row.Name = UI<Text>("Name", rows[i]);
+            row.Points = UI<Text>("Points", rows[i]);
+        }
+        HordeTopPlayers topPlayers = top.AddComponent<HordeTopPlayers>();
+        typeof(HordeTopPlayers).GetField("topPlayersObjects", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(topPlayers, rows);
+        top.SetActive(true);
+    }
+
+    // A turret: its health with the bar, gun and aim, the repair circle, text and the wreck's smoke.
+    static GameObject CreateTurret()
+    {
+        GameObject turret = EngineHost.CreatePrefab("Turret");
+        turret.AddComponent<CapsuleCollider>().radius = 1f;
+        HealthHandler health = turret.AddComponent<HealthHandler>();
+        health.type = HealthType.TYPE_FRIENDLY;
+        health.healthBase = 300f;
+        health.hideHealthBarOnDeath = false;
+        health.healthbar = UI<Image>("HealthBar", Child("HealthBarRoot", turret));
+        turret.AddComponent<TurretShootingHandler>();
+        turret.AddComponent<TurretAI>();
+        turret.AddComponent<IngameTextHandler>().textBase = UI<Text>("Text", turret);
+        Child("RepairCircle", turret).AddComponent<ObjectiveCircle>().Radius = 4f;
+        HordeTurretHandler handler = turret.AddComponent<HordeTurretHandler>();
+        handler.DisplayText = "HORDE_TURRET_REPAIR";
+        handler.ProgressText = "HORDE_TURRET_REPAIRING";
+        handler.destroyedParticlesParent = Child("DestroyedParticles", turret);
+        Child("Smoke", handler.destroyedParticlesParent).AddComponent<ParticleSystem>();
+        handler.progressBase = Child("RepairProgress", turret);
+        handler.progressFill = UI<Image>("Fill", handler.progressBase);
+        return turret;
+    }
+
+    // The results screen (closed until the run ends): victory panel, failure screen, score, reward and rank panels,
+    // the leaderboard panel and popup, the buttons; its score sender greys Continue until the score is sent.
+    static HordeResultsScreen CreateHordeResultsScreen(GameObject hud)
+    {
+        GameObject screen = Child("HordeResultsScreen", hud);
+        screen.SetActive(false);
+        HordeResultsScreen results = screen.AddComponent<HordeResultsScreen>();
+        results.objectsToHide = new List<GameObject>();
+        results.victoryPanel = UI<Button>("VictoryPanel", screen).gameObject;
+        results.victoryPanel.AddComponent<CanvasGroup>();
+        Child("Confetti", results.victoryPanel).AddComponent<ParticleSystem>();
+        results.victoryPanel.GetComponent<Button>().onClick.AddListener(() => results.showHordeResults(true));
+        results.failureScreen = Child("FailureScreen", screen).AddComponent<FailureScreenHandler>();
+        results.failureScreen.reviveButtons = Child("ReviveButtons", results.failureScreen.gameObject);
+        results.failureScreen.gameObject.SetActive(false);
+        results.resultsPanel = Child("ResultsPanel", screen);
+        results.resultsPanel.AddComponent<RectTransform>().sizeDelta = new Vector2(800f, 600f);
+        results.successScreenWidth = 1200f;
+        results.resultsPanel.SetActive(false);
+        GameObject panel = results.resultsPanel;
+        results.failureHeader = Child("FailureHeader", panel);
+        results.successHeader = Child("SuccessHeader", panel);
+        results.scoresContainer = Child("Scores", panel);
+        results.currentScoreContainer = Child("CurrentScore", results.scoresContainer);
+        results.currentScore = UI<Text>("Time", results.currentScoreContainer);
+        results.bestScoreContainer = Child("BestScore", results.scoresContainer);
+        results.bestScore = UI<Text>("Time", results.bestScoreContainer);
+        results.newHighScore = Child("NewHighScore", results.scoresContainer);
+        results.resultsScreenRewards = Child("Rewards", panel).AddComponent<RewardProgressBar>();
+        results.resultsScreenRewards.fillbar = UI<Image>("Fill", results.resultsScreenRewards.gameObject);
+        results.rankPointsEarnedContainer = Child("RankPointsEarned", panel);
+        results.rankPointsHandler = Child("RankPoints", panel).AddComponent<RankPointsHandler>();
+        results.rankPointsHandler.rankPointsEarnedText = UI<Text>("Earned", results.rankPointsEarnedContainer);
+        results.rankPointsHandler.rankLevelText = UI<Text>("Level", results.rankPointsHandler.gameObject);
+        results.rankPointsHandler.rankPointsText = UI<Text>("Points", results.rankPointsHandler.gameObject);
+        results.rankPointsHandler.RankUpPopup = Child("RankUpPopup", screen);
+        results.rankPointsHandler.RankUpPopup.AddComponent<RankUpRewardPanel>();
+        results.rankPointsHandler.RankUpPopup.SetActive(false);
+        results.LeaderboardsContainer = UI<RectTransform>("Leaderboards", panel);
+        results.leaderboardsFinishHordeInfo = Child("FinishHordeInfo", results.LeaderboardsContainer.gameObject);
+        results.leaderboardsPanel = CreateLeaderboard(results.LeaderboardsContainer.gameObject);
+        results.backToMenuButton = UI<Button>("BackToMenu", panel).gameObject;
+        results.backToMenuButton.GetComponent<Button>().onClick.AddListener(results.backToMenu);
+        results.repeatButton = UI<Button>("Repeat", panel).gameObject;
+        results.repeatButton.GetComponent<Button>().onClick.AddListener(results.repeatMission);
+        results.continueButton = UI<Button>("Continue", panel).gameObject;
+        results.continueButton.GetComponent<Button>().onClick.AddListener(results.continueClicked);
+        results.chestOpeningPanel = Child("ChestOpeningPanel", screen).AddComponent<ChestOpeningPanelHandler>();
+        results.chestOpeningPanel.gameObject.SetActive(false);
+
+        results.leaderboardsPopup = Child("LeaderboardsPopup", screen);
+        results.leaderboardsPopup.SetActive(false);
+        HordeSendLeaderboardScore sender = screen.AddComponent<HordeSendLeaderboardScore>();
+        sender.leaderboardHandler = CreateLeaderboard(results.leaderboardsPopup);
+        sender.leaderboardsResultPopup = results.leaderboardsPopup;
+        sender.leaderboardsResultPopupScript = results.leaderboardsPopup.AddComponent<LeaderboardsResultPopup>();
+        sender.leaderboardsResultPopupScript.leaderboardHandler = sender.leaderboardHandler;
+        sender.leaderboardsResultPopupScript.currentScore = UI<Text>("Time", results.leaderboardsPopup);
+        GameObject timer = Child("LiveEventTimer", results.leaderboardsPopup);
+        timer.SetActive(false);
+        sender.leaderboardsResultPopupScript.liveEventTimer = timer.AddComponent<LiveEventTimer>();
+        sender.leaderboardsResultPopupScript.liveEventTimer.timerText = UI<Text>("Text", timer);
+        Button popupMenu = UI<Button>("BackToMenu", results.leaderboardsPopup);
+        popupMenu.onClick.AddListener(results.backToMenu);
+        sender.continueButton = UI<DelayedButton>("Continue", results.leaderboardsPopup);
+        sender.continueButton.onClick.AddListener(results.backToMenu);
+        sender.continueButtonImage = UI<Image>("Image", sender.continueButton.gameObject);
+        sender.continueButtonImageTop = UI<Image>("Top", sender.continueButton.gameObject);
+        return results;
+    }
+
+    // A leaderboard panel with its throbber and the local board (rows of players grouped under their rewards).
+    static LeaderboardHandler CreateLeaderboard(GameObject parent)
+    {
+        GameObject board = Child("Leaderboard", parent);
+        board.SetActive(false);
+        LeaderboardHandler handler = board.AddComponent<LeaderboardHandler>();
+        handler.Throbber = Child("Throbber", board);
+        handler.LocalLeaderboardParent = Child("Local", board);
+        handler.LocalLeaderboardPrefab = EngineHost.CreatePrefab("LocalLeaderboard");
+        LocalLeaderboardHandler local = handler.LocalLeaderboardPrefab.AddComponent<LocalLeaderboardHandler>();
+        local.contentPanel = Child("Content", handler.LocalLeaderboardPrefab).transform;
+        local.coin = new List<LocalLeaderboardHandler.rewardCurrencyIcon> { new LocalLeaderboardHandler.rewardCurrencyIcon { startValue = -1 } };
+        local.hc = new List<LocalLeaderboardHandler.rewardCurrencyIcon> { new LocalLeaderboardHandler.rewardCurrencyIcon { startValue = -1 } };
+        local.playerPrefab = EngineHost.CreatePrefab("LeaderboardPlayer");
+        local.playerPrefab.AddComponent<RectTransform>();
+        LeaderboardPlayerHandler row = local.playerPrefab.AddComponent<LeaderboardPlayerHandler>();
+        row.Name = UI<Text>("Name", local.playerPrefab);
+        row.Time = UI<Text>("Time", local.playerPrefab);
+        row.Rank = UI<Text>("Rank", local.playerPrefab);
+        row.DecreaseIcon = Child("Decrease", local.playerPrefab);
+        row.IncreaseIcon = Child("Increase", local.playerPrefab);
+        row.Background = UI<Image>("Background", local.playerPrefab);
+        local.trophyGroupPrefab = EngineHost.CreatePrefab("TrophyGroup");
+        local.trophyGroupPrefab.AddComponent<RectTransform>();
+        TrophyGroup group = local.trophyGroupPrefab.AddComponent<TrophyGroup>();
+        group.rewardIcon = UI<Image>("Icon", local.trophyGroupPrefab);
+        group.firstRewardValue = UI<Text>("First", local.trophyGroupPrefab);
+        UI<Image>("Icon", group.firstRewardValue.gameObject);
+        group.secondRewardValue = UI<Text>("Second", Child("SecondReward", local.trophyGroupPrefab));
+        UI<Image>("Icon", group.secondRewardValue.gameObject);
+        local.leaderboardAnimation = handler.LocalLeaderboardPrefab.AddComponent<LeaderboardAnimation>();
+        board.SetActive(true);
+        return handler;
     }
 
     static GameObject CreatePlayer(GameObject hud)

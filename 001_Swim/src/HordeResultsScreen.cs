@@ -174,7 +174,7 @@ public class HordeResultsScreen : MonoBehaviour
         scaleArgs.Add("scale", Vector3.one * 3);
         scaleArgs.Add("time", 0.5f);
         scaleArgs.Add("ignoretimescale", true);
-        scaleArgs.Add("easytype", " spring");
+        scaleArgs.Add("easetype", "spring");
         iTween.ScaleFrom(rankPointsEarnedContainer, scaleArgs);
     }
 
@@ -189,7 +189,7 @@ public class HordeResultsScreen : MonoBehaviour
         {
             rewardProgressBar.scaleInReward(i, 1 + i * 0.3f);
 
-            if (_lastRewardGainedIndex < i)
+            if (_lastRewardGainedIndex <= i)
             {
                 StartCoroutine(scaleInRankPoints(1f + i * 0.3f, getRankPointsEarned(i + 1)));
             }
@@ -215,12 +215,12 @@ public class HordeResultsScreen : MonoBehaviour
     /// </summary>
     void updateHordeTimeScore(bool success)
     {
-        int currentLevelIdx = GameData.Instance.getSessionLiveEvent().hordeLevel;
+        int currentLevelIdx = GameData.Instance.getSessionLiveEvent().tournamentId;
         var currentScoreValue = HordeModeController.Instance.getHordeTime();
-        float bestScoreValue = GameData.Instance.getHordeBestTime(currentLevelIdx);
+        float bestScoreValue = GameData.Instance.getLiveEventBestTime(currentLevelIdx);
         if (success && (currentScoreValue < bestScoreValue || bestScoreValue < 0))
         {
-            GameData.Instance.setHordeBestTime(currentScoreValue, currentLevelIdx);
+            GameData.Instance.setLiveEventBestTime(currentScoreValue, currentLevelIdx);
             bestScoreValue = currentScoreValue;
             newHighScore.SetActive(true);
             bestScoreContainer.SetActive(true);
@@ -357,7 +357,7 @@ public class HordeResultsScreen : MonoBehaviour
         {
             var playerHealthHandler = LevelController.Instance.player.GetComponent<HealthHandler>();
             // God mode stays on for the rest of the run after a win.
-            playerHealthHandler.setGodMode(true);
+            playerHealthHandler.SetGodMode(true, "HordeResultsScreen.showResults", -1);
 
             GetComponent<HordeSendLeaderboardScore>().sendScore();
 
@@ -399,8 +399,8 @@ public class HordeResultsScreen : MonoBehaviour
         leaderboardsPanel.gameObject.SetActive(true);
         _localLeaderboardId = leaderboardId;
 
-        leaderboardsPanel.SetTournamentId(_liveEvent.tournamentId);
-        leaderboardsPanel.SetLocalLeaderboardId(_localLeaderboardId);
+        leaderboardsPanel.local.SetTournament(GameData.Instance.getTournamentLeagueIndex(_liveEvent.eventType, _liveEvent.eventLevel), _liveEvent.eventLevel);
+        leaderboardsPanel.SetLocalLeaderboardId(_localLeaderboardId, false);
         leaderboardsPanel.ResfreshLeaderboard();
     }
 
@@ -422,12 +422,12 @@ public class HordeResultsScreen : MonoBehaviour
     /// </summary>
     void claimRewards()
     {
-        if (GameData.Instance.isHordeCurrentlyPlayedLevelFishied())
+        if (GameData.Instance.isCurrentlyPlayedLiveEventFinished())
         {
             return;
         }
 
-        var numberOfGainedRewards = GameData.Instance.getHordeProgress(_liveEvent.hordeLevel);
+        var numberOfGainedRewards = GameData.Instance.getLiveEventProgress(_liveEvent.tournamentId);
         var coinsReward = resultsScreenRewards.getCoinsReward(numberOfGainedRewards);
         GameData.Instance.addCoins(coinsReward, "Horde", true);
 
@@ -448,21 +448,21 @@ public class HordeResultsScreen : MonoBehaviour
 
         // Progress and the finished state are written only while a positive end timestamp is
         // stored.
-        if (GameData.Instance.getHordeEndTimestamp() > 0)
+        if (GameData.Instance.getLiveEventEndTimestamp() > 0)
         {
             // Stored progress only ever increases.
-            if (resultsScreenRewards.getNumberOfGainedRewards() > GameData.Instance.getHordeProgress(_liveEvent.hordeLevel))
+            if (resultsScreenRewards.getNumberOfGainedRewards() > GameData.Instance.getLiveEventProgress(_liveEvent.tournamentId))
             {
-                GameData.Instance.setHordeProgress(_liveEvent.hordeLevel, resultsScreenRewards.getNumberOfGainedRewards());
+                GameData.Instance.setLiveEventProgress(_liveEvent.tournamentId, resultsScreenRewards.getNumberOfGainedRewards());
             }
 
             bool isProgressFull = resultsScreenRewards.getProgress() >= 1;
 
-            if (isProgressFull && !GameData.Instance.isHordeLevelFishied(_liveEvent.hordeLevel))
+            if (isProgressFull && !GameData.Instance.isLiveEventFinished(_liveEvent.tournamentId))
             {
-                GameData.Instance.setHordeLevelFinished(_liveEvent.hordeLevel);
+                GameData.Instance.setLiveEventFinished(_liveEvent.tournamentId);
 
-                if (LiveEventsController.Instance.wasAllHordeEventsFinished())
+                if (LiveEventsController.Instance.wasAllLiveEventsFinished())
                 {
                     TrophiesManager.SetTrophyProgressToCompleted(GameData.Instance.getTrophies().FinishEveryLiveEvent);
                     PushNotificationsManager.Instance.CancelNotification(LocalPushNotificationIds.NOTIFY_EVENTS_END);
@@ -484,11 +484,11 @@ public class HordeResultsScreen : MonoBehaviour
         var player = LevelController.Instance.player;
         GameData.Instance.SetPlayerHealthAtTheEndOfMission(player.GetComponent<HealthHandler>().getHealthPercentage());
         int numberOfFinishedStages = 0;
-        // Counts finished levels from 0 to the highest active level, inclusive. It runs after
-        // claimRewards, so this level is already counted.
-        for (int i = 0; i <= LiveEventsController.Instance.getHighestActiveHordeEventLevel(); i++)
+        // Counts the finished horde events among the active ones. It runs after claimRewards, so
+        // this level is already counted.
+        foreach (LiveEvent hordeEvent in LiveEventsController.Instance.getEvents(true))
         {
-            if (GameData.Instance.isHordeLevelFishied(i))
+            if (hordeEvent.eventType == "HORDE" && GameData.Instance.isLiveEventFinished(hordeEvent.tournamentId))
             {
                 numberOfFinishedStages++;
             }
@@ -514,7 +514,7 @@ public class HordeResultsScreen : MonoBehaviour
         eventBuilder.AddParam("time", gameData.getSessionLength());
         // Mission and level numbers are reported one-based.
         eventBuilder.AddParam("topMission", gameData.getHighestCompletedLevel() + 1);
-        eventBuilder.AddParam("name", liveEvent.eventType + " LEVEL " + (liveEvent.hordeLevel + 1));
+        eventBuilder.AddParam("name", liveEvent.eventType + " LEVEL " + (liveEvent.eventLevel + 1));
         eventBuilder.AddParam("finishedStages", numberOfFinishedStages);
         eventBuilder.AddParam("totalStageWaves", liveEvent.rewards.Count);
         eventBuilder.AddParam("finishedStageWaves", resultsScreenRewards.getNumberOfGainedRewards());

@@ -78,8 +78,8 @@ public class HordeSendLeaderboardScore : MonoBehaviour
     void requestLocalPlayers()
     {
         leaderboardHandler.SetThrobberActive(false);
-        leaderboardHandler.SetTournamentId(_liveEvent.tournamentId);
-        leaderboardHandler.SetLocalLeaderboardId(_localLeaderboardId);
+        leaderboardHandler.local.SetTournament(GameData.Instance.getTournamentLeagueIndex(_liveEvent.eventType, _liveEvent.eventLevel), _liveEvent.eventLevel);
+        leaderboardHandler.SetLocalLeaderboardId(_localLeaderboardId, false);
         leaderboardHandler.RequestLocalPlayers(requestLocalPlayersCompleted);
     }
 
@@ -95,7 +95,7 @@ public class HordeSendLeaderboardScore : MonoBehaviour
 
         // Scores are stored in hundredths of a second and truncated, so 83.456 s becomes 8345.
         int currentScore = (int)(HordeModeController.Instance.getHordeTime() * 100);
-        GameData.Instance.setLastHordeTournamentResult(_liveEvent.tournamentId, _liveEvent.hordeLevel, _currentPlayerLeaderboardPosition, currentScore);
+        GameData.Instance.setLastLiveEventTournamentResult(_liveEvent.tournamentId, _liveEvent.eventLevel, _currentPlayerLeaderboardPosition, currentScore);
 
         setContinueButtonState(true);
         requestLocalPlayers();
@@ -139,7 +139,7 @@ public class HordeSendLeaderboardScore : MonoBehaviour
     IEnumerator sendGlobalLeaderboardScore(float delay = 0)
     {
         yield return new WaitForSecondsRealtime(delay);
-        int globalLeaderboardId = GameData.Instance.getHordeGlobalLeaderboardId(_liveEvent.hordeLevel);
+        int globalLeaderboardId = _liveEvent.globalLeaderboardId;
         int hordeTime = (int)(HordeModeController.Instance.getHordeTime() * 100);
         LeaderboardController.Instance.setScore(globalLeaderboardId, hordeTime, sendGlobalLeaderboardScoreCompleted);
     }
@@ -172,7 +172,7 @@ public class HordeSendLeaderboardScore : MonoBehaviour
         {
             // With no leaderboard, the player joins the tournament. The join result comes back to
             // this same handler, which either retries or continues with the new id.
-            LeaderboardController.Instance.JoinTournament(_liveEvent.tournamentId, _liveEvent.leagueId, getPlayerLeaderboardIdCompleted);
+            LeaderboardController.Instance.JoinTournament(_liveEvent.tournamentId, _liveEvent.leagueIds[GameData.Instance.getTournamentLeagueIndex(_liveEvent.eventType, _liveEvent.eventLevel)], getPlayerLeaderboardIdCompleted);
             return;
         }
         _localLeaderboardId = leaderboardId;
@@ -189,12 +189,12 @@ public class HordeSendLeaderboardScore : MonoBehaviour
         // stores now plus the remaining time.
         if (hordeRemainingTime < 15f)
         {
-            while (GameData.Instance.getHordeEndTimestamp() > 0)
+            while (GameData.Instance.getLiveEventEndTimestamp() > 0)
             {
                 yield return new WaitForSecondsRealtime(0.1f);
             }
             long hordeEndTimestamp = Utils.getSystemTimestamp() + LiveEventsController.Instance.getRemainingTimeOfCurrentEvent();
-            GameData.Instance.setHordeEndTimestamp(hordeEndTimestamp);
+            GameData.Instance.setLiveEventEndTimestamp(hordeEndTimestamp);
         }
         LeaderboardController.Instance.GetLeaderboardId(_liveEvent.tournamentId, getPlayerLeaderboardIdCompleted);
     }

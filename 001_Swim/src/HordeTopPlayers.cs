@@ -93,7 +93,7 @@ public class HordeTopPlayers : MonoBehaviour
                 topPlayersNames[i].color = Color.white;
             }
 
-            string points = String.Format("{0:00}:{1:00}.{2:00}", time.Minutes, time.Seconds, time.Milliseconds);
+            string points = String.Format("{0:00}:{1:00}.{2:000}", time.Minutes, time.Seconds, time.Milliseconds);
             if (points.Length > MAX_LENGTH)
             {
                 points = points.Substring(0, MAX_LENGTH);

@@ -9,6 +9,11 @@ public class PauseScreenHandler : MonoBehaviour
     /// <summary>The panel shown while paused, set by the scene.</summary>
     public GameObject pausePanel;
 
+    /// <summary>Raised when the player pauses the game from this screen.</summary>
+    public event System.Action gamePaused;
+    /// <summary>Raised when the player resumes the game from this screen.</summary>
+    public event System.Action gameResumed;
+
     private bool _isPaused;
 
     public bool isPaused()
@@ -31,6 +36,10 @@ public class PauseScreenHandler : MonoBehaviour
     public void resumeGame()
     {
         LevelController.Instance.resumeGame();
+        if (gameResumed != null)
+        {
+            gameResumed();
+        }
     }
 
     public void togglePause()
@@ -39,10 +48,14 @@ public class PauseScreenHandler : MonoBehaviour
         if (_isPaused)
         {
             LevelController.Instance.pauseGame();
+            if (gamePaused != null)
+            {
+                gamePaused();
+            }
         }
         else
         {
-            LevelController.Instance.resumeGame();
+            resumeGame();
         }
 
         if (pausePanel != null)

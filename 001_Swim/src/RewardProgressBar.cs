@@ -34,6 +34,8 @@ public class RewardProgressBar : MonoBehaviour
     public class RewardContainer
     {
         public GameObject rewardContainer;
+        /// <summary>The mark shown on the reward once it is gained.</summary>
+        public GameObject checkmark;
     }
 
     /// <summary>The places showing each reward, in reward order, set by the scene.</summary>
@@ -145,6 +147,15 @@ public class RewardProgressBar : MonoBehaviour
         }
 
         return sum;
+    }
+
+    /// <summary>Shows reward i's checkmark: the reward is gained.</summary>
+    public void checkmarkReward(int i)
+    {
+        if (i < rewardContainers.Count && rewardContainers[i].checkmark != null)
+        {
+            rewardContainers[i].checkmark.SetActive(true);
+        }
     }
 
     /// <summary>Pops reward i's container in after delay seconds (hidden until then).</summary>

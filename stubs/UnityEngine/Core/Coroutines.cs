@@ -333,6 +333,13 @@ namespace UnityEngine
 					continue;
 				}
 				object yielded = top.Current;
+				if (yielded is CustomYieldInstruction)
+				{
+					// Unity asks keepWaiting first on the next frame, after Update.
+					c.m_Stack.Push((IEnumerator)yielded);
+					SetWait(c, null);
+					return;
+				}
 				IEnumerator nested = yielded as IEnumerator;
 				if (nested != null)
 				{
