@@ -192,8 +192,15 @@ public class GameData : MonoBehaviour
     /// </summary>
     public List<string> getPlayerNames()
     {
-        throw new NotImplementedException("live events: comes with its own issue");
+        if (_playerNamesConfig == null)
+        {
+            _playerNamesConfig = Resources.Load<PlayerNamesConfig>("Config/PlayerNames");
+        }
+        // A new list each call: the callers remove the names already taken from it.
+        return new List<string>(_playerNamesConfig.names);
     }
+
+    private PlayerNamesConfig _playerNamesConfig;
 
     public int getPlayerLevel()
     {
@@ -240,9 +247,10 @@ public class GameData : MonoBehaviour
         return _data.pioneerClassEquipped;
     }
 
+    /// <summary>The icon of the class's card (the skill card limited to that class).</summary>
     public Sprite GetPlayerClassCardIcon(EPlayerClassType classType)
     {
-        throw new NotImplementedException("live events: comes with its own issue");
+        return skills.PlayerClassSkills.Find(x => x.LimitedToClass == classType).Icon;
     }
 
     public PioneerSkills getSkills()
@@ -568,6 +576,8 @@ public class GameData : MonoBehaviour
 
     public void addSessionGhost(SessionPlayerGhostData ghost)
     {
+        // The ghost's slot in the session: its spawned player finds its skills by it.
+        ghost.index = _sessionGhosts.Count;
         _sessionGhosts.Add(ghost);
     }
 

@@ -31,8 +31,7 @@ public class GhostHandler : MonoBehaviour
     gameObject.AddComponent<GhostAI>();
 
     _ghostData = ghostData;
-    // With null data the team and name keep their field defaults, but initActivableSkills later
-    // reads the ghost data and needs it set.
+    // With null data the team and name keep their field defaults, and the ghost has no skills.
     if (_ghostData != null)
     {
       teamID = _ghostData.teamID;
@@ -232,7 +231,7 @@ public class GhostHandler : MonoBehaviour
   private void initActivableSkills()
   {
     List<SkillIds> allSkillIds = new List<SkillIds>();
-    for (int skillIndex = 0; skillIndex < _ghostData.ghostSkills.Count; ++skillIndex)
+    for (int skillIndex = 0; _ghostData != null && skillIndex < _ghostData.ghostSkills.Count; ++skillIndex)
     {
       Skill skill = GameData.Instance.getSkills().SkillsDictionary[_ghostData.ghostSkills[skillIndex].skillId];
       SkillIds id = ListConfig<SkillSpecs, SkillIds>.getIdByStringId(skill.AssociatedSpecsId);
@@ -253,6 +252,7 @@ public class GhostHandler : MonoBehaviour
 
       SkillSlot slot = this.gameObject.AddComponent<SkillSlot>();
       slot.init(specs, this.gameObject);
+      slot.playerHealthHandler = _healthHandler;
       _ghostActivableSkillSlots.Add(slot);
     }
   }

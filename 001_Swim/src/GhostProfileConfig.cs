@@ -285,7 +285,7 @@ public class GhostProfileConfig : ScriptableObject
   {
     List<string> names = GameData.Instance.getPlayerNames();
 
-    if (playersNames != null && playersNames.Count > 5)
+    if (playersNames != null && playersNames.Count >= 5)
     {
       names = new List<string>();
       for (int i = 0; i < playersNames.Count; i++)
@@ -299,7 +299,7 @@ public class GhostProfileConfig : ScriptableObject
       names.Remove(playerNames[i]);
     }
 
-    if (playerNames.Length > 0)
+    if (names.Count > 0)
     {
       return names[Random.Range(0, names.Count)];
     }

@@ -35,7 +35,7 @@ public class LiveEventsVersusTileHandler : LiveEventsTileHandler
         }
 
         namesTexts[0].text = GameData.Instance.getPlayerName();
-        classTexts[0].text = string.Format("{0} LVL {1}", Localizer.text(GameData.Instance.PlayerClassesAndSkills[GameData.Instance.GetPioneerClassEquipped()].PlayerClass.ClassName), GameData.Instance.getPlayerLevel());
+        classTexts[0].text = string.Format("{0} LVL {1}", Localizer.text(GameData.Instance.getSkills().PlayerClassSkills[GameData.Instance.GetPioneerClassEquipped()].NameStringId), GameData.Instance.getPlayerLevel());
 
         // Leaderboard scores are requested only while no records are held, so re-enabling the tile
         // does not request them again.
@@ -259,7 +259,7 @@ public class LiveEventsVersusTileHandler : LiveEventsTileHandler
 
         SetGhostProfile(index, botData, ghostTeams[index]);
 
-        classTexts[index + 1].text = string.Format("{0} LVL {1}", Localizer.text(GameData.Instance.PlayerClassesAndSkills[botData.botClassType].PlayerClass.ClassName), botData.botLevel);
+        classTexts[index + 1].text = string.Format("{0} LVL {1}", Localizer.text(GameData.Instance.getSkills().PlayerClassSkills[botData.botClassType].NameStringId), botData.botLevel);
         namesTexts[index + 1].gameObject.SetActive(true);
         namesTexts[index + 1].text = botData.botName;
         loadingsObjects[index].SetActive(false);
@@ -295,7 +295,7 @@ public class LiveEventsVersusTileHandler : LiveEventsTileHandler
 
         if (playersSpawnPositions != null)
         {
-            StartCoroutine(SpawnPlayer(GameData.Instance.PlayerClassesAndSkills[GameData.Instance.GetPioneerClassEquipped()].PlayerClass.Type, 0, 0));
+            StartCoroutine(SpawnPlayer(GameData.Instance.getSkills().PlayerClassSkills[GameData.Instance.GetPioneerClassEquipped()].LimitedToClass, 0, 0));
         }
     }
     private void GetPlayersSpawnPositions()

@@ -75,9 +75,25 @@ public class PlayerController : MonoBehaviour
         return _disabled;
     }
 
+    /// <summary>
+    /// Brings the player (or a ghost) back at the spawn position with full health; a ghost's AI
+    /// starts its decisions afresh.
+    /// </summary>
     public void respawnPlayer(Vector3 spawnPosition)
     {
-        throw new NotImplementedException("live events: comes with its own issue");
+        transform.position = spawnPosition;
+        GetComponent<HealthHandler>().reset();
+        TapToMove movement = GetComponent<TapToMove>();
+        if (movement != null)
+        {
+            movement.stop(true);
+        }
+        GhostAI ghostAI = GetComponent<GhostAI>();
+        if (ghostAI != null)
+        {
+            ghostAI.reset();
+        }
+        gameObject.SetActive(true);
     }
 
     public void GiveSkillsToOtherTeammates()

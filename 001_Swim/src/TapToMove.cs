@@ -6,7 +6,8 @@ using UnityStandardAssets.Characters.ThirdPerson;
 /// </summary>
 public class TapToMove : MonoBehaviour
 {
-    public float speed;
+    // The player's speed; a mover added at run time (a ghost's) keeps it.
+    public float speed = 5f;
     public float shootingMovementModifier = 1f;
 
     protected ThirdPersonCharacter _controller;

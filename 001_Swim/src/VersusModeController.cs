@@ -281,9 +281,8 @@ public class VersusModeController : MonoBehaviour
             }
         }
 
-        // Shuffles power-up positions with 100 random swaps. It expects at least one power-up item
-        // among the placed items.
-        for (int i = 0; i < TIMER_UPDATE_RATE; i++)
+        // Shuffles power-up positions with 100 random swaps, when the map has power-up items.
+        for (int i = 0; powerUpItems.Count > 0 && i < TIMER_UPDATE_RATE; i++)
         {
             int id1 = UnityEngine.Random.Range(0, powerUpItems.Count);
             int id2 = UnityEngine.Random.Range(0, powerUpItems.Count);
@@ -343,7 +342,12 @@ public class VersusModeController : MonoBehaviour
         for (int i = 0; i < _mapConfig.spawnPositions.Count; ++i)
         {
             if (_reservedSpawnsIndex.Contains(i))
+            {
+                // A reserved spawn keeps its slot, so sqrMagnitudes stays parallel to
+                // spawnPositions, and is never acceptable.
+                sqrMagnitudes.Add(-1);
                 continue;
+            }
 
             // If no object qualifies, this stays at float.MaxValue, and the cap below still brings
             // the threshold down to 400.
@@ -392,7 +396,7 @@ public class VersusModeController : MonoBehaviour
 
         int index = UnityEngine.Random.Range(0, acceptablePositions.Count);
         UnityEngine.Vector2 randomSpawnPos = acceptablePositions[index];
-        _reservedSpawnsIndex.Add(index);
+        _reservedSpawnsIndex.Add(_mapConfig.spawnPositions.IndexOf(randomSpawnPos));
         // The reservation lasts 2 seconds; Update prunes it after that.
         _reservedSpawnsExpireTime.Add(Time.time + 2);
 
@@ -501,7 +505,7 @@ public class VersusModeController : MonoBehaviour
                 // rewardsWon, so both must only ever grow together.
                 if (!rewardsWonDict.ContainsKey(_liveEvent.rewards[rewardIndex].rewardType)) {
                     rewardsWonDict.Add(_liveEvent.rewards[rewardIndex].rewardType, rewardsWon.Count);
-                    rewardsWon.Add(  new RewardProgressBar.RewardItem(_liveEvent.rewards[rewardIndex].rewardType, 0, null, _liveEvent.rankPointsRewards[rankPointIndex]));
+                    rewardsWon.Add(  new RewardProgressBar.RewardItem(_liveEvent.rewards[rewardIndex].rewardType, 0, null, 0));
                     rewardsWon[rewardsWon.Count - 1].rewardType = _liveEvent.rewards[rewardIndex].rewardType;
                 }
                 rewardsWon[rewardsWonDict[_liveEvent.rewards[rewardIndex].rewardType]].rewardAmount += _liveEvent.rewards[rewardIndex].amount;
@@ -565,7 +569,7 @@ public class VersusModeController : MonoBehaviour
             if (!rewardsWonDict.ContainsKey(_liveEvent.rewards[rewardIndex].rewardType))
             {
                 rewardsWonDict.Add(_liveEvent.rewards[rewardIndex].rewardType, rewardsWon.Count);
-                rewardsWon.Add(new RewardProgressBar.RewardItem(_liveEvent.rewards[rewardIndex].rewardType, 0, null, _liveEvent.rankPointsRewards[rankPointIndex]));
+                rewardsWon.Add(new RewardProgressBar.RewardItem(_liveEvent.rewards[rewardIndex].rewardType, 0, null, 0));
                 rewardsWon[rewardsWon.Count - 1].rewardType = _liveEvent.rewards[rewardIndex].rewardType;
             }
 
