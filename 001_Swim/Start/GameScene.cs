@@ -226,7 +226,10 @@ public static class GameScene
         health.type = HealthType.TYPE_FRIENDLY;
         health.healthBase = 100f;
         prefab.AddComponent<PlayerSkillsData>();
-        prefab.AddComponent<PlayerShootingHandler>();
+        PlayerShootingHandler shooting = prefab.AddComponent<PlayerShootingHandler>();
+        shooting._overheatHandler.OverheatWeaponTemperature = 100f;
+        shooting._overheatHandler.HeatPerShot = 5f;
+        shooting._overheatHandler.CoolingPerSecond = 25f;
         prefab.AddComponent<PlayerLevelupHandler>();
         prefab.AddComponent<IngameTextHandler>().textBase = UI<Text>("PlayerText", prefab);
         PlayerController controller = prefab.AddComponent<PlayerController>();

@@ -95,6 +95,161 @@ public class VersusTests : GameDataTest
         Assert.Equal(2, GameData.Instance.getPlayerRankPoints());
     }
 
+    static float Flat(Vector3 a, Vector3 b)
+    {
+        return new Vector2(a.x - b.x, a.z - b.z).magnitude;
+    }
+
+    // Each ghost comes down with its beacon onto a spawn of the map, under its name and team; it waits out the
+    // countdown, then its AI moves it (to an item or a fight); killed, it comes back 3 s later on a spawn with
+    // god mode.
+    [Fact]
+    public void J16_GhostsSpawnFromBeaconsMoveOnceTheMatchRunsAndRespawn()
+    {
+        Join();
+        List<Vector2> spawns = GameData.Instance.getEventLevelConfig().spawnPositions;
+        GameObject player = LevelController.Instance.player;
+        Assert.Equal(new[] { "Rex", "Nova" }, Ghosts().Select(g => g.GetComponent<PlayerController>().playerNameText.text));
+        Assert.Equal(new[] { 4, 5 }, Ghosts().Select(g => g.GetComponent<PlayerController>().teamID));
+        Assert.All(Ghosts(), g => Assert.Contains(spawns, s => Flat(g.transform.position, new Vector3(s.x, 0f, s.y)) < 0.01f));
+        Assert.All(Ghosts(), g => Assert.Contains(g, LevelController.Instance.getPlayers()));
+
+        GameObject rex = Ghosts()[0];
+        Vector3 spawned = rex.transform.position;
+        TestScene.Run(1.5f);
+        Assert.Equal(spawned, rex.transform.position);
+        TestScene.Run(3.5f);
+        Assert.True(Flat(rex.transform.position, spawned) > 3f);
+
+        Kill(rex, player);
+        TestScene.Run(2.9f);
+        Assert.True(rex.GetComponent<HealthHandler>().isDead());
+        TestScene.Run(0.2f);
+        Assert.False(rex.GetComponent<HealthHandler>().isDead());
+        Assert.True(rex.GetComponent<HealthHandler>().isGodModeActive());
+        Assert.Contains(spawns, s => Flat(rex.transform.position, new Vector3(s.x, 0f, s.y)) < 0.5f);
+    }
+
+    // The ghost commands act on the ghost that registered them last (Nova): gres puts it back at a point, gmov
+    // sends it there (with its AI off), gkill kills it, the kill going to the player who last hit it, and it
+    // respawns.
+    [Fact]
+    public void J16_ConsoleCommandsMoveRespawnAndKillTheGhost()
+    {
+        Join();
+        TestScene.Run(4f);
+        GameObject nova = Ghosts()[1];
+        GameObject player = LevelController.Instance.player;
+
+        // A first death by the player's hit (gkill leaves no attack source of its own for the kill feed).
+        Kill(nova, player);
+        TestScene.Run(3.1f);
+        Assert.True(ConsoleCommandManager.RunConsoleCommand("gres 25 35"));
+        TestScene.Run(0.1f);
+        Assert.True(Flat(nova.transform.position, new Vector3(25f, 0f, 35f)) < 0.5f);
+
+        nova.GetComponent<GhostAI>().enabled = false;
+        Assert.True(ConsoleCommandManager.RunConsoleCommand("gmov 30 30"));
+        TestScene.Run(3f);
+        Assert.True(Flat(nova.transform.position, new Vector3(30f, 0f, 30f)) < 1f);
+
+        Assert.True(ConsoleCommandManager.RunConsoleCommand("gkill"));
+        EngineHost.Step(0.05f);
+        Assert.True(nova.GetComponent<HealthHandler>().isDead());
+        Assert.Equal(2, VersusModeController.Instance.GetPlayerScore());
+        TestScene.Run(3.1f);
+        Assert.False(nova.GetComponent<HealthHandler>().isDead());
+    }
+
+    // A map the host gives: the spawns, and the items named (none by default).
+    static string Map(params Vector2[] spawns)
+    {
+        VersusLiveEventLevelConfig map = ScriptableObject.CreateInstance<VersusLiveEventLevelConfig>();
+        map.mapSize = new Vector2(60f, 60f);
+        map.spawnPositions = spawns.ToList();
+        EngineHost.SetResource("Config/LiveEvents/TestMap", map);
+        return "Config/LiveEvents/TestMap";
+    }
+
+    // S4: two players respawning together take two spawns, the first one's spawn being reserved (the
+    // reservation once marked the index in the list of acceptable spawns, not in the map's).
+    [Fact]
+    public void S4_PlayersRespawningTogetherTakeDifferentSpawns()
+    {
+        LiveEventsController.Instance.playLiveEvent(Versus(Map(new Vector2(10f, 10f), new Vector2(50f, 50f))), new List<SessionPlayerGhostData> { Ghost("Rex", 4) });
+        TestScene.Run(6f);
+        GameObject player = LevelController.Instance.player;
+        GameObject rex = Ghosts()[0];
+        for (int seed = 0; seed < 4; seed++)
+        {
+            Random.InitState(seed);
+            Kill(rex, player);
+            Kill(player, rex);
+            TestScene.Run(3.3f);
+            Assert.False(player.GetComponent<HealthHandler>().isDead());
+            Assert.False(rex.GetComponent<HealthHandler>().isDead());
+            Assert.True(Flat(player.transform.position, rex.transform.position) > 30f);
+            // Out of the respawn's god mode.
+            TestScene.Run(4f);
+        }
+    }
+
+    // S27: a map with no power-up items starts its match.
+    [Fact]
+    public void S27_AMapWithoutPowerUpsStartsItsMatch()
+    {
+        LiveEventsController.Instance.playLiveEvent(Versus(Map(new Vector2(10f, 10f), new Vector2(50f, 50f))), new List<SessionPlayerGhostData> { Ghost("Rex", 4) });
+        TestScene.Run(6f);
+        Assert.Single(Ghosts());
+        Assert.False(LevelController.Instance.player.GetComponent<PlayerController>().isPlayerDisabled());
+    }
+
+    // The match is lost only to a strictly higher score; the loss skips the victory panel.
+    [Fact]
+    public void MatchIsLostOnlyToAHigherScore()
+    {
+        Join();
+        TestScene.Run(4f);
+        GameObject player = LevelController.Instance.player;
+        GameObject rex = Ghosts()[0];
+        Kill(player, rex);
+        TestScene.Run(3.1f);
+        Kill(player, rex);
+        TestScene.Run(3.1f);
+        VersusModeController.Instance.endMatch();
+        LiveEventResultsScreen results = LevelController.Instance.liveEventResultsScreen;
+        Assert.False(results.victoryPanel.activeSelf);
+        Assert.True(results.resultsPanel.activeSelf);
+        Assert.Equal(0, GameData.Instance.getPlayerRankPoints());
+    }
+
+    // S18: the debug spawn (no ghost data) gives a ghost named GHOST with no skills at the player.
+    [Fact]
+    public void S18_TheDebugSpawnGivesAGhostWithoutData()
+    {
+        Join();
+        TestScene.Run(4f);
+        GhostController.Instance.spawnGhost();
+        TestScene.Run(0.5f);
+        GameObject ghost = Ghosts()[2];
+        Assert.Equal("GHOST", ghost.GetComponent<PlayerController>().playerNameText.text);
+        Assert.Empty(ghost.GetComponent<GhostHandler>().getActivableSkillSlots());
+        Assert.True(ghost.activeSelf);
+    }
+
+    // S24: five configured names are the config's own list for a new name too; the names left after the
+    // exclusions decide (none left: the tick count).
+    [Fact]
+    public void S24_ChangeNameUsesTheConfiguredNamesThatAreLeft()
+    {
+        GhostProfileConfig config = ScriptableObject.CreateInstance<GhostProfileConfig>();
+        string[] names = { "A", "B", "C", "D", "E" };
+        config.playersNames = names.Select(n => new PlayerRecord { Name = n }).ToList();
+        Assert.Equal("E", config.ChangeName(new[] { "A", "B", "C", "D" }));
+        Assert.Contains(config.ChangeName(new string[0]), names);
+        Assert.DoesNotContain(config.ChangeName(names), names);
+    }
+
     static LiveEventsInGameHelper LiveEventsHelper()
     {
         return GameObject.FindGameObjectWithTag("LiveEventsHelper").GetComponent<LiveEventsInGameHelper>();
