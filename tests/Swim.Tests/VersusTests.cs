@@ -161,6 +161,24 @@ public class VersusTests : GameDataTest
         Assert.False(nova.GetComponent<HealthHandler>().isDead());
     }
 
+    // S17: a ghost uses its gear through its own skill slot (the slot once had no health handler to check).
+    [Fact]
+    public void S17_AGhostUsesItsGear()
+    {
+        // The item the gear deploys, as a level's prefab (a weapon crate here).
+        GameObject crate = EngineHost.CreatePrefab("Crate");
+        crate.AddComponent<EquipWeapon>().weaponId = WeaponIds.WEAPON_PLAYER_SHOTGUN;
+        EngineHost.SetResource("Prefabs/Skills/PLAYER_SKILL_GRENADE", crate);
+        SessionPlayerGhostData rex = Ghost("Rex", 4);
+        rex.ghostSkills.Add(new GhostSkill("GEAR_GRENADE", 0));
+        LiveEventsController.Instance.playLiveEvent(Versus(), new List<SessionPlayerGhostData> { rex });
+        TestScene.Run(6f);
+        SkillSlot slot = Ghosts()[0].GetComponent<GhostHandler>().getActivableSkillSlots().Single();
+        Assert.Equal(SkillIds.PLAYER_SKILL_GRENADE, slot.id);
+        slot.activated();
+        Assert.True(slot.isInCooldown());
+    }
+
     // A map the host gives: the spawns, and the items named (none by default).
     static string Map(params Vector2[] spawns)
     {
