@@ -98,7 +98,9 @@ public class PlayerController : MonoBehaviour
 
     public void GiveSkillsToOtherTeammates()
     {
-        throw new NotImplementedException("live events: comes with its own issue");
+        // Called for every coop player once all have spawned (LevelController.PlayerHasBeenSpawned); no caller,
+        // name, comment or data says which skills a player shares or how a teammate would take them.
+        throw new NotImplementedException("live events (issue 10): the skills a coop player shares with its teammates are not known");
     }
 
     private void setComponentsEnabled(bool enabledState)

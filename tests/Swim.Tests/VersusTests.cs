@@ -266,6 +266,12 @@ public class VersusTests : GameDataTest
         Assert.Equal("E", config.ChangeName(new[] { "A", "B", "C", "D" }));
         Assert.Contains(config.ChangeName(new string[0]), names);
         Assert.DoesNotContain(config.ChangeName(names), names);
+        // Fewer names: the game's opponent names, of which each call gets the whole list.
+        config.playersNames.RemoveAt(0);
+        string other = config.ChangeName(new[] { "Nova" });
+        Assert.Contains(other, GameData.Instance.getPlayerNames());
+        Assert.NotEqual("Nova", other);
+        Assert.Contains("Nova", GameData.Instance.getPlayerNames());
     }
 
     static LiveEventsInGameHelper LiveEventsHelper()
