@@ -78,6 +78,7 @@ public static class GameScene
         if (GameData.Instance.isLiveEventCoop()) CreateCoopMode(level, hud);
         if (GameData.Instance.getSessionLiveEvent() != null && GameData.Instance.getSessionLiveEvent().eventType == "BOSSFIGHT") CreateBossFightMode(level, hud);
         if (GameData.Instance.isHordeSession()) CreateHordeMode(level, hud);
+        if (GameData.Instance.isLiveEventVersus()) CreateVersusMode(level, hud);
     }
 
     /// <summary>
@@ -586,6 +587,113 @@ public static class GameScene
         send.continueButtonImage = results.continueButton.AddComponent<Image>();
         send.continueButtonImageTop = UI<Image>("Top", results.continueButton);
         return results;
+    }
+
+    /// <summary>
+    /// A versus (deathmatch) level: the map of the session's live event (its ground, and the power-up items that
+    /// VersusModeController places from the map config), the ghost controller and the "Prefabs/Characters/Player"
+    /// prefab it spawns ghosts from, the mode controller, the live event's HUD (countdown, match timer, kill board,
+    /// kill feed, team portraits, kill reward panel), the action panel and the results screen.
+    /// </summary>
+    public static void CreateVersusMode(GameObject level, GameObject hud)
+    {
+        LiveEventLevelConfig map = GameData.Instance.getEventLevelConfig();
+        LayerMask.SetLayerName(TerrainLayer, "TerrainPlane");
+        GameObject ground = new GameObject("Terrain") { layer = TerrainLayer };
+        ground.transform.position = new Vector3(map.mapSize.x / 2f, -0.1f, map.mapSize.y / 2f);
+        ground.AddComponent<BoxCollider>().size = new Vector3(map.mapSize.x, 0.2f, map.mapSize.y);
+        foreach (LiveEventLevelConfig.LevelItem item in map.items)
+        {
+            EngineHost.SetResource(item.prefabPath, CreateItemPrefab(item.prefabPath));
+        }
+        EngineHost.SetResource("Prefabs/Characters/Player", CreatePlayerPrefab());
+        new GameObject("GhostController").AddComponent<GhostController>();
+        level.AddComponent<VersusModeController>();
+
+        GameObject helperObject = Child("LiveEventsHelper", hud);
+        helperObject.tag = "LiveEventsHelper";
+        LiveEventsInGameHelper helper = helperObject.AddComponent<LiveEventsInGameHelper>();
+        helper.topPlayersList = new[] { CreateBoard("TopPlayers", helperObject), CreateBoard("KillBoard", helperObject) };
+        helper.VersusTeamPanel = new[] { CreateTeamPanel("TeamPanel0", helperObject), CreateTeamPanel("TeamPanel1", helperObject) };
+        helper.killedPlayersTable = CreateKillFeed(helperObject);
+        helper.waveClearedPanelHandlerSmall = Child("KillReward", helperObject).AddComponent<WaveClearedPanelHandler>();
+        helper.waveClearedPanelHandlerSmall.rewardAmountText = UI<Text>("Amount", helper.waveClearedPanelHandlerSmall.gameObject);
+        helper.waveClearedPanelHandlerSmall.killedPlayerText = UI<Text>("Killed", helper.waveClearedPanelHandlerSmall.gameObject);
+        helper.waveClearedPanelHandlerSmall.gameObject.SetActive(false);
+        helper.coopFullScreenCountDownHandler = Child("CountDown", helperObject).AddComponent<FullScreenCountDownHandler>();
+        helper.coopFullScreenCountDownHandler.counterText = UI<Text>("Counter", helper.coopFullScreenCountDownHandler.gameObject);
+
+        VersusTimer timer = Child("VersusTimer", hud).AddComponent<VersusTimer>();
+        timer.timerText = UI<Text>("Time", timer.gameObject);
+        timer.timerFill = UI<Image>("Fill", timer.gameObject);
+        timer.FillmageRef = timer.timerFill;
+        timer.timerTextCanvasGroup = timer.gameObject.AddComponent<CanvasGroup>();
+        timer.FullScreenCountDownHandlerRef = helper.coopFullScreenCountDownHandler;
+        timer.FullTimeColor = new Color(0f, 1f, 0f);
+        timer.MidTimeColor = new Color(1f, 0.92f, 0.016f);
+        timer.EndTimeColor = Color.red;
+
+        Child("IngameActionPanel", hud).AddComponent<IngameActionPanel>().actionButtons = GameObject.Find("ActionButtons");
+        // The live events' run timer; it hides itself in versus, whose score is the kills.
+        LiveEventTimer runTimer = Child("LiveEventTimer", level).AddComponent<LiveEventTimer>();
+        runTimer.timerText = UI<Text>("Time", runTimer.gameObject);
+        LiveEventResultsScreen results = CreateLiveEventResultsScreen(hud);
+        results.liveEventTimer = runTimer;
+        results.GetComponent<LiveEventSendLeaderboardScore>().liveEventTimer = runTimer;
+        level.GetComponent<LevelController>().liveEventResultsScreen = results;
+    }
+
+    // The prefab the ghosts are copies of: the player's parts, with its name over its head.
+    static GameObject CreatePlayerPrefab()
+    {
+        GameObject prefab = EngineHost.CreatePrefab("Player");
+        prefab.AddComponent<CapsuleCollider>().radius = 0.5f;
+        prefab.AddComponent<ThirdPersonCharacter>();
+        prefab.AddComponent<TapToMove>().speed = 5f;
+        PlayerHealthHandler health = prefab.AddComponent<PlayerHealthHandler>();
+        health.type = HealthType.TYPE_FRIENDLY;
+        health.healthBase = 100f;
+        prefab.AddComponent<PlayerSkillsData>();
+        PlayerShootingHandler shooting = prefab.AddComponent<PlayerShootingHandler>();
+        shooting._overheatHandler.OverheatWeaponTemperature = 100f;
+        shooting._overheatHandler.HeatPerShot = 5f;
+        shooting._overheatHandler.CoolingPerSecond = 25f;
+        prefab.AddComponent<PlayerLevelupHandler>();
+        prefab.AddComponent<IngameTextHandler>().textBase = UI<Text>("PlayerText", prefab);
+        PlayerController controller = prefab.AddComponent<PlayerController>();
+        controller.playerNameText = UI<Text>("PlayerName", prefab);
+        controller.objectiveIndicator = UI<Image>("ObjectiveIndicator", prefab);
+        return prefab;
+    }
+
+    // An item of the map: its kind is named in its path (ItemHealth, ItemDamage, ItemSpeed, else ItemCooldownReset).
+    static GameObject CreateItemPrefab(string path)
+    {
+        GameObject prefab = EngineHost.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
+        prefab.AddComponent<CapsuleCollider>().radius = 0.5f;
+        RespawnableItem item = path.Contains("ItemHealth") ? prefab.AddComponent<ItemHealth>()
+            : path.Contains("ItemDamage") ? prefab.AddComponent<ItemDamage>()
+            : path.Contains("ItemSpeed") ? (RespawnableItem)prefab.AddComponent<ItemSpeed>()
+            : prefab.AddComponent<ItemCooldownReset>();
+        item.isPowerUpItem = !(item is ItemHealth);
+        item.itemSpawnBeaconPrefabPath = string.Empty;
+        return prefab;
+    }
+
+    static LiveEventPlayerKillShowHandler CreateKillFeed(GameObject parent)
+    {
+        GameObject feedObject = Child("KillFeed", parent);
+        feedObject.SetActive(false);
+        LiveEventPlayerKillShowHandler feed = feedObject.AddComponent<LiveEventPlayerKillShowHandler>();
+        GameObject tile = EngineHost.CreatePrefab("KillTile");
+        feed.tilePrefab = tile.AddComponent<LiveEventPlayerKillTileHandler>();
+        feed.tilePrefab.attackerText = UI<Text>("Attacker", tile);
+        feed.tilePrefab.targetText = UI<Text>("Target", tile);
+        feed.tilePrefab.canvasGroup = tile.AddComponent<CanvasGroup>();
+        feed.tilePrefab.teamColors = new[] { new Color(0f, 1f, 0f), Color.red };
+        feed.tilePrefab.killSourceImage = UI<Image>("Source", tile);
+        feedObject.SetActive(true);
+        return feed;
     }
 
     static GameObject Child(string name, GameObject parent)

@@ -75,14 +75,32 @@ public class PlayerController : MonoBehaviour
         return _disabled;
     }
 
+    /// <summary>
+    /// Brings the player (or a ghost) back at the spawn position with full health; a ghost's AI
+    /// starts its decisions afresh.
+    /// </summary>
     public void respawnPlayer(Vector3 spawnPosition)
     {
-        throw new NotImplementedException("live events: comes with its own issue");
+        transform.position = spawnPosition;
+        GetComponent<HealthHandler>().reset();
+        TapToMove movement = GetComponent<TapToMove>();
+        if (movement != null)
+        {
+            movement.stop(true);
+        }
+        GhostAI ghostAI = GetComponent<GhostAI>();
+        if (ghostAI != null)
+        {
+            ghostAI.reset();
+        }
+        gameObject.SetActive(true);
     }
 
     public void GiveSkillsToOtherTeammates()
     {
-        throw new NotImplementedException("live events: comes with its own issue");
+        // Called for every coop player once all have spawned (LevelController.PlayerHasBeenSpawned); no caller,
+        // name, comment or data says which skills a player shares or how a teammate would take them.
+        throw new NotImplementedException("live events (issue 10): the skills a coop player shares with its teammates are not known");
     }
 
     private void setComponentsEnabled(bool enabledState)
