@@ -54,6 +54,7 @@ public static class GameScene
         controller.crystalsCounter.crystalsText = UI<Text>("Crystals", controller.crystalsCounter.gameObject);
         controller.hcCounter = Child("GemsCounter", hud).AddComponent<CurrencyGameplayHandler>();
         controller.resultsScreen = CreateResultsScreen(hud);
+        if (GameData.Instance.isLiveEventSession()) controller.liveEventResultsScreen = CreateLiveEventResults(level, hud);
         controller.skillSlotsBase = CreateSkillSlots(hud, controller.player);
         UI<Button>("AttackButton", hud);
         controller.player.GetComponent<PlayerShootingHandler>().attackButton = GameObject.Find("AttackButton").GetComponent<Button>();
@@ -134,6 +135,56 @@ public static class GameScene
         results.failurePanel = Child("Failure", screen);
         results.coinsText = UI<Text>("Coins", screen);
         results.gemsText = UI<Text>("Gems", screen);
+        return results;
+    }
+
+    /// <summary>
+    /// A live event's results screen (shown by showResults): the victory panel (a tap shows the results), the
+    /// results panel with the score, best score, reward bar and rank points, the league leaderboard, the result
+    /// popup with its league movement, the buttons (menu, again, continue), the chest panel, the event's timer, and
+    /// the score sender beside the screen.
+    /// </summary>
+    public static LiveEventResultsScreen CreateLiveEventResults(GameObject level, GameObject hud)
+    {
+        GameObject screen = Child("LiveEventResultsScreen", hud);
+        screen.SetActive(false);
+        screen.AddComponent<RectTransform>();
+        LiveEventResultsScreen results = screen.AddComponent<LiveEventResultsScreen>();
+        // The timer wakes with the level (it reads the level's player).
+        results.liveEventTimer = UI<LiveEventTimer>("LiveEventTimer", level);
+        results.liveEventTimer.timerText = UI<Text>("Time", results.liveEventTimer.gameObject);
+        results.victoryPanel = UI<Button>("VictoryPanel", screen).gameObject;
+        results.victoryPanel.AddComponent<CanvasGroup>();
+        Child("Particles", results.victoryPanel).AddComponent<ParticleSystem>();
+        results.victoryPanel.GetComponent<Button>().onClick.AddListener(() => results.showLiveEventResults(true));
+        results.victoryPanel.SetActive(false);
+        results.resultsPanel = Child("ResultsPanel", screen);
+        results.resultsPanel.AddComponent<RectTransform>().sizeDelta = new Vector2(800f, 600f);
+        results.resultsPanel.SetActive(false);
+        results.leaderboardsPanel = LiveEventsMenu.CreateLeaderboard(Child("Leaderboards", results.resultsPanel));
+        results.chestOpeningPanel = Child("ChestOpeningPanel", screen).AddComponent<ChestOpeningPanelHandler>();
+        results.chestOpeningPanel.gameObject.SetActive(false);
+        results.objectsToHide = new List<GameObject>();
+        results.backToMenuButton = UI<Button>("BackToMenuButton", results.resultsPanel).gameObject;
+        results.backToMenuButton.GetComponent<Button>().onClick.AddListener(results.backToMenu);
+        results.repeatButton = UI<Button>("RepeatButton", results.resultsPanel).gameObject;
+        results.repeatButton.GetComponent<Button>().onClick.AddListener(results.repeatMission);
+        results.continueButton = UI<Button>("ContinueButton", results.resultsPanel).gameObject;
+        results.continueButton.GetComponent<Button>().onClick.AddListener(results.continueClicked);
+        LiveEventsMenu.Fill(results);
+        screen.AddComponent<PlayMusic>().enabled = false;
+
+        LiveEventSendLeaderboardScore sender = screen.AddComponent<LiveEventSendLeaderboardScore>();
+        sender.liveEventTimer = results.liveEventTimer;
+        sender.leaderboardHandler = results.leaderboardsPanel;
+        sender.leaderboardsResultPopup = results.leaderboardsPopup;
+        sender.leaderboardsResultPopupScript = results.leaderboardsPopup.AddComponent<LeaderboardsResultPopup>();
+        sender.leaderboardsResultPopupScript.liveEventTimer = results.liveEventTimer;
+        sender.leaderboardsResultPopupScript.leaderboardHandler = results.leaderboardsPanel;
+        LiveEventsMenu.Fill(sender.leaderboardsResultPopupScript);
+        sender.leaderboardsTournamentOverInfo = results.leaderboardsTournamentOverInfo;
+        sender.continueButton = results.continueButton.AddComponent<DelayedButton>();
+        LiveEventsMenu.Fill(sender);
         return results;
     }
 

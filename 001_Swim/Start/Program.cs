@@ -154,6 +154,7 @@ public static class Program
         OffersMenu.Create();
         GalaxyMenu.Create();
         DailyRewardsMenu.Create();
+        LiveEventsMenu.Create();
     }
 
     /// <summary>

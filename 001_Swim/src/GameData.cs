@@ -1355,9 +1355,13 @@ public class GameData : MonoBehaviour
         _data.tournamentEndMessages.RemoveAll(x => x.tid == tid);
     }
 
+    /// <summary>
+    /// False only while the results of a finished tournament the player played are awaited: its end is
+    /// recorded (lastTournamentEndTimestamp > 0) and no tournament end message has come yet.
+    /// </summary>
     public bool hasNewTournamentMessageArrived()
     {
-        return _data.tournamentEndMessages.Count > 0;
+        return _data.lastTournamentEndTimestamp <= 0 || _data.tournamentEndMessages.Count > 0;
     }
 
     public int getTournament1stPlaceCount()

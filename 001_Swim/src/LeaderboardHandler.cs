@@ -226,6 +226,9 @@ public class LeaderboardHandler : MonoBehaviour
         _globalScores.Sort((a, b) => a.localPosition.CompareTo(b.localPosition));
 
         int count = (_globalScores.Count > 50) ? 50 : _globalScores.Count;
+        // A reload replaces the rows of the previous load.
+        foreach (Transform row in GlobalPlayerPanel.transform)
+            Destroy(row.gameObject);
         for (int i = 0; i < count; i++)
         {
             CreatePlayer(_globalScores[i], GlobalPlayerPanel.transform);

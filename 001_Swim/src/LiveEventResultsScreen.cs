@@ -281,7 +281,7 @@ public class LiveEventResultsScreen : MonoBehaviour
                                         { "scale", Vector3.one * 3f },
                                         { "time", .5f },
                                         { "ignoretimescale", true },
-                                        {"easytype", " spring"}
+                                        {"easetype", "spring"}
                                     };
 
         iTween.ScaleFrom(rankPointsEarnedContainer, scaleArgs);

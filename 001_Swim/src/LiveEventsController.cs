@@ -145,8 +145,8 @@ public class LiveEventsController : MonoBehaviour
 		processLiveEvents();
 
 		// Schedules the next fetch one second after the soonest running event ends. With no
-		// running event the sum is the current time, so Update requests again on the next frame.
-		_nextRequestTournamentsTimestamp = Utils.getSystemTimestamp() + getRemainingTimeOfCurrentEvent() + 1; // One second extra.
+		// running event there is no such time: -1 leaves the next fetch to the panel's request.
+		_nextRequestTournamentsTimestamp = (getRemainingTimeOfCurrentEvent() < 0) ? -1 : Utils.getSystemTimestamp() + getRemainingTimeOfCurrentEvent() + 1; // One second extra.
 	}
 
 	IEnumerator requestTournamentsCoroutine(float delay)
@@ -327,7 +327,9 @@ public class LiveEventsController : MonoBehaviour
 
 			// A leading integer token makes this a currency reward: "500 GEMS" gives 500 gems, and
 			// "200" gives 200 coins. Anything else is kept as a custom reward string. An empty
-			// attribute still splits into one empty entry.
+			// entry (an empty attribute) is no reward.
+			if (rewards[i] == string.Empty)
+				continue;
 			if (int.TryParse(rewards[i].Split(new char[]{' '})[0], out count))
 			{
 				// currency case.
@@ -577,6 +579,9 @@ public class LiveEventsController : MonoBehaviour
 		// Increment the number of times the player played this event.
 		GameData.Instance.increaseLiveEventPlayedCount();
 		GameData.Instance.savePlayerData ();
+		// The first entry was the free one: the fees of the listed events are read again for the count.
+		foreach (LiveEvent listedEvent in _events)
+			listedEvent.setEntranceFeeFromString(SWRVE.GetResourceAttribute<string>(listedEvent.resourceName, "EntranceFee", string.Empty));
 
 		// Target end date.
 		GameData.Instance.setLiveEventEndTimestamp(liveEvent.endTimestamp);

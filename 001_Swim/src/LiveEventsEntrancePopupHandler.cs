@@ -46,6 +46,11 @@ public class LiveEventsEntrancePopupHandler : MonoBehaviour
 
    private void StartLiveEventMode()
    {
+      // playLiveEvent starts no match while a transition runs or while offline with the retry popup shown: the fee
+      // is not spent then (the popup's retry comes back here).
+      CheckInternetConnection checkInternetConnection = FindObjectOfType<CheckInternetConnection>();
+      if (TransitionManager.Instance.isTransitioning() || (!InternetConnectionManager.Instance.isConnected() && checkInternetConnection && checkInternetConnection.showPopup(startClicked)))
+         return;
       // A fee of zero or less skips charging, saving and the purchase event, and starts the event
       // straight away.
       if (_liveEvent.entranceFeeCost > 0)

@@ -402,6 +402,8 @@ public class LiveEventsPanelHandler : MonoBehaviour
                   }
 
                   ReGenerate();
+                  // ReGenerate starts a checker of its own when it still sees no result.
+                  yield break;
                }
             }
          }

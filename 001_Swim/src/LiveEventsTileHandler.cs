@@ -392,7 +392,7 @@ public class LiveEventsTileHandler : MonoBehaviour
 				PlayButtonHandler = PlayButton.GetComponent<DelayedButton>();
 			}
 
-			StartCoroutine(TimerUpdate());
+			timerCoroutineHandler = StartCoroutine(TimerUpdate());
 		}
 		if (isSetup)
 		{
@@ -408,7 +408,9 @@ public class LiveEventsTileHandler : MonoBehaviour
 
 	protected virtual void OnDisable()
 	{
-		StopCoroutine(TimerUpdate());
+		// The running timer, not a new enumerator.
+		if (timerCoroutineHandler != null)
+			StopCoroutine(timerCoroutineHandler);
 
 		// Environment and enemies are only hidden here, so a later enable reuses them instead of
 		// loading again.
@@ -880,6 +882,7 @@ public class LiveEventsTileHandler : MonoBehaviour
 	}
 
 	protected Coroutine enviroCoroutineHandler;
+	Coroutine timerCoroutineHandler;
 	protected Coroutine searchCoroutineHandler;
 	private void SetUpEnvironmentBackground()
 	{
@@ -1126,6 +1129,8 @@ public class LiveEventsTileHandler : MonoBehaviour
 			// A missing record counts as no rank (-1).
 			playerGlobalPosition = playerRecord != null ? playerRecord.Position : -1;
 			playerResultFetched = true;
+			// Step 2: the score window around that rank, whose names the bots take.
+			StartCoroutine(RequestTopGlobalScores());
 		}
 	}
 

@@ -187,6 +187,9 @@ public class MultiLiveEventsTileHandler : MonoBehaviour
         // Only tournament result tiles react to the search state.
         for (int i = 0; i < _tiles.Length; i++)
         {
+            // An event of an unknown type has no tile.
+            if (_tiles[i] == null)
+                continue;
             TournamentResultTileHandler tileHandler = _tiles[i].GetComponent<TournamentResultTileHandler>();
             if (tileHandler)
             {
@@ -200,7 +203,9 @@ public class MultiLiveEventsTileHandler : MonoBehaviour
         for (int i = 0; i < _tiles.Length; i++)
         {
             // A tile is either an event tile or a result tile, and each is told to clean up in its
-            // own way.
+            // own way. An event of an unknown type has no tile.
+            if (_tiles[i] == null)
+                continue;
             LiveEventsTileHandler handler = _tiles[i].GetComponent<LiveEventsTileHandler>();
 
             if (handler)

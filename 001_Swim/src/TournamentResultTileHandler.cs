@@ -93,14 +93,15 @@ public class TournamentResultTileHandler : MonoBehaviour
 		// Lookups take the zero-based level, eventLevel - 1.
 		int leagueIndex = GameData.Instance.getTournamentLeagueIndex(_tournamentMessage.tcfg.eventType, _tournamentMessage.tcfg.eventLevel - 1);
 		System.Collections.Generic.List<TournamentReward> rewards = LeaderboardController.Instance.getTournamentRewards(leagueIndex, _tournamentMessage.tcfg.eventLevel - 1);
-		_playerReward = default(TournamentReward);
+		// A place beyond every tier earns nothing.
+		_playerReward = new TournamentReward { reward = new CustomReward("0") };
 		int position = _tournamentMessage.bp;
 
 		for (int i = 0; i < rewards.Count; i++)
 		{
 			// lastPosition is an exclusive bound on the zero-based place, and the first tier that
 			// matches wins, so tiers must be sorted by ascending lastPosition. If no tier matches,
-			// _playerReward keeps its default value.
+			// _playerReward keeps the empty reward.
 			if (position < rewards[i].lastPosition)
 			{
 				_playerReward = rewards[i];

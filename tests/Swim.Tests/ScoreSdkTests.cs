@@ -127,10 +127,10 @@ public class ScoreSdkTests : GameDataTest
         List<TournamentData> running = null;
         controller.GetTournaments((ok, list) => running = list);
         TestScene.Run(0.2f);
-        Assert.Equal(new[] { 1, 2 }, running.Select(t => t.TournamentId));
-        Assert.Equal(new[] { 101, 102, 103 }, running[0].LeagueIds);
+        Assert.Equal(new[] { 1, 2, 4, 5 }, running.Select(t => t.TournamentId));
+        Assert.Equal(new[] { 101, 102, 103, 104, 105 }, running[0].LeagueIds);
         Assert.Equal(86400, running[0].Duration);
-        Assert.Equal(new[] { 1, 2 }, running.Select(t => t.Group));
+        Assert.Equal(new[] { 1, 2, 4, 5 }, running.Select(t => t.Group));
 
         ListFutureTournamentsAsk future = SocialSDK.Instance.CreateAsk<ListFutureTournamentsAsk>();
         future.Amount = 5;
@@ -232,9 +232,9 @@ public class ScoreSdkTests : GameDataTest
     {
         SocialSDK.Instance.Stop();
         Program.CreateFirstScene();
-        EngineHost.Step(0f);
         // A live event that ended before the start: its progress is cleared when the tournaments come back.
         GameData.Instance.setLiveEventEndTimestamp(Utils.getSystemTimestamp() - 60);
+        EngineHost.Step(0f);
         TestScene.Run(0.3f);
         Assert.True(SWIMManager.IsInitialized);
         Assert.Equal(EConnectionState.CheckedIn, SocialSDK.Instance.ConnectionState);

@@ -87,8 +87,8 @@ namespace UnityEngine
 		private static Object LoadFresh(string path, Type wanted)
 		{
 			string name = path.Substring(path.LastIndexOf('/') + 1);
-			string file = Path.Combine(EngineHost.ResourcesPath, path + ".json");
-			if (File.Exists(file))
+			string file = FindFile(path + ".json");
+			if (file != null)
 			{
 				string json = File.ReadAllText(file);
 				Type type = TypeFromFile(json, wanted);
@@ -128,6 +128,40 @@ namespace UnityEngine
 			Object art = (Object)Activator.CreateInstance(wanted);
 			art.name = name;
 			return art;
+		}
+
+		// Like Unity, a path names its file whatever the case of its letters ("Config/LiveEvents/HORDE/x" reads
+		// Config/LiveEvents/Horde/x.json); null when there is none.
+		private static string FindFile(string relativePath)
+		{
+			string file = Path.Combine(EngineHost.ResourcesPath, relativePath);
+			if (File.Exists(file))
+			{
+				return file;
+			}
+			string dir = EngineHost.ResourcesPath;
+			foreach (string part in relativePath.Split('/'))
+			{
+				if (!Directory.Exists(dir))
+				{
+					return null;
+				}
+				string match = null;
+				foreach (string entry in Directory.EnumerateFileSystemEntries(dir))
+				{
+					if (string.Equals(Path.GetFileName(entry), part, StringComparison.OrdinalIgnoreCase))
+					{
+						match = entry;
+						break;
+					}
+				}
+				if (match == null)
+				{
+					return null;
+				}
+				dir = match;
+			}
+			return File.Exists(dir) ? dir : null;
 		}
 
 		private static GameObject BlankPrefab(string path, string name)

@@ -1,0 +1,257 @@
+// The main menu's live events as the start plays them. In Unity the main menu scene holds the events panel and its
+// prefabs (a group's tile with the event tiles of each type, the tab button, the finished tournament's tile, the
+// info panel, the leaderboards) and sets their fields; this class creates them and sets the fields the code reads.
+// The prefabs' buttons call their handlers in the scene (ClickPlay, ClickInfo, ButtonPressed, claimReward,
+// ClosePanel): a copy made at run time keeps no listener added in code, so a host taps them by calling those.
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class LiveEventsMenu
+{
+    /// <summary>The chests the events' rewards name (Config/TokenCurrencyChests), as the chest switcher shows them.</summary>
+    static readonly string[] ChestIds = { "CrateCraft1", "CrateCraft2", "CrateCraft3" };
+
+    /// <summary>
+    /// The live events panel ("LiveEventsPanel", closed until "LiveEventsButton" opens it) with its tile container
+    /// in a scroll view, the group tile prefab, the entry fee popup, the loading and waiting-for-results panels, the
+    /// rank points, the chest switcher and the 3d backgrounds of the event tiles.
+    /// </summary>
+    public static void Create()
+    {
+        GameObject canvas = new GameObject("LiveEventsCanvas");
+        canvas.AddComponent<RectTransform>();
+        canvas.AddComponent<Canvas>();
+
+        GameObject panelObject = Child("LiveEventsPanel", canvas);
+        panelObject.SetActive(false);
+        panelObject.AddComponent<RectTransform>();
+        LiveEventsPanelHandler panel = panelObject.AddComponent<LiveEventsPanelHandler>();
+        panel.MainCanvas = canvas.GetComponent<Canvas>();
+        panel.ChestsSwitcherHandler = CreateChestSwitcher(panelObject);
+        ScrollRect scroll = UI<ScrollRect>("TilesScroll", panelObject);
+        panel.tileContainer = Child("Tiles", scroll.gameObject);
+        panel.tileContainer.AddComponent<RectTransform>();
+        panel.liveEventsTilePrefab = CreateGroupTile();
+        panel.EntranceFeePopup = UI<LiveEventsEntrancePopupHandler>("EntranceFeePopup", panelObject);
+        Fill(panel.EntranceFeePopup);
+        UI<Button>("StartButton", panel.EntranceFeePopup.gameObject).onClick.AddListener(panel.EntranceFeePopup.startClicked);
+        panel.EntranceFeePopup.gameObject.SetActive(false);
+        panel.LiveEventHordeEnvironments = new LiveEventHordeEnvironmentPrefabConfig[0];
+        panel.LiveEventBossFightEnvironments = new LiveEventHordeEnvironmentPrefabConfig[0];
+        panel.LiveEventCustomEnvironments = new LiveEventHordeEnvironmentPrefabConfig[0];
+        panel.LiveEventHordeEnemiesForLevelPrefabPath = new string[0];
+        panel.LiveEventBossFightEnemiesForLevelPrefabPath = new[] { "LiveEvents/BossFightEnemies01", "LiveEvents/BossFightEnemies02" };
+        panel.LiveEventCustomEnemiesForLevelPrefabPath = new string[0];
+        panel.HordeBackgroundsHandler = CreateBackgrounds("HordeBackgrounds", canvas);
+        panel.BossFightsBackgroundsHandler = CreateBackgrounds("BossFightBackgrounds", canvas);
+        panel.CustomEventBackgroundsHandler = CreateBackgrounds("CustomEventBackgrounds", canvas);
+        Fill(panel);
+        panel.WaitingForRewardsPanel.SetActive(false);
+
+        UI<Button>("LiveEventsButton", canvas).onClick.AddListener(() => panelObject.SetActive(true));
+    }
+
+    static LiveEventChestSwitchHandler CreateChestSwitcher(GameObject parent)
+    {
+        LiveEventChestSwitchHandler chests = Child("ChestsSwitcher", parent).AddComponent<LiveEventChestSwitchHandler>();
+        chests.Ids = ChestIds;
+        // The closed chests, then the opened ones, whose opening animation is shown at its time point.
+        chests.Chests = new GameObject[ChestIds.Length * 2];
+        chests.ChestsOpened = new GameObject[ChestIds.Length];
+        chests.ChestsOpenedTimePoints = new float[ChestIds.Length];
+        for (int i = 0; i < chests.Chests.Length; i++)
+        {
+            chests.Chests[i] = Child("Chest" + i, chests.gameObject);
+        }
+        for (int i = 0; i < ChestIds.Length; i++)
+        {
+            chests.ChestsOpened[i] = chests.Chests[ChestIds.Length + i];
+            chests.ChestsOpened[i].AddComponent<Animation>().clip = new AnimationClip();
+        }
+        return chests;
+    }
+
+    // One background per event level: its preview camera (off until a tile shows it) and the scene root the tile
+    // loads the event's environment into.
+    static LiveEventsAllBackgroundsHandler CreateBackgrounds(string name, GameObject parent)
+    {
+        LiveEventsAllBackgroundsHandler all = Child(name, parent).AddComponent<LiveEventsAllBackgroundsHandler>();
+        all.Backgrounds = new LiveEventsBackgroundHandler[2];
+        for (int i = 0; i < all.Backgrounds.Length; i++)
+        {
+            LiveEventsBackgroundHandler background = Child("Background" + i, all.gameObject).AddComponent<LiveEventsBackgroundHandler>();
+            background.NoLeaderboardsCameraObject = Child("Camera", background.gameObject);
+            background.NoLeaderboardsCameraObject.AddComponent<Camera>().targetTexture = new RenderTexture(256, 256, 0, default(RenderTextureFormat));
+            background.EnvironmentSceneRoot = Child("SceneRoot", background.gameObject);
+            all.Backgrounds[i] = background;
+        }
+        return all;
+    }
+
+    /// <summary>A group's tile: the event tiles of each type, the finished tournament's tile and the tab buttons.</summary>
+    static MultiLiveEventsTileHandler CreateGroupTile()
+    {
+        GameObject prefab = EngineHost.CreatePrefab("MultiLiveEventsTile");
+        prefab.AddComponent<RectTransform>();
+        MultiLiveEventsTileHandler group = prefab.AddComponent<MultiLiveEventsTileHandler>();
+        group.tileContainer = Child("Tiles", prefab);
+        group.buttonsContainer = Child("Tabs", prefab);
+        group.hordeTilePrefab = CreateEventTile<LiveEventsHordeTileHandler>("HordeTile");
+        group.bossFightTilePrefab = CreateEventTile<LiveEventsTileHandler>("BossFightTile");
+        group.coopTilePrefab = CreateEventTile<LiveEventsTileHandler>("CoopTile");
+        group.versusTilePrefab = CreateEventTile<LiveEventsTileHandler>("VersusTile");
+        group.tournamentResultTilePrefab = CreateResultTile();
+
+        GameObject buttonPrefab = EngineHost.CreatePrefab("LiveEventTab");
+        buttonPrefab.AddComponent<RectTransform>();
+        LiveEventButtonHandler button = buttonPrefab.AddComponent<LiveEventButtonHandler>();
+        button.buttonText = UI<Text>("Text", buttonPrefab);
+        button.selectedState = Child("Selected", buttonPrefab);
+        buttonPrefab.AddComponent<Button>();
+        group.buttonPrefab = button;
+        return group;
+    }
+
+    /// <summary>
+    /// An event tile: the play button (a delayed button with its three texts: free, with a fee, disabled or
+    /// counting down), the fee, the requirement panel, the rewards, the league, the info button with the info panel,
+    /// and the leaderboards a finished event shows.
+    /// </summary>
+    static T CreateEventTile<T>(string name) where T : LiveEventsTileHandler
+    {
+        GameObject prefab = EngineHost.CreatePrefab(name);
+        prefab.AddComponent<RectTransform>();
+        T tile = prefab.AddComponent<T>();
+        tile.PlayButton = UI<DelayedButton>("PlayButton", prefab).gameObject;
+        tile.PlayButtonTexts = new[] { UI<Text>("PlayText", tile.PlayButton), UI<Text>("PlayFeeText", tile.PlayButton), UI<Text>("DisabledText", tile.PlayButton) };
+        tile.DisablealbeButtonHandler = tile.PlayButton.AddComponent<DisableableButton>();
+        tile.InfoButton = UI<Button>("InfoButton", prefab).gameObject;
+        tile.InfoPanel = CreateInfoPanel();
+        tile.LeaderboardsPrefab = CreateLeaderboard(EngineHost.CreatePrefab("Leaderboards")).gameObject;
+        tile.RewardRankPoints = new[] { UI<Text>("RankPoints1", prefab), UI<Text>("RankPoints2", prefab), UI<Text>("RankPoints3", prefab) };
+        tile.leagueColor = new[] { Color.gray, new Color(0f, 1f, 0f), new Color(0f, 0f, 1f), new Color(1f, 0f, 1f), new Color(1f, 0.92f, 0.016f) };
+        tile.LeaderboardLocalScrollRectExtendedRef = UI<ScrollRectExtended>("LocalScroll", prefab);
+        tile.LeaderboardGlobalScrollRectExtendedRef = UI<ScrollRectExtended>("GlobalScroll", prefab);
+        Fill(tile);
+        tile.LoadingIndicator.SetActive(false);
+        return tile;
+    }
+
+    static LiveEventsInfoPanelHandler CreateInfoPanel()
+    {
+        GameObject prefab = EngineHost.CreatePrefab("LiveEventsInfoPanel");
+        prefab.AddComponent<RectTransform>();
+        LiveEventsInfoPanelHandler info = prefab.AddComponent<LiveEventsInfoPanelHandler>();
+        GameObject token = EngineHost.CreatePrefab("LiveEventToken");
+        info.TokenPrefab = token.AddComponent<LiveEventTokenHandler>();
+        Fill(info.TokenPrefab);
+        Fill(info);
+        UI<Button>("CloseButton", prefab);
+        return info;
+    }
+
+    /// <summary>A finished tournament's tile: place, best time, reward, league change and the claim button.</summary>
+    static TournamentResultTileHandler CreateResultTile()
+    {
+        GameObject prefab = EngineHost.CreatePrefab("TournamentResultTile");
+        prefab.AddComponent<RectTransform>();
+        TournamentResultTileHandler tile = prefab.AddComponent<TournamentResultTileHandler>();
+        tile.claimButton = UI<Button>("ClaimButton", prefab).gameObject;
+        tile.leaguesInfo = new TournamentResultTileHandler.LeagueInfo[5];
+        for (int i = 0; i < tile.leaguesInfo.Length; i++)
+        {
+            tile.leaguesInfo[i].leagueEmblems = new[] { new Sprite(), new Sprite() };
+            tile.leaguesInfo[i].leaugeColor = Color.white;
+        }
+        Fill(tile);
+        return tile;
+    }
+
+    /// <summary>
+    /// The leaderboards (under parent): league ("local") and global lists with their headers, rows and the
+    /// player's own global row.
+    /// </summary>
+    public static LeaderboardHandler CreateLeaderboard(GameObject parent)
+    {
+        parent.AddComponent<RectTransform>();
+        LeaderboardHandler board = parent.AddComponent<LeaderboardHandler>();
+        GameObject row = EngineHost.CreatePrefab("LeaderboardPlayer");
+        row.AddComponent<RectTransform>();
+        Fill(row.AddComponent<LeaderboardPlayerHandler>());
+        board.PlayerPrefab = row;
+        GameObject local = EngineHost.CreatePrefab("LocalLeaderboard");
+        local.AddComponent<RectTransform>();
+        LocalLeaderboardHandler localBoard = local.AddComponent<LocalLeaderboardHandler>();
+        localBoard.playerPrefab = row;
+        localBoard.trophyGroupPrefab = EngineHost.CreatePrefab("TrophyGroup");
+        Fill(localBoard.trophyGroupPrefab.AddComponent<TrophyGroup>());
+        localBoard.coin = new System.Collections.Generic.List<LocalLeaderboardHandler.rewardCurrencyIcon>();
+        localBoard.hc = new System.Collections.Generic.List<LocalLeaderboardHandler.rewardCurrencyIcon>();
+        Fill(localBoard);
+        board.LocalLeaderboardPrefab = local;
+        board.GlobalScrollRectExtended = UI<ScrollRectExtended>("GlobalScroll", parent);
+        board.LocalScrollRectExtended = UI<ScrollRectExtended>("LocalScroll", parent);
+        Fill(board);
+        return board;
+    }
+
+    /// <summary>
+    /// Gives each public field of the component that the scene sets and that is still empty a blank object of
+    /// its type under the component's object (texts, images, objects, and the game's own components with their
+    /// fields filled the same way); prefabs and lists are set by the callers.
+    /// </summary>
+    public static void Fill(Component component)
+    {
+        Fill(component, 2);
+    }
+
+    static void Fill(Component component, int depth)
+    {
+        foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            Type type = field.FieldType;
+            object value = field.GetValue(component);
+            // Prefabs, and the panel, tile and info panel that the code hands a tile at run time, are not the scene's.
+            if ((value is UnityEngine.Object && (UnityEngine.Object)value) || (!(value is UnityEngine.Object) && value != null) || field.Name.EndsWith("Prefab")
+                || typeof(LiveEventsPanelHandler).IsAssignableFrom(type) || typeof(LiveEventsTileHandler).IsAssignableFrom(type) || typeof(LiveEventsInfoPanelHandler).IsAssignableFrom(type))
+            {
+                continue;
+            }
+            if (type == typeof(GameObject))
+            {
+                field.SetValue(component, Child(field.Name, component.gameObject));
+            }
+            else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && depth > 0 && (type.Namespace == "UnityEngine.UI" || type.Assembly == typeof(LiveEventsPanelHandler).Assembly || type == typeof(RectTransform) || type == typeof(Canvas)))
+            {
+                GameObject child = Child(field.Name, component.gameObject);
+                child.AddComponent<RectTransform>();
+                Component made = type == typeof(RectTransform) ? child.GetComponent<RectTransform>() : (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(type).Invoke(child, null);
+                field.SetValue(component, made);
+                if (type.Assembly == typeof(LiveEventsPanelHandler).Assembly)
+                {
+                    Fill(made, depth - 1);
+                }
+            }
+            else if (type == typeof(Sprite))
+            {
+                field.SetValue(component, new Sprite());
+            }
+        }
+    }
+
+    static GameObject Child(string name, GameObject parent)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent.transform, false);
+        return child;
+    }
+
+    static T UI<T>(string name, GameObject parent) where T : Component
+    {
+        GameObject child = Child(name, parent);
+        child.AddComponent<RectTransform>();
+        return child.AddComponent<T>();
+    }
+}
