@@ -41,9 +41,10 @@ public static class LiveEventsMenu
         panel.LiveEventHordeEnvironments = new LiveEventHordeEnvironmentPrefabConfig[0];
         panel.LiveEventBossFightEnvironments = new LiveEventHordeEnvironmentPrefabConfig[0];
         panel.LiveEventCustomEnvironments = new LiveEventHordeEnvironmentPrefabConfig[0];
-        panel.LiveEventHordeEnemiesForLevelPrefabPath = new string[0];
+        // The enemies a tile shows per event level.
+        panel.LiveEventHordeEnemiesForLevelPrefabPath = new[] { "LiveEvents/HordeEnemies01", "LiveEvents/HordeEnemies02" };
         panel.LiveEventBossFightEnemiesForLevelPrefabPath = new[] { "LiveEvents/BossFightEnemies01", "LiveEvents/BossFightEnemies02" };
-        panel.LiveEventCustomEnemiesForLevelPrefabPath = new string[0];
+        panel.LiveEventCustomEnemiesForLevelPrefabPath = new[] { "LiveEvents/CustomEnemies01", "LiveEvents/CustomEnemies02" };
         panel.HordeBackgroundsHandler = CreateBackgrounds("HordeBackgrounds", canvas);
         panel.BossFightsBackgroundsHandler = CreateBackgrounds("BossFightBackgrounds", canvas);
         panel.CustomEventBackgroundsHandler = CreateBackgrounds("CustomEventBackgrounds", canvas);
@@ -162,7 +163,8 @@ public static class LiveEventsMenu
         tile.leaguesInfo = new TournamentResultTileHandler.LeagueInfo[5];
         for (int i = 0; i < tile.leaguesInfo.Length; i++)
         {
-            tile.leaguesInfo[i].leagueEmblems = new[] { new Sprite(), new Sprite() };
+            // The emblems of 1st, 2nd-3rd and a lower place.
+            tile.leaguesInfo[i].leagueEmblems = new[] { new Sprite(), new Sprite(), new Sprite() };
             tile.leaguesInfo[i].leaugeColor = Color.white;
         }
         Fill(tile);
@@ -175,6 +177,9 @@ public static class LiveEventsMenu
     /// </summary>
     public static LeaderboardHandler CreateLeaderboard(GameObject parent)
     {
+        // Set up before it wakes: its Awake makes the league list.
+        bool active = parent.activeSelf;
+        parent.SetActive(false);
         parent.AddComponent<RectTransform>();
         LeaderboardHandler board = parent.AddComponent<LeaderboardHandler>();
         GameObject row = EngineHost.CreatePrefab("LeaderboardPlayer");
@@ -190,10 +195,12 @@ public static class LiveEventsMenu
         localBoard.coin = new System.Collections.Generic.List<LocalLeaderboardHandler.rewardCurrencyIcon>();
         localBoard.hc = new System.Collections.Generic.List<LocalLeaderboardHandler.rewardCurrencyIcon>();
         Fill(localBoard);
+        local.AddComponent<ScrollRectExtended>();
         board.LocalLeaderboardPrefab = local;
         board.GlobalScrollRectExtended = UI<ScrollRectExtended>("GlobalScroll", parent);
         board.LocalScrollRectExtended = UI<ScrollRectExtended>("LocalScroll", parent);
         Fill(board);
+        parent.SetActive(active);
         return board;
     }
 
@@ -222,6 +229,10 @@ public static class LiveEventsMenu
             if (type == typeof(GameObject))
             {
                 field.SetValue(component, Child(field.Name, component.gameObject));
+            }
+            else if (type == typeof(Transform))
+            {
+                field.SetValue(component, Child(field.Name, component.gameObject).transform);
             }
             else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && depth > 0 && (type.Namespace == "UnityEngine.UI" || type.Assembly == typeof(LiveEventsPanelHandler).Assembly || type == typeof(RectTransform) || type == typeof(Canvas)))
             {

@@ -86,4 +86,287 @@ public class LiveEventsTests : GameDataTest
         Assert.Equal(20, Event("HORDE").entranceFeeCost);
         Assert.Equal(GameCurrency.GEMS, Event("HORDE").entranceFeeCurrency);
     }
+
+    // Plays the joined horde run to its end (the timer has run 1 s) and shows the results: the score goes to the
+    // event's boards, the victory panel's tap shows the results screen.
+    static LiveEventResultsScreen FinishHordeRun()
+    {
+        OpenMenu();
+        OpenPanel();
+        Tile<LiveEventsHordeTileHandler>("HORDE").ClickPlay();
+        TestScene.Run(2f);
+        // The mode runs the event's timer: 1 s.
+        LiveEventTimer timer = LevelController.Instance.liveEventResultsScreen.liveEventTimer;
+        for (int i = 0; i < 20; i++)
+        {
+            EngineHost.Step(0.05f);
+            timer.updateTimer();
+        }
+        LiveEventResultsScreen results = LevelController.Instance.liveEventResultsScreen;
+        results.showResults(true);
+        TestScene.Run(1f);
+        results.victoryPanel.GetComponent<Button>().onClick.Invoke();
+        TestScene.Run(1f);
+        return results;
+    }
+
+    // J11 + J12: a finished horde run shows its results with the best time; the score is submitted: the player joins
+    // the tournament in the league of his index, his place on the league board is kept for the season's results.
+    [Fact]
+    public void J11_J12_AFinishedRunShowsItsResultsKeepsTheBestTimeAndSubmitsTheScoreToTheLeague()
+    {
+        LiveEventResultsScreen results = FinishHordeRun();
+        Assert.True(results.resultsPanel.activeSelf);
+        Assert.Equal(1f, GameData.Instance.getLiveEventBestTime(1), 2);
+        PlayerData.LastTournamentResult kept = GameData.Instance.getLastLiveEventTournamentsResults().Single();
+        Assert.Equal(new[] { 1, 0, 100 }, new[] { kept.tournamentId, kept.playerPosition, kept.playerScore });
+        int board = -1;
+        PlayerRecord mine = null;
+        LeaderboardController.Instance.GetLeaderboardId(1, (ok, id) => board = id);
+        TestScene.Run(0.2f);
+        LeaderboardController.Instance.getPlayerScore(board, (ok, record) => mine = record);
+        TestScene.Run(0.2f);
+        Assert.Equal(100, mine.Score);
+
+        results.backToMenu();
+        TestScene.Run(2f);
+        Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    // J13: the league and global leaderboards; a reload of the global list replaces its rows (slip #17).
+    [Fact]
+    public void J13_TheGlobalLeaderboardListsTheBoardAndAReloadDoesNotRepeatIt()
+    {
+        OpenMenu();
+        LeaderboardHandler board = LiveEventsMenu.CreateLeaderboard(new GameObject("Leaderboards"));
+        TestScene.Run(0.1f);
+        board.SetGlobalLeaderboardId(912, true);
+        board.ChangeHeaderToLocal(false);
+        TestScene.Run(1f);
+        Assert.Equal(6, board.GlobalPlayerPanel.transform.childCount);
+        Assert.Equal("Deneb", board.GlobalPlayerPanel.transform.GetChild(3).GetComponent<LeaderboardPlayerHandler>().Name.text);
+        board.ResfreshLeaderboard();
+        TestScene.Run(1f);
+        Assert.Equal(6, board.GlobalPlayerPanel.transform.childCount);
+    }
+
+    static void EndedTournament(int place)
+    {
+        var message = new SWIMManager.TournamentEndMessage { tid = 1, bp = place, sv = 4200, n = "Horde", tcfg = new SWIMManager.TournamentCustomConfig { eventLevel = 1, eventType = "HORDE" } };
+        GameData.Instance.AddTournamentEndMessage(message);
+    }
+
+    // J14: a finished horde tournament shows its result tile instead of the event; 2nd place in league 1 claims
+    // 20 gems and 30 rank points and promotes to league 2.
+    [Fact]
+    public void J14_ClaimingASecondPlacePaysTheLeaguesRewardAndPromotes()
+    {
+        OpenMenu();
+        EndedTournament(1);
+        OpenPanel();
+        TournamentResultTileHandler tile = Tile<TournamentResultTileHandler>("HORDE");
+        Assert.Equal("2", tile.playerTournamentPositionText.text);
+        Assert.Equal("+20", tile.currencyRewardAmountText.text);
+        int gems = GameData.Instance.getGems();
+
+        tile.claimReward();
+        TestScene.Run(0.5f);
+        Assert.Equal(gems + 20, GameData.Instance.getGems());
+        Assert.Equal(30, GameData.Instance.getPlayerRankPoints());
+        Assert.Equal(1, GameData.Instance.getTournamentLeagueIndex("HORDE", 0));
+        Assert.Empty(GameData.Instance.GetTournamentEndMessages());
+    }
+
+    // Slip #15: a place beyond every reward tier (51st of a room of 50 ranks) earns nothing instead of breaking the tile.
+    [Fact]
+    public void APlaceBeyondEveryRewardTierClaimsNothing()
+    {
+        OpenMenu();
+        EndedTournament(60);
+        OpenPanel();
+        int gems = GameData.Instance.getGems(), coins = GameData.Instance.getCoins();
+        Tile<TournamentResultTileHandler>("HORDE").claimReward();
+        TestScene.Run(0.5f);
+        Assert.Equal(new[] { gems, coins, 0 }, new[] { GameData.Instance.getGems(), GameData.Instance.getCoins(), GameData.Instance.getPlayerRankPoints() });
+    }
+
+    // J9: the info button opens the event's info panel (one at a time); closing it frees the slot.
+    [Fact]
+    public void J9_TheInfoButtonOpensOneInfoPanelAndClosingItFreesIt()
+    {
+        OpenMenu();
+        LiveEventsPanelHandler panel = OpenPanel();
+        LiveEventsTileHandler versus = Tile<LiveEventsTileHandler>("VERSUS");
+        versus.ClickInfo();
+        LiveEventsInfoPanelHandler info = panel.CurrentInfoPanel;
+        Assert.NotNull(info);
+        Assert.Equal("LIVE_EVENTS_INFO_TITLE", info.PanelTitleText.text);
+        Tile<LiveEventsTileHandler>("COOP").ClickInfo();
+        Assert.Same(info, panel.CurrentInfoPanel);
+        info.ClosePanel();
+        TestScene.Run(0.1f);
+        Assert.Null(panel.CurrentInfoPanel);
+    }
+
+    // J10: the listed events schedule the events notification at the soonest end and the horde's an hour before.
+    [Fact]
+    public void J10_TheEventsNotificationsAreScheduledAtTheSoonestEnd()
+    {
+        OpenMenu();
+        long end = LiveEventsController.Instance.getUpcomingTimeOfNextEvent();
+        Assert.Equal(end, GameData.Instance.getLiveEventNotificationTimestamp());
+        var scheduled = Get<System.Collections.IDictionary>(PushNotificationsManager.Instance, "_scheduled");
+        Assert.True(scheduled.Contains(LocalPushNotificationIds.NOTIFY_EVENTS));
+        Assert.True(scheduled.Contains(LocalPushNotificationIds.NOTIFY_EVENTS_END));
+    }
+
+    // The console commands typed at the start: eventWepReq 0 lifts the weapon requirements, eventtype asks the
+    // server for the tournaments again.
+    [Fact]
+    public void TheConsoleCommandsLiftWeaponRequirementsAndRequestTheEventsAgain()
+    {
+        OpenMenu();
+        LiveEvent coop = Event("COOP");
+        coop.requiredWeaponName = "WEAPON_DEFAULT";
+        coop.requiredWeaponLevel = 99;
+        Assert.False(LiveEventsController.Instance.isWeaponRequirementsMet(coop));
+        ConsoleCommandManager.RunConsoleCommand("eventWepReq 0");
+        Assert.True(LiveEventsController.Instance.isWeaponRequirementsMet(coop));
+        ConsoleCommandManager.RunConsoleCommand("eventWepReq 1");
+        Assert.False(LiveEventsController.Instance.isWeaponRequirementsMet(coop));
+
+        ConsoleCommandManager.RunConsoleCommand("eventtype 2");
+        Assert.False(LiveEventsController.Instance.isRequestTournamentsCompleted());
+        TestScene.Run(0.3f);
+        Assert.True(LiveEventsController.Instance.isRequestTournamentsCompleted());
+        Assert.NotSame(coop, Event("COOP"));
+    }
+
+    // A paid entry: the fee popup takes the versus fee (100 coins) and starts the match; too few coins start nothing.
+    // While a transition runs no match starts, and the fee stays with the player (slip #7).
+    [Fact]
+    public void APaidEntryTakesTheFeeOnlyWhenTheMatchStarts()
+    {
+        OpenMenu();
+        LiveEventsPanelHandler panel = OpenPanel();
+        GameData.Instance.spendCoins(GameData.Instance.getCoins());
+        Tile<LiveEventsTileHandler>("VERSUS").ClickPlay();
+        Assert.True(panel.EntranceFeePopup.gameObject.activeSelf);
+        panel.EntranceFeePopup.startClicked();
+        Assert.False(GameData.Instance.isLiveEventSession());
+
+        GameData.Instance.addCoins(150, "test", false);
+        TransitionManager.Instance.transitionTo("MainMenu");
+        panel.EntranceFeePopup.startClicked();
+        Assert.Equal(150, GameData.Instance.getCoins());
+        TestScene.Run(2f);
+
+        panel = OpenPanel();
+        Tile<LiveEventsTileHandler>("VERSUS").ClickPlay();
+        panel.EntranceFeePopup.startClicked();
+        Assert.Equal(50, GameData.Instance.getCoins());
+        Assert.True(GameData.Instance.isLiveEventVersus());
+    }
+
+    // A versus tile's matchmaking: the global board's window around the player is fetched after his rank, so the
+    // bots take the board's names (slip #2).
+    class SearchingTile : LiveEventsTileHandler
+    {
+        public void Search() { StartCoroutine(RequestTopGlobalScores()); }
+        public List<PlayerRecord> Names { get { return _playerRecords; } }
+    }
+
+    [Fact]
+    public void MatchmakingFetchesTheBoardsNamesForTheBots()
+    {
+        OpenMenu();
+        SearchingTile tile = new GameObject("Tile").AddComponent<SearchingTile>();
+        TestScene.Set(tile, "_liveEvent", Event("VERSUS"));
+        tile.Search();
+        TestScene.Run(1f);
+        Assert.Equal(new[] { "Vega", "Orion", "Lyra", "Deneb", "Altair", "Rigel" }, tile.Names.Select(r => r.Name));
+    }
+
+    // Slip #1: with no event running the list is not asked for again on every frame; slip #5: an event without
+    // rewards has none (no phantom chest).
+    [Fact]
+    public void WithNoRunningEventTheListIsNotReRequestedAndAnEventWithoutRewardsHasNone()
+    {
+        OpenMenu();
+        LiveEventsController controller = LiveEventsController.Instance;
+        typeof(LiveEventsController).GetMethod("getTournamentsCompleted", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(controller, new object[] { true, new List<TournamentData>() });
+        int asked = 0;
+        for (int i = 0; i < 10; i++)
+        {
+            EngineHost.Step(0.2f);
+            if (!controller.isRequestTournamentsCompleted()) asked++;
+        }
+        Assert.Equal(0, asked);
+
+        LiveEvent coop = new LiveEvent { resourceName = "NoRewards" };
+        typeof(LiveEventsController).GetMethod("initializeEventRewardsFromSWRVE", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, new object[] { coop });
+        Assert.Empty(coop.rewards);
+    }
+
+    // Slip #4: a group with an event of a type the game does not know builds its other tiles and is destroyed
+    // without error.
+    [Fact]
+    public void AGroupWithAnUnknownEventTypeIsBuiltAndDestroyed()
+    {
+        OpenMenu();
+        LiveEventsPanelHandler panel = OpenPanel();
+        MultiLiveEventsTileHandler group = Object.Instantiate(panel.liveEventsTilePrefab, panel.tileContainer.transform);
+        group.SetEvents(new List<LiveEvent> { new LiveEvent { eventType = "RACE", tournamentId = 9 }, Event("VERSUS") }, panel, 9);
+        group.OnSearchStateChange(true);
+        group.HandleDestroy();
+    }
+
+    // Slip #21: a tile disabled without its object and enabled again runs one play-button timer, not two.
+    [Fact]
+    public void ATileEnabledAgainRunsOneTimer()
+    {
+        OpenMenu();
+        OpenPanel();
+        LiveEventsTileHandler versus = Tile<LiveEventsTileHandler>("VERSUS");
+        versus.enabled = false;
+        versus.enabled = true;
+        TestScene.Run(0.1f);
+        Assert.Equal(1, Running(versus, "TimerUpdate"));
+    }
+
+    // Slip #20: the rank points pop in with the spring ease the screen asks for.
+    [Fact]
+    public void TheRankPointsScaleInWithASpring()
+    {
+        LiveEventResultsScreen results = FinishHordeRun();
+        GameObject reference = new GameObject("Reference");
+        iTween.ScaleFrom(reference, new System.Collections.Hashtable { { "scale", Vector3.one * 3f }, { "time", .5f }, { "ignoretimescale", true }, { "easetype", "spring" } });
+        results.StartCoroutine((System.Collections.IEnumerator)typeof(LiveEventResultsScreen).GetMethod("scaleInRankPoints", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(results, new object[] { 0f, 10 }));
+        TestScene.Run(0.15f);
+        Assert.Equal(reference.transform.localScale.x, results.rankPointsEarnedContainer.transform.localScale.x, 3);
+        results.backToMenu();
+        TestScene.Run(2f);
+    }
+
+    // The engine's running coroutines of the component named like routine.
+    static int Running(MonoBehaviour owner, string routine)
+    {
+        var running = (System.Collections.IEnumerable)typeof(Coroutine).Assembly.GetType("UnityEngine.Coroutines")
+            .GetField("s_Running", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        return running.Cast<Coroutine>().Count(c => Get<MonoBehaviour>(c, "m_Owner") == owner && !Get<bool>(c, "m_Done")
+            && Get<System.Collections.IEnumerator>(c, "m_Routine").GetType().Name.Contains(routine));
+    }
+
+    // Slip #8: a season's results overdue with no place kept: the panel keeps one results checker, not one more a second.
+    [Fact]
+    public void OverdueResultsWithoutAPlaceKeepOneChecker()
+    {
+        OpenMenu();
+        GameData.Instance.setLastLiveEventTournamentResult(1, 0, -1, 0);
+        GameData.Instance.setLastTournamentEndTimestamp(Utils.getSystemTimestamp() - 1000);
+        LiveEventsPanelHandler panel = OpenPanel();
+        TestScene.Run(5f);
+        Assert.True(Running(panel, "CheckingForResultsAvailability") <= 1);
+    }
 }
