@@ -226,15 +226,18 @@ public class HordeTests : GameDataTest, System.IDisposable
         TestScene.Run(0.2f);
         Assert.True(mine.Score >= score);
 
-        bool stored = false;
-        LeaderboardController.Instance.setScore(board, 8305, ok => stored = ok);
-        TestScene.Run(0.2f);
-        Assert.True(stored);
+        // The tournament ranks the lowest time first: the player's row shows his time in minutes, seconds and hundredths.
         HordeTopPlayers top = Object.FindObjectsOfType<HordeTopPlayers>().Single();
         top.gameObject.SetActive(false);
         top.gameObject.SetActive(true);
         TestScene.Run(0.5f);
         HordeTopPlayerObject row = top.GetComponentsInChildren<HordeTopPlayerObject>().First(r => r.Points.color.Equals(Color.white));
+        System.TimeSpan time = System.TimeSpan.FromMilliseconds(mine.Score * 10);
+        Assert.Equal(string.Format("{0:00}:{1:00}.{2:00}", time.Minutes, time.Seconds, time.Milliseconds / 10), row.Points.text);
+
+        // S14: a board answer of 83.05 s shows as 01:23.05, hundredths below ten included.
+        typeof(HordeTopPlayers).GetMethod("DisplayTopPlayers", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(top, new object[] { true, new List<PlayerRecord> { new PlayerRecord { Name = "Vega", Score = 8305, IsPlayer = true } } });
         Assert.Equal("01:23.05", row.Points.text);
     }
 

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // J14 versus (deathmatch) and J16 ghosts: the start's "Game" scene joined through LiveEventsController.playLiveEvent
-// with the session's ghosts, as the event tile joins it; the map is Config/LiveEvents/VersusArena.
+// with the session's ghosts, as the event tile joins it; the map is Config/LiveEvents/VERSUS/VersusMapConfig01.
 public class VersusTests : GameDataTest
 {
     public VersusTests()
@@ -18,7 +18,7 @@ public class VersusTests : GameDataTest
         EngineHost.Step(0f);
     }
 
-    static LiveEvent Versus(string map = "Config/LiveEvents/VersusArena")
+    static LiveEvent Versus(string map = "Config/LiveEvents/VERSUS/VersusMapConfig01")
     {
         LiveEvent liveEvent = new LiveEvent();
         liveEvent.eventType = "VERSUS";
