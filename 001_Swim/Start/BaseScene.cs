@@ -388,7 +388,7 @@ public static class BaseScene
 
     // The offer popup: the offer's 3D model (shown by its own render rig), its header, and the buy button, whose
     // purchaser buys the offer's product and shows its price; a completed purchase reaches the popup.
-    static ShopOfferPopupHandler CreateOfferPopup(GameObject parent)
+    internal static ShopOfferPopupHandler CreateOfferPopup(GameObject parent)
     {
         GameObject popupObject = Child("OfferPopup", parent);
         popupObject.SetActive(false);

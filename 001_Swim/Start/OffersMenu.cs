@@ -21,7 +21,7 @@ public static class OffersMenu
         content.sizeDelta = new Vector2(1050, 400);
         GameObject hiddenTiles = Child("HiddenOfferTiles", shop);
         hiddenTiles.SetActive(false);
-        ShopOfferPopupHandler popup = CreateOfferPopup(shop);
+        ShopOfferPopupHandler popup = BaseScene.CreateOfferPopup(shop);
 
         ShopSpecialOfferTileHandler special = UI<ShopSpecialOfferTileHandler>("SpecialOfferTile", content.gameObject);
         special.HeaderText = UI<Text>("Header", special.gameObject);
@@ -63,28 +63,6 @@ public static class OffersMenu
 
         CreateWelcomeOfferPopup(WelcomeOfferType.WelcomeOffer1, Purchaser.ProductList.WEL_OFF_1, !GameData.Instance.SawWelcomeOfferPopup1, special, null);
         CreateWelcomeOfferPopup(WelcomeOfferType.WelcomeOffer3, Purchaser.ProductList.WEL_OFF_3, !GameData.Instance.SawWelcomeOfferPopup3, null, custom);
-    }
-
-    // The offer popup: the offer's 3D model (shown by its own render rig), its header, and the buy button, whose
-    // purchaser buys the offer's product and shows its price; a completed purchase reaches the popup.
-    static ShopOfferPopupHandler CreateOfferPopup(GameObject parent)
-    {
-        GameObject popupObject = Child("ShopOfferPopup", parent);
-        popupObject.SetActive(false);
-        ShopOfferPopupHandler popup = popupObject.AddComponent<ShopOfferPopupHandler>();
-        popup.MainObject = popupObject;
-        popup.RenderedToTextureObjectHandler = new GameObject("ShopOfferRenderRig").AddComponent<RenderedToTextureObjectHandler>();
-        popup.Shop3DOfferUIHandler = Child("OfferTexts", popupObject).AddComponent<Shop3DOfferUIHandler>();
-        popup.Shop3DOfferUIHandler.HeaderText = UI<Text>("Header", popup.Shop3DOfferUIHandler.gameObject);
-        popup.LoadingIndicator = Child("LoadingIndicator", popupObject);
-        Button buy = UI<Button>("BuyButton", popupObject);
-        popup.BuyNowForText = UI<Text>("Text", buy.gameObject);
-        popup.ActivePurchaser = buy.gameObject.AddComponent<Purchaser>();
-        buy.onClick.AddListener(popup.ButtonBuyClicked);
-        buy.onClick.AddListener(popup.ActivePurchaser.BuyProduct);
-        popup.ActivePurchaser.onPurchaseComplete.AddListener(product => popup.PurchaseCompleted());
-        UI<Button>("CloseButton", popupObject).onClick.AddListener(popup.ClosePopup);
-        return popup;
     }
 
     // A welcome offer popup: its handler counts the offer's day down and hides the popup (MainObject) when it ends;
