@@ -394,6 +394,9 @@ public static class GameScene
         GameObject ground = new GameObject("Terrain") { layer = TerrainLayer };
         ground.transform.position = new Vector3(map.mapSize.x / 2f, -0.1f, map.mapSize.y / 2f);
         ground.AddComponent<BoxCollider>().size = new Vector3(map.mapSize.x, 0.2f, map.mapSize.y);
+        // The teammates the coop tile matched come down in their beacons as ghosts.
+        EngineHost.SetResource("Prefabs/Characters/Player", CreatePlayerPrefab());
+        new GameObject("GhostController").AddComponent<GhostController>();
 
         GameObject generator = new GameObject("Generator");
         generator.SetActive(false);

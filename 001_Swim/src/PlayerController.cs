@@ -96,11 +96,17 @@ public class PlayerController : MonoBehaviour
         gameObject.SetActive(true);
     }
 
+    /// <summary>Each other player of the level also has this player's own skills from now on.</summary>
     public void GiveSkillsToOtherTeammates()
     {
-        // Called for every coop player once all have spawned (LevelController.PlayerHasBeenSpawned); no caller,
-        // name, comment or data says which skills a player shares or how a teammate would take them.
-        throw new NotImplementedException("live events (issue 10): the skills a coop player shares with its teammates are not known");
+        PlayerSkillsData skills = GetComponent<PlayerSkillsData>();
+        foreach (GameObject teammate in LevelController.Instance.getPlayers())
+        {
+            if (teammate != gameObject)
+            {
+                teammate.GetComponent<PlayerSkillsData>().takeSkillsOf(skills);
+            }
+        }
     }
 
     private void setComponentsEnabled(bool enabledState)

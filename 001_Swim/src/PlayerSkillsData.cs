@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -11,6 +12,8 @@ public class PlayerSkillsData : MonoBehaviour
 
     // The ghost whose skills this player carries; null for the local player.
     private SessionPlayerGhostData _ghostData;
+    // The coop teammates whose skills this carrier shares (PlayerController.GiveSkillsToOtherTeammates).
+    private readonly List<PlayerSkillsData> _teammates = new List<PlayerSkillsData>();
 
     void Awake()
     {
@@ -23,9 +26,23 @@ public class PlayerSkillsData : MonoBehaviour
 
     /// <summary>
     /// A ghost has the skills it was generated with; the local player has each skill that is
-    /// unlocked and fits the class it plays.
+    /// unlocked and fits the class it plays. Either also has the skills its coop teammates gave it.
     /// </summary>
     public bool HaveSkill(string id)
+    {
+        return ownsSkill(id) || _teammates.Exists(x => x.ownsSkill(id));
+    }
+
+    /// <summary>Shares the teammate's own skills with this carrier, at the teammate's levels.</summary>
+    public void takeSkillsOf(PlayerSkillsData teammate)
+    {
+        if (teammate != this && !_teammates.Contains(teammate))
+        {
+            _teammates.Add(teammate);
+        }
+    }
+
+    private bool ownsSkill(string id)
     {
         if (_ghostData != null)
         {
@@ -63,8 +80,20 @@ public class PlayerSkillsData : MonoBehaviour
         return GameData.Instance.getSkills().PlayerClassSkills.Find(x => x.LimitedToClass == playerClass);
     }
 
-    // The zero-based level the carrier has of the skill.
+    // The zero-based level the carrier has of the skill: a skill it only has from teammates is at the
+    // highest level they have it.
     private int getSkillLevel(string id)
+    {
+        if (!ownsSkill(id) && HaveSkill(id))
+        {
+            int level = 0;
+            _teammates.FindAll(x => x.ownsSkill(id)).ForEach(x => level = Mathf.Max(level, x.getOwnSkillLevel(id)));
+            return level;
+        }
+        return getOwnSkillLevel(id);
+    }
+
+    private int getOwnSkillLevel(string id)
     {
         if (_ghostData != null)
         {

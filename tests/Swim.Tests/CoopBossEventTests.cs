@@ -10,8 +10,7 @@ public class CoopBossEventTests : GameDataTest
 {
     public CoopBossEventTests()
     {
-        // Logged, not thrown, as in the game: the first scene's tournament list, and the coop skill sharing of
-        // PlayerController (GiveSkillsToOtherTeammates), which the ghosts' part of this issue brings.
+        // Logged, not thrown, as in the game: the first scene's tournament list.
         EngineHost.RethrowExceptions = false;
         EngineHost.RegisterScene("Game", GameScene.Create);
         Program.CreateFirstScene();
@@ -147,6 +146,25 @@ public class CoopBossEventTests : GameDataTest
         Assert.True(Results().failureHeader.activeSelf);
         Assert.Equal(2, Results().resultsScreenRewardsProgressBar.getNumberOfGainedRewards());
         Assert.Equal(30, GameData.Instance.getPlayerRankPoints());
+    }
+
+    // Once the last coop player has spawned, each also has its teammates' skills, at their levels.
+    [Fact]
+    public void CoopPlayersShareTheirSkills()
+    {
+        Skill objectives = GameData.Instance.getSkills().PassiveFasterObjectiveCompletion;
+        SessionPlayerGhostData rex = new SessionPlayerGhostData("Rex", 10, EPlayerClassType.PLAYER_CLASS_STANDARD, WeaponIds.WEAPON_PLAYER_DEFAULT, 0);
+        rex.ghostSkills.Add(new GhostSkill(objectives.Id, 2));
+        LiveEventsController.Instance.playLiveEvent(Event("COOP", "Config/LiveEvents/COOP/CoopMapConfig01", 4), new List<SessionPlayerGhostData> { rex });
+        PlayerSkillsData local = null;
+        TestScene.Run(0.5f);
+        local = LevelController.Instance.player.GetComponent<PlayerSkillsData>();
+        Assert.False(local.HaveSkill(objectives.Id));
+
+        TestScene.Run(5f);
+        Assert.Equal(2, LevelController.Instance.getPlayers().Count);
+        Assert.True(local.HaveSkill(objectives.Id));
+        Assert.Equal(objectives.Upgrades[0].valuesPerLevel[2], local.getSkillValue(objectives.Id));
     }
 
     // S7: an elite spawned once stays in the level config, so the waves that reuse the last wave keep their elite.
