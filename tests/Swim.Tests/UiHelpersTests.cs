@@ -287,4 +287,51 @@ public class UiHelpersTests
         Assert.False(handler.NoLeaderboardsCameraObject.activeSelf);
         handler.SetObjectActive(null, true);
     }
+
+    // peltavik example: the screen built from the marker components reads back its name, its list
+    // with its items, its button with top-left screen rects and centres, and the text box's key.
+    [Fact]
+    public void PeltavikExample_ReadsScreenListsButtonsAndTextKey()
+    {
+        TestScene.Fresh();
+        Assert.Equal(new[]
+        {
+            "screen MainMenu",
+            "list GameModes",
+            "  Campaign at (240, 1085) size 600x150 centre (0.5, 0.604)",
+            "  Horde at (240, 1285) size 600x150 centre (0.5, 0.708)",
+            "button Settings at (920, 40) size 120x120 centre (0.907, 0.052)",
+            "text box Title key MAIN_MENU_TITLE",
+        }, peltavik.Example.ScreenExample.Read(peltavik.Example.ScreenExample.BuildScreen()));
+    }
+}
+
+// ClassSlideToucherHandler: a drag more than 30 px left pages the pioneer panel (from the equipped
+// class) to the next class once per drag, a drag right to the previous one, round past the first.
+public class PioneerSlideTests : GameDataTest
+{
+    [Fact]
+    public void ClassSlide_PagesPioneerOncePerDrag()
+    {
+        new GameObject("GameCore").AddComponent<GameData>().skills = Resources.Load<PioneerSkills>("Config/Skills/PioneerSkills");
+        var panel = new GameObject("PassiveSkillsPanel").AddComponent<PassiveSkillsPanelHandler>();
+        var slide = panel.gameObject.AddComponent<ClassSlideToucherHandler>();
+        slide.PassiveSkillsPanelHandlerRef = panel;
+
+        Drag(slide, 500, 480);
+        Assert.Equal(EPlayerClassType.PLAYER_CLASS_STANDARD, panel.ShownPioneer);
+        Drag(slide, 500, 480, 460, 380);
+        Assert.Equal(EPlayerClassType.PLAYER_CLASS_LIGHT, panel.ShownPioneer);
+        Drag(slide, 500, 540);
+        Assert.Equal(EPlayerClassType.PLAYER_CLASS_STANDARD, panel.ShownPioneer);
+        Drag(slide, 500, 540);
+        Assert.Equal(EPlayerClassType.PLAYER_CLASS_HEAVY, panel.ShownPioneer);
+    }
+
+    static void Drag(ClassSlideToucherHandler slide, float from, params float[] moves)
+    {
+        slide.OnBeginDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(from, 300) });
+        foreach (float x in moves) slide.OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(x, 300) });
+        slide.OnEndDrag(null);
+    }
 }
