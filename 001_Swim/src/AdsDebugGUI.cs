@@ -154,9 +154,9 @@ public class AdsDebugGUI : MonoBehaviour
             AdvertisementManager.AndroidAppId = "YOUR_PROD_ANDROID_APP_ID";
             AdvertisementManager.AndroidRewardedUnitID = "YOUR_PROD_REWARDED_UNIT_ID";
             AdvertisementManager.AndroidInterstitialUnitID = "YOUR_PROD_INTERSTITIAL_UNIT_ID";
-            // The new IDs only take effect once MobileAdsInitialize runs again; this runs even
-            // when Instance is null.
-            AdvertisementManager.Instance.MobileAdsInitialize();
+            // The new IDs only take effect once MobileAdsInitialize runs again; a manager created
+            // later starts with them.
+            AdvertisementManager.Instance?.MobileAdsInitialize();
             isTestAdsEnv = false;
         }
         if (GUILayout.Button("Use Test Env"))
@@ -164,7 +164,7 @@ public class AdsDebugGUI : MonoBehaviour
             AdvertisementManager.AndroidAppId = "YOUR_TEST_ANDROID_APP_ID";
             AdvertisementManager.AndroidRewardedUnitID = "YOUR_TEST_REWARDED_UNIT_ID";
             AdvertisementManager.AndroidInterstitialUnitID = "YOUR_TEST_INTERSTITIAL_UNIT_ID";
-            AdvertisementManager.Instance.MobileAdsInitialize();
+            AdvertisementManager.Instance?.MobileAdsInitialize();
             isTestAdsEnv = true;
         }
 
@@ -181,10 +181,10 @@ public class AdsDebugGUI : MonoBehaviour
         // as an empty string rather than null.
         AdvertisementManager.TestDeviceId = GUILayout.TextField(AdvertisementManager.TestDeviceId ?? string.Empty);
 
-        GUILayout.Label("TapJoy: " + (AdvertisementManager.Instance.IsTapJoyConnected() ? "Connected" : "Not connected"));
+        GUILayout.Label("TapJoy: " + (AdvertisementManager.Instance != null && AdvertisementManager.Instance.IsTapJoyConnected() ? "Connected" : "Not connected"));
         GUILayout.Label("TJ REW will be soon under AdMob");
 
-        GUITapjoy("TJ OFW", AdvertisementManager.Instance.GetTapJoyOfferWall(false));
+        GUITapjoy("TJ OFW", AdvertisementManager.Instance?.GetTapJoyOfferWall(false));
 
         if (ShowStats)
         {

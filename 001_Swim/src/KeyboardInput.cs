@@ -14,7 +14,7 @@ public class KeyboardInput : MonoBehaviour {
 		{
 			if (Input.GetKeyUp(KeyCode.A))
 			{
-				SkillSlot skillSlot = skillActionNr1.GetComponent<SkillSlot>();
+				SkillSlot skillSlot = skillActionNr1 != null ? skillActionNr1.GetComponent<SkillSlot>() : null;
 				if (skillActionNr1 != null && skillSlot != null)
 				{
 					skillSlot.activated();
@@ -23,7 +23,7 @@ public class KeyboardInput : MonoBehaviour {
 		
 			if (Input.GetKeyUp(KeyCode.S))
 			{
-				SkillSlot skillSlot = skillActionNr2.GetComponent<SkillSlot>();
+				SkillSlot skillSlot = skillActionNr2 != null ? skillActionNr2.GetComponent<SkillSlot>() : null;
 				if (skillActionNr2 != null && skillSlot != null)
 				{
 					skillSlot.activated();
@@ -31,7 +31,7 @@ public class KeyboardInput : MonoBehaviour {
 			}
 			if (Input.GetKeyUp(KeyCode.D))
 			{
-				SkillSlot skillSlot = skillActionNr3.GetComponent<SkillSlot>();
+				SkillSlot skillSlot = skillActionNr3 != null ? skillActionNr3.GetComponent<SkillSlot>() : null;
 				if (skillActionNr3 != null && skillSlot != null)
 				{
 					skillSlot.activated();

@@ -1,9 +1,11 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUILayoutOption), written from this project's calls.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
-	// Used by debug overlays. Nothing is drawn and no control is ever clicked or typed into:
-	// buttons answer false, text fields give back the text passed in, scroll views keep their
-	// position.
+	// Used by debug overlays. Nothing is drawn and nothing is typed into: a button answers true
+	// once, when drawn after the host pressed it by its label (EngineHost.PressGUIButton), else
+	// false; text fields give back the text passed in, scroll views keep their position.
 	public class GUI
 	{
 		public static Color color { get; set; } = Color.white;
@@ -30,6 +32,9 @@ namespace UnityEngine
 
 	public class GUILayout
 	{
+		// Labels of the buttons the host has pressed and that were not drawn since.
+		internal static readonly List<string> s_Pressed = new List<string>();
+
 		public static void BeginArea(Rect screenRect)
 		{
 		}
@@ -61,7 +66,7 @@ namespace UnityEngine
 
 		public static bool Button(string text, params GUILayoutOption[] options)
 		{
-			return false;
+			return s_Pressed.Remove(text);
 		}
 
 		public static string TextField(string text, params GUILayoutOption[] options)

@@ -133,6 +133,7 @@ namespace UnityEngine
 			Resources.Clear();
 			Physics.Clear();
 			Input.Clear();
+			GUILayout.s_Pressed.Clear();
 			Screen.Clear();
 			Application.s_Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Application.isQuitting = false;
@@ -215,6 +216,12 @@ namespace UnityEngine
 		public static void SetKey(KeyCode key, bool pressed)
 		{
 			Input.SetKey(key, pressed);
+		}
+
+		// A click on the OnGUI button with this label: the next GUILayout.Button drawn with it answers true.
+		public static void PressGUIButton(string text)
+		{
+			GUILayout.s_Pressed.Add(text);
 		}
 
 		public static void SetAxis(string axisName, float value)

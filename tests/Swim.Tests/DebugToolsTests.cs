@@ -1,0 +1,74 @@
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+using Xunit;
+
+// The developer tools: the ads debug overlay (B2) and the keyboard skill shortcuts (B4).
+public class DebugToolsTests : GameDataTest
+{
+    // B2: with no ads manager the overlay draws (slip 5.1 #8: its right column threw) and CREATE MANAGER
+    // makes one; an interstitial finds no fill, and the environment buttons set the manager's unit ids.
+    [Fact]
+    public void AdsOverlayCreatesTheManagerFindsNoFillAndSwitchesUnitIds()
+    {
+        AdsDebugGUI overlay = new GameObject("AdsDebug").AddComponent<AdsDebugGUI>();
+        EngineHost.Step(0.05f);
+        MethodInfo onGUI = typeof(AdsDebugGUI).GetMethod("OnGUI", BindingFlags.Instance | BindingFlags.NonPublic);
+        System.Action draw = () => onGUI.Invoke(overlay, null);
+
+        draw();
+        Assert.Null(AdvertisementManager.Instance);
+        EngineHost.PressGUIButton("CREATE MANAGER");
+        draw();
+        Assert.NotNull(AdvertisementManager.Instance);
+
+        EngineHost.PressGUIButton("Show Interstitial");
+        draw();
+        Assert.Equal("Interstitial NOT sucess", typeof(AdsDebugGUI).GetField("result", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(overlay));
+
+        EngineHost.PressGUIButton("Use Prod Env");
+        draw();
+        Assert.Equal("YOUR_PROD_INTERSTITIAL_UNIT_ID", AdvertisementManager.AndroidInterstitialUnitID);
+        EngineHost.PressGUIButton("Use Test Env");
+        draw();
+        Assert.Equal("YOUR_TEST_ANDROID_APP_ID", AdvertisementManager.AndroidAppId);
+        Assert.Equal("YOUR_TEST_REWARDED_UNIT_ID", AdvertisementManager.AndroidRewardedUnitID);
+        Assert.Equal("YOUR_TEST_INTERSTITIAL_UNIT_ID", AdvertisementManager.AndroidInterstitialUnitID);
+    }
+
+    // B4: A and S released in one frame: A's unassigned button is skipped (slip 5.1 #9: it threw) and S
+    // activates the second skill slot, which starts its cooldown.
+    [Fact]
+    public void KeySActivatesTheSecondSkillSlotAndAnUnassignedButtonIsSkipped()
+    {
+        GameData data = new GameObject("GameCore").AddComponent<GameData>();
+        data.skills = Resources.Load<PioneerSkills>("Config/Skills/PioneerSkills");
+        new GameObject("AudioManager").AddComponent<AudioManager>().AudioMixerRef = new AudioMixer();
+        GameObject player = new GameObject("Player");
+        player.SetActive(false);
+        player.AddComponent<PlayerHealthHandler>().healthBase = 100;
+        player.AddComponent<PlayerSkillsData>();
+        player.SetActive(true);
+        GameObject crate = EngineHost.CreatePrefab("WeaponCrate");
+        crate.AddComponent<EquipWeapon>();
+        EngineHost.SetResource("Prefabs/Skills/" + SkillIds.PLAYER_SKILL_AIR_STRIKE, crate);
+        ListConfig<SkillSpecs, SkillIds>.createPools(null);
+
+        KeyboardInput keys = new GameObject("KeyboardInput").AddComponent<KeyboardInput>();
+        keys.skillActionNr2 = new GameObject("SkillButton2").AddComponent<Button>();
+        SkillSlot slot = keys.skillActionNr2.gameObject.AddComponent<SkillSlot>();
+        slot.playerHealthHandler = player.GetComponent<HealthHandler>();
+        slot.init(ListConfig<SkillSpecs, SkillIds>.getSpecs(SkillIds.PLAYER_SKILL_AIR_STRIKE), player);
+        EngineHost.Step(0.05f);
+        Assert.False(slot.isInCooldown());
+
+        foreach (KeyCode key in new[] { KeyCode.A, KeyCode.S })
+        {
+            EngineHost.SetKey(key, true);
+            EngineHost.SetKey(key, false);
+        }
+        EngineHost.Step(0.05f);
+        Assert.True(slot.isInCooldown());
+    }
+}
