@@ -50,7 +50,7 @@ public static class CPUInfo
     /// </summary>
     private static bool GetCPUCountAndroidSpecific(InfoData info)
     {
-        string[] fullSysPaths = Directory.GetFiles("/sys/devices/system/cpu");
+        string[] fullSysPaths = Directory.GetDirectories("/sys/devices/system/cpu");
         string[] names = fullSysPaths.Select(path => Path.GetFileNameWithoutExtension(path)).ToArray();
         string[] cpuNames = names
             .Where(x => x.ToLower().StartsWith("cpu"))

@@ -41,6 +41,15 @@ public class PushNotificationsManager : MonoBehaviour
         }
     }
 
+    // Remote notifications come through Swrve; their deep links go to the game's Deeplink.
+    private void Start()
+    {
+        if (SwrveComponent.Instance != null)
+        {
+            SwrveComponent.Instance.Config.PushNotificationListener = new CustomPushNotificationListener();
+        }
+    }
+
     private void OnDestroy()
     {
         if (instance == this)

@@ -217,4 +217,27 @@ public static class Utils
         Debug.Log("Utils.ForceQuit: the game quits");
         Application.Quit();
     }
+
+    /// <summary>
+    /// Tries each way in turn on the same target until one succeeds; a way that throws (e.g. a
+    /// system file this device lacks) has failed and the next is tried. False when none succeeds.
+    /// </summary>
+    public static bool SequencedTrials<T>(T target, params Func<T, bool>[] trials)
+    {
+        foreach (Func<T, bool> trial in trials)
+        {
+            try
+            {
+                if (trial(target))
+                {
+                    return true;
+                }
+            }
+            catch (Exception e)
+            {
+                Debug.Log("Utils.SequencedTrials: " + trial.Method.Name + " failed: " + e.Message);
+            }
+        }
+        return false;
+    }
 }

@@ -1,6 +1,11 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -117,5 +122,116 @@ public class SdkUtilitiesTests
             Assert.Equal(expectedName, n);
             Assert.Equal("id7", id);
         }
+    }
+
+    static string Logged(Action action)
+    {
+        var output = new StringWriter();
+        var previous = Console.Out;
+        Console.SetOut(output);
+        try { action(); }
+        finally { Console.SetOut(previous); }
+        return output.ToString();
+    }
+
+    // B3: the support page opens (Application.OpenURL logs it) at the address given to Initialize,
+    // with the app id of the SDK's settings, the SDK's account and device, Swrve's user id, the
+    // escaped device model, the store code (Google Play: 1) and the game version.
+    [Fact]
+    public void CustomerSupport_OpensThePageWithItsParameters()
+    {
+        TestScene.Fresh();
+        var swrve = new GameObject("SwrveComponent").AddComponent<SwrveComponent>();
+        var support = new GameObject("Support").AddComponent<VGPlugins.VGCustomerSupport.VGCustomerSupport>();
+        support.Initialize("http://localhost/help");
+        var settings = ScriptableObject.CreateInstance<Swim.Social.ConfigurableSDKSettings>();
+        settings.AppId = 42;
+        var sdk = Swim.Social.SocialSDK.Instance;
+        sdk.Setup(settings);
+        try
+        {
+            Assert.Contains("Application.OpenURL: http://localhost/help?appid=42&aid=" + sdk.AccountID + "&did=" + sdk.DeviceID
+                + "&sid=" + swrve.SDK.UserId + "&dm=" + WWW.EscapeURL(SystemInfo.deviceModel) + "&osn=android&osv="
+                + SystemInfo.operatingSystem + "&storeid=1&gv=" + Application.version, Logged(support.OpenSupportSite));
+        }
+        finally { sdk.CleanUp(); }
+    }
+
+    // C2: the push notifications manager registers the game's listener with Swrve; a notification
+    // (received while running, or opened from) hands its "_sd" link to the Deeplink, which opens its screen.
+    [Fact]
+    public void PushNotification_DeepLinkOpensItsScreen()
+    {
+        TestScene.Fresh();
+        var swrve = new GameObject("SwrveComponent").AddComponent<SwrveComponent>();
+        new GameObject("PushNotificationsManager").AddComponent<PushNotificationsManager>();
+        var deeplink = new GameObject("Deeplink").AddComponent<Deeplink>();
+        var panel = new GameObject("DailyRewards");
+        panel.SetActive(false);
+        deeplink.targets.Add(new Deeplink.Target { link = "menudailyrewards", panel = panel });
+        EngineHost.Step(0f);
+
+        swrve.NotificationReceived(new Dictionary<string, object> { { "_sd", "menudailyrewards" } });
+        Assert.True(panel.activeSelf);
+        panel.SetActive(false);
+        swrve.OpenedFromPushNotification(new Dictionary<string, object> { { "_sd", "menudailyrewards" } });
+        Assert.True(panel.activeSelf);
+    }
+
+    // C3, slip 5.1 #6: the file at the download address (served here, 1 MB taking over 1 s) is
+    // downloaded into the data folder and deleted; the speed kept is 1 MB over the time, in MB/s.
+    // Nothing reads the kept speeds, so the test reads the list.
+    [Fact]
+    public void NetworkSpeedTest_DownloadsIntoTheDataFolderAndKeepsMBps()
+    {
+        TestScene.Fresh();
+        var now = DateTime.Now;
+        string file = Path.Combine(Application.persistentDataPath, now.Ticks.ToString());
+        var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        string address = "http://localhost:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+        probe.Stop();
+        var server = new HttpListener();
+        server.Prefixes.Add(address);
+        server.Start();
+        bool inDataFolder = false;
+        var serving = System.Threading.Tasks.Task.Run(() =>
+        {
+            var response = server.GetContext().Response;
+            var half = new byte[512 * 1024];
+            response.ContentLength64 = 2 * half.Length;
+            response.OutputStream.Write(half, 0, half.Length);
+            Thread.Sleep(1000);
+            inDataFolder = File.Exists(file);
+            response.OutputStream.Write(half, 0, half.Length);
+            response.Close();
+        });
+        string previous = NetworkSpeedTest.DownloadAddress;
+        NetworkSpeedTest.DownloadAddress = address + "file.bin";
+        try { NetworkSpeedTest.MeasureNetworkSpeed(now); serving.Wait(); }
+        finally { NetworkSpeedTest.DownloadAddress = previous; server.Stop(); }
+
+        var speeds = (List<KeyValuePair<int, double>>)typeof(NetworkSpeedTest).GetField("internetSpeed", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        Assert.True(inDataFolder);
+        Assert.False(File.Exists(file));
+        Assert.Equal(now.Hour, speeds.Last().Key);
+        Assert.InRange(speeds.Last().Value, 0.25, 1.0);
+    }
+
+    // C4, slip 5.1 #7: the count comes from the cpuN folders of /sys, on this Linux machine too;
+    // the frequency from the cores' cpufreq files (kHz), or where a core has none, from the
+    // system's own figure (MHz).
+    [Fact]
+    public void CPUInfo_CountsTheSysfsCpusAndGivesTheirFrequency()
+    {
+        TestScene.Fresh();
+        int cpus = Directory.GetDirectories("/sys/devices/system/cpu", "cpu*").Count(d => int.TryParse(Path.GetFileName(d).Substring(3), out _));
+        var counted = new CPUInfo.InfoData();
+        Assert.True((bool)typeof(CPUInfo).GetMethod("GetCPUCountAndroidSpecific", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { counted }));
+        Assert.Equal(cpus, counted.CPUCount);
+        Assert.Equal(cpus, CPUInfo.Info.CPUCount);
+        var maxFreqs = Enumerable.Range(0, cpus).Select(i => "/sys/devices/system/cpu/cpu" + i + "/cpufreq/cpuinfo_max_freq").ToList();
+        long expected = maxFreqs.All(File.Exists) ? maxFreqs.Max(f => long.Parse(File.ReadAllText(f).Trim())) * 1000 : SystemInfo.processorFrequency * 1000000L;
+        Assert.Equal(expected, CPUInfo.Info.CPUFreqHz);
     }
 }
