@@ -110,6 +110,8 @@ public static class Program
         fade.Fade.SetActive(false);
         new GameObject("AndroidBackButtonManager").AddComponent<AndroidBackButtonManager>();
         new GameObject("InternetConnectionManager").AddComponent<InternetConnectionManager>();
+        // The Swrve SDK's component, kept for the session; push notifications reach the game through it.
+        UnityEngine.Object.DontDestroyOnLoad(new GameObject("SwrveComponent").AddComponent<SwrveComponent>().gameObject);
         new GameObject("PushNotificationsManager").AddComponent<PushNotificationsManager>();
         new GameObject("BlockInputManager").AddComponent<BlockInputManager>();
         new GameObject("SocialManager").AddComponent<SocialManager>();
