@@ -380,20 +380,27 @@ public static class GameScene
         return objective;
     }
 
-    /// <summary>
-    /// A coop event's level: the map's ground and the generator the enemies go for (tagged "CoopGenerator", its
-    /// health switched on when the first wave starts); the mode controller with its objective, the enemy spawner
-    /// prefab it places at the map's spawners (their capsules are the map's art) and the revive circle it puts on each
-    /// player; the live event's HUD (the coop canvas with the generator's bar and the revive screen, the wave reward
-    /// strip, the team panel, the wave reward panel, the countdown, the timer) and the results screen.
-    /// </summary>
-    public static void CreateCoopMode(GameObject level, GameObject hud)
+    // A live event map's ground: one terrain box over the map's size, on the layer ghosts and drops ray-cast for.
+    static void CreateEventGround(LiveEventLevelConfig map)
     {
-        LiveEventLevelConfig map = GameData.Instance.getEventLevelConfig();
         LayerMask.SetLayerName(TerrainLayer, "TerrainPlane");
         GameObject ground = new GameObject("Terrain") { layer = TerrainLayer };
         ground.transform.position = new Vector3(map.mapSize.x / 2f, -0.1f, map.mapSize.y / 2f);
         ground.AddComponent<BoxCollider>().size = new Vector3(map.mapSize.x, 0.2f, map.mapSize.y);
+    }
+
+    /// <summary>
+    /// A coop event's level: the map's ground, the ghost controller that brings the matched teammates in, and the
+    /// generator the enemies go for (tagged "CoopGenerator", its health switched on when the first wave starts); the
+    /// mode controller with its objective, the enemy spawner prefab it places at the map's spawners (their capsules are
+    /// the map's art) and the revive circle it puts on each player; the live event's HUD (the coop canvas with the
+    /// generator's bar and the revive screen, the wave reward strip, the team panel, the wave reward panel, the
+    /// countdown, the timer) and the results screen.
+    /// </summary>
+    public static void CreateCoopMode(GameObject level, GameObject hud)
+    {
+        LiveEventLevelConfig map = GameData.Instance.getEventLevelConfig();
+        CreateEventGround(map);
         // The teammates the coop tile matched come down in their beacons as ghosts.
         EngineHost.SetResource("Prefabs/Characters/Player", CreatePlayerPrefab());
         new GameObject("GhostController").AddComponent<GhostController>();
@@ -653,10 +660,7 @@ public static class GameScene
     public static void CreateVersusMode(GameObject level, GameObject hud)
     {
         LiveEventLevelConfig map = GameData.Instance.getEventLevelConfig();
-        LayerMask.SetLayerName(TerrainLayer, "TerrainPlane");
-        GameObject ground = new GameObject("Terrain") { layer = TerrainLayer };
-        ground.transform.position = new Vector3(map.mapSize.x / 2f, -0.1f, map.mapSize.y / 2f);
-        ground.AddComponent<BoxCollider>().size = new Vector3(map.mapSize.x, 0.2f, map.mapSize.y);
+        CreateEventGround(map);
         foreach (LiveEventLevelConfig.LevelItem item in map.items)
         {
             EngineHost.SetResource(item.prefabPath, CreateItemPrefab(item.prefabPath));

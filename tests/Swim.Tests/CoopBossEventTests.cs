@@ -156,9 +156,8 @@ public class CoopBossEventTests : GameDataTest
         SessionPlayerGhostData rex = new SessionPlayerGhostData("Rex", 10, EPlayerClassType.PLAYER_CLASS_STANDARD, WeaponIds.WEAPON_PLAYER_DEFAULT, 0);
         rex.ghostSkills.Add(new GhostSkill(objectives.Id, 2));
         LiveEventsController.Instance.playLiveEvent(Event("COOP", "Config/LiveEvents/COOP/CoopMapConfig01", 4), new List<SessionPlayerGhostData> { rex });
-        PlayerSkillsData local = null;
         TestScene.Run(0.5f);
-        local = LevelController.Instance.player.GetComponent<PlayerSkillsData>();
+        PlayerSkillsData local = LevelController.Instance.player.GetComponent<PlayerSkillsData>();
         Assert.False(local.HaveSkill(objectives.Id));
 
         TestScene.Run(5f);
