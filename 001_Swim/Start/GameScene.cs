@@ -12,6 +12,9 @@ public static class GameScene
     /// <summary>Seconds the player stands in the mission's capture area to complete it.</summary>
     public const float CaptureSeconds = 10f;
 
+    /// <summary>The player's attack as the player's prefab holds it: a ranged shot with the active weapon's bullet.</summary>
+    const string PlayerAttack = "{\"_specs\": {\"damage\": 12, \"range\": 8, \"isMeleeAttack\": false, \"attackInterval\": 0.3, \"bulletSpeed\": 20}}";
+
     /// <summary>
     /// The level: its controller with the enemy spawner, spawn points and music; the player; the HUD and screens;
     /// and the current mission's objective, a capture area around the player's spawn spot.
@@ -21,7 +24,8 @@ public static class GameScene
         GameObject level = new GameObject("LevelController");
         level.SetActive(false);
         level.AddComponent<LevelInfo>();
-        level.AddComponent<EnemySpawner>();
+        Spawner(level.AddComponent<EnemySpawner>());
+        level.AddComponent<CollectibleSourcesPoolHandler>();
         LevelGenerator generator = level.AddComponent<LevelGenerator>();
         generator.pieceSize = 10f;
         PlayerSpawnPoint spawn = Child("PlayerSpawn", level).AddComponent<PlayerSpawnPoint>();
@@ -73,6 +77,14 @@ public static class GameScene
         if (mission != null)
         {
             mission.Objectives = new List<Objective> { CreateCaptureArea(spawn.transform.position) };
+        }
+        if (!GameData.Instance.isLiveEventSession())
+        {
+            CreateGround(Vector3.zero, new Vector2(200f, 200f));
+        }
+        if (mission != null && GameData.Instance.isBossLevel(GameData.Instance.getSessionLevel()))
+        {
+            mission.Objectives = new List<Objective> { CreateCampaignBoss(spawn.transform.position + Vector3.forward * 15f) };
         }
         level.SetActive(true);
         if (GameData.Instance.isLiveEventCoop()) CreateCoopMode(level, hud);
@@ -259,7 +271,7 @@ public static class GameScene
         health.type = HealthType.TYPE_FRIENDLY;
         health.healthBase = 100f;
         player.AddComponent<PlayerSkillsData>();
-        player.AddComponent<PlayerShootingHandler>();
+        JsonUtility.FromJsonOverwrite(PlayerAttack, player.AddComponent<PlayerShootingHandler>());
         player.AddComponent<PlayerLevelupHandler>();
         IngameTextHandler text = player.AddComponent<IngameTextHandler>();
         text.textBase = UI<Text>("PlayerText", hud);
@@ -363,7 +375,7 @@ public static class GameScene
         GameObject area = new GameObject("ObjectiveCaptureArea");
         area.SetActive(false);
         area.transform.position = position;
-        area.AddComponent<EnemySpawner>();
+        Spawner(area.AddComponent<EnemySpawner>());
         area.AddComponent<IngameTextHandler>().textBase = UI<Text>("ObjectiveText", area);
         Child("Circle", area).AddComponent<ObjectiveCircle>().Radius = 5f;
         ObjectiveCaptureArea capture = area.AddComponent<ObjectiveCaptureArea>();
@@ -383,10 +395,59 @@ public static class GameScene
     // A live event map's ground: one terrain box over the map's size, on the layer ghosts and drops ray-cast for.
     static void CreateEventGround(LiveEventLevelConfig map)
     {
+        CreateGround(new Vector3(map.mapSize.x / 2f, 0f, map.mapSize.y / 2f), map.mapSize);
+    }
+
+    // A level's ground: one terrain box, on the layer ghosts and drops ray-cast for and mines arm on.
+    static void CreateGround(Vector3 center, Vector2 size)
+    {
         LayerMask.SetLayerName(TerrainLayer, "TerrainPlane");
         GameObject ground = new GameObject("Terrain") { layer = TerrainLayer };
-        ground.transform.position = new Vector3(map.mapSize.x / 2f, -0.1f, map.mapSize.y / 2f);
-        ground.AddComponent<BoxCollider>().size = new Vector3(map.mapSize.x, 0.2f, map.mapSize.y);
+        ground.transform.position = center + new Vector3(0f, -0.1f, 0f);
+        ground.AddComponent<BoxCollider>().size = new Vector3(size.x, 0.2f, size.y);
+    }
+
+    // An enemy spawner of the level or an objective: the planet's enemies, as the scene sets them.
+    static void Spawner(EnemySpawner spawner)
+    {
+        EnemyConfig.initialize();
+        spawner.enemies = EnemyConfig.getEnemyIdsOnPlanet(GameData.Instance.getSessionPlanet(), GameData.Instance.getSessionLevel());
+        spawner.spawnInterval = 3f;
+        spawner.spawnRadius = 15f;
+    }
+
+    /// <summary>
+    /// A campaign boss mission's boss, the Rhino with the campaign's boss fight for this mission; killing it is the
+    /// mission's objective.
+    /// </summary>
+    static Objective CreateCampaignBoss(Vector3 position)
+    {
+        GameObject boss = new GameObject("Rhino");
+        boss.SetActive(false);
+        boss.transform.position = position;
+        boss.transform.rotation = Quaternion.LookRotation(Vector3.back);
+        AddRhinoParts(boss);
+        boss.GetComponent<HealthHandler>().healthBase = 300f;
+        boss.GetComponent<HealthHandler>().useGenericDeath = true;
+        boss.GetComponent<BossBehaviour>().BossFightConfig = GameData.Instance.getCampaign().GetBossFightConfig(GameData.Instance.getSessionLevel() + 1);
+        boss.AddComponent<BossEnemyHandler>();
+        Objective objective = new Objective();
+        objective.Handler = boss.AddComponent<ObjectiveDestroyTarget>();
+        boss.SetActive(true);
+        return objective;
+    }
+
+    // The Rhino's parts: animator, body, health, the charge arrows and the behaviour that runs its boss fight.
+    static void AddRhinoParts(GameObject boss)
+    {
+        boss.AddComponent<Animator>();
+        boss.AddComponent<Rigidbody>();
+        boss.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 3f);
+        boss.AddComponent<HealthHandler>().type = HealthType.TYPE_HOSTILE;
+        ChargeIndicatorArrows arrows = boss.AddComponent<ChargeIndicatorArrows>();
+        arrows.RotateToTargetSpeed = 5f;
+        arrows.Arrows = Child("Arrows", boss);
+        boss.AddComponent<BossBehaviour>();
     }
 
     /// <summary>
@@ -498,15 +559,7 @@ public static class GameScene
     {
         LiveEventLevelConfig map = GameData.Instance.getEventLevelConfig();
         GameObject boss = EngineHost.CreatePrefab("Rhino");
-        boss.AddComponent<Animator>();
-        boss.AddComponent<Rigidbody>();
-        boss.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 3f);
-        HealthHandler bossHealth = boss.AddComponent<HealthHandler>();
-        bossHealth.type = HealthType.TYPE_HOSTILE;
-        ChargeIndicatorArrows arrows = boss.AddComponent<ChargeIndicatorArrows>();
-        arrows.RotateToTargetSpeed = 5f;
-        arrows.Arrows = Child("Arrows", boss);
-        boss.AddComponent<BossBehaviour>();
+        AddRhinoParts(boss);
         EngineHost.SetResource(map.bossPrefabPath, boss);
 
         GameObject barObject = Child("BossFightRewardBar", hud);
@@ -714,6 +767,7 @@ public static class GameScene
         health.healthBase = 100f;
         prefab.AddComponent<PlayerSkillsData>();
         PlayerShootingHandler shooting = prefab.AddComponent<PlayerShootingHandler>();
+        JsonUtility.FromJsonOverwrite(PlayerAttack, shooting);
         shooting._overheatHandler.OverheatWeaponTemperature = 100f;
         shooting._overheatHandler.HeatPerShot = 5f;
         shooting._overheatHandler.CoolingPerSecond = 25f;

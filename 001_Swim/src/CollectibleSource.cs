@@ -4,4 +4,25 @@ using UnityEngine;
 public class CollectibleSource : MonoBehaviour
 {
     public float dropChance;
+    // The pooled collectible dropped (one of the pools of CollectibleSourcesPoolHandler).
+    public PoolIds collectible;
+
+    // A death clears the health's callbacks, so a pooled object registers again each time it comes back.
+    void OnEnable()
+    {
+        GetComponent<HealthHandler>().addOnDeathCallback(drop);
+    }
+
+    private void drop()
+    {
+        if (Random.value >= dropChance)
+        {
+            return;
+        }
+        GameObject item = ListConfig<PoolSpecs, PoolIds>.getFromPool(collectible);
+        if (item != null)
+        {
+            item.transform.position = transform.position;
+        }
+    }
 }

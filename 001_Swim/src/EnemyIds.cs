@@ -4,5 +4,8 @@
 /// </summary>
 public enum EnemyIds
 {
-    ENEMY_NONE
+    ENEMY_NONE,
+    ENEMY_SPIDER_JUNGLE,
+    ENEMY_SPIDER_DESERT,
+    ENEMY_SPIDER_ICE
 }

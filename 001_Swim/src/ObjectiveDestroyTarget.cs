@@ -4,7 +4,7 @@ using UnityEngine;
 /// controller for destroy target objective
 /// </summary>
 [RequireComponent(typeof(HealthHandler))]
-public class ObjectiveDestroyTarget : MonoBehaviour
+public class ObjectiveDestroyTarget : MonoBehaviour, IObjectiveHandler
 {
 
     private HealthHandler _healthHandler;
@@ -14,6 +14,7 @@ public class ObjectiveDestroyTarget : MonoBehaviour
     {
         // RequireComponent ensures this lookup finds a HealthHandler.
         _healthHandler = GetComponent<HealthHandler>();
+        _healthHandler.addOnDeathCallback(() => MissionController.Instance.ObjectiveCompleted(this));
     }
 
     /// <summary>
@@ -83,5 +84,54 @@ public class ObjectiveDestroyTarget : MonoBehaviour
     public GameObject getGameObject()
     {
         return gameObject;
+    }
+
+    private bool _isActive;
+    private Color _indicatorColor;
+
+    public string GetLocalizedName()
+    {
+        return Localizer.text("OBJECTIVE_DESTROY_TARGET");
+    }
+
+    public void SetActive()
+    {
+        _isActive = true;
+    }
+
+    public bool IsActive()
+    {
+        return _isActive;
+    }
+
+    public bool IsFinished()
+    {
+        return isFinished();
+    }
+
+    public float GetProgress()
+    {
+        return getProgress();
+    }
+
+    public Color GetColor()
+    {
+        return _indicatorColor;
+    }
+
+    public void SetColor(Color color)
+    {
+        _indicatorColor = color;
+    }
+
+    // The target dies: its death reports the objective completed.
+    public void DebugFinish()
+    {
+        _healthHandler.getHit(Vector3.zero, _healthHandler.getHealth(), DamageType.TYPE_NORMAL, null);
+    }
+
+    public bool ShowIndicatorArrow()
+    {
+        return true;
     }
 }

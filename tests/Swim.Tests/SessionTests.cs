@@ -26,17 +26,32 @@ public class SessionTests : GameDataTest
         return new GameObject("GameCore").AddComponent<GameData>();
     }
 
-    // The beacon brings the player in; pausing stops the capture; standing in the area completes the mission:
-    // the results show success and grant what was picked up, and the progress is saved.
+    // Taps the HUD's attack button every frame (the player shoots the nearest enemy in range) and the ground by a
+    // dropped pickup to walk to it, else by the objective's area to walk back.
+    static void Fight(float seconds, Vector3 area)
+    {
+        Button attack = GameObject.Find("AttackButton").GetComponent<Button>();
+        for (float t = 0; t < seconds; t += 0.05f)
+        {
+            attack.onClick.Invoke();
+            CollectibleHandler pickup = Object.FindObjectOfType<CollectibleHandler>();
+            LevelController.Instance.player.GetComponent<TapToMove>().setTarget(pickup != null ? pickup.transform.position : area);
+            EngineHost.Step(0.05f);
+        }
+    }
+
+    // The beacon brings the player in; pausing stops the capture; the planet's enemies come and the player shoots
+    // them with the attack button, standing in the area until the mission completes: the results show success and
+    // grant the coins the kills dropped and the player picked up, and the progress is saved.
     [Fact]
     public void MissionStartsPausesResumesAndEndsInSuccessWithProgressAndPickupsSaved()
     {
+        Random.InitState(1);
         GameData.Instance.startFirstLevel();
         TestScene.Run(2f);
         GameObject player = LevelController.Instance.player;
         Assert.True(player.activeSelf);
         Assert.Contains(player, LevelController.Instance.getPlayers());
-        GameData.Instance.recordCollectible(GameCurrency.COINS, 30, CoinsSources.SOURCE_ENEMY);
 
         IObjectiveHandler capture = GameData.Instance.GetCurrentMission().Objectives[0].Handler;
         float progress = capture.GetProgress();
@@ -45,14 +60,17 @@ public class SessionTests : GameDataTest
         TestScene.Run(GameScene.CaptureSeconds);
         Assert.Equal(progress, capture.GetProgress());
         LevelController.Instance.pauseScreen.togglePause();
-        TestScene.Run(GameScene.CaptureSeconds + 6f);
+        Fight(GameScene.CaptureSeconds + 15f, ((Component)capture).transform.position);
 
         Assert.True(Results().gameObject.activeSelf);
         Assert.True(Results().successPanel.activeSelf);
-        Assert.Equal("30", Results().coinsText.text);
+        Assert.True(GameData.Instance.getSessionKillCount() > 0);
+        int coins = GameData.Instance.getSessionCollected(GameCurrency.COINS);
+        Assert.True(coins > 0);
+        Assert.Equal(coins.ToString(), Results().coinsText.text);
         GameData saved = Reloaded();
         Assert.Equal(0, saved.getHighestCompletedLevel());
-        Assert.Equal(30, saved.getCoins());
+        Assert.Equal(coins, saved.getCoins());
     }
 
     // The player's death fails the mission: no progress, but what was picked up is still granted.

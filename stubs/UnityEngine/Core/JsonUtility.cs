@@ -62,6 +62,11 @@ namespace UnityEngine
 			return Overwrite(json, target);
 		}
 
+		public static void FromJsonOverwrite(string json, object objectToOverwrite)
+		{
+			Overwrite(json, objectToOverwrite);
+		}
+
 		// FromJsonOverwrite: fills the fields the JSON names, keeps the others.
 		internal static object Overwrite(string json, object target)
 		{
@@ -340,6 +345,10 @@ namespace UnityEngine
 			{
 				if (value.ValueKind == JsonValueKind.String)
 				{
+					if (Resources.s_Filling != null && value.GetString().StartsWith("./", StringComparison.Ordinal))
+					{
+						return Resources.FindInPrefab(value.GetString(), type);
+					}
 					return Resources.Load(value.GetString(), type);
 				}
 				return null;

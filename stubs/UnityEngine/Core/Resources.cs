@@ -12,9 +12,16 @@ namespace UnityEngine
 	// gave one with EngineHost.SetResource; a file whose "$type" (or the type asked for) is a
 	// component gives a prefab with that component, filled from the file. Other art types without a
 	// file (Sprite, Material, AudioClip, ...) are blank instances named after the path. A loaded
-	// asset is kept: loading the same path again gives the same object, like Unity.
+	// asset is kept: loading the same path again gives the same object, like Unity. A file whose "$type" is
+	// GameObject is a prefab of several parts: {"$type": "GameObject", "tag": ..., "components": [{"$type": ...,
+	// fields}, ...], "children": [{"name": ..., "components": ..., "children": ...}]}; in a part's fields a string
+	// "./" (the prefab) or "./Child/Grandchild" names an object of the prefab, or that object's component of the
+	// field's type.
 	public sealed class Resources
 	{
+		// The prefab whose parts are being filled, for "./" references.
+		internal static GameObject s_Filling;
+
 		private static readonly Dictionary<string, Object> s_HostAssets = new Dictionary<string, Object>();
 		private static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
 		private static readonly Dictionary<string, Type> s_TypesByName = new Dictionary<string, Type>();
@@ -101,6 +108,24 @@ namespace UnityEngine
 				{
 					return FromData(type, json, name);
 				}
+				if (type == typeof(GameObject))
+				{
+					GameObject prefab = BlankPrefab(path, name);
+					GameObject outer = s_Filling;
+					s_Filling = prefab;
+					try
+					{
+						using (System.Text.Json.JsonDocument document = System.Text.Json.JsonDocument.Parse(json))
+						{
+							FillPrefabPart(prefab, document.RootElement);
+						}
+					}
+					finally
+					{
+						s_Filling = outer;
+					}
+					return prefab;
+				}
 				if (typeof(Component).IsAssignableFrom(type))
 				{
 					// A prefab whose component of that type holds the file's values.
@@ -175,6 +200,45 @@ namespace UnityEngine
 			GameObject prefab = new GameObject(name, typeof(Transform), 0);
 			s_Loaded[key] = prefab;
 			return prefab;
+		}
+
+		// Adds a prefab part's children first, so that its components' "./" references find them.
+		private static void FillPrefabPart(GameObject part, System.Text.Json.JsonElement element)
+		{
+			System.Text.Json.JsonElement value;
+			if (element.TryGetProperty("tag", out value))
+			{
+				part.tag = value.GetString();
+			}
+			if (element.TryGetProperty("children", out value))
+			{
+				foreach (System.Text.Json.JsonElement childElement in value.EnumerateArray())
+				{
+					GameObject child = new GameObject(childElement.GetProperty("name").GetString(), typeof(Transform), 0);
+					child.transform.SetParent(part.transform, false);
+					FillPrefabPart(child, childElement);
+				}
+			}
+			if (element.TryGetProperty("components", out value))
+			{
+				foreach (System.Text.Json.JsonElement componentElement in value.EnumerateArray())
+				{
+					Type type = FindType(componentElement.GetProperty("$type").GetString());
+					Component component = part.GetComponent(type) ?? part.AddComponent(type);
+					JsonUtility.Overwrite(componentElement.GetRawText(), component);
+				}
+			}
+		}
+
+		// "./" or "./Child/Grandchild" in the prefab being filled: that object, its transform or its component of the type.
+		internal static Object FindInPrefab(string reference, Type type)
+		{
+			Transform found = reference == "./" ? s_Filling.transform : s_Filling.transform.FindPath(reference.Substring(2));
+			if (found == null || type == typeof(GameObject))
+			{
+				return found == null ? null : found.gameObject;
+			}
+			return found.GetComponent(type);
 		}
 
 		private static Object FromData(Type type, string json, string name)
