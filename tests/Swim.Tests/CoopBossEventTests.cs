@@ -170,14 +170,6 @@ public class CoopBossEventTests : GameDataTest
     [Fact]
     public void EliteStaysInTheLevelConfigAfterItSpawned()
     {
-        // The test's enemy kind stands in the enemy list's only slot.
-        GameObject prefab = EngineHost.CreatePrefab("Enemy");
-        prefab.AddComponent<HealthHandler>().type = HealthType.TYPE_HOSTILE;
-        prefab.AddComponent<AIHandler>();
-        prefab.AddComponent<AttackHandler>();
-        var specs = ScriptableObject.CreateInstance<ListConfig<EnemySpecs, EnemyIds>>();
-        specs.list.Add(new EnemySpecs { prefab = prefab, poolSize = 4 });
-        EngineHost.SetResource("Config/Lists/EnemySpecs", specs);
         Join(Event("COOP", "Config/LiveEvents/COOP/CoopMapConfig01", 4));
         CoopEventLevelConfig config = (CoopEventLevelConfig)GameData.Instance.getEventLevelConfig();
 

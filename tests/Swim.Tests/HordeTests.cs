@@ -24,13 +24,6 @@ public class HordeTests : GameDataTest, System.IDisposable
         Program.CreateFirstScene();
         EngineHost.Step(0f);
         TestScene.Run(0.3f);
-        // The event's enemy: one kind (id 1) in the enemy list.
-        GameObject enemy = EngineHost.CreatePrefab("hordeEnemy");
-        enemy.AddComponent<HealthHandler>().healthBase = 10f;
-        var specs = ScriptableObject.CreateInstance<ListConfig<EnemySpecs, EnemyIds>>();
-        specs.list.Add(null);
-        specs.list.Add(new EnemySpecs { prefab = enemy, initialPoolSize = 12, poolSize = 12 });
-        EngineHost.SetResource("Config/Lists/EnemySpecs", specs);
     }
 
     // The map: one spawner and one turret; two waves of two subwaves of two enemies, 1 s apart, after a 3 s break.
@@ -46,7 +39,7 @@ public class HordeTests : GameDataTest, System.IDisposable
                 waveBreakTime = 3f, numberOfSubwaves = 2, numberOfEnemiesPerSubwave = 2, enemiesLimitPerSpawner = 4,
                 subwaveInterval = 1f, healthMultiplier = 2f,
             };
-            wave.enemySpawnConfig.Add(new EnemySpawnConfig { enemyId = (EnemyIds)1 });
+            wave.enemySpawnConfig.Add(new EnemySpawnConfig { enemyId = EnemyIds.ENEMY_SPIDER_JUNGLE });
             map.waves.Add(wave);
         }
         EngineHost.SetResource(MapConfig, map);
@@ -79,7 +72,7 @@ public class HordeTests : GameDataTest, System.IDisposable
 
     static GameObject[] Enemies()
     {
-        return Object.FindObjectsOfType<HealthHandler>().Where(h => h.name.StartsWith("hordeEnemy")).Select(h => h.gameObject).ToArray();
+        return Object.FindObjectsOfType<HealthHandler>().Where(h => h.GetComponent<AIHandler>() != null).Select(h => h.gameObject).ToArray();
     }
 
     static void RunUntil(System.Func<bool> condition)
@@ -108,7 +101,7 @@ public class HordeTests : GameDataTest, System.IDisposable
         Join();
         RunUntil(() => Enemies().Length > 0);
         Assert.Equal(2, Enemies().Length);
-        Assert.All(Enemies(), e => Assert.Equal(20, e.GetComponent<HealthHandler>().getMaxHealth()));
+        Assert.All(Enemies(), e => Assert.Equal(60, e.GetComponent<HealthHandler>().getMaxHealth()));
         TestScene.Run(1f);
         Assert.Equal(4, Enemies().Length);
         TestScene.Run(2f);
