@@ -73,6 +73,43 @@ public class SessionTests : GameDataTest
         Assert.Equal(coins, saved.getCoins());
     }
 
+    // The HUD's three skill buttons deploy the player's gear: the grenade is thrown at the nearest enemy (one that has
+    // come to the player) and kills it,
+    // the freezing grenade and the minefield come out too; each tap starts its button's cooldown.
+    [Fact]
+    public void SkillButtonsDeployTheirGearWhichHurtsEnemies()
+    {
+        GameData.Instance.startFirstLevel();
+        TestScene.Run(2f);
+        GameObject player = LevelController.Instance.player;
+        for (int i = 0; i < 200 && LevelInfo.Instance.findClosestPriorityAdjusted(player.transform.position, false, HealthType.TYPE_HOSTILE, 1.5f) == null; i++) EngineHost.Step(0.05f);
+
+        for (int i = 0; i < 3; i++) GameObject.Find("SkillButton" + i).GetComponent<Button>().onClick.Invoke();
+        TestScene.Run(2f);
+
+        Assert.Equal(1, GameData.Instance.getSessionKillCount());
+        Assert.All(Object.FindObjectsOfType<SkillSlot>(), slot => Assert.True(slot.isInCooldown()));
+        Assert.True(Object.FindObjectOfType<ProximityExploder>().gameObject.activeSelf);
+    }
+
+    // Mission 3 of the campaign is a boss mission: the planet's Play brings the Rhino with the campaign's boss fight,
+    // which attacks; the player's fire kills it, and that wins the mission.
+    [Fact]
+    public void BossMissionIsWonByKillingTheRhino()
+    {
+        GameData.Instance.setSessionDataForLevel(2, null);
+        TransitionManager.Instance.transitionTo("Game");
+        TestScene.Run(2f);
+        BossBehaviour boss = Object.FindObjectOfType<BossBehaviour>();
+        Assert.NotEmpty(boss.BossFightConfig.ActionContainers);
+        float distance = Vector3.Distance(boss.transform.position, LevelController.Instance.player.transform.position);
+
+        Fight(40f, Vector3.zero);
+        Assert.True(boss.GetComponent<HealthHandler>().isDead());
+        Assert.True(Vector3.Distance(boss.transform.position, LevelController.Instance.player.transform.position) < distance);
+        Assert.True(Results().successPanel.activeSelf);
+    }
+
     // The player's death fails the mission: no progress, but what was picked up is still granted.
     [Fact]
     public void PlayersDeathFailsTheMission()
