@@ -260,6 +260,12 @@ namespace UnityEngine
 			return target;
 		}
 
+		// A value of the given type, for a host that fills an engine component's properties.
+		internal static object ReadMember(JsonElement value, Type type)
+		{
+			return ReadValue(value, type, null, 0);
+		}
+
 		private static object ReadValue(JsonElement value, Type type, object current, int depth)
 		{
 			if (type == typeof(string))

@@ -226,6 +226,15 @@ namespace UnityEngine
 					Type type = FindType(componentElement.GetProperty("$type").GetString());
 					Component component = part.GetComponent(type) ?? part.AddComponent(type);
 					JsonUtility.Overwrite(componentElement.GetRawText(), component);
+					// An engine component's settings are properties (isTrigger, radius, size, ...).
+					foreach (System.Text.Json.JsonProperty member in componentElement.EnumerateObject())
+					{
+						System.Reflection.PropertyInfo property = type.Assembly == typeof(Object).Assembly ? type.GetProperty(member.Name) : null;
+						if (property != null && property.CanWrite)
+						{
+							property.SetValue(component, JsonUtility.ReadMember(member.Value, property.PropertyType));
+						}
+					}
 				}
 			}
 		}
