@@ -120,9 +120,15 @@ public static class Program
         // this machine.
         GameObject swim = new GameObject("SWIMManager");
         swim.SetActive(false);
-        swim.AddComponent<SWIMManager>().SDKSettings = Resources.Load<ConfigurableSDKSettings>("Config/SWIMSettings");
+        SWIMManager swimManager = swim.AddComponent<SWIMManager>();
+        swimManager.SDKSettings = Resources.Load<ConfigurableSDKSettings>("Config/SWIMSettings");
+        // Purchases are granted on the server's verification results.
+        swimManager.UseSwimIAPVerificationResults = true;
         swim.SetActive(true);
-        new GameObject("ShopManager").AddComponent<ShopManager>();
+        // The shop verifies on the server; its own purchaser is the one the verification sets ready again.
+        GameObject shop = new GameObject("ShopManager");
+        shop.AddComponent<ShopVerificationOnSWIM>();
+        shop.AddComponent<Purchaser>();
         // The offers manager with its item lists and offers list, as the scene sets them.
         UnityEngine.Object.Instantiate(Resources.Load("Config/Shop/ShopOffersManager")).name = "ShopOffersManager";
         new GameObject("LeaderboardController").AddComponent<LeaderboardController>();

@@ -59,6 +59,7 @@ public class Purchaser : MonoBehaviour
         EXT_OFF_3,
         EXT_OFF_4,
         EXT_OFF_5,
+        EXT_OFF_11,
         CARDS_OFF_1,
         CARDS_OFF_2,
         CARDS_OFF_3,
@@ -188,6 +189,7 @@ public class Purchaser : MonoBehaviour
             dictOfProducts.Add(ProductList.EXT_OFF_3, prefix + "ext_off_3");
             dictOfProducts.Add(ProductList.EXT_OFF_4, prefix + "ext_off_4");
             dictOfProducts.Add(ProductList.EXT_OFF_5, prefix + "ext_off_5");
+            dictOfProducts.Add(ProductList.EXT_OFF_11, prefix + "ext_off_11");
 
 
             // This id is zero-padded, unlike the others. ProductID and ChangeProductID compare
@@ -277,6 +279,9 @@ public class Purchaser : MonoBehaviour
         {
             return;
         }
+
+        InternalStartRestore();
+        ShopManager.Instance.RestoreTransactions(InternalRestoreFinished);
 	}
 
     private void InternalStartRestore() {
@@ -287,8 +292,7 @@ public class Purchaser : MonoBehaviour
     }
 
     /// <summary>
-    /// Both outcomes remove the fade and re-arm the button. Only a failed restore also clears
-    /// isRestore.
+    /// Both outcomes remove the fade, clear isRestore and re-arm the button.
     /// </summary>
     private void InternalRestoreFinished(bool success)
     {
@@ -301,6 +305,7 @@ public class Purchaser : MonoBehaviour
         else
         {
             SetBackgroundFade(false);
+            ShopManager.Instance.isRestore = false;
             IsPurchaserReady = true;
         }
     }

@@ -50,6 +50,8 @@ public class ShopManager : MonoBehaviour, IStoreListener
 
     private IStoreController storeController;
 
+    private IExtensionProvider storeExtensions;
+
     private PotentialPurchaseOffer potentialPurchaseOffer;
 
     private PurchaseEventArgs purchaseArgs;
@@ -99,6 +101,7 @@ public class ShopManager : MonoBehaviour, IStoreListener
     public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
     {
         storeController = controller;
+        storeExtensions = extensions;
         IsShopInitialized = true;
         if (InitializationCompleted != null)
         {
@@ -250,6 +253,15 @@ public class ShopManager : MonoBehaviour, IStoreListener
     public Product GetProduct(string productId)
     {
         return storeController != null ? storeController.products.WithID(productId) : null;
+    }
+
+    /// <summary>
+    /// Asks the store to deliver the player's earlier purchases again (to ProcessPurchase); the
+    /// callback hears whether the restore succeeded.
+    /// </summary>
+    public void RestoreTransactions(Action<bool> callback)
+    {
+        storeExtensions.GetExtension<IGooglePlayStoreExtensions>().RestoreTransactions(callback);
     }
 
     public void InitiatePurchaseOnShopManager(Product product)

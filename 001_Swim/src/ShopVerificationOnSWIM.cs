@@ -35,7 +35,15 @@ public class ShopVerificationOnSWIM : ShopManager
 
 		var validator = new CrossPlatformValidator(GooglePlayTangle.Data(), AppleTangle.Data(), "com.fennoren.outerpioneer");
 
-		IPurchaseReceipt[] result = validator.Validate(args.purchasedProduct.receipt);
+		// A receipt that does not validate here is left to the server, which refuses it.
+		IPurchaseReceipt[] result = new IPurchaseReceipt[0];
+		try
+		{
+			result = validator.Validate(args.purchasedProduct.receipt);
+		}
+		catch (IAPSecurityException)
+		{
+		}
 
 		foreach (IPurchaseReceipt each in result)
 		{

@@ -145,6 +145,14 @@ namespace UnityEngine.Purchasing
             return true;
         }
 
+        /// <summary>The receipts this service issued, in the order the purchases were paid.</summary>
+        internal static List<IssuedReceipt> IssuedReceipts()
+        {
+            List<IssuedReceipt> receipts = new List<IssuedReceipt>(issuedByTransaction.Values);
+            receipts.Sort((x, y) => string.CompareOrdinal(x.TransactionId, y.TransactionId));
+            return receipts;
+        }
+
         /// <summary>The record of a receipt this service issued, or null for any other text.</summary>
         internal static IssuedReceipt FindIssued(string receipt)
         {

@@ -1,6 +1,7 @@
 // Stand-in for Unity IAP's store entry points (UnityPurchasing, ConfigurationBuilder, IStoreListener, IStoreController), written for the game's missing ShopManager.
 // No first-commit file calls these directly: ShopManager, the game's IAP controller (missing from the first
 // commit), is where Unity IAP is initialized and purchases start. They are the way into the billing service.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
@@ -25,9 +26,20 @@ namespace UnityEngine.Purchasing
         void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
     }
 
-    /// <summary>Store-specific extensions; the stand-in store has none.</summary>
+    /// <summary>Store-specific extensions; the stand-in store has Google Play's.</summary>
     public interface IExtensionProvider
     {
+        T GetExtension<T>() where T : IStoreExtension;
+    }
+
+    public interface IStoreExtension
+    {
+    }
+
+    /// <summary>Google Play's extension: restoring the player's purchases.</summary>
+    public interface IGooglePlayStoreExtensions : IStoreExtension
+    {
+        void RestoreTransactions(Action<bool> callback);
     }
 
     /// <summary>Starts purchases on an initialized store.</summary>
@@ -111,7 +123,7 @@ namespace UnityEngine.Purchasing
     /// A purchase is answered at once: paid (a receipt is issued and ProcessPurchase gets it)
     /// only when a test allowed it, otherwise OnPurchaseFailed with PaymentDeclined.
     /// </summary>
-    internal class StandInStoreController : IStoreController, IExtensionProvider
+    internal class StandInStoreController : IStoreController, IExtensionProvider, IGooglePlayStoreExtensions
     {
         private readonly IStoreListener listener;
         private readonly ProductCollection collection;
@@ -154,6 +166,31 @@ namespace UnityEngine.Purchasing
             {
                 BillingService.SetPending(id, true);
             }
+        }
+
+        public T GetExtension<T>() where T : IStoreExtension
+        {
+            return this is T ? (T)(object)this : default(T);
+        }
+
+        /// <summary>
+        /// Delivers again to ProcessPurchase each paid purchase of the catalog's products, in the order they were
+        /// paid (none when no purchase was paid), then tells the callback that the restore succeeded.
+        /// </summary>
+        public void RestoreTransactions(Action<bool> callback)
+        {
+            foreach (BillingService.IssuedReceipt issued in BillingService.IssuedReceipts())
+            {
+                Product product = collection.WithID(issued.ProductId);
+                if (product != null)
+                {
+                    product.receipt = issued.Receipt;
+                    product.transactionID = issued.TransactionId;
+                    Debug.Log("[stand-in store] restored " + issued.ProductId + ", transaction " + issued.TransactionId);
+                    listener.ProcessPurchase(new PurchaseEventArgs(product));
+                }
+            }
+            callback(true);
         }
 
         public void ConfirmPendingPurchase(Product product)

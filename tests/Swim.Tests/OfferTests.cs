@@ -57,7 +57,8 @@ public class OfferTests : GameDataTest
 
     // J2: a new player's special offer tile shows the first welcome offer, and a tap opens it in the offer popup
     // (its product, header, the popup marked seen). A day later the offer has expired: it is marked seen, the period
-    // restarts where the day ended and the tile shows the next offer of the chain (ext_off_11).
+    // restarts where the day ended and the tile shows the next offer of the chain (ext_off_11), whose buy button buys
+    // its own product.
     [Fact]
     public void SpecialOffer_ChosenShownAndExpired()
     {
@@ -81,6 +82,11 @@ public class OfferTests : GameDataTest
         Assert.Equal("SPECIAL_OFFER", tile.HeaderText.text);
         tile.GetComponent<Button>().onClick.Invoke();
         Assert.Equal("SPECIAL_OFFER", popup.Shop3DOfferUIHandler.HeaderText.text);
+        TestScene.Run(0.6f);
+        StandInStoreForTests.PayNextPurchase(Product("ext_off_11"));
+        popup.ActivePurchaser.GetComponent<Button>().onClick.Invoke();
+        TestScene.Run(0.1f);
+        Assert.Contains("ext_off_11", GameData.Instance.GetVerifiedPurchasesIds());
     }
 
     // J3: a new player sees the first welcome popup: its coins pack, the store's price on the buy button; its day

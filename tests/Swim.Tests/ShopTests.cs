@@ -7,7 +7,8 @@ using UnityEngine.UI;
 using Xunit;
 
 // The store purchase flow (J1) through the main menu's shop (ShopMenu): the gem packs' buy buttons, the billing
-// stand-in (unpaid unless the test pays) and the local receipt validation, with the player's save in a temp folder.
+// stand-in (unpaid unless the test pays) and the social server stand-in's receipt verification (the start's shop is
+// ShopVerificationOnSWIM), with the player's save in a temp folder.
 public class ShopTests : GameDataTest
 {
     static string Id(string productSuffix) { return ShopManager.GetProductIdPrefix() + productSuffix; }
@@ -76,7 +77,7 @@ public class ShopTests : GameDataTest
         Assert.False(ShopManager.Instance.IsNormalPurchase);
     }
 
-    // J1 paid: the test pays the next purchase; its receipt validates, the pack's 100 gems are granted and saved,
+    // J1 paid: the test pays the next purchase; the server verifies its receipt, the pack's 100 gems are granted and saved,
     // the purchase is recorded (verified id, count, dollars, analytics) and the button hears of the completion.
     // The store delivering the same transaction again grants nothing.
     [Fact]
@@ -90,6 +91,7 @@ public class ShopTests : GameDataTest
 
         Tap(small);
 
+        Assert.IsType<ShopVerificationOnSWIM>(ShopManager.Instance);
         Assert.Equal(1, completions);
         Assert.Equal(100, GameData.Instance.getGems());
         Assert.Equal(new List<string> { "small_hc" }, GameData.Instance.GetVerifiedPurchasesIds());
@@ -109,20 +111,28 @@ public class ShopTests : GameDataTest
         Assert.Equal(100, new GameObject("GameCore").AddComponent<GameData>().getGems());
     }
 
-    // J1 restore: the restore button does nothing (the game's restore ends after its two checks): a bought pack
-    // is not granted again and the button takes taps again.
+    // J1 restore: on a new install (a new save) the restore button asks the store, which delivers the paid pack
+    // again; the server knows its transaction, so the consumable pack is refused as a duplicate and nothing is
+    // granted again. The restore finishes: the button takes taps again and the shop is out of restoring.
     [Fact]
-    public void Restore_GrantsNothingAgain()
+    public void Restore_RedeliversAndFinishes_ServerRefusesTheDuplicate()
     {
         OpenShop();
         StandInStoreForTests.PayNextPurchase(Id("small_hc"));
         Tap(Pack("SMALL_HC"));
+        Assert.Equal(100, GameData.Instance.getGems());
+        EngineHost.Reset();
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", System.IO.Path.Combine(SaveFolder, "reinstall"));
+        OpenShop();
+        PurchaseFailureReason? failure = null;
+        Pack("SMALL_HC").onPurchaseFailed.AddListener((product, reason) => failure = reason);
         Purchaser restore = GameObject.Find("RestoreButton").GetComponent<Purchaser>();
 
         Tap(restore);
 
-        Assert.Equal(100, GameData.Instance.getGems());
-        Assert.Equal(1, GameData.Instance.GetVerifiedPurchasesIds().Count);
+        Assert.Equal(PurchaseFailureReason.DuplicateTransaction, failure);
+        Assert.Equal(0, GameData.Instance.getGems());
+        Assert.Empty(GameData.Instance.GetVerifiedPurchasesIds());
         Assert.True(restore.IsPurchaserReady);
         Assert.False(ShopManager.Instance.isRestore);
     }
@@ -148,6 +158,7 @@ public class ShopTests : GameDataTest
         Product product = ShopManager.Instance.GetProduct(target.ProductID);
         string receipt = kind == "forged" ? paid.receipt.Replace("medium_hc", "collosal_hc") : paid.receipt;
         ShopManager.Instance.ProcessPurchase(Delivery(product, receipt, "GPA.FORGED.000001"));
+        TestScene.Run(0.1f);
 
         Assert.Equal(PurchaseFailureReason.SignatureInvalid, failure);
         Assert.Equal(275, GameData.Instance.getGems());
