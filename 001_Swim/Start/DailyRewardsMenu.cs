@@ -11,8 +11,9 @@ public static class DailyRewardsMenu
     /// <summary>
     /// GameData's daily rewards and task calendars (the assets the first scene sets on it, here set when the menu
     /// first opens) with the rewards and calendars of remote config; the menu's buttons "DailyRewardsButton" and
-    /// "EventRewardsButton" that open the panels "DailyRewardsPanel" and "EventRewardsPanel"; the closed popup
-    /// "DailyCalendarPopup" with its OK and close buttons; and the deeplink menudailyrewards to the calendar panel.
+    /// "EventRewardsButton" that open the panels "DailyRewardsPanel" and "EventRewardsPanel"; the popup
+    /// "DailyCalendarPopup" with its OK and close buttons, open while a calendar runs whose popup the player has not
+    /// seen; and the deeplink menudailyrewards to the calendar panel.
     /// </summary>
     public static void Create()
     {
@@ -195,6 +196,20 @@ public static class DailyRewardsMenu
         handler.descriptionText = UI<Text>("Description", popup);
         UI<Button>("OkButton", popup).onClick.AddListener(handler.buttonOkPressed);
         UI<Button>("CloseButton", popup).onClick.AddListener(handler.closePopup);
+
+        // The calendar the popup announces, as it picks it: a task calendar first, else a reward calendar.
+        DailyTaskCalendar tasks = GameData.Instance.dailyTasksDatabase.GetCurrentCalendar();
+        DailyRewardCalendar rewards = GameData.Instance.dailyRewardsDatabase.GetCurrentCalendar();
+        string running = string.Empty;
+        if (tasks != null && !string.IsNullOrEmpty(tasks.calendarName) && !string.IsNullOrEmpty(tasks.lockitName))
+        {
+            running = tasks.calendarName;
+        }
+        else if (rewards != null && !string.IsNullOrEmpty(rewards.calendarName) && !string.IsNullOrEmpty(rewards.lockitName))
+        {
+            running = rewards.calendarName;
+        }
+        popup.SetActive(running != string.Empty && running != GameData.Instance.getLastSawCalendarPopup());
     }
 
     static GameObject Child(string name, GameObject parent)

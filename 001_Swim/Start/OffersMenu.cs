@@ -11,7 +11,7 @@ public static class OffersMenu
     /// The shop panel's offer tiles in their scrolled row: the special offer and the custom ("Galactic") offer, each
     /// opening the offer popup, and the achievement offer tile with its own buy button, shown by its enabler while
     /// an achievement offer runs; the shop's notification badges; and the two welcome offer popups (wel_off_1 and
-    /// wel_off_3), open while the player has not closed them.
+    /// wel_off_3), open while the player has not closed them and their offer is the one the shop runs in its slot.
     /// </summary>
     public static void Create()
     {
@@ -61,8 +61,8 @@ public static class OffersMenu
         // Each time the shop opens, the tile shows the running achievement offer or leaves the row.
         content.parent.gameObject.AddComponent<ShopAchievementTileEnabler>().ShopAchievementTile = achievement;
 
-        CreateWelcomeOfferPopup(WelcomeOfferType.WelcomeOffer1, Purchaser.ProductList.WEL_OFF_1, !GameData.Instance.SawWelcomeOfferPopup1, special, null);
-        CreateWelcomeOfferPopup(WelcomeOfferType.WelcomeOffer3, Purchaser.ProductList.WEL_OFF_3, !GameData.Instance.SawWelcomeOfferPopup3, null, custom);
+        CreateWelcomeOfferPopup(WelcomeOfferType.WelcomeOffer1, Purchaser.ProductList.WEL_OFF_1, !GameData.Instance.SawWelcomeOfferPopup1 && ShopOffersManager.Instance.GenerateSpecialOffer().ProductSuffix == suffix.wel_off_1, special, null);
+        CreateWelcomeOfferPopup(WelcomeOfferType.WelcomeOffer3, Purchaser.ProductList.WEL_OFF_3, !GameData.Instance.SawWelcomeOfferPopup3 && ShopOffersManager.Instance.GenerateCustomOffer().ProductSuffix == suffix.wel_off_3, null, custom);
     }
 
     // A welcome offer popup: its handler counts the offer's day down and hides the popup (MainObject) when it ends;

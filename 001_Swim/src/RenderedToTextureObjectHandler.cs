@@ -17,7 +17,8 @@ public class RenderedToTextureObjectHandler : MonoBehaviour
     private GameObject shownObject;
 
     /// <summary>
-    /// Replaces the model shown before with the one of this prefab name.
+    /// Replaces the model shown before with the one of this prefab name (a blank placeholder when
+    /// there is none).
     /// </summary>
     public void ShowOfferObject(string rendered3DObjectPrefabName)
     {
@@ -36,7 +37,16 @@ public class RenderedToTextureObjectHandler : MonoBehaviour
         yield return request;
 
         Transform parent = RenderedObjectsParent != null ? RenderedObjectsParent.transform : transform;
-        shownObject = (GameObject)Instantiate(request.asset, parent);
+        // An offer that names no model (a generated cards bundle) shows a blank placeholder.
+        if (request.asset != null)
+        {
+            shownObject = (GameObject)Instantiate(request.asset, parent);
+        }
+        else
+        {
+            shownObject = new GameObject("Blank3DObject");
+            shownObject.transform.SetParent(parent, false);
+        }
 
         if (OnOfferObjectAsyncLoadingCompleted != null)
         {

@@ -111,15 +111,15 @@ public class DailyRewardTests : GameDataTest
         Assert.Contains("event dailyLogin.dailyCalendarMiss {day=0, calendar=TestEvent}", SWRVE.SentItems);
     }
 
-    // J7: the calendar's popup announces it; OK saves it as seen, closes and opens the calendar by its deeplink.
+    // J7: the main menu opens the popup of a new calendar; OK saves it as seen, closes and opens the calendar by its
+    // deeplink. The menu loaded again does not open it again.
     [Fact]
     public void CalendarPopup_Ok_SavesSeenAndOpensCalendar()
     {
         CalendarStartedTwoDaysAgo();
         OpenMenu();
         GameObject popup = Under(GameObject.Find("DailyRewardsCanvas").transform, "DailyCalendarPopup");
-        popup.SetActive(true);
-        TestScene.Run(0.1f);
+        Assert.True(popup.activeSelf);
         DailyCalendarPopupUIHandler handler = popup.GetComponent<DailyCalendarPopupUIHandler>();
         Assert.Equal("CALENDAR_REWARDS_EVENT_POPUP_TITLE", handler.titleText.text);
         Assert.False(handler.loadingIndicator.activeSelf);
@@ -130,6 +130,9 @@ public class DailyRewardTests : GameDataTest
         Assert.True(popup == null);
         Assert.Equal("TestEvent", GameData.Instance.getLastSawCalendarPopup());
         Assert.True(GameObject.Find("EventRewardsPanel").activeSelf);
+        TransitionManager.Instance.transitionTo("MainMenu");
+        TestScene.Run(0.1f);
+        Assert.False(Under(GameObject.Find("DailyRewardsCanvas").transform, "DailyCalendarPopup").activeSelf);
     }
 
     // The next day turns active after the player's midnight, or 24 h after the last collect; not before.

@@ -118,6 +118,18 @@ public class OfferTests : GameDataTest
         Assert.False(GameData.Instance.SawWelcomeOfferPopup1);
     }
 
+    // J3 expired: the first welcome offer's day is over and it is marked seen (the special slot has moved on), but
+    // the player never closed its popup: the popup is not opened again; the second welcome offer, still running, is.
+    [Fact]
+    public void WelcomeOffer_ExpiredIsNotOfferedAgain()
+    {
+        Save((data, saved) => data.AddSeenSpecialOfferId("wel_off_1"));
+        OpenMenu();
+        TestScene.Run(0.1f);
+        Assert.False(Welcome(WelcomeOfferType.WelcomeOffer1).MainObject.activeSelf);
+        Assert.True(Welcome(WelcomeOfferType.WelcomeOffer3).MainObject.activeSelf);
+    }
+
     // J4: an achievement offer registered by a top-3 tournament finish shows its tile in the shop (the offer's
     // header, product and price); when its duration is over it is marked seen, cleared and saved, and the tile leaves
     // the row, moving the other tiles left by its width and the gap.
@@ -238,7 +250,8 @@ public class OfferTests : GameDataTest
 
     // The fixed offers come first while neither seen nor bought, a restored purchase counting as bought: with the
     // first welcome offer restored and ext_off_11 seen, the special slot shows cards_off_01. Past the custom slot's
-    // fixed offers the custom offer is a cards bundle of three of the player's skills, kept for the next showing.
+    // fixed offers the custom offer is a cards bundle of three of the player's skills, kept for the next showing; its
+    // popup opens with a blank placeholder for its 3D preview.
     [Fact]
     public void FixedOffersFirst_RestoredCountsAsBought_ThenCustomOfferFromCards()
     {
@@ -261,5 +274,9 @@ public class OfferTests : GameDataTest
         custom.ChangeDisplayedOffer();
         Assert.Equal(shown, custom.HeaderText.text);
         Assert.Equal(cards, GameData.Instance.SavedCardsBundleOfferCards);
+        custom.GetComponent<Button>().onClick.Invoke();
+        TestScene.Run(0.1f);
+        Assert.True(custom.OfferPopup.MainObject.activeSelf);
+        Assert.False(custom.OfferPopup.LoadingIndicator.activeSelf);
     }
 }
