@@ -47,7 +47,8 @@ public static class GalaxyMenu
         for (int i = 0; i < PlanetSlots; i++)
         {
             Button planet = UI<Button>("Planet" + (i + 1), scroll.gameObject);
-            planet.transform.localPosition = new Vector3(120f * i, 150f * (i % 2), 0f);
+            // No slot at the map's origin: the ship reads a zero position as no planet.
+            planet.transform.localPosition = new Vector3(120f * (i + 1), 150f * (i % 2), 0f);
             int slotIndex = i;
             planet.onClick.AddListener(() => scroll.SelectPlanet(slotIndex));
             scroll.PlanetSlots.Add(planet.transform);

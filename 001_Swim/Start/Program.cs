@@ -136,8 +136,9 @@ public static class Program
     }
 
     /// <summary>
-    /// The main menu: its settings screen, with the images and buttons the scene sets on it; and the space base's
-    /// small model (a BaseController in MODE_MENU) with its badge, hint, crystal counter and the base's card.
+    /// The main menu: its settings screen, with the images and buttons the scene sets on it; the space base's
+    /// small model (a BaseController in MODE_MENU) with its badge, hint, crystal counter and the base's card; and the
+    /// pioneer panel.
     /// </summary>
     public static void CreateMainMenuScene()
     {
@@ -158,6 +159,10 @@ public static class Program
         screen.SetActive(true);
 
         CreateSpaceBaseInMenu();
+        // The pioneer panel: a swipe on it pages the pioneers.
+        GameObject pioneers = new GameObject("PassiveSkillsPanel");
+        pioneers.transform.SetParent(GameObject.Find("MenuCanvas").transform, false);
+        pioneers.AddComponent<ClassSlideToucherHandler>().PassiveSkillsPanelHandlerRef = pioneers.AddComponent<PassiveSkillsPanelHandler>();
         ShopMenu.Create();
         OffersMenu.Create();
         GalaxyMenu.Create();

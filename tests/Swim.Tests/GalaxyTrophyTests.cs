@@ -129,6 +129,16 @@ public class GalaxyTrophyTests : GameDataTest
         public override string getDescription() { return "met"; }
     }
 
+    // J16: a new player's map shows the ship on planet 1.
+    [Fact]
+    public void NewPlayersShipSitsOnPlanet1()
+    {
+        OpenMenu();
+        GalaxyMapPanel map = OpenMap();
+        Assert.True(map.GalaxySpaceship.gameObject.activeSelf);
+        Assert.Equal(GameObject.Find("Planet1").transform.position, map.GalaxySpaceship.transform.position);
+    }
+
     // The map opens at a mission replayed this session (here mission 2, failed) and, once a mission is completed
     // for the first time, at the player's current mission.
     [Fact]

@@ -306,17 +306,21 @@ public class UiHelpersTests
     }
 }
 
-// ClassSlideToucherHandler: a drag more than 30 px left pages the pioneer panel (from the equipped
-// class) to the next class once per drag, a drag right to the previous one, round past the first.
+// ClassSlideToucherHandler on the main menu's pioneer panel: a drag more than 30 px left pages the panel (from the
+// equipped class) to the next class once per drag, a drag right to the previous one, round past the first.
 public class PioneerSlideTests : GameDataTest
 {
     [Fact]
     public void ClassSlide_PagesPioneerOncePerDrag()
     {
-        new GameObject("GameCore").AddComponent<GameData>().skills = Resources.Load<PioneerSkills>("Config/Skills/PioneerSkills");
-        var panel = new GameObject("PassiveSkillsPanel").AddComponent<PassiveSkillsPanelHandler>();
-        var slide = panel.gameObject.AddComponent<ClassSlideToucherHandler>();
-        slide.PassiveSkillsPanelHandlerRef = panel;
+        EngineHost.RethrowExceptions = false;
+        EngineHost.RegisterScene("MainMenu", Program.CreateMainMenuScene);
+        Program.CreateFirstScene();
+        EngineHost.Step(0f);
+        TransitionManager.Instance.transitionTo("MainMenu");
+        TestScene.Run(0.1f);
+        var slide = GameObject.Find("PassiveSkillsPanel").GetComponent<ClassSlideToucherHandler>();
+        var panel = slide.PassiveSkillsPanelHandlerRef;
 
         Drag(slide, 500, 480);
         Assert.Equal(EPlayerClassType.PLAYER_CLASS_STANDARD, panel.ShownPioneer);
