@@ -7,17 +7,16 @@ using Xunit;
 // The developer tools: the ads debug overlay (B2) and the keyboard skill shortcuts (B4).
 public class DebugToolsTests : GameDataTest
 {
-    // B2: with no ads manager the overlay draws (slip 5.1 #8: its right column threw) and CREATE MANAGER
-    // makes one; an interstitial finds no fill, and the environment buttons set the manager's unit ids.
+    // B2: once a host adds it, the overlay draws each frame; with no ads manager (slip 5.1 #8: its right column threw)
+    // CREATE MANAGER makes one; an interstitial finds no fill, and the environment buttons set the manager's unit ids.
     [Fact]
     public void AdsOverlayCreatesTheManagerFindsNoFillAndSwitchesUnitIds()
     {
         AdsDebugGUI overlay = new GameObject("AdsDebug").AddComponent<AdsDebugGUI>();
-        EngineHost.Step(0.05f);
-        MethodInfo onGUI = typeof(AdsDebugGUI).GetMethod("OnGUI", BindingFlags.Instance | BindingFlags.NonPublic);
-        System.Action draw = () => onGUI.Invoke(overlay, null);
+        System.Action draw = () => EngineHost.Step(0.05f);
 
         draw();
+        Assert.Contains("CREATE MANAGER", EngineHost.GUIButtons);
         Assert.Null(AdvertisementManager.Instance);
         EngineHost.PressGUIButton("CREATE MANAGER");
         draw();

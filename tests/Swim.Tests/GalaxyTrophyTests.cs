@@ -244,20 +244,21 @@ public class GalaxyTrophyTests : GameDataTest
         Assert.True(JsonUtility.FromJson<PlayerData>(File.ReadAllText(Path.Combine(SaveFolder, "playerdata.json"))).isCheatingPlayer);
     }
 
-    // J20: the developer overview draws a row for every shipped trophy with the player's progress (Unity calls
-    // Start, then OnGUI each frame).
+    // J20: the developer overview on the trophy room draws a row for every shipped trophy with the player's progress
+    // (the engine calls its OnGUI each frame); its labels are read from the last frame.
     [Fact]
     public void J20_DeveloperOverviewDrawsEveryTrophysProgress()
     {
         OpenMenu();
         TrophiesManager.AddListTrophyProgress(GameData.Instance.getTrophies().KillBossesTrophies, 3, null, false);
         Tap("TrophyRoomButton");
-        DebugTrophyRoomDisplay display = Object.FindObjectOfType<DebugTrophyRoomDisplay>();
-        Assert.Equal(12, GameData.Instance.getTrophies().TrophiesDictionary.Count);
-        Assert.Equal(3, GameData.Instance.GetTrophyProgress(GameData.Instance.getTrophies().KillBossesTrophies[0]));
-
         EngineHost.RethrowExceptions = true;
-        typeof(DebugTrophyRoomDisplay).GetMethod("OnGUI", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(display, null);
-        Assert.Equal(Vector2.zero, display.scrollPosition);
+        EngineHost.Step(0.05f);
+
+        Assert.Equal(12, GameData.Instance.getTrophies().TrophiesDictionary.Count);
+        Assert.Equal(24, EngineHost.GUILabels.Count);
+        string id = GameData.Instance.getTrophies().KillBossesTrophies[0].Id;
+        int row = EngineHost.GUILabels.ToList().FindIndex(label => label.Contains(" " + id.Remove(0, 7) + " "));
+        Assert.StartsWith("3/" + GameData.Instance.getTrophies().KillBossesTrophies[0].TargetValueProgress, EngineHost.GUILabels[row + 1]);
     }
 }

@@ -155,10 +155,10 @@ public class IapSdkTests : GameDataTest, IDisposable
     }
 
     // B1: the SWIM debug overlay. Opening it switches game input off and registers its data, which its
-    // once-a-second refresh fills from the SDK; its buttons' calls (the engine never calls OnGUI, so they are
-    // made here): Facebook sign-in, which never signs in; adding the fake Facebook id as a network and checking in
-    // with it; sending the local profile; downloading it, which after the countdown replaces the local profile
-    // and goes back to the main menu.
+    // once-a-second refresh fills from the SDK; its buttons, pressed as the engine calls its OnGUI each frame:
+    // Facebook sign-in, which never signs in; adding the fake Facebook id as a network and checking in with it;
+    // sending the local profile; downloading it, which after the countdown replaces the local profile and goes back
+    // to the main menu.
     [Fact]
     public void DebugOverlay_ShowsTheSessionAndItsActionsReachTheServer()
     {
@@ -175,15 +175,15 @@ public class IapSdkTests : GameDataTest, IDisposable
         Assert.NotEqual(0, info.AccountID);
         Assert.Equal("localhost", info.ServerAddress);
 
-        FBManager.FBlogin();
+        EngineHost.PressGUIButton("Login to real FB");
         Run(0.1f);
         string facebookId = (string)typeof(SWIMDebugOnGUI).GetField("FBUserID", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(overlay);
         Assert.False(FBManager.IsLoggedIn);
         Assert.Equal(Mathf.Abs((long)"Ann".GetHashCode()).ToString("####################"), facebookId);
         int account = SocialSDK.Instance.AccountID;
-        SWIMManager.Instance.LoginService.LoginWithFacebook(LoginType.ContinueWithLocalProfile, facebookId);
+        EngineHost.PressGUIButton("Add network with above FB ID");
         Run(0.1f);
-        SWIMManager.Instance.LoginService.LoginWithFacebook(LoginType.ContinueWithRemoteProfile, facebookId);
+        EngineHost.PressGUIButton("Checkin with above FB ID");
         Run(0.1f);
         Assert.Equal(account, SocialSDK.Instance.AccountID);
         using (DataArray<SCNetworkData> networks = SocialSDK.Instance.GetNetworks())
@@ -192,14 +192,12 @@ public class IapSdkTests : GameDataTest, IDisposable
             using (SCNetworkData network = networks.GetArrayElementCopy(0)) Assert.Equal(facebookId, network.NetworkId);
         }
 
-        bool sent = false;
-        SWIMManager.Instance.UploadProfileToRemote(GameData.Instance.getPlayerDataAsBase64(), () => sent = true, () => { });
+        EngineHost.PressGUIButton("Send local profile to SWIM");
         Run(0.1f);
-        Assert.True(sent);
+        Assert.Contains(EngineHost.GUILabels, label => label.StartsWith("Send profile successfull"));
         GameData.Instance.addGems(50, "test", false);
         new GameObject("TransitionManager").AddComponent<TransitionManager>();
-        MethodInfo reset = typeof(SWIMDebugOnGUI).GetMethod("UpdateLocalProfileRoutine", BindingFlags.NonPublic | BindingFlags.Instance);
-        SWIMManager.Instance.DownloadRemoteProfile(profile => overlay.StartCoroutine((System.Collections.IEnumerator)reset.Invoke(overlay, new object[] { profile })), () => { });
+        EngineHost.PressGUIButton("Download remote profile from SWIM");
         Run(3f);
         Assert.Equal(50, GameData.Instance.getGems());
         Run(1.5f);

@@ -11,7 +11,7 @@ namespace UnityEngine
 	// One Step(seconds) is one frame, in Unity's order: a scene load asked for earlier, async
 	// operations asked for earlier complete, Time advances, Start (components not started yet),
 	// fixed steps (FixedUpdate, trigger/collision messages, WaitForFixedUpdate) as many as the
-	// scaled time allows, Update, coroutines and Invoke calls that are due, LateUpdate,
+	// scaled time allows, Update, coroutines and Invoke calls that are due, LateUpdate, OnGUI,
 	// WaitForEndOfFrame, then the objects given to Destroy go.
 	public static class EngineHost
 	{
@@ -96,6 +96,8 @@ namespace UnityEngine
 				Broadcast("Update");
 				Coroutines.ResumeAfterUpdate();
 				Broadcast("LateUpdate");
+				Broadcast("OnGUI");
+				GUI.EndFrame();
 				Coroutines.ResumeEndOfFrame();
 				ProcessDestroys();
 				Input.EndFrame();
@@ -134,6 +136,7 @@ namespace UnityEngine
 			Physics.Clear();
 			Input.Clear();
 			GUILayout.s_Pressed.Clear();
+			GUI.Clear();
 			Screen.Clear();
 			Application.s_Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Application.isQuitting = false;
@@ -222,6 +225,17 @@ namespace UnityEngine
 		public static void PressGUIButton(string text)
 		{
 			GUILayout.s_Pressed.Add(text);
+		}
+
+		// The texts of the labels and of the buttons that OnGUI drew in the last frame, in drawing order.
+		public static IList<string> GUILabels
+		{
+			get { return GUI.s_Labels.AsReadOnly(); }
+		}
+
+		public static IList<string> GUIButtons
+		{
+			get { return GUI.s_Buttons.AsReadOnly(); }
 		}
 
 		public static void SetAxis(string axisName, float value)
