@@ -120,9 +120,15 @@ public static class Program
         // this machine.
         GameObject swim = new GameObject("SWIMManager");
         swim.SetActive(false);
-        swim.AddComponent<SWIMManager>().SDKSettings = Resources.Load<ConfigurableSDKSettings>("Config/SWIMSettings");
+        SWIMManager swimManager = swim.AddComponent<SWIMManager>();
+        swimManager.SDKSettings = Resources.Load<ConfigurableSDKSettings>("Config/SWIMSettings");
+        // Purchases are granted on the server's verification results.
+        swimManager.UseSwimIAPVerificationResults = true;
         swim.SetActive(true);
-        new GameObject("ShopManager").AddComponent<ShopManager>();
+        // The shop verifies on the server; its own purchaser is the one the verification sets ready again.
+        GameObject shop = new GameObject("ShopManager");
+        shop.AddComponent<ShopVerificationOnSWIM>();
+        shop.AddComponent<Purchaser>();
         // The offers manager with its item lists and offers list, as the scene sets them.
         UnityEngine.Object.Instantiate(Resources.Load("Config/Shop/ShopOffersManager")).name = "ShopOffersManager";
         new GameObject("LeaderboardController").AddComponent<LeaderboardController>();
@@ -130,8 +136,9 @@ public static class Program
     }
 
     /// <summary>
-    /// The main menu: its settings screen, with the images and buttons the scene sets on it; and the space base's
-    /// small model (a BaseController in MODE_MENU) with its badge, hint, crystal counter and the base's card.
+    /// The main menu: its settings screen, with the images and buttons the scene sets on it; the space base's
+    /// small model (a BaseController in MODE_MENU) with its badge, hint, crystal counter and the base's card; and the
+    /// pioneer panel.
     /// </summary>
     public static void CreateMainMenuScene()
     {
@@ -152,6 +159,10 @@ public static class Program
         screen.SetActive(true);
 
         CreateSpaceBaseInMenu();
+        // The pioneer panel: a swipe on it pages the pioneers.
+        GameObject pioneers = new GameObject("PassiveSkillsPanel");
+        pioneers.transform.SetParent(GameObject.Find("MenuCanvas").transform, false);
+        pioneers.AddComponent<ClassSlideToucherHandler>().PassiveSkillsPanelHandlerRef = pioneers.AddComponent<PassiveSkillsPanelHandler>();
         ShopMenu.Create();
         OffersMenu.Create();
         GalaxyMenu.Create();
