@@ -9,12 +9,9 @@ using UnityStandardAssets.Characters.ThirdPerson;
 
 public static class GameScene
 {
-    /// <summary>Seconds the player stands in the mission's capture area to complete it.</summary>
-    public const float CaptureSeconds = 10f;
-
     /// <summary>
     /// The level: its controller with the enemy spawner, spawn points and music; the player; the HUD and screens;
-    /// and the current mission's objective, a capture area around the player's spawn spot.
+    /// and the current mission's objectives and star conditions, as its data names them.
     /// </summary>
     public static void Create()
     {
@@ -47,6 +44,8 @@ public static class GameScene
         controller.pauseScreen = Child("PauseScreen", hud).AddComponent<PauseScreenHandler>();
         controller.pauseScreen.pausePanel = Child("PausePanel", controller.pauseScreen.gameObject);
         controller.pauseScreen.pausePanel.SetActive(false);
+        UI<Button>("PauseButton", hud).onClick.AddListener(controller.pauseScreen.togglePause);
+        UI<Button>("ResumeButton", controller.pauseScreen.pausePanel).onClick.AddListener(controller.pauseScreen.togglePause);
         controller.popupScreen = Child("Popup", hud).AddComponent<PopupHandler>();
         controller.healthBarPrefab = Child("HealthBar", hud).AddComponent<HealthBarElement>();
         controller.durationElement = Child("Duration", hud).AddComponent<DurationElement>();
@@ -56,6 +55,7 @@ public static class GameScene
         controller.hcCounter = Child("GemsCounter", hud).AddComponent<CurrencyGameplayHandler>();
         controller.resultsScreen = CreateResultsScreen(hud);
         controller.skillSlotsBase = CreateSkillSlots(hud, controller.player);
+        CreateKeyboardInput(level, controller.skillSlotsBase);
         UI<Button>("AttackButton", hud);
         controller.player.GetComponent<PlayerShootingHandler>().attackButton = GameObject.Find("AttackButton").GetComponent<Button>();
 
@@ -72,8 +72,13 @@ public static class GameScene
         Mission mission = GameData.Instance.GetCurrentMission();
         if (mission != null)
         {
-            mission.Objectives = new List<Objective> { CreateCaptureArea(spawn.transform.position) };
+            foreach (Objective objective in mission.Objectives) objective.Handler = CreateObjective(objective);
+            CreateObjectivesTracker(missions.ObjectivesTracker);
+            // The star scripts are shared by the missions; each checks against this mission's value.
+            foreach (StarCondition star in mission.starConditionsList) star.setStarConditionValue();
         }
+        CreateCutscene(controller, hud);
+        if (mission != null) CreateIntro();
         level.SetActive(true);
         if (GameData.Instance.isLiveEventCoop()) CreateCoopMode(level, hud);
         if (GameData.Instance.getSessionLiveEvent() != null && GameData.Instance.getSessionLiveEvent().eventType == "BOSSFIGHT") CreateBossFightMode(level, hud);
@@ -297,6 +302,61 @@ public static class GameScene
         return slots;
     }
 
+    // The developer shortcuts A, S and D for the HUD's three skill buttons.
+    static void CreateKeyboardInput(GameObject level, GameObject slots)
+    {
+        KeyboardInput keys = Child("KeyboardInput", level).AddComponent<KeyboardInput>();
+        keys.skillActionNr1 = slots.transform.GetChild(0).GetComponent<Button>();
+        keys.skillActionNr2 = slots.transform.GetChild(1).GetComponent<Button>();
+        keys.skillActionNr3 = slots.transform.GetChild(2).GetComponent<Button>();
+    }
+
+    // The level's cutscene (it plays on mission 3 until it is completed): the camera it moves, its panel with the
+    // skip button (the timeline's end calls startGame too), the stripes, the HUD it hides and the beacon it sends.
+    static void CreateCutscene(LevelController controller, GameObject hud)
+    {
+        GameObject go = new GameObject("Cutscene");
+        go.SetActive(false);
+        CutsceneController cutscene = go.AddComponent<CutsceneController>();
+        cutscene.cutscenesPath = new[] { "Prefabs/Cutscenes/Cutscene1" };
+        cutscene.cameraScript = controller.mainCamera.GetComponent<CameraFollow>();
+        cutscene.cutscenePanel = Child("CutscenePanel", go);
+        cutscene.cutscenePanel.SetActive(false);
+        Button skip = UI<Button>("SkipButton", cutscene.cutscenePanel);
+        skip.onClick.AddListener(cutscene.startGame);
+        skip.onClick.AddListener(() => cutscene.cutscenePanel.SetActive(false));
+        cutscene.topStripe = UI<Image>("TopStripe", go).gameObject;
+        cutscene.bottomStripe = UI<Image>("BottomStripe", go).gameObject;
+        cutscene.objectsToHide = new[] { hud };
+        cutscene.playerBeacon = controller.playerBeacon.gameObject;
+        go.SetActive(true);
+    }
+
+    // The intro, on a new player's first mission once per launch: the ship circling the planet, the beacon it drops,
+    // the typed lines, the fader and the screen-wide skip button (two taps); its end starts the first mission again.
+    static void CreateIntro()
+    {
+        if (GameData.Instance.getHighestCompletedLevel() >= 0 || GameData.Instance.getSessionLevel() != 0 || GameObject.Find("IntroShown") != null)
+        {
+            return;
+        }
+        Object.DontDestroyOnLoad(new GameObject("IntroShown"));
+        GameObject ship = new GameObject("IntroShip");
+        ship.SetActive(false);
+        ship.AddComponent<Animator>();
+        IntroShipController intro = ship.AddComponent<IntroShipController>();
+        intro.ParentObj = new GameObject("IntroPlanet");
+        intro.beaconEffect = EngineHost.CreatePrefab("IntroBeacon");
+        GameObject screen = new GameObject("IntroScreen");
+        intro.Fader = UI<Image>("Fader", screen).gameObject;
+        intro.Fader.GetComponent<Image>().color = new Color(0f, 0f, 0f, 0f);
+        intro.introTypewriter = UI<Text>("IntroText", screen).gameObject.AddComponent<Typewriter>();
+        intro.skipIntroText = UI<Text>("SkipText", screen);
+        intro.AllIntroTexts = new List<GameObject>();
+        UI<Button>("SkipIntroButton", screen).onClick.AddListener(intro.skipIntro);
+        ship.SetActive(true);
+    }
+
     static ResultsScreenHandler CreateResultsScreen(GameObject hud)
     {
         GameObject screen = Child("ResultsScreen", hud);
@@ -305,6 +365,19 @@ public static class GameScene
         results.failurePanel = Child("Failure", screen);
         results.coinsText = UI<Text>("Coins", screen);
         results.gemsText = UI<Text>("Gems", screen);
+        results.stars = new MissionStarUIHandler[3];
+        for (int i = 0; i < results.stars.Length; i++)
+        {
+            results.stars[i] = Child("Star" + i, screen).AddComponent<MissionStarUIHandler>();
+            results.stars[i].StarIndex = i;
+            results.stars[i].StarConditionText = UI<Text>("Text", results.stars[i].gameObject);
+            results.stars[i].CompletedStar = Child("Completed", results.stars[i].gameObject);
+            results.stars[i].EmptyStar = Child("Empty", results.stars[i].gameObject);
+        }
+        UI<Button>("BackToMenu", screen).onClick.AddListener(results.backToMenu);
+        UI<Button>("Repeat", screen).onClick.AddListener(results.repeatMission);
+        // Only a completed mission leads on to the next.
+        UI<Button>("Continue", results.successPanel).onClick.AddListener(results.continueClicked);
         return results;
     }
 
@@ -358,26 +431,124 @@ public static class GameScene
         return results;
     }
 
-    static Objective CreateCaptureArea(Vector3 position)
+    // The HUD's list of the mission's objectives and the stars not won yet: the headers, the template row (an
+    // objective's or a star condition's), and the tap that shows or hides the list.
+    static void CreateObjectivesTracker(GameObject go)
     {
-        GameObject area = new GameObject("ObjectiveCaptureArea");
-        area.SetActive(false);
-        area.transform.position = position;
-        area.AddComponent<EnemySpawner>();
-        area.AddComponent<IngameTextHandler>().textBase = UI<Text>("ObjectiveText", area);
-        Child("Circle", area).AddComponent<ObjectiveCircle>().Radius = 5f;
-        ObjectiveCaptureArea capture = area.AddComponent<ObjectiveCaptureArea>();
-        capture.captureTimeSeconds = CaptureSeconds;
-        capture.expCurve = new AnimationCurve();
-        capture.ObjectiveName = "OBJECTIVE_CAPTURE_AREA";
-        capture.captureText = "OBJECTIVE_CAPTURE";
-        capture.capturingText = "OBJECTIVE_CAPTURING";
-        capture.progressBase = UI<Image>("ProgressBase", area);
-        capture.questProgress = UI<Image>("Progress", capture.progressBase.gameObject);
-        area.SetActive(true);
-        Objective objective = new Objective();
-        objective.Handler = capture;
-        return objective;
+        go.SetActive(false);
+        go.AddComponent<RectTransform>();
+        ObjectivesTracker tracker = go.AddComponent<ObjectivesTracker>();
+        tracker.MandatoryObjectivesHeader = UI<ObjectiveDisplay>("MandatoryHeader", go);
+        tracker.MandatoryObjectivesHeader.ObjectiveName = UI<Text>("Name", tracker.MandatoryObjectivesHeader.gameObject);
+        tracker.StarConditionsHeader = Child("StarsHeader", go);
+        tracker.HideArrow = UI<RectTransform>("HideArrow", go);
+        GameObject row = Child("Row", go);
+        row.SetActive(false);
+        row.AddComponent<RectTransform>();
+        ObjectiveDisplay display = row.AddComponent<ObjectiveDisplay>();
+        row.AddComponent<StarConditionHandler>();
+        display.ObjectiveProgress = UI<Image>("Progress", row);
+        display.ObjectiveName = UI<Text>("Name", row);
+        display.Checkmark = UI<Image>("Checkmark", row);
+        display.ObjectiveColor = UI<Image>("Color", row);
+        display.ObjectiveCompleteEffect = Child("CompleteEffect", row);
+        display.ObjectiveCompleteEffect.SetActive(false);
+        row.SetActive(true);
+        tracker.TemplateDisplay = row;
+        go.AddComponent<Button>().onClick.AddListener(tracker.ToggleHidingObjectives);
+        go.SetActive(true);
+    }
+
+    // A mission's objective: a copy of its prefab (the objective with the values its file holds) at its place. The
+    // prefab's other parts, which are art in Unity, are added to it once: the spawner, the text, the circle, the UI
+    // images its fields name, and what each kind shows, defends or drops.
+    static IObjectiveHandler CreateObjective(Objective objective)
+    {
+        GameObject prefab = objective.Prefab;
+        if (prefab.GetComponent<EnemySpawner>() == null)
+        {
+            prefab.AddComponent<EnemySpawner>();
+            prefab.AddComponent<IngameTextHandler>().textBase = UI<Text>("ObjectiveText", prefab);
+            Child("Circle", prefab).AddComponent<ObjectiveCircle>().Radius = 5f;
+            MonoBehaviour handler = (MonoBehaviour)prefab.GetComponent<IObjectiveHandler>();
+            foreach (FieldInfo field in handler.GetType().GetFields())
+            {
+                if (field.FieldType == typeof(Image) && field.GetValue(handler) == null) field.SetValue(handler, UI<Image>(field.Name, prefab));
+            }
+            CompleteObjectivePrefab(handler);
+        }
+        return Object.Instantiate(prefab, objective.Position, Quaternion.identity).GetComponent<IObjectiveHandler>();
+    }
+
+    static void CompleteObjectivePrefab(MonoBehaviour handler)
+    {
+        GameObject prefab = handler.gameObject;
+        if (handler is ObjectiveCaptureArea)
+        {
+            ((ObjectiveCaptureArea)handler).expCurve = new AnimationCurve();
+            ((ObjectiveCaptureArea)handler).collidersDisabledOnComplete = new Collider[0];
+        }
+        if (handler is ObjectiveActivateAirDrop)
+        {
+            ObjectiveActivateAirDrop drop = (ObjectiveActivateAirDrop)handler;
+            drop.ProgressBar = Child("ProgressBar", prefab);
+            drop.EscapePod = Child("EscapePod", prefab);
+            drop.Doors = new GameObject[0];
+            drop.RoboBuddy = EngineHost.CreatePrefab("RoboBuddy");
+            drop.RoboBuddy.AddComponent<RobotFriendController>();
+            drop.RoboBuddy.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
+            drop.SpawnEffect = EngineHost.CreatePrefab("SpawnEffect");
+            drop.ExplosionEffect = EngineHost.CreatePrefab("ExplosionEffect");
+            prefab.AddComponent<CapsuleCollider>().radius = 4f;
+        }
+        if (handler is ObjectiveDefendTarget)
+        {
+            // The targets: one, or a charger each side for the chargers; their wrecks and explosions.
+            int targets = handler is ObjectiveDefendChargers ? 2 : 1;
+            HealthHandler[] health = new HealthHandler[targets];
+            AttackTarget[] attack = new AttackTarget[targets];
+            ParticleSystem[] explosions = new ParticleSystem[targets];
+            GameObject[] wrecks = new GameObject[targets];
+            for (int i = 0; i < targets; i++)
+            {
+                GameObject target = Child("Target" + i, prefab);
+                target.transform.localPosition = new Vector3(2f * i - (targets - 1), 0f, 0f);
+                health[i] = target.AddComponent<HealthHandler>();
+                health[i].type = HealthType.TYPE_FRIENDLY;
+                health[i].healthBase = 100f;
+                attack[i] = target.AddComponent<AttackTarget>();
+                attack[i].defaultPriority = 5;
+                explosions[i] = Child("Explosion", target).AddComponent<ParticleSystem>();
+                wrecks[i] = Child("Wreck", target);
+                wrecks[i].SetActive(false);
+            }
+            ((ObjectiveDefendTarget)handler).healthBase = new Image[0];
+            FieldInfo[] fields = { typeof(ObjectiveDefendTarget).GetField("_healthHandler", BindingFlags.Instance | BindingFlags.NonPublic), typeof(ObjectiveDefendTarget).GetField("_attackTarget", BindingFlags.Instance | BindingFlags.NonPublic), typeof(ObjectiveDefendTarget).GetField("_explosionEffect", BindingFlags.Instance | BindingFlags.NonPublic), typeof(ObjectiveDefendTarget).GetField("_destroyedEffect", BindingFlags.Instance | BindingFlags.NonPublic) };
+            object[] values = { health, attack, explosions, wrecks };
+            for (int i = 0; i < fields.Length; i++) fields[i].SetValue(handler, values[i]);
+        }
+        if (handler is ObjectiveDefendChargers)
+        {
+            ((ObjectiveDefendChargers)handler).chargingEffects = new GameObject[0];
+        }
+        if (handler is ObjectiveDestroyPoisonousFactory)
+        {
+            ((ObjectiveDestroyPoisonousFactory)handler).particlesDisabledOnComplete = new ParticleSystem[0];
+            ((ObjectiveDestroyPoisonousFactory)handler).objectsEnabledOnComplete = new GameObject[0];
+            ((ObjectiveDestroyPoisonousFactory)handler).ModelAnimator = Child("Model", prefab).AddComponent<Animator>();
+            prefab.AddComponent<BoxCollider>().size = new Vector3(3f, 3f, 3f);
+        }
+        if (handler is ObjectiveDestroySwarm)
+        {
+            ((ObjectiveDestroySwarm)handler).nestPrefab = Child("Nest", prefab);
+            ((ObjectiveDestroySwarm)handler).nestColapsedPrefab = Child("NestCollapsed", prefab);
+            ((ObjectiveDestroySwarm)handler).nestColapsedPrefab.SetActive(false);
+        }
+        if (handler is ObjectiveCrystals)
+        {
+            // The other piles are copies of this prefab.
+            ((ObjectiveCrystals)handler).objectiveCrystalsPrefab = prefab;
+        }
     }
 
     // A live event map's ground: one terrain box over the map's size, on the layer ghosts and drops ray-cast for.

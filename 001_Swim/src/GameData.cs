@@ -970,6 +970,7 @@ public class GameData : MonoBehaviour
         for (int i = 0; mission != null && i < mission.starConditionsList.Count; i++)
         {
             StarCondition starCondition = mission.starConditionsList[i];
+            if (starCondition != null) starCondition.setStarConditionValue();
             if (starCondition != null && starCondition.starConditionScript.getIsSuccess() && !isMissionStarObtained(_sessionLevel, i))
             {
                 PlayerData.IntEntry entry = new PlayerData.IntEntry();

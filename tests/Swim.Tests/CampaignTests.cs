@@ -263,29 +263,17 @@ public class CampaignTests : GameDataTest
         Assert.False(data.shouldShowCutscene());
     }
 
+    // Mission 1's shipped stars, with no level running: only the time star (index 2) is met.
     [Fact]
     public void StarsAreCountedOncePerConditionAndOnlyWhenMet()
     {
         GameData data = MakeGameData();
-        Mission mission = data.GetCurrentMission();
-        var met = new GameObject("met").AddComponent<MetStar>();
-        met.met = true;
-        var missed = new GameObject("missed").AddComponent<MetStar>();
-        mission.starConditionsList.Add(new StarCondition { starConditionScript = missed });
-        mission.starConditionsList.Add(new StarCondition { starConditionScript = met });
-        try
-        {
-            data.levelCompleted();
-            data.levelCompleted();
-        }
-        finally
-        {
-            mission.starConditionsList.Clear();
-        }
+        data.levelCompleted();
+        data.levelCompleted();
         Assert.Equal(1, data.getStarsCount());
         Assert.False(data.isMissionStarObtained(0, 0));
-        Assert.True(data.isMissionStarObtained(0, 1));
-        Assert.False(data.isMissionStarObtained(1, 1));
+        Assert.True(data.isMissionStarObtained(0, 2));
+        Assert.False(data.isMissionStarObtained(1, 2));
     }
 
     [Fact]

@@ -101,32 +101,17 @@ public class GalaxyTrophyTests : GameDataTest
         Save(3);
         OpenMenu();
         Saved().obtainedMissionStars.Add(new PlayerData.IntEntry { key = 2, value = 0 });
-        Mission boss = GameData.Instance.getCampaign().Chapters[0].Missions[2];
-        var star = new GameObject("star").AddComponent<MetStar>();
-        boss.starConditionsList.Add(new StarCondition { starConditionScript = star });
-        try
-        {
-            GalaxyMapPanel map = OpenMap();
-            Tap("PreviousChapterButton");
-            Tap("Planet3");
-            PlanetDetailsPopup popup = map.PlanetDetailsPopup;
-            Assert.True(popup.BossWrapper.activeSelf);
-            Assert.Equal(GameData.Instance.getCampaign().GetBossName(3, true), popup.BossNameText.text);
-            Assert.True(GameObject.Find("ENEMY_NONE").activeSelf);
-            Assert.True(popup.Stars[0].CompletedStar.activeSelf);
-            Assert.Equal("met", popup.Stars[0].StarConditionText.text);
-            Assert.False(popup.Stars[1].gameObject.activeSelf);
-        }
-        finally
-        {
-            boss.starConditionsList.Clear();
-        }
-    }
-
-    class MetStar : StarConditionScript
-    {
-        public override bool getIsSuccess() { return true; }
-        public override string getDescription() { return "met"; }
+        GalaxyMapPanel map = OpenMap();
+        Tap("PreviousChapterButton");
+        Tap("Planet3");
+        PlanetDetailsPopup popup = map.PlanetDetailsPopup;
+        Assert.True(popup.BossWrapper.activeSelf);
+        Assert.Equal(GameData.Instance.getCampaign().GetBossName(3, true), popup.BossNameText.text);
+        Assert.True(GameObject.Find("ENEMY_NONE").activeSelf);
+        // The boss mission's one star (its data: health left) is the saved one.
+        Assert.True(popup.Stars[0].CompletedStar.activeSelf);
+        Assert.Equal("STAR_CONDITION_HEALTH", popup.Stars[0].StarConditionText.text);
+        Assert.False(popup.Stars[1].gameObject.activeSelf);
     }
 
     // The map opens at a mission replayed this session (here mission 2, failed) and, once a mission is completed

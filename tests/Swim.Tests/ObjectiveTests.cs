@@ -58,6 +58,9 @@ public class ObjectiveTests : GameDataTest
         popup.textHead = new GameObject("head").AddComponent<Text>();
         popup.objectiveName = new GameObject("name").AddComponent<Text>();
         mission = GameData.Instance.GetCurrentMission();
+        // These tests place their own objectives instead of the mission's.
+        mission.Objectives.Clear();
+        mission.starConditionsList.Clear();
     }
 
     // The level starts: its MissionController (colours as the scene sets them) takes the mission.
@@ -100,34 +103,6 @@ public class ObjectiveTests : GameDataTest
 
     bool LevelEnded { get { return player.GetComponent<PlayerController>().isPlayerDisabled(); } }
 
-    [Fact]
-    public void J11_CaptureAreaThenAirDropCompleteWhileThePlayerStandsInTheirCircles()
-    {
-        Level();
-        var capture = Objective<ObjectiveCaptureArea>(new Vector3(10f, 0f, 0f), o =>
-        {
-            o.captureTimeSeconds = 1f;
-            o.collidersDisabledOnComplete = new Collider[0];
-        });
-        var drop = AirDrop(new Vector3(-10f, 0f, 0f));
-        Play();
-        Assert.True(capture.IsActive());
-        Assert.False(drop.IsActive());
-
-        StandIn(capture, 0.5f);
-        Assert.False(capture.IsFinished());
-        StandIn(capture, 0.8f);
-        Assert.True(capture.IsFinished());
-        Assert.True(drop.IsActive());
-        Assert.Equal(capture.GetLocalizedName(), popup.objectiveName.text);
-        Assert.False(LevelEnded);
-
-        StandIn(drop, 1.3f);
-        Assert.True(drop.IsFinished());
-        Assert.True(missions.AreAllMandatoryObjectivesCompleted());
-        Assert.True(LevelEnded);
-    }
-
     ObjectiveActivateAirDrop AirDrop(Vector3 position)
     {
         return Objective<ObjectiveActivateAirDrop>(position, o =>
@@ -168,77 +143,6 @@ public class ObjectiveTests : GameDataTest
         Assert.Equal(3, robots.Length);
         Assert.Equal(3, robots.Distinct().Count());
         Assert.All(robots, p => Assert.Equal(6f, new Vector2(p.x, p.z).magnitude, 3));
-    }
-
-    // Defend a target for defendTime, then defend the chargers (the timer runs twice as fast per
-    // charger alive) and collect the battery in the circle.
-    [Fact]
-    public void J11_DefendObjectivesCompleteWhileTheirTargetsLive()
-    {
-        Level();
-        var target = Defend<ObjectiveDefendTarget>(new Vector3(10f, 0f, 0f), 1, o => o.defendTime = 1f);
-        var chargers = Defend<ObjectiveDefendChargers>(new Vector3(-10f, 0f, 0f), 2, o =>
-        {
-            o.defendTime = 2f;
-            o.collectTime = 0.5f;
-            o.chargingEffects = new GameObject[0];
-        });
-        Play();
-
-        StandIn(target, 0.5f);
-        player.transform.position = Vector3.zero;
-        TestScene.Run(0.6f);
-        Assert.True(target.IsFinished());
-        Assert.True(chargers.IsActive());
-
-        StandIn(chargers, 0.55f);
-        Assert.True(chargers.isDefendPhaseFinished());
-        Assert.False(chargers.IsFinished());
-        TestScene.Run(0.6f);
-        Assert.True(chargers.IsFinished());
-        Assert.True(LevelEnded);
-    }
-
-    [Fact]
-    public void J11_DefendTargetFailsTheLevelWhenItsTargetDies()
-    {
-        Level();
-        var target = Defend<ObjectiveDefendTarget>(new Vector3(10f, 0f, 0f), 1, o => o.defendTime = 5f);
-        Play();
-        StandIn(target, 0.5f);
-        Assert.False(LevelEnded);
-
-        target.GetComponentsInChildren<HealthHandler>()[0].setHealth(0f);
-        TestScene.Run(0.1f);
-        Assert.True(target.isFailed());
-        Assert.False(target.IsFinished());
-        Assert.True(LevelEnded);
-        Assert.False(missions.AreAllMandatoryObjectivesCompleted());
-    }
-
-    T Defend<T>(Vector3 position, int targets, Action<T> setup) where T : ObjectiveDefendTarget
-    {
-        return Objective<T>(position, o =>
-        {
-            var health = new HealthHandler[targets];
-            var attack = new AttackTarget[targets];
-            for (int i = 0; i < targets; i++)
-            {
-                var t = new GameObject("target" + i);
-                t.transform.SetParent(o.transform, false);
-                health[i] = t.AddComponent<HealthHandler>();
-                health[i].healthBase = 100;
-                health[i].healthScalesInMultiplayer = false;
-                attack[i] = t.AddComponent<AttackTarget>();
-                attack[i].defaultPriority = 5;
-            }
-            o.healthBase = new Image[0];
-            TestScene.Set(o, "_healthHandler", health);
-            TestScene.Set(o, "_attackTarget", attack);
-            TestScene.Set(o, "_explosionEffect", Enumerable.Range(0, targets).Select(i => new GameObject("boom").AddComponent<ParticleSystem>()).ToArray());
-            TestScene.Set(o, "_destroyedEffect", Enumerable.Range(0, targets).Select(i => { var e = new GameObject("wreck"); e.SetActive(false); return e; }).ToArray());
-            setup(o);
-        });
     }
 
     // The swarm's spawner sends its enemies (pooled from the enemy specs) once the player enters
@@ -377,107 +281,98 @@ public class ObjectiveTests : GameDataTest
         Assert.Equal(Localizer.text("OBJECTIVE_ENTER_CIRCLE"), factory.GetComponent<IngameTextHandler>().textBase.text);
     }
 
-    class Star : StarConditionScript
+    // The start's "Game" scene on the player's saved progress: the first scene, then the player's current mission.
+    static void Game(int completedMissions)
     {
-        public override bool getIsSuccess() { return false; }
-        public override string getDescription() { return "star " + value; }
+        Directory.CreateDirectory(SaveFolderOf());
+        File.WriteAllText(Path.Combine(SaveFolderOf(), "playerdata.json"), JsonUtility.ToJson(new PlayerData { highestCompletedLevel = completedMissions - 1 }));
+        EngineHost.RethrowExceptions = false;
+        EngineHost.RegisterScene("MainMenu", Program.CreateMainMenuScene);
+        EngineHost.RegisterScene("Game", GameScene.Create);
+        Program.CreateFirstScene();
+        EngineHost.Step(0f);
+        GameData.Instance.setSessionDataForLevel(completedMissions, null);
+        TransitionManager.Instance.transitionTo("Game");
+        TestScene.Run(2f);
     }
 
-    // The HUD: the tracker lists the mandatory objectives and the stars not obtained yet, a row
-    // checks off its objective, the arrow points at the active objective (none for a kill count),
-    // and a star row of the results shows the star the save holds.
+    static string SaveFolderOf() { return Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"); }
+
+    static Component Handler(int index) { return (Component)GameData.Instance.GetCurrentMission().Objectives[index].Handler; }
+
+    static void Stand(int objective, float seconds)
+    {
+        LevelController.Instance.player.transform.position = Handler(objective).transform.position;
+        TestScene.Run(seconds);
+    }
+
+    static ResultsScreenHandler Results() { return LevelController.Instance.resultsScreen; }
+
+    static void Tap(string button)
+    {
+        GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+        TestScene.Run(2f);
+    }
+
+    // The shipped missions from the first on, each reached by the results screen's Continue: mission 1's capture area
+    // with its crystals, the tracker's rows and its three stars; mission 2's air drop and defended target; mission 3's
+    // cutscene, skipped; mission 4's defended chargers and poisonous factory.
     [Fact]
-    public void J12_TrackerRowsArrowAndStarsFollowTheMission()
+    public void J11_J12_ShippedMissionsCompleteTheirObjectivesListsAndStars()
     {
-        var save = new PlayerData();
-        save.obtainedMissionStars.Add(new PlayerData.IntEntry { key = 0, value = 1 });
-        Directory.CreateDirectory(SaveFolder);
-        File.WriteAllText(Path.Combine(SaveFolder, "playerdata.json"), JsonUtility.ToJson(save));
-        Level();
-        for (int i = 0; i < 3; i++)
-        {
-            var star = new GameObject("star").AddComponent<Star>();
-            mission.starConditionsList.Add(new StarCondition { starConditionScript = star, starConditionValue = i });
-        }
-        var kills = Objective<ObjectiveBaseKillCount>(Vector3.zero, o => o.killCount = 1);
-        var capture = Objective<ObjectiveCaptureArea>(new Vector3(0f, 0f, 10f), o =>
-        {
-            o.captureTimeSeconds = 1f;
-            o.collidersDisabledOnComplete = new Collider[0];
-        });
-        var tracker = Tracker();
-        Play();
+        Game(0);
+        ObjectivesTracker tracker = UnityEngine.Object.FindObjectOfType<ObjectivesTracker>();
+        var rows = tracker.GetComponentsInChildren<ObjectiveDisplay>().Where(r => r.gameObject != tracker.TemplateDisplay && r != tracker.MandatoryObjectivesHeader).Select(r => r.ObjectiveName.text);
+        Assert.Equal(new[] { "OBJECTIVE_CAPTURE_AREA", "STAR_CONDITION_OPTIONAL_OBJECTIVES", "STAR_CONDITION_HEALTH", "STAR_CONDITION_TIME" }, rows.ToArray());
+        Stand(1, 2.2f);
+        Assert.True(((IObjectiveHandler)Handler(1)).IsFinished());
+        Stand(0, 10f);
+        TestScene.Run(6f);
+        Assert.True(Results().successPanel.activeSelf);
+        Assert.Equal(3, GameData.Instance.getStarsCount());
+        Assert.All(Results().stars, star => Assert.True(star.CompletedStar.activeSelf));
 
-        var rows = tracker.GetComponentsInChildren<ObjectiveDisplay>().Where(r => r.gameObject != tracker.TemplateDisplay && r != tracker.MandatoryObjectivesHeader).ToArray();
-        Assert.Equal(new[] { kills.GetLocalizedName(), capture.GetLocalizedName(), "star 0", "star 2" }, rows.Select(r => r.ObjectiveName.text).ToArray());
-        Assert.True(tracker.StarConditionsHeader.activeSelf);
-        Assert.False(arrow.gameObject.activeSelf);
-        Assert.False(rows[0].Checkmark.gameObject.activeSelf);
+        Tap("Continue");
+        Assert.Equal(1, GameData.Instance.getSessionLevel());
+        Assert.IsType<ObjectiveActivateAirDrop>(Handler(0));
+        Stand(0, 3.5f);
+        Assert.True(((IObjectiveHandler)Handler(0)).IsFinished());
+        Stand(1, 10.5f);
+        Assert.True(((IObjectiveHandler)Handler(1)).IsFinished());
+        TestScene.Run(6f);
+        Assert.True(Results().successPanel.activeSelf);
 
-        GameData.Instance.recordKill(EnemyIds.ENEMY_NONE, null);
-        TestScene.Run(0.1f);
-        Assert.True(rows[0].Checkmark.gameObject.activeSelf);
-        Assert.False(rows[1].Checkmark.gameObject.activeSelf);
-        Assert.True(arrow.gameObject.activeSelf);
-        Assert.Same(capture.transform, arrow.getTargetObjective());
-        Assert.True((arrow.transform.up - Vector3.forward).magnitude < 0.01f);
-        player.transform.position = new Vector3(10f, 0f, 10f);
-        TestScene.Run(0.1f);
-        Assert.True((arrow.transform.up - -Vector3.right).magnitude < 0.01f);
+        Tap("Continue");
+        CutsceneController cutscene = CutsceneController.Instance;
+        Assert.True(cutscene.isCutScenPlaying());
+        Assert.False(LevelController.Instance.playerBeacon.gameObject.activeSelf);
+        Tap("SkipButton");
+        Assert.False(cutscene.isCutScenPlaying());
+        Assert.True(GameObject.Find("HUD").activeSelf);
+        Stand(0, 10f);
+        TestScene.Run(6f);
 
-        var starRow = new GameObject("starRow").AddComponent<MissionStarUIHandler>();
-        starRow.CompletedStar = new GameObject("completed");
-        starRow.EmptyStar = new GameObject("empty");
-        starRow.StarConditionText = new GameObject("text").AddComponent<Text>();
-        starRow.StarIndex = 1;
-        starRow.SetStarCondition(mission.starConditionsList[1], 1);
-        Assert.True(starRow.CompletedStar.activeSelf);
-        Assert.False(starRow.EmptyStar.activeSelf);
-        Assert.Equal("star 1", starRow.StarConditionText.text);
-        starRow.StarIndex = 2;
-        starRow.SetStarState(1);
-        Assert.False(starRow.CompletedStar.activeSelf);
+        Tap("Continue");
+        Assert.Equal(3, GameData.Instance.getSessionLevel());
+        Stand(0, 5.5f);
+        Stand(0, 2.5f);
+        Assert.True(((IObjectiveHandler)Handler(0)).IsFinished());
+        Stand(1, 8.5f);
+        TestScene.Run(8f);
+        Assert.True(Results().successPanel.activeSelf);
+        Assert.Equal(3, GameData.Instance.getHighestCompletedLevel());
     }
 
-    // The objectives tracker of the level's HUD: its template row (objective display + star
-    // condition handler), the headers and the list arrow.
-    ObjectivesTracker Tracker()
+    // Mission 2's defended target dies: the mission fails.
+    [Fact]
+    public void J11_DefendedTargetsDeathFailsTheMission()
     {
-        var go = new GameObject("tracker");
-        go.SetActive(false);
-        go.AddComponent<RectTransform>();
-        var tracker = go.AddComponent<ObjectivesTracker>();
-        tracker.MandatoryObjectivesHeader = new GameObject("mandatory").AddComponent<ObjectiveDisplay>();
-        tracker.MandatoryObjectivesHeader.ObjectiveName = new GameObject("name").AddComponent<Text>();
-        tracker.MandatoryObjectivesHeader.transform.SetParent(go.transform, false);
-        tracker.StarConditionsHeader = new GameObject("stars");
-        tracker.StarConditionsHeader.transform.SetParent(go.transform, false);
-        tracker.HideArrow = new GameObject("hide").AddComponent<RectTransform>();
-        tracker.HideArrow.SetParent(go.transform, false);
-
-        var row = new GameObject("row");
-        row.SetActive(false);
-        row.AddComponent<RectTransform>();
-        var display = row.AddComponent<ObjectiveDisplay>();
-        row.AddComponent<StarConditionHandler>();
-        display.ObjectiveProgress = Child<Image>(row, "progress");
-        display.ObjectiveName = Child<Text>(row, "name");
-        display.Checkmark = Child<Image>(row, "check");
-        display.ObjectiveColor = Child<Image>(row, "color");
-        display.ObjectiveCompleteEffect = new GameObject("effect");
-        display.ObjectiveCompleteEffect.transform.SetParent(row.transform, false);
-        display.ObjectiveCompleteEffect.SetActive(false);
-        row.transform.SetParent(go.transform, false);
-        row.SetActive(true);
-        tracker.TemplateDisplay = row;
-        go.SetActive(true);
-        return tracker;
-    }
-
-    static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        var child = new GameObject(name).AddComponent<T>();
-        child.transform.SetParent(parent.transform, false);
-        return child;
+        Game(1);
+        Stand(0, 3.5f);
+        Stand(1, 0.5f);
+        Handler(1).GetComponentInChildren<HealthHandler>().setHealth(0f);
+        TestScene.Run(3f);
+        Assert.True(Results().failurePanel.activeSelf);
+        Assert.Equal(0, GameData.Instance.getHighestCompletedLevel());
     }
 }

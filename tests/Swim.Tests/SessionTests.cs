@@ -42,10 +42,10 @@ public class SessionTests : GameDataTest
         float progress = capture.GetProgress();
         Assert.True(progress > 0f);
         LevelController.Instance.pauseScreen.togglePause();
-        TestScene.Run(GameScene.CaptureSeconds);
+        TestScene.Run(10f);
         Assert.Equal(progress, capture.GetProgress());
         LevelController.Instance.pauseScreen.togglePause();
-        TestScene.Run(GameScene.CaptureSeconds + 6f);
+        TestScene.Run(10f + 6f);
 
         Assert.True(Results().gameObject.activeSelf);
         Assert.True(Results().successPanel.activeSelf);
