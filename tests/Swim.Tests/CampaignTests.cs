@@ -121,75 +121,58 @@ public class CampaignTests : GameDataTest
         return stripe;
     }
 
-    [Fact]
-    public void J18_CutscenePlaysOnLevel3AndStartGameGivesTheLevelBack()
+    static void Tap(string button)
     {
-        GameData data = MakeGameData();
-        TestScene.Set(data, "_sessionLevel", 2);
-        var hud = new GameObject("Hud");
-        var beacon = new GameObject("Beacon");
-        beacon.SetActive(false);
+        GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+    }
 
-        CutsceneController cutscene = MakeCutscene(new[] { "Prefabs/Cutscenes/Cutscene1" }, hud, beacon);
-        TestScene.Run(0.6f);
+    // The Game scene's cutscene plays on mission 3 while it is not completed: the HUD is hidden and the beacon held
+    // back until its skip button gives the level back.
+    [Fact]
+    public void J18_CutscenePlaysOnMission3AndItsSkipButtonGivesTheLevelBack()
+    {
+        PlayGame(2);
+        CutsceneController cutscene = CutsceneController.Instance;
         Assert.True(cutscene.isCutScenPlaying());
-        Assert.Equal(1, cutscene.transform.childCount);
-        Assert.False(hud.activeSelf);
+        Assert.NotNull(GameObject.Find("Cutscene1(Clone)"));
+        Assert.Null(GameObject.Find("HUD"));
+        Assert.False(LevelController.Instance.playerBeacon.gameObject.activeSelf);
         Assert.True(cutscene.cutscenePanel.activeSelf && cutscene.topStripe.activeSelf);
 
-        cutscene.startGame();     // the timeline's event
+        Tap("SkipButton");
         TestScene.Run(0.6f);
         Assert.False(cutscene.isCutScenPlaying());
-        Assert.True(hud.activeSelf && beacon.activeSelf);
+        Assert.NotNull(GameObject.Find("HUD"));
+        Assert.True(LevelController.Instance.playerBeacon.gameObject.activeSelf);
         Assert.False(cutscene.topStripe.activeSelf);
     }
 
+    // A new player's first mission opens with the intro (once per launch); two taps of its skip button more than
+    // half a second apart fade it out and start the first mission, without the intro.
     [Fact]
     public void J18_IntroIsSkippedByTwoTapsMoreThanHalfASecondApartAndStartsTheFirstLevel()
     {
-        GameData data = MakeGameData();
-        TestScene.Set(data, "_sessionLevel", 5);
-        bool gameLoaded = false;
-        EngineHost.RegisterScene("Game", () => gameLoaded = true);
-
-        var ship = new GameObject("IntroShip");
-        ship.SetActive(false);
-        ship.AddComponent<Animator>();
-        var intro = ship.AddComponent<IntroShipController>();
-        intro.ParentObj = new GameObject("Planet");
-        intro.beaconEffect = EngineHost.CreatePrefab("Beacon");
-        intro.Fader = new GameObject("Fader");
-        Image fader = intro.Fader.AddComponent<Image>();
-        fader.color = new Color(0, 0, 0, 0);
-        var typing = new GameObject("IntroText");
-        Text typed = typing.AddComponent<Text>();
-        intro.introTypewriter = typing.AddComponent<Typewriter>();
-        intro.skipIntroText = new GameObject("SkipText").AddComponent<Text>();
-        intro.AllIntroTexts = new System.Collections.Generic.List<GameObject>();
-        ship.SetActive(true);
-
-        TestScene.Run(0.2f);
-        Assert.StartsWith("INT", typed.text);
-        Assert.NotEqual("INTRO_TEXT_1", typed.text);
-        TestScene.Run(0.4f);                // typed out: the line moves up as a copy
+        PlayGame(0);
+        IntroShipController intro = UnityEngine.Object.FindObjectOfType<IntroShipController>();
+        Image fader = intro.Fader.GetComponent<Image>();
         Assert.Equal("INTRO_TEXT_1", intro.AllIntroTexts[0].GetComponent<Text>().text);
 
-        intro.skipIntro();
+        Tap("SkipIntroButton");
         Assert.True(intro.skipIntroText.gameObject.activeSelf);
         TestScene.Run(0.4f);
-        intro.skipIntro();                  // 0.4 s later: not a skip
+        Tap("SkipIntroButton");             // 0.4 s later: not a skip
         TestScene.Run(0.2f);
         Assert.Equal(0f, fader.color.a);
 
-        intro.skipIntro();                  // 0.6 s after the first tap
+        Tap("SkipIntroButton");             // 0.6 s after the first tap
         Assert.False(intro.skipIntroText.gameObject.activeSelf);
         TestScene.Run(1.5f);
         Assert.True(fader.color.a >= 1f);
-        Assert.False(gameLoaded);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<IntroShipController>());
         TestScene.Run(1f);
-        Assert.True(gameLoaded);
-        Assert.Equal(0, data.getSessionLevel());
-        Assert.Equal("Game", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<IntroShipController>());
+        Assert.NotNull(LevelController.Instance);
+        Assert.Equal(0, GameData.Instance.getSessionLevel());
     }
 
     [Fact]

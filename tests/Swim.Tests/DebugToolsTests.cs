@@ -71,4 +71,32 @@ public class DebugToolsTests : GameDataTest
         EngineHost.Step(0.05f);
         Assert.True(slot.isInCooldown());
     }
+
+    // B4 through the Game scene: its KeyboardInput holds the HUD's three skill buttons, and keys A, S and D, released,
+    // start the slots' items one by one (each slot goes into cooldown). The shipped skill prefabs come with issue 15;
+    // until then each of the new player's three skills is a weapon crate here.
+    [Fact]
+    public void KeysASAndDUseTheGameScenesThreeSkills()
+    {
+        GameObject crate = EngineHost.CreatePrefab("WeaponCrate");
+        crate.AddComponent<EquipWeapon>();
+        foreach (SkillIds id in new PlayerData().activeSkills) EngineHost.SetResource("Prefabs/Skills/" + id, crate);
+        EngineHost.RethrowExceptions = false;
+        EngineHost.RegisterScene("Game", GameScene.Create);
+        Program.CreateFirstScene();
+        EngineHost.Step(0f);
+        GameData.Instance.startFirstLevel();
+        TestScene.Run(2f);
+        SkillSlot[] slots = LevelController.Instance.getSlots();
+
+        KeyCode[] keys = { KeyCode.A, KeyCode.S, KeyCode.D };
+        for (int i = 0; i < keys.Length; i++)
+        {
+            Assert.False(slots[i].isInCooldown());
+            EngineHost.SetKey(keys[i], true);
+            EngineHost.SetKey(keys[i], false);
+            EngineHost.Step(0.05f);
+            Assert.True(slots[i].isInCooldown());
+        }
+    }
 }

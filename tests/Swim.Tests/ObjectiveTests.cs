@@ -281,23 +281,6 @@ public class ObjectiveTests : GameDataTest
         Assert.Equal(Localizer.text("OBJECTIVE_ENTER_CIRCLE"), factory.GetComponent<IngameTextHandler>().textBase.text);
     }
 
-    // The start's "Game" scene on the player's saved progress: the first scene, then the player's current mission.
-    static void Game(int completedMissions)
-    {
-        Directory.CreateDirectory(SaveFolderOf());
-        File.WriteAllText(Path.Combine(SaveFolderOf(), "playerdata.json"), JsonUtility.ToJson(new PlayerData { highestCompletedLevel = completedMissions - 1 }));
-        EngineHost.RethrowExceptions = false;
-        EngineHost.RegisterScene("MainMenu", Program.CreateMainMenuScene);
-        EngineHost.RegisterScene("Game", GameScene.Create);
-        Program.CreateFirstScene();
-        EngineHost.Step(0f);
-        GameData.Instance.setSessionDataForLevel(completedMissions, null);
-        TransitionManager.Instance.transitionTo("Game");
-        TestScene.Run(2f);
-    }
-
-    static string SaveFolderOf() { return Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"); }
-
     static Component Handler(int index) { return (Component)GameData.Instance.GetCurrentMission().Objectives[index].Handler; }
 
     static void Stand(int objective, float seconds)
@@ -315,12 +298,12 @@ public class ObjectiveTests : GameDataTest
     }
 
     // The shipped missions from the first on, each reached by the results screen's Continue: mission 1's capture area
-    // with its crystals, the tracker's rows and its three stars; mission 2's air drop and defended target; mission 3's
-    // cutscene, skipped; mission 4's defended chargers and poisonous factory.
+    // with its crystals, the tracker's rows and its three stars; mission 2's air drop and defended target; mission 3 (a boss
+    // mission, its cutscene skipped); mission 4's defended chargers and poisonous factory.
     [Fact]
     public void J11_J12_ShippedMissionsCompleteTheirObjectivesListsAndStars()
     {
-        Game(0);
+        PlayGame(0);
         ObjectivesTracker tracker = UnityEngine.Object.FindObjectOfType<ObjectivesTracker>();
         var rows = tracker.GetComponentsInChildren<ObjectiveDisplay>().Where(r => r.gameObject != tracker.TemplateDisplay && r != tracker.MandatoryObjectivesHeader).Select(r => r.ObjectiveName.text);
         Assert.Equal(new[] { "OBJECTIVE_CAPTURE_AREA", "STAR_CONDITION_OPTIONAL_OBJECTIVES", "STAR_CONDITION_HEALTH", "STAR_CONDITION_TIME" }, rows.ToArray());
@@ -343,12 +326,7 @@ public class ObjectiveTests : GameDataTest
         Assert.True(Results().successPanel.activeSelf);
 
         Tap("Continue");
-        CutsceneController cutscene = CutsceneController.Instance;
-        Assert.True(cutscene.isCutScenPlaying());
-        Assert.False(LevelController.Instance.playerBeacon.gameObject.activeSelf);
         Tap("SkipButton");
-        Assert.False(cutscene.isCutScenPlaying());
-        Assert.True(GameObject.Find("HUD").activeSelf);
         Stand(0, 10f);
         TestScene.Run(6f);
 
@@ -367,7 +345,7 @@ public class ObjectiveTests : GameDataTest
     [Fact]
     public void J11_DefendedTargetsDeathFailsTheMission()
     {
-        Game(1);
+        PlayGame(1);
         Stand(0, 3.5f);
         Stand(1, 0.5f);
         Handler(1).GetComponentInChildren<HealthHandler>().setHealth(0f);

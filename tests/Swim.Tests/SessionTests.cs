@@ -26,8 +26,15 @@ public class SessionTests : GameDataTest
         return new GameObject("GameCore").AddComponent<GameData>();
     }
 
-    // The beacon brings the player in; pausing stops the capture; standing in the area completes the mission:
-    // the results show success and grant what was picked up, and the progress is saved.
+    static void Tap(string button)
+    {
+        GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
+    }
+
+    // The beacon brings the player in; the HUD's pause button stops the capture and the panel's resume button goes on,
+    // also after a device pause, which keeps the panel open when the device resumes; standing in the area completes
+    // the mission: the results show success and grant what was picked up, and the progress is saved. The results
+    // screen plays the mission again and, after that one fails (no way on to the next), leads back to the menu.
     [Fact]
     public void MissionStartsPausesResumesAndEndsInSuccessWithProgressAndPickupsSaved()
     {
@@ -41,15 +48,33 @@ public class SessionTests : GameDataTest
         IObjectiveHandler capture = GameData.Instance.GetCurrentMission().Objectives[0].Handler;
         float progress = capture.GetProgress();
         Assert.True(progress > 0f);
-        LevelController.Instance.pauseScreen.togglePause();
+        Tap("PauseButton");
         TestScene.Run(10f);
         Assert.Equal(progress, capture.GetProgress());
-        LevelController.Instance.pauseScreen.togglePause();
-        TestScene.Run(10f + 6f);
+        Tap("ResumeButton");
+        EngineHost.SendApplicationPause(true);
+        EngineHost.SendApplicationPause(false);
+        TestScene.Run(1f);
+        Assert.Equal(progress, capture.GetProgress());
+        Tap("ResumeButton");
+        Assert.False(LevelController.Instance.pauseScreen.pausePanel.activeSelf);
+        TestScene.Run(16f);
 
         Assert.True(Results().gameObject.activeSelf);
         Assert.True(Results().successPanel.activeSelf);
         Assert.Equal("30", Results().coinsText.text);
+
+        Tap("Repeat");
+        TestScene.Run(2f);
+        Assert.False(Results().gameObject.activeSelf);
+        Assert.Equal(0, GameData.Instance.getSessionLevel());
+        ConsoleCommandManager.RunConsoleCommand("debugendgame false");
+        TestScene.Run(6f);
+        Assert.Null(GameObject.Find("Continue"));
+        Tap("BackToMenu");
+        TestScene.Run(2f);
+        Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
         GameData saved = Reloaded();
         Assert.Equal(0, saved.getHighestCompletedLevel());
         Assert.Equal(30, saved.getCoins());

@@ -51,6 +51,23 @@ public abstract class GameDataTest : IDisposable
         Environment.SetEnvironmentVariable(SaveVariable, SaveFolder);
     }
 
+    // The start's "Game" scene on a save with that many missions completed: the first scene, then the player's
+    // current mission, as the galaxy map's play button starts it.
+    protected void PlayGame(int completedMissions)
+    {
+        System.IO.Directory.CreateDirectory(SaveFolder);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(SaveFolder, "playerdata.json"), UnityEngine.JsonUtility.ToJson(new PlayerData { highestCompletedLevel = completedMissions - 1 }));
+        // The first scene's LiveEventsController asks for tournaments, which this build lacks: logged, as in the game.
+        UnityEngine.EngineHost.RethrowExceptions = false;
+        UnityEngine.EngineHost.RegisterScene("MainMenu", Program.CreateMainMenuScene);
+        UnityEngine.EngineHost.RegisterScene("Game", GameScene.Create);
+        Program.CreateFirstScene();
+        UnityEngine.EngineHost.Step(0f);
+        GameData.Instance.setSessionDataForLevel(completedMissions, null);
+        TransitionManager.Instance.transitionTo("Game");
+        TestScene.Run(2f);
+    }
+
     public void Dispose()
     {
         UnityEngine.EngineHost.Reset();
