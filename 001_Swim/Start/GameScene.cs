@@ -76,9 +76,9 @@ public static class GameScene
             CreateObjectivesTracker(missions.ObjectivesTracker);
             // The star scripts are shared by the missions; each checks against this mission's value.
             foreach (StarCondition star in mission.starConditionsList) star.setStarConditionValue();
+            CreateCutscene(controller, hud);
+            CreateIntro();
         }
-        CreateCutscene(controller, hud);
-        if (mission != null) CreateIntro();
         level.SetActive(true);
         if (GameData.Instance.isLiveEventCoop()) CreateCoopMode(level, hud);
         if (GameData.Instance.getSessionLiveEvent() != null && GameData.Instance.getSessionLiveEvent().eventType == "BOSSFIGHT") CreateBossFightMode(level, hud);
