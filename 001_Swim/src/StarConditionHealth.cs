@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>A mission's star: the player ends it with at least value percent of health.</summary>
 public class StarConditionHealth : StarConditionScript
 {

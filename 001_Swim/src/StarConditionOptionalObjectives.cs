@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>A mission's star: at least value of its optional objectives completed.</summary>
 public class StarConditionOptionalObjectives : StarConditionScript
 {

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>A mission's star: completed within value seconds of play.</summary>
 public class StarConditionTime : StarConditionScript
 {
