@@ -6,8 +6,8 @@ using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
 
-// Objectives (J11) and their HUD (J12) as a level plays them: the MissionController takes the
-// current mission of the shipped campaign (mission 1), whose objectives are the level's objects.
+// Objectives (J11) and their HUD (J12): the shipped missions played in the start's Game scene; then rules of
+// the objectives, on a level whose mission (mission 1 of the shipped campaign) holds the objects a test places.
 public class ObjectiveTests : GameDataTest
 {
     GameObject player;
@@ -305,12 +305,14 @@ public class ObjectiveTests : GameDataTest
     {
         PlayGame(0);
         ObjectivesTracker tracker = UnityEngine.Object.FindObjectOfType<ObjectivesTracker>();
-        var rows = tracker.GetComponentsInChildren<ObjectiveDisplay>().Where(r => r.gameObject != tracker.TemplateDisplay && r != tracker.MandatoryObjectivesHeader).Select(r => r.ObjectiveName.text);
-        Assert.Equal(new[] { "OBJECTIVE_CAPTURE_AREA", "STAR_CONDITION_OPTIONAL_OBJECTIVES", "STAR_CONDITION_HEALTH", "STAR_CONDITION_TIME" }, rows.ToArray());
+        var rows = tracker.GetComponentsInChildren<ObjectiveDisplay>().Where(r => r.gameObject != tracker.TemplateDisplay && r != tracker.MandatoryObjectivesHeader).ToArray();
+        Assert.Equal(new[] { "OBJECTIVE_CAPTURE_AREA", "STAR_CONDITION_OPTIONAL_OBJECTIVES", "STAR_CONDITION_HEALTH", "STAR_CONDITION_TIME" }, rows.Select(r => r.ObjectiveName.text).ToArray());
         Stand(1, 2.2f);
         Assert.True(((IObjectiveHandler)Handler(1)).IsFinished());
+        Assert.False(rows[0].Checkmark.gameObject.activeSelf);
         Stand(0, 10f);
         TestScene.Run(6f);
+        Assert.True(rows[0].Checkmark.gameObject.activeSelf);
         Assert.True(Results().successPanel.activeSelf);
         Assert.Equal(3, GameData.Instance.getStarsCount());
         Assert.All(Results().stars, star => Assert.True(star.CompletedStar.activeSelf));
@@ -318,6 +320,7 @@ public class ObjectiveTests : GameDataTest
         Tap("Continue");
         Assert.Equal(1, GameData.Instance.getSessionLevel());
         Assert.IsType<ObjectiveActivateAirDrop>(Handler(0));
+        Assert.Same(Handler(0).transform, ((ObjectiveArrow)LevelController.Instance.player.GetComponent<PlayerController>().objectiveIndicator).getTargetObjective());
         Stand(0, 3.5f);
         Assert.True(((IObjectiveHandler)Handler(0)).IsFinished());
         Stand(1, 10.5f);
