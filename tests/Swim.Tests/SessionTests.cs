@@ -26,23 +26,16 @@ public class SessionTests : GameDataTest
         return new GameObject("GameCore").AddComponent<GameData>();
     }
 
-    // Taps the HUD's attack button every frame (the player shoots the nearest enemy in range) and the ground by a
-    // dropped pickup to walk to it, else by the objective's area to walk back.
-    static void Fight(float seconds, Vector3 area)
+    static void Tap(string button)
     {
-        Button attack = GameObject.Find("AttackButton").GetComponent<Button>();
-        for (float t = 0; t < seconds; t += 0.05f)
-        {
-            attack.onClick.Invoke();
-            CollectibleHandler pickup = Object.FindObjectOfType<CollectibleHandler>();
-            LevelController.Instance.player.GetComponent<TapToMove>().setTarget(pickup != null ? pickup.transform.position : area);
-            EngineHost.Step(0.05f);
-        }
+        GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
     }
 
-    // The beacon brings the player in; pausing stops the capture; the planet's enemies come and the player shoots
-    // them with the attack button, standing in the area until the mission completes: the results show success and
-    // grant the coins the kills dropped and the player picked up, and the progress is saved.
+    // The beacon brings the player in; the HUD's pause button stops the capture and the panel's resume button goes on,
+    // also after a device pause, which keeps the panel open when the device resumes; the planet's enemies come and the
+    // player shoots them with the attack button, standing in the area until the mission completes: the results show
+    // success and grant the coins the kills dropped and the player picked up, and the progress is saved. The results
+    // screen plays the mission again and, after that one fails (no way on to the next), leads back to the menu.
     [Fact]
     public void MissionStartsPausesResumesAndEndsInSuccessWithProgressAndPickupsSaved()
     {
@@ -56,11 +49,17 @@ public class SessionTests : GameDataTest
         IObjectiveHandler capture = GameData.Instance.GetCurrentMission().Objectives[0].Handler;
         float progress = capture.GetProgress();
         Assert.True(progress > 0f);
-        LevelController.Instance.pauseScreen.togglePause();
-        TestScene.Run(GameScene.CaptureSeconds);
+        Tap("PauseButton");
+        TestScene.Run(10f);
         Assert.Equal(progress, capture.GetProgress());
-        LevelController.Instance.pauseScreen.togglePause();
-        Fight(GameScene.CaptureSeconds + 15f, ((Component)capture).transform.position);
+        Tap("ResumeButton");
+        EngineHost.SendApplicationPause(true);
+        EngineHost.SendApplicationPause(false);
+        TestScene.Run(1f);
+        Assert.Equal(progress, capture.GetProgress());
+        Tap("ResumeButton");
+        Assert.False(LevelController.Instance.pauseScreen.pausePanel.activeSelf);
+        TestScene.Fight(25f, ((Component)capture).transform.position, true);
 
         Assert.True(Results().gameObject.activeSelf);
         Assert.True(Results().successPanel.activeSelf);
@@ -68,6 +67,18 @@ public class SessionTests : GameDataTest
         int coins = GameData.Instance.getSessionCollected(GameCurrency.COINS);
         Assert.True(coins > 0);
         Assert.Equal(coins.ToString(), Results().coinsText.text);
+
+        Tap("Repeat");
+        TestScene.Run(2f);
+        Assert.False(Results().gameObject.activeSelf);
+        Assert.Equal(0, GameData.Instance.getSessionLevel());
+        ConsoleCommandManager.RunConsoleCommand("debugendgame false");
+        TestScene.Run(6f);
+        Assert.Null(GameObject.Find("Continue"));
+        Tap("BackToMenu");
+        TestScene.Run(2f);
+        Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
         GameData saved = Reloaded();
         Assert.Equal(0, saved.getHighestCompletedLevel());
         Assert.Equal(coins, saved.getCoins());
@@ -92,7 +103,7 @@ public class SessionTests : GameDataTest
         Assert.True(Object.FindObjectOfType<ProximityExploder>().gameObject.activeSelf);
     }
 
-    // Mission 3 of the campaign is a boss mission: the planet's Play brings the Rhino with the campaign's boss fight,
+    // Mission 3 of the campaign is a boss mission: the planet's Play brings (after its cutscene) the Rhino with the campaign's boss fight,
     // which attacks; the player's fire kills it, and that wins the mission.
     [Fact]
     public void BossMissionIsWonByKillingTheRhino()
@@ -100,11 +111,12 @@ public class SessionTests : GameDataTest
         GameData.Instance.setSessionDataForLevel(2, null);
         TransitionManager.Instance.transitionTo("Game");
         TestScene.Run(2f);
+        Tap("SkipButton");                                          // the mission's cutscene
         BossBehaviour boss = Object.FindObjectOfType<BossBehaviour>();
         Assert.NotEmpty(boss.BossFightConfig.ActionContainers);
         float distance = Vector3.Distance(boss.transform.position, LevelController.Instance.player.transform.position);
 
-        Fight(40f, Vector3.zero);
+        TestScene.Fight(40f, Vector3.zero);
         Assert.True(boss.GetComponent<HealthHandler>().isDead());
         Assert.True(Vector3.Distance(boss.transform.position, LevelController.Instance.player.transform.position) < distance);
         Assert.True(Results().successPanel.activeSelf);

@@ -24,6 +24,20 @@ static class TestScene
         UnityEngine.EngineHost.RethrowExceptions = true;
     }
 
+    // Taps the HUD's attack button every frame (the player shoots the nearest enemy in range) and the ground by the spot
+    // to walk there, or by a dropped pickup to pick it up when collecting.
+    public static void Fight(float seconds, UnityEngine.Vector3 spot, bool collect = false)
+    {
+        var attack = UnityEngine.GameObject.Find("AttackButton").GetComponent<UnityEngine.UI.Button>();
+        for (float t = 0; t < seconds - 1e-4f; t += 0.05f)
+        {
+            attack.onClick.Invoke();
+            var pickup = collect ? UnityEngine.Object.FindObjectOfType<CollectibleHandler>() : null;
+            LevelController.Instance.player.GetComponent<TapToMove>().setTarget(pickup != null ? pickup.transform.position : spot);
+            UnityEngine.EngineHost.Step(0.05f);
+        }
+    }
+
     public static void Run(float seconds, float frame = 0.05f)
     {
         for (float t = 0; t < seconds - 1e-4f; t += frame) UnityEngine.EngineHost.Step(frame);
@@ -49,6 +63,22 @@ public abstract class GameDataTest : IDisposable
             if (System.IO.Directory.Exists(candidate)) { UnityEngine.EngineHost.ResourcesPath = candidate; break; }
         }
         Environment.SetEnvironmentVariable(SaveVariable, SaveFolder);
+    }
+
+    // The start's "Game" scene on a save with that many missions completed: the first scene, then the player's
+    // current mission, as the galaxy map's play button starts it.
+    protected void PlayGame(int completedMissions)
+    {
+        System.IO.Directory.CreateDirectory(SaveFolder);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(SaveFolder, "playerdata.json"), UnityEngine.JsonUtility.ToJson(new PlayerData { highestCompletedLevel = completedMissions - 1 }));
+        // The first scene's LiveEventsController asks for tournaments, which this build lacks: logged, as in the game.
+        UnityEngine.EngineHost.RethrowExceptions = false;
+        UnityEngine.EngineHost.RegisterScene("Game", GameScene.Create);
+        Program.CreateFirstScene();
+        UnityEngine.EngineHost.Step(0f);
+        GameData.Instance.setSessionDataForLevel(completedMissions, null);
+        TransitionManager.Instance.transitionTo("Game");
+        TestScene.Run(2f);
     }
 
     public void Dispose()
