@@ -8,7 +8,7 @@ public static class BaseScene
     /// <summary>
     /// The base: its config (the shipped BaseBuildingConfig), the "BaseController" in game mode with its canvas,
     /// texts, cameras, building list, upgrade, max, repair and complete-now panels, popups, currencies panel, gem
-    /// shop and crate crafting popup, the buttons and name typewriter that follow the selected slot, and the
+    /// shop, crate crafting button and popup, the buttons and name typewriter that follow the selected slot, and the
     /// first-visit tutorial.
     /// </summary>
     public static void Create()
@@ -93,7 +93,8 @@ public static class BaseScene
         listHandler.CloseButton = UI<Button>("CloseButton", list).gameObject;
         // The tile prefab; a tile's build button calls its BuildPressed.
         listHandler.BuildingsContainerElementPrefab = EngineHost.CreatePrefab("BuildingTile");
-        CreateBuildingPanel(listHandler.BuildingsContainerElementPrefab);
+        BaseBuildingPanel tile = CreateBuildingPanel(listHandler.BuildingsContainerElementPrefab);
+        EngineHost.AddPersistentListener(tile.BuildUpgradeButton.onClick, tile.BuildPressed);
         listHandler.CloseButton.GetComponent<Button>().onClick.AddListener(controller.HideBuildingListByClickingOutside);
         listHandler.BuildingsOrder = new System.Collections.Generic.List<BaseBuildingType>
         {
@@ -161,6 +162,15 @@ public static class BaseScene
         controller.GemsShopPanel = CreateGemsShop(controller, ui);
 
         controller.BaseBuildingCrateCraftingPopup = CreateCratePopup(controller, ui);
+        // The base's crate crafting button (shown once the tutorial is seen, with the craft's state) and its hint.
+        CrateCraftingButtonHandler crateButton = Child("CrateCrafting", ui).AddComponent<CrateCraftingButtonHandler>();
+        crateButton.BaseControllerRef = controller;
+        Button craft = UI<Button>("CrateCraftingButton", crateButton.gameObject);
+        craft.onClick.AddListener(controller.OpenBaseBuildingCrateCraftingPopupFromButton);
+        crateButton.CraftingButton = craft.gameObject;
+        crateButton.CraftingStateTextRef = UI<Text>("State", craft.gameObject);
+        controller.CrateCraftingButtonHint = Child("CrateCraftingHint", ui);
+        UI<Text>("Text", controller.CrateCraftingButtonHint).gameObject.AddComponent<Typewriter>();
 
         // The set of buttons that follows the selected slot, and the building's name above it.
         GameObject buttons = Child("SlotButtons", ui);
@@ -176,6 +186,7 @@ public static class BaseScene
         buttonsHandler.CNButton.GetComponent<Button>().onClick.AddListener(controller.CompleteBuildingNowFromButton);
         buttonsHandler.CButton = UI<Button>("CancelButton", buttons).gameObject;
         buttonsHandler.CButton.GetComponent<Button>().onClick.AddListener(controller.CancelBuilding);
+        UI<Button>("RepairButton", buttons).onClick.AddListener(repairPanel.ShowRepairSlotBuildingPanel);
 
         GameObject nameObject = new GameObject("BuildingName");
         IngameTextHandler nameText = nameObject.AddComponent<IngameTextHandler>();
@@ -304,12 +315,15 @@ public static class BaseScene
         tile.SwrvePurchaseItemName = "Base_GemsToCrystals";
         UI<Button>("ExchangeButton", tileObject).onClick.AddListener(tile.ExchangeCurrency);
 
-        // The free gems tile: free once per interval, else for a rewarded video.
+        // The free gems tile: 5 gems free once an hour, else for a rewarded video.
         GameObject freeObject = Child("FreeGemsTile", snap.GemsFirstElement.gameObject);
         BaseBuildingShopRewardedVideoTileHandler free = freeObject.AddComponent<BaseBuildingShopRewardedVideoTileHandler>();
         free.TileFade = Child("Fade", freeObject);
         free.TileFade.SetActive(false);
         free.AddCurrencyEffectsHandler = controller.GemsCurrencyEffectsHandler;
+        free.IsFreeGems = true;
+        free.currencyAmount = 5;
+        free.FreeCurrencyInterval = 3600;
         UI<Button>("ClaimButton", freeObject).onClick.AddListener(free.ClaimButtonClicked);
         return shop;
     }
@@ -345,7 +359,9 @@ public static class BaseScene
         details.CraftingForResourceButton = UI<Button>("CraftButton", details.CraftingForResourceButtonWrapper);
         details.CraftingTimeTextRef = UI<Text>("Time", detailsObject);
         details.ResourceCostTextRef = UI<Text>("Cost", detailsObject);
+        details.CraftingForResourceButton.onClick.AddListener(details.StartCraftingClicked);
         details.ClaimButtonWrapper = Child("ClaimWrapper", detailsObject);
+        UI<Button>("ClaimButton", details.ClaimButtonWrapper).onClick.AddListener(details.ClaimClicked);
 
         GameObject openingObject = Child("ChestOpeningPanel", parent);
         openingObject.SetActive(false);
@@ -371,6 +387,7 @@ public static class BaseScene
             slot.ClaimButton = UI<Button>("ClaimButton", slotObject).gameObject;
             slot.ClaimButton.SetActive(false);
             slot.ClaimButton.GetComponent<Button>().onClick.AddListener(slot.ClaimClicked);
+            UI<Button>("InfoButton", slotObject).onClick.AddListener(slot.ShowChestInfoPanel);
             slot.NameTextRef = UI<Text>("Name", slotObject);
             slot.BuildCostTextRef = UI<Text>("Cost", slotObject);
             slot.BuildTimeTextRef = UI<Text>("Time", slotObject);

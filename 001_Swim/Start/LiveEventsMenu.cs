@@ -1,8 +1,7 @@
 // The main menu's live events as the start plays them. In Unity the main menu scene holds the events panel and its
 // prefabs (a group's tile with the event tiles of each type, the tab button, the finished tournament's tile, the
 // info panel, the leaderboards) and sets their fields; this class creates them and sets the fields the code reads.
-// The prefabs' buttons call their handlers in the scene (ClickPlay, ClickInfo, ButtonPressed, claimReward,
-// ClosePanel): a copy made at run time keeps no listener added in code, so a host taps them by calling those.
+// The prefabs' buttons call their handlers as the scene sets them (persistent listeners, kept by the copies).
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -110,7 +109,7 @@ public static class LiveEventsMenu
         LiveEventButtonHandler button = buttonPrefab.AddComponent<LiveEventButtonHandler>();
         button.buttonText = UI<Text>("Text", buttonPrefab);
         button.selectedState = Child("Selected", buttonPrefab);
-        buttonPrefab.AddComponent<Button>();
+        EngineHost.AddPersistentListener(buttonPrefab.AddComponent<Button>().onClick, button.ButtonPressed);
         group.buttonPrefab = button;
         return group;
     }
@@ -128,7 +127,9 @@ public static class LiveEventsMenu
         tile.PlayButton = UI<DelayedButton>("PlayButton", prefab).gameObject;
         tile.PlayButtonTexts = new[] { UI<Text>("PlayText", tile.PlayButton), UI<Text>("PlayFeeText", tile.PlayButton), UI<Text>("DisabledText", tile.PlayButton) };
         tile.DisablealbeButtonHandler = tile.PlayButton.AddComponent<DisableableButton>();
+        EngineHost.AddPersistentListener(tile.PlayButton.GetComponent<Button>().onClick, tile.ClickPlay);
         tile.InfoButton = UI<Button>("InfoButton", prefab).gameObject;
+        EngineHost.AddPersistentListener(tile.InfoButton.GetComponent<Button>().onClick, tile.ClickInfo);
         tile.InfoPanel = CreateInfoPanel();
         tile.LeaderboardsPrefab = CreateLeaderboard(EngineHost.CreatePrefab("Leaderboards")).gameObject;
         tile.RewardRankPoints = new[] { UI<Text>("RankPoints1", prefab), UI<Text>("RankPoints2", prefab), UI<Text>("RankPoints3", prefab) };
@@ -149,7 +150,7 @@ public static class LiveEventsMenu
         info.TokenPrefab = token.AddComponent<LiveEventTokenHandler>();
         Fill(info.TokenPrefab);
         Fill(info);
-        UI<Button>("CloseButton", prefab);
+        EngineHost.AddPersistentListener(UI<Button>("CloseButton", prefab).onClick, info.ClosePanel);
         return info;
     }
 
@@ -160,6 +161,7 @@ public static class LiveEventsMenu
         prefab.AddComponent<RectTransform>();
         TournamentResultTileHandler tile = prefab.AddComponent<TournamentResultTileHandler>();
         tile.claimButton = UI<Button>("ClaimButton", prefab).gameObject;
+        EngineHost.AddPersistentListener(tile.claimButton.GetComponent<Button>().onClick, tile.claimReward);
         tile.leaguesInfo = new TournamentResultTileHandler.LeagueInfo[5];
         for (int i = 0; i < tile.leaguesInfo.Length; i++)
         {
@@ -192,14 +194,18 @@ public static class LiveEventsMenu
         localBoard.playerPrefab = row;
         localBoard.trophyGroupPrefab = EngineHost.CreatePrefab("TrophyGroup");
         Fill(localBoard.trophyGroupPrefab.AddComponent<TrophyGroup>());
-        localBoard.coin = new System.Collections.Generic.List<LocalLeaderboardHandler.rewardCurrencyIcon>();
-        localBoard.hc = new System.Collections.Generic.List<LocalLeaderboardHandler.rewardCurrencyIcon>();
+        // One reward icon for any amount.
+        localBoard.coin = new System.Collections.Generic.List<LocalLeaderboardHandler.rewardCurrencyIcon> { new LocalLeaderboardHandler.rewardCurrencyIcon { startValue = -1 } };
+        localBoard.hc = new System.Collections.Generic.List<LocalLeaderboardHandler.rewardCurrencyIcon> { new LocalLeaderboardHandler.rewardCurrencyIcon { startValue = -1 } };
         Fill(localBoard);
         local.AddComponent<ScrollRectExtended>();
         board.LocalLeaderboardPrefab = local;
         board.GlobalScrollRectExtended = UI<ScrollRectExtended>("GlobalScroll", parent);
         board.LocalScrollRectExtended = UI<ScrollRectExtended>("LocalScroll", parent);
         Fill(board);
+        // The headers' buttons switch to the league or the global list.
+        EngineHost.AddPersistentListener(board.LocalHeader.gameObject.AddComponent<Button>().onClick, board.ChangeHeaderToLocal, true);
+        EngineHost.AddPersistentListener(board.GlobalHeader.gameObject.AddComponent<Button>().onClick, board.ChangeHeaderToLocal, false);
         parent.SetActive(active);
         return board;
     }

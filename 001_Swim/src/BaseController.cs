@@ -1137,6 +1137,7 @@ public partial class BaseController : MonoBehaviour
 		CompleteBuilding(true);
 		if (ItWasOtherBuilding)
 		{
+			UpgradeInProgressPanelIsActive = false;
 			if (SlotList[SlotIndexSelectedByPlayer].Level == 0)
 			{
 				ShowBuildingsList();

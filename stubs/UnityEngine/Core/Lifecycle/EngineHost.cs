@@ -152,6 +152,19 @@ namespace UnityEngine
 			return new GameObject(name, typeof(Transform), 0);
 		}
 
+		// Sets a listener on the event as the scene or prefab would (Unity's persistent listener): call is a public
+		// method of a UnityEngine.Object. Instantiate keeps it, pointed at the copy's matching object.
+		public static void AddPersistentListener(Events.UnityEventBase unityEvent, Events.UnityAction call)
+		{
+			unityEvent.AddPersistentCall(call, null, null);
+		}
+
+		// The same with the argument the call is given (Unity's bool, int, string or object listener).
+		public static void AddPersistentListener<T>(Events.UnityEventBase unityEvent, Events.UnityAction<T> call, T argument)
+		{
+			unityEvent.AddPersistentCall(call, typeof(T), argument);
+		}
+
 		// What Resources.Load answers for that path (e.g. a prefab made with CreatePrefab).
 		public static void SetResource(string path, Object asset)
 		{
