@@ -187,7 +187,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal("50", armory.Resource1Amount.text);
         Assert.Equal("1M", armory.BuildingTime.text);
 
-        armory.BuildPressed();
+        Click(armory.BuildUpgradeButton.gameObject);
 
         Assert.Equal(30, GameData.Instance.getCrystals());
         Assert.False(controller.BuildingsScroll.activeSelf);
@@ -213,7 +213,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
     {
         Open(20, gems, 0);
         Tap(3);
-        Tile(BaseBuildingType.BUILDING_STANDARD_A).BuildPressed();
+        Click(Tile(BaseBuildingType.BUILDING_STANDARD_A).BuildUpgradeButton.gameObject);
         Assert.True(controller.BaseBuildingPopup.IsOpened());
         Assert.Equal("30", controller.BaseBuildingPopup.ResourcesInTheMiddleText.text);
 
@@ -306,7 +306,8 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal(50 - price, GameData.Instance.getGems());
         Assert.Equal(2, controller.SlotList[2].Level);
         Assert.Equal(BaseSlotState.STATE_COMPLETE, Saved(2).State);
-        Assert.True(controller.GetUpgradePanelIsActive());
+        EngineHost.Step(0.05f);
+        Assert.True(controller.UpgradeBuildingPanel.activeSelf);
         Assert.Equal(5, controller.GetSlotIndexSelectedByPlayer());
     }
 
@@ -316,7 +317,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
     {
         Open(100, 0, 0);
         Tap(3);
-        Tile(BaseBuildingType.BUILDING_STANDARD_A).BuildPressed();
+        Click(Tile(BaseBuildingType.BUILDING_STANDARD_A).BuildUpgradeButton.gameObject);
         Assert.Equal(50, GameData.Instance.getCrystals());
 
         Click(buttons.CButton);
@@ -361,7 +362,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Open(crystals, gems, 0, damaged);
         Tap(2);
         BaseBuildingRepairPanel repair = controller.RepairBuildingPanel.GetComponent<BaseBuildingRepairPanel>();
-        repair.ShowRepairSlotBuildingPanel();
+        Click(buttons.GetComponentsInChildren<Button>().Single(b => b.name == "RepairButton").gameObject);
         Assert.Equal("150", repair.Resource1Amount.text);
 
         Click(repair.BuildUpgradeButton.gameObject);

@@ -22,6 +22,17 @@ public class BaseCrateTests : GameDataTest
         return GameObject.Find("BaseController").GetComponent<BaseController>();
     }
 
+    static void Tap(GameObject button)
+    {
+        button.GetComponent<Button>().onClick.Invoke();
+    }
+
+    // The button of that name under root.
+    static Button ButtonOf(Component root, string name)
+    {
+        return System.Array.Find(root.gameObject.GetComponentsInChildren<Button>(true), b => b.name == name);
+    }
+
     static int Cards(PriceListIds rarity)
     {
         int cards = 0;
@@ -40,12 +51,16 @@ public class BaseCrateTests : GameDataTest
     {
         BaseController controller = OpenBase(crystals: 1000);
         Assert.True(controller.AddBuildingAtLevel(BaseBuildingType.BUILDING_STANDARD_G, 1));
-        controller.OpenBaseBuildingCrateCraftingPopupFromButton();
+        Tap(GameObject.Find("CrateCraftingButton"));
         BaseBuildingCrateSlotHandler slot = controller.BaseBuildingCrateCraftingPopup.CrateSlots[0];
         Assert.True(slot.gameObject.activeInHierarchy);
         Assert.Equal("CHEST_NAME_CRATECRAFT1", slot.GetChestConfig().ChestName);
 
-        slot.CraftButton.onClick.Invoke();
+        // The slot's info opens the chest's details, whose craft button starts the craft.
+        ButtonOf(slot, "InfoButton").onClick.Invoke();
+        CrateCraftingChestDetailsPanelHandler details = slot.CrateCraftingChestDetailsPanelHandlerRef;
+        Tap(details.CraftingForResourceButton.gameObject);
+        Assert.False(details.gameObject.activeSelf);
         Assert.Equal(900, GameData.Instance.getCrystals());
         Assert.Equal(0, controller.GetCrateCraftingSlotIndex());
         Assert.InRange(controller.GetCrateCraftingEndTime() - Utils.getSystemTimestamp(), 7199, 7200);
@@ -58,7 +73,8 @@ public class BaseCrateTests : GameDataTest
         Assert.True(slot.ClaimButton.activeSelf);
 
         int coins = GameData.Instance.getCoins();
-        slot.ClaimButton.GetComponent<Button>().onClick.Invoke();
+        ButtonOf(slot, "InfoButton").onClick.Invoke();
+        ButtonOf(details, "ClaimButton").onClick.Invoke();
         Assert.True(slot.ChestOpeningPanel.gameObject.activeSelf);
         Assert.Equal(coins + 50, GameData.Instance.getCoins());
         Assert.Equal(5, Cards(PriceListIds.LIST_PRICE_COMMON));
@@ -79,12 +95,12 @@ public class BaseCrateTests : GameDataTest
     {
         BaseController controller = OpenBase(crystals: 1000, gems: 500);
         controller.AddBuildingAtLevel(BaseBuildingType.BUILDING_STANDARD_G, 1);
-        controller.OpenBaseBuildingCrateCraftingPopupFromButton();
+        Tap(GameObject.Find("CrateCraftingButton"));
         BaseBuildingCrateSlotHandler first = controller.BaseBuildingCrateCraftingPopup.CrateSlots[0];
         BaseBuildingCrateSlotHandler second = controller.BaseBuildingCrateCraftingPopup.CrateSlots[1];
         first.CraftButton.onClick.Invoke();
 
-        second.StartCrafting();
+        second.CraftButton.onClick.Invoke();
         CrateCraftingCompleteNowPanel panel = first.CrateCraftingCompleteNowPanelRef;
         Assert.True(panel.gameObject.activeSelf);
         Assert.Equal(900, GameData.Instance.getCrystals());
@@ -108,13 +124,13 @@ public class BaseCrateTests : GameDataTest
     {
         BaseController controller = OpenBase(crystals: 1000, gems: 300);
         controller.AddBuildingAtLevel(BaseBuildingType.BUILDING_STANDARD_G, 1);
-        controller.OpenBaseBuildingCrateCraftingPopupFromButton();
+        Tap(GameObject.Find("CrateCraftingButton"));
         BaseBuildingCrateSlotHandler slot = controller.BaseBuildingCrateCraftingPopup.CrateSlots[2];
         slot.CraftButton.onClick.Invoke();
         Assert.Equal(400, GameData.Instance.getCrystals());
         int coins = GameData.Instance.getCoins();
 
-        slot.CraftNowClicked();
+        ButtonOf(slot, "CraftNowButton").onClick.Invoke();
         Assert.Equal(40, GameData.Instance.getGems());
         Assert.Equal(-1, controller.GetCrateCraftingSlotIndex());
         Assert.True(slot.ChestOpeningPanel.gameObject.activeSelf);
@@ -156,27 +172,24 @@ public class BaseCrateTests : GameDataTest
     {
         BaseController controller = OpenBase();
         BaseBuildingShopRewardedVideoTileHandler tile = controller.GemsShopPanel.GetComponentsInChildren<BaseBuildingShopRewardedVideoTileHandler>(true)[0];
-        // The scene's values.
-        tile.IsFreeGems = true;
-        tile.currencyAmount = 5;
-        tile.FreeCurrencyInterval = 3600;
+        Button claim = ButtonOf(tile, "ClaimButton");
 
-        tile.ClaimButtonClicked();
+        claim.onClick.Invoke();
         Assert.Equal(5, GameData.Instance.getGems());
-        tile.ClaimButtonClicked();
+        claim.onClick.Invoke();
         Assert.Equal(5, GameData.Instance.getGems());
 
         AdvertisementManager.Instance.TestOnlyLoadRewardedVideo();
-        tile.ClaimButtonClicked();
+        claim.onClick.Invoke();
         Assert.Equal(10, GameData.Instance.getGems());
         Assert.Contains("event ads.rewardedClose {where=shopfreegems, rewarded=1}", SWRVE.SentItems);
         AdvertisementManager.Instance.TestOnlyLoadRewardedVideo();
-        tile.ClaimButtonClicked();
+        claim.onClick.Invoke();
         Assert.Equal(10, GameData.Instance.getGems());
 
         // An hour later it is free again.
         TestScene.Set(tile, "freeCurrencyClaimTimestamp", Utils.getSystemTimestamp() - 3601);
-        tile.ClaimButtonClicked();
+        claim.onClick.Invoke();
         Assert.Equal(15, GameData.Instance.getGems());
         EngineHost.Reset();
         Assert.Equal(15, new GameObject("GameCore").AddComponent<GameData>().getGems());
@@ -338,7 +351,7 @@ public class BaseCrateTests : GameDataTest
             TestScene.Run(0.2f);
             Assert.True(controller.BuildingsScroll.activeSelf);
             System.Array.Find(controller.BuildingsScroll.GetComponentsInChildren<BaseBuildingPanel>(),
-                p => p.GetAssignedBuildingType() == step.Type).BuildPressed();
+                p => p.GetAssignedBuildingType() == step.Type).BuildUpgradeButton.onClick.Invoke();
             TestScene.Run(0.2f);
             Assert.Equal(BaseSlotState.STATE_BUILDING, step.Slot.State);
             Assert.Equal(step.Waits, tutorial.GetTutorialState());
