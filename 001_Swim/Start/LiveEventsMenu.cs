@@ -193,7 +193,12 @@ public static class LiveEventsMenu
         LocalLeaderboardHandler localBoard = local.AddComponent<LocalLeaderboardHandler>();
         localBoard.playerPrefab = row;
         localBoard.trophyGroupPrefab = EngineHost.CreatePrefab("TrophyGroup");
-        Fill(localBoard.trophyGroupPrefab.AddComponent<TrophyGroup>());
+        TrophyGroup group = localBoard.trophyGroupPrefab.AddComponent<TrophyGroup>();
+        group.secondRewardValue = UI<Text>("Second", Child("SecondReward", localBoard.trophyGroupPrefab));
+        Fill(group);
+        // Each value shows its currency's icon beside it.
+        UI<Image>("Icon", group.firstRewardValue.gameObject);
+        UI<Image>("Icon", group.secondRewardValue.gameObject);
         // One reward icon for any amount.
         localBoard.coin = new System.Collections.Generic.List<LocalLeaderboardHandler.rewardCurrencyIcon> { new LocalLeaderboardHandler.rewardCurrencyIcon { startValue = -1 } };
         localBoard.hc = new System.Collections.Generic.List<LocalLeaderboardHandler.rewardCurrencyIcon> { new LocalLeaderboardHandler.rewardCurrencyIcon { startValue = -1 } };

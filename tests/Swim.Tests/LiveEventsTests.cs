@@ -28,6 +28,11 @@ public class LiveEventsTests : GameDataTest
         return Object.FindObjectOfType<LiveEventsPanelHandler>();
     }
 
+    static void Tap(GameObject button)
+    {
+        button.GetComponent<Button>().onClick.Invoke();
+    }
+
     static LiveEvent Event(string type)
     {
         return LiveEventsController.Instance.getEvents(true).Single(e => e.eventType == type);
@@ -69,7 +74,7 @@ public class LiveEventsTests : GameDataTest
         Assert.Equal(0, Event("HORDE").entranceFeeCost);
         Assert.True(horde.PlayButton.GetComponent<Button>().interactable);
 
-        horde.ClickPlay();
+        Tap(horde.PlayButton);
         TestScene.Run(1f);
         Assert.True(GameData.Instance.isHordeSession());
         Assert.Equal("Game", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
@@ -85,7 +90,7 @@ public class LiveEventsTests : GameDataTest
     {
         OpenMenu();
         OpenPanel();
-        Tile<LiveEventsHordeTileHandler>("HORDE").ClickPlay();
+        Tap(Tile<LiveEventsHordeTileHandler>("HORDE").PlayButton);
         TestScene.Run(2f);
         // The mode runs the event's timer: 1 s.
         LiveEventTimer timer = LevelController.Instance.liveEventResultsScreen.liveEventTimer;
@@ -122,26 +127,31 @@ public class LiveEventsTests : GameDataTest
         // The board keeps the player's best time (the lowest): this run's, or a better one sent before.
         Assert.InRange(mine.Score, 0, 100);
 
-        results.backToMenu();
+        Tap(results.backToMenuButton);
         TestScene.Run(2f);
         Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
-    // J13: the league and global leaderboards; a reload of the global list replaces its rows (slip #17).
+    // J13: a played event's tile shows its league board (the player under his reward tier) and its global board; the
+    // global header's tap lists the global board, a reload of it replaces its rows (slip #17).
     [Fact]
     public void J13_TheGlobalLeaderboardListsTheBoardAndAReloadDoesNotRepeatIt()
     {
-        OpenMenu();
-        LeaderboardHandler board = LiveEventsMenu.CreateLeaderboard(new GameObject("Leaderboards"));
-        TestScene.Run(0.1f);
-        board.SetGlobalLeaderboardId(912, true);
-        board.ChangeHeaderToLocal(false);
+        LiveEventResultsScreen results = FinishHordeRun();
+        // As a full clear marks it.
+        GameData.Instance.setLiveEventFinished(1);
+        Tap(results.backToMenuButton);
+        TestScene.Run(2f);
+        OpenPanel();
+        LeaderboardHandler board = Tile<LiveEventsHordeTileHandler>("HORDE").GetComponentInChildren<LeaderboardHandler>();
+        Assert.Single(board.LocalLeaderboardParent.GetComponentsInChildren<LeaderboardPlayerHandler>());
+        Tap(board.GlobalHeader.gameObject);
         TestScene.Run(1f);
-        Assert.Equal(6, board.GlobalPlayerPanel.transform.childCount);
-        Assert.Equal("Deneb", board.GlobalPlayerPanel.transform.GetChild(3).GetComponent<LeaderboardPlayerHandler>().Name.text);
+        Assert.Equal(3, board.GlobalPlayerPanel.transform.childCount);
+        Assert.Equal("Vega", board.GlobalPlayerPanel.transform.GetChild(1).GetComponent<LeaderboardPlayerHandler>().Name.text);
         board.ResfreshLeaderboard();
         TestScene.Run(1f);
-        Assert.Equal(6, board.GlobalPlayerPanel.transform.childCount);
+        Assert.Equal(3, board.GlobalPlayerPanel.transform.childCount);
     }
 
     static void EndedTournament(int place)
@@ -163,7 +173,7 @@ public class LiveEventsTests : GameDataTest
         Assert.Equal("+20", tile.currencyRewardAmountText.text);
         int gems = GameData.Instance.getGems();
 
-        tile.claimReward();
+        Tap(tile.claimButton);
         TestScene.Run(0.5f);
         Assert.Equal(gems + 20, GameData.Instance.getGems());
         Assert.Equal(30, GameData.Instance.getPlayerRankPoints());
@@ -179,7 +189,7 @@ public class LiveEventsTests : GameDataTest
         EndedTournament(60);
         OpenPanel();
         int gems = GameData.Instance.getGems(), coins = GameData.Instance.getCoins();
-        Tile<TournamentResultTileHandler>("HORDE").claimReward();
+        Tap(Tile<TournamentResultTileHandler>("HORDE").claimButton);
         TestScene.Run(0.5f);
         Assert.Equal(new[] { gems, coins, 0 }, new[] { GameData.Instance.getGems(), GameData.Instance.getCoins(), GameData.Instance.getPlayerRankPoints() });
     }
@@ -191,13 +201,13 @@ public class LiveEventsTests : GameDataTest
         OpenMenu();
         LiveEventsPanelHandler panel = OpenPanel();
         LiveEventsTileHandler versus = Tile<LiveEventsTileHandler>("VERSUS");
-        versus.ClickInfo();
+        Tap(versus.InfoButton);
         LiveEventsInfoPanelHandler info = panel.CurrentInfoPanel;
         Assert.NotNull(info);
         Assert.Equal("LIVE_EVENTS_INFO_TITLE", info.PanelTitleText.text);
-        Tile<LiveEventsTileHandler>("COOP").ClickInfo();
+        Tap(Tile<LiveEventsTileHandler>("COOP").InfoButton);
         Assert.Same(info, panel.CurrentInfoPanel);
-        info.ClosePanel();
+        Tap(info.GetComponentsInChildren<Button>().Single(b => b.name == "CloseButton").gameObject);
         TestScene.Run(0.1f);
         Assert.Null(panel.CurrentInfoPanel);
     }
@@ -244,7 +254,7 @@ public class LiveEventsTests : GameDataTest
         OpenMenu();
         LiveEventsPanelHandler panel = OpenPanel();
         GameData.Instance.spendCoins(GameData.Instance.getCoins());
-        Tile<LiveEventsTileHandler>("VERSUS").ClickPlay();
+        Tap(Tile<LiveEventsTileHandler>("VERSUS").PlayButton);
         Assert.True(panel.EntranceFeePopup.gameObject.activeSelf);
         panel.EntranceFeePopup.startClicked();
         Assert.False(GameData.Instance.isLiveEventSession());
@@ -256,7 +266,7 @@ public class LiveEventsTests : GameDataTest
         TestScene.Run(2f);
 
         panel = OpenPanel();
-        Tile<LiveEventsTileHandler>("VERSUS").ClickPlay();
+        Tap(Tile<LiveEventsTileHandler>("VERSUS").PlayButton);
         panel.EntranceFeePopup.startClicked();
         Assert.Equal(50, GameData.Instance.getCoins());
         Assert.True(GameData.Instance.isLiveEventVersus());
