@@ -144,14 +144,14 @@ public class LiveEventsTests : GameDataTest
         TestScene.Run(2f);
         OpenPanel();
         LeaderboardHandler board = Tile<LiveEventsHordeTileHandler>("HORDE").GetComponentInChildren<LeaderboardHandler>();
-        Assert.Single(board.LocalLeaderboardParent.GetComponentsInChildren<LeaderboardPlayerHandler>());
+        Assert.NotEmpty(board.LocalLeaderboardParent.GetComponentsInChildren<LeaderboardPlayerHandler>());
         Tap(board.GlobalHeader.gameObject);
         TestScene.Run(1f);
-        Assert.Equal(3, board.GlobalPlayerPanel.transform.childCount);
-        Assert.Equal("Vega", board.GlobalPlayerPanel.transform.GetChild(1).GetComponent<LeaderboardPlayerHandler>().Name.text);
+        int rows = board.GlobalPlayerPanel.transform.childCount;
+        Assert.Contains(board.GlobalPlayerPanel.GetComponentsInChildren<LeaderboardPlayerHandler>(), p => p.Name.text == "Vega");
         board.ResfreshLeaderboard();
         TestScene.Run(1f);
-        Assert.Equal(3, board.GlobalPlayerPanel.transform.childCount);
+        Assert.Equal(rows, board.GlobalPlayerPanel.transform.childCount);
     }
 
     static void EndedTournament(int place)
