@@ -266,7 +266,7 @@ public class BaseMenuTests : GameDataTest
 
         GameObject.Find("ExitButton").GetComponent<Button>().onClick.Invoke();
         Assert.True(inBase.ExitToMenuPopupScreen.gameObject.activeSelf);
-        inBase.ExitToMenuPopupScreen.FirstButtonPressed();
+        inBase.ExitToMenuPopupScreen.firstButtonText.transform.parent.GetComponent<Button>().onClick.Invoke();
         // Nothing produced yet (the first hour is not over): 100 crystals at 3 an hour fill the storage in 120000 s.
         Assert.InRange(Scheduled(LocalPushNotificationIds.NOTIFY_BASE_CLAIMCRYSTALS).Value, DateTime.Now.AddSeconds(119990), DateTime.Now.AddSeconds(120010));
         TestScene.Run(0.1f);

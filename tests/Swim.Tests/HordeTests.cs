@@ -143,7 +143,7 @@ public class HordeTests : GameDataTest, System.IDisposable
 
         int coins = GameData.Instance.getCoins();
         int gems = GameData.Instance.getGems();
-        Results().backToMenu();
+        Results().backToMenuButton.GetComponent<Button>().onClick.Invoke();
         Assert.Equal(coins + 100, GameData.Instance.getCoins());
         Assert.Equal(gems + 5, GameData.Instance.getGems());
         Assert.Equal(2, GameData.Instance.getLiveEventProgress(1));

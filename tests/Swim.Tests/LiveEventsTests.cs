@@ -254,20 +254,21 @@ public class LiveEventsTests : GameDataTest
         OpenMenu();
         LiveEventsPanelHandler panel = OpenPanel();
         GameData.Instance.spendCoins(GameData.Instance.getCoins());
+        void TapStart() => Tap(panel.EntranceFeePopup.GetComponentsInChildren<Button>().Single(b => b.name == "StartButton").gameObject);
         Tap(Tile<LiveEventsTileHandler>("VERSUS").PlayButton);
         Assert.True(panel.EntranceFeePopup.gameObject.activeSelf);
-        panel.EntranceFeePopup.startClicked();
+        TapStart();
         Assert.False(GameData.Instance.isLiveEventSession());
 
         GameData.Instance.addCoins(150, "test", false);
         TransitionManager.Instance.transitionTo("MainMenu");
-        panel.EntranceFeePopup.startClicked();
+        TapStart();
         Assert.Equal(150, GameData.Instance.getCoins());
         TestScene.Run(2f);
 
         panel = OpenPanel();
         Tap(Tile<LiveEventsTileHandler>("VERSUS").PlayButton);
-        panel.EntranceFeePopup.startClicked();
+        TapStart();
         Assert.Equal(50, GameData.Instance.getCoins());
         Assert.True(GameData.Instance.isLiveEventVersus());
     }
@@ -351,7 +352,7 @@ public class LiveEventsTests : GameDataTest
         iTween.ScaleFrom(reference, new System.Collections.Hashtable { { "scale", Vector3.one * 3f }, { "time", .5f }, { "ignoretimescale", true }, { "easetype", "spring" } });
         TestScene.Run(0.15f);
         Assert.Equal(reference.transform.localScale.x, results.rankPointsEarnedContainer.transform.localScale.x, 3);
-        results.backToMenu();
+        Tap(results.backToMenuButton);
         TestScene.Run(2f);
     }
 

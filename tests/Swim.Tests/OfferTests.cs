@@ -106,7 +106,7 @@ public class OfferTests : GameDataTest
         Assert.False(popup.MainObject.activeSelf);
 
         WelcomeOfferPopupHandler third = Welcome(WelcomeOfferType.WelcomeOffer3);
-        third.ClosePopup();
+        Array.Find(third.MainObject.GetComponentsInChildren<Button>(), b => b.name == "CloseButton").onClick.Invoke();
         Assert.False(third.MainObject.activeSelf);
         Assert.True(GameData.Instance.SawWelcomeOfferPopup3);
         Assert.False(GameData.Instance.SawWelcomeOfferPopup1);

@@ -168,7 +168,7 @@ public class ShopTests : GameDataTest
         Assert.True(popup.IsOpened());
         Assert.Equal("NO_INTERNET_CONNECTION", popup.titleText.text);
         Assert.Equal(0, GameData.Instance.getGems());
-        popup.FirstButtonPressed();
+        popup.firstButtonText.transform.parent.GetComponent<Button>().onClick.Invoke();
 
         EngineHost.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Purchaser small = Pack("SMALL_HC");
@@ -191,7 +191,7 @@ public class ShopTests : GameDataTest
         PopupHandler popup = ShopManager.Instance.Popup;
         Assert.Equal("NOT_ENOUGH_GEMS", popup.titleText.text);
         Assert.Equal("6", popup.messageText.text);
-        popup.FirstButtonPressed();
+        popup.firstButtonText.transform.parent.GetComponent<Button>().onClick.Invoke();
         Assert.True(ShopManager.Instance.ShopPanel.activeSelf);
         Assert.False(popup.IsOpened());
     }
