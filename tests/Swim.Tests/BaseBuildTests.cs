@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // Building in the space base (issue 7), played through the start's "BaseBuilding" scene (BaseScene) after its
-// first scene, with the player's save in a temp folder. Taps call what the buttons' OnClick calls.
+// first scene, with the player's save in a temp folder. A tap is the onClick of the button the scene made.
 public class BaseBuildTests : GameDataTest, IDisposable
 {
     BaseController controller;
@@ -376,6 +376,17 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.False(controller.SlotList[2].IsDisabled);
         Assert.False(Saved(2).IsDisabled);
         Assert.False(controller.RepairBuildingPanel.activeSelf);
+    }
+
+    // J16: the base's crate button while the Crate Builder is being built shows its hint instead of the popup.
+    [Fact]
+    public void CrateButtonWhileCrateBuilderIsBuilt_ShowsTheHint()
+    {
+        Open(0, 0, 0, Building(3, BaseBuildingType.BUILDING_STANDARD_G, 0, 1000));
+        Click(GameObject.Find("CrateCraftingButton"));
+        TestScene.Run(2f);
+        Assert.Equal("BASE_BUILD_CRAFT_ICON_BUILDPROGRESS", controller.CrateCraftingButtonHint.GetComponentInChildren<Text>().text);
+        Assert.False(controller.BaseBuildingCrateCraftingPopup.gameObject.activeSelf);
     }
 
     // S2: when the config has no price and time for the next level (a level listed twice leaves a gap), the
