@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // Building in the space base (issue 7), played through the start's "BaseBuilding" scene (BaseScene) after its
-// first scene, with the player's save in a temp folder. Taps call what the buttons' OnClick calls.
+// first scene, with the player's save in a temp folder. A tap is the onClick of the button the scene made.
 public class BaseBuildTests : GameDataTest, IDisposable
 {
     BaseController controller;
@@ -187,7 +187,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal("50", armory.Resource1Amount.text);
         Assert.Equal("1M", armory.BuildingTime.text);
 
-        armory.BuildPressed();
+        Click(armory.BuildUpgradeButton.gameObject);
 
         Assert.Equal(30, GameData.Instance.getCrystals());
         Assert.False(controller.BuildingsScroll.activeSelf);
@@ -213,7 +213,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
     {
         Open(20, gems, 0);
         Tap(3);
-        Tile(BaseBuildingType.BUILDING_STANDARD_A).BuildPressed();
+        Click(Tile(BaseBuildingType.BUILDING_STANDARD_A).BuildUpgradeButton.gameObject);
         Assert.True(controller.BaseBuildingPopup.IsOpened());
         Assert.Equal("30", controller.BaseBuildingPopup.ResourcesInTheMiddleText.text);
 
@@ -306,7 +306,8 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal(50 - price, GameData.Instance.getGems());
         Assert.Equal(2, controller.SlotList[2].Level);
         Assert.Equal(BaseSlotState.STATE_COMPLETE, Saved(2).State);
-        Assert.True(controller.GetUpgradePanelIsActive());
+        EngineHost.Step(0.05f);
+        Assert.True(controller.UpgradeBuildingPanel.activeSelf);
         Assert.Equal(5, controller.GetSlotIndexSelectedByPlayer());
     }
 
@@ -316,7 +317,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
     {
         Open(100, 0, 0);
         Tap(3);
-        Tile(BaseBuildingType.BUILDING_STANDARD_A).BuildPressed();
+        Click(Tile(BaseBuildingType.BUILDING_STANDARD_A).BuildUpgradeButton.gameObject);
         Assert.Equal(50, GameData.Instance.getCrystals());
 
         Click(buttons.CButton);
@@ -361,7 +362,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Open(crystals, gems, 0, damaged);
         Tap(2);
         BaseBuildingRepairPanel repair = controller.RepairBuildingPanel.GetComponent<BaseBuildingRepairPanel>();
-        repair.ShowRepairSlotBuildingPanel();
+        Click(buttons.GetComponentsInChildren<Button>().Single(b => b.name == "RepairButton").gameObject);
         Assert.Equal("150", repair.Resource1Amount.text);
 
         Click(repair.BuildUpgradeButton.gameObject);
@@ -375,6 +376,17 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.False(controller.SlotList[2].IsDisabled);
         Assert.False(Saved(2).IsDisabled);
         Assert.False(controller.RepairBuildingPanel.activeSelf);
+    }
+
+    // J16: the base's crate button while the Crate Builder is being built shows its hint instead of the popup.
+    [Fact]
+    public void CrateButtonWhileCrateBuilderIsBuilt_ShowsTheHint()
+    {
+        Open(0, 0, 0, Building(3, BaseBuildingType.BUILDING_STANDARD_G, 0, 1000));
+        Click(GameObject.Find("CrateCraftingButton"));
+        TestScene.Run(2f);
+        Assert.Equal("BASE_BUILD_CRAFT_ICON_BUILDPROGRESS", controller.CrateCraftingButtonHint.GetComponentInChildren<Text>().text);
+        Assert.False(controller.BaseBuildingCrateCraftingPopup.gameObject.activeSelf);
     }
 
     // S2: when the config has no price and time for the next level (a level listed twice leaves a gap), the
