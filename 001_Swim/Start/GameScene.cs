@@ -191,8 +191,8 @@ public static class GameScene
         results.chestOpeningPanel = Child("ChestOpeningPanel", screen).AddComponent<ChestOpeningPanelHandler>();
         results.chestOpeningPanel.gameObject.SetActive(false);
 
+        // The popup wakes with the screen (its board makes its league list then); showHordeResults hides it.
         results.leaderboardsPopup = Child("LeaderboardsPopup", screen);
-        results.leaderboardsPopup.SetActive(false);
         HordeSendLeaderboardScore sender = screen.AddComponent<HordeSendLeaderboardScore>();
         sender.leaderboardHandler = CreateLeaderboard(results.leaderboardsPopup);
         sender.leaderboardsResultPopup = results.leaderboardsPopup;

@@ -101,8 +101,8 @@ public static class LiveEventsMenu
         group.buttonsContainer = Child("Tabs", prefab);
         group.hordeTilePrefab = CreateEventTile<LiveEventsHordeTileHandler>("HordeTile");
         group.bossFightTilePrefab = CreateEventTile<LiveEventsTileHandler>("BossFightTile");
-        group.coopTilePrefab = CreateEventTile<LiveEventsTileHandler>("CoopTile");
-        group.versusTilePrefab = CreateEventTile<LiveEventsTileHandler>("VersusTile");
+        group.coopTilePrefab = CreateSlots(CreateEventTile<LiveEventsCoopTileHandler>("CoopTile"), MatchSlots);
+        group.versusTilePrefab = CreateSlots(CreateEventTile<LiveEventsVersusTileHandler>("VersusTile"), MatchSlots);
         group.tournamentResultTilePrefab = CreateResultTile();
 
         GameObject buttonPrefab = EngineHost.CreatePrefab("LiveEventTab");
@@ -137,6 +137,30 @@ public static class LiveEventsMenu
         tile.LeaderboardGlobalScrollRectExtendedRef = UI<ScrollRectExtended>("GlobalScroll", prefab);
         Fill(tile);
         tile.LoadingIndicator.SetActive(false);
+        return tile;
+    }
+
+    /// <summary>The players of a versus or coop match: the player and the matched players (bots) the search finds.</summary>
+    const int MatchSlots = 4;
+
+    // A versus or coop tile's slots in its names panel (the player's first), each with its name and class texts; a
+    // matched player's slot has its loading object, shown while the search looks for him.
+    static T CreateSlots<T>(T tile, int count) where T : LiveEventsTileHandler
+    {
+        GameObject panel = (GameObject)typeof(T).GetField("namesPanel").GetValue(tile);
+        GameObject[] slots = new GameObject[count], loadings = new GameObject[count - 1];
+        Text[] names = new Text[count], classes = new Text[count];
+        for (int i = 0; i < count; i++)
+        {
+            slots[i] = Child("Slot" + i, panel);
+            names[i] = UI<Text>("Name", slots[i]);
+            classes[i] = UI<Text>("Class", slots[i]);
+            if (i > 0) loadings[i - 1] = Child("Loading", slots[i]);
+        }
+        typeof(T).GetField("namesObjects").SetValue(tile, slots);
+        typeof(T).GetField("namesTexts").SetValue(tile, names);
+        typeof(T).GetField("classTexts").SetValue(tile, classes);
+        typeof(T).GetField("loadingsObjects").SetValue(tile, loadings);
         return tile;
     }
 

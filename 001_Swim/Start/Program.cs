@@ -113,7 +113,11 @@ public static class Program
         // The Swrve SDK's component, kept for the session; push notifications reach the game through it.
         UnityEngine.Object.DontDestroyOnLoad(new GameObject("SwrveComponent").AddComponent<SwrveComponent>().gameObject);
         new GameObject("PushNotificationsManager").AddComponent<PushNotificationsManager>();
-        new GameObject("BlockInputManager").AddComponent<BlockInputManager>();
+        // The input blocker with its full-screen overlay, off until a live event's search blocks the menu.
+        BlockInputManager blockInput = new GameObject("BlockInputManager").AddComponent<BlockInputManager>();
+        blockInput.blockInputObject = new GameObject("BlockInput");
+        blockInput.blockInputObject.transform.SetParent(blockInput.transform, false);
+        blockInput.blockInputObject.SetActive(false);
         new GameObject("SocialManager").AddComponent<SocialManager>();
         new GameObject("AdvertisementManager").AddComponent<AdvertisementManager>();
         // The SWIM manager connects in its Awake, with the settings asset the scene gives it: the server's stand-in on
@@ -126,7 +130,14 @@ public static class Program
         // The offers manager with its item lists and offers list, as the scene sets them.
         UnityEngine.Object.Instantiate(Resources.Load("Config/Shop/ShopOffersManager")).name = "ShopOffersManager";
         new GameObject("LeaderboardController").AddComponent<LeaderboardController>();
-        new GameObject("LiveEventsController").AddComponent<LiveEventsController>();
+        LiveEventsController liveEvents = new GameObject("LiveEventsController").AddComponent<LiveEventsController>();
+        // Its one ghost profile, for every player level: the matched players' (bots') levels, classes and gear.
+        System.Reflection.FieldInfo profiles = typeof(LiveEventsController).GetField("_ghostProfiles", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        Type profileType = profiles.FieldType.GetElementType();
+        Array profileList = Array.CreateInstance(profileType, 1);
+        profileList.SetValue(Activator.CreateInstance(profileType, true), 0);
+        profileType.GetField("profilePath").SetValue(profileList.GetValue(0), "Config/LiveEvents/GhostProfileConfig");
+        profiles.SetValue(liveEvents, profileList);
     }
 
     /// <summary>

@@ -8,7 +8,7 @@ using Xunit;
 // The live events outside the modes, as the main menu holds them (LiveEventsMenu, from Program.CreateMainMenuScene)
 // and the "Game" scene shows their results (GameScene.CreateLiveEventResults), over the social server's seed data
 // (tournaments 1 horde, 2 versus, 4 coop, 5 boss fight running, 3 later) and remote config's LiveEvents.
-public class LiveEventsTests : GameDataTest
+public partial class LiveEventsTests : GameDataTest
 {
     // The start: the first scene (SWIMManager checks in, LiveEventsController lists the tournaments), the main menu.
     static void OpenMenu()
