@@ -222,7 +222,7 @@ public static class GameScene
         handler.LocalLeaderboardParent = Child("Local", board);
         handler.LocalLeaderboardPrefab = EngineHost.CreatePrefab("LocalLeaderboard");
         LocalLeaderboardHandler local = handler.LocalLeaderboardPrefab.AddComponent<LocalLeaderboardHandler>();
-        local.contentPanel = Child("Content", handler.LocalLeaderboardPrefab).transform;
+        local.contentPanel = Child("Content", handler.LocalLeaderboardPrefab).AddComponent<RectTransform>();
         local.coin = new List<LocalLeaderboardHandler.rewardCurrencyIcon> { new LocalLeaderboardHandler.rewardCurrencyIcon { startValue = -1 } };
         local.hc = new List<LocalLeaderboardHandler.rewardCurrencyIcon> { new LocalLeaderboardHandler.rewardCurrencyIcon { startValue = -1 } };
         local.playerPrefab = EngineHost.CreatePrefab("LeaderboardPlayer");
@@ -243,6 +243,10 @@ public static class GameScene
         group.secondRewardValue = UI<Text>("Second", Child("SecondReward", local.trophyGroupPrefab));
         UI<Image>("Icon", group.secondRewardValue.gameObject);
         local.leaderboardAnimation = handler.LocalLeaderboardPrefab.AddComponent<LeaderboardAnimation>();
+        // The board's scroll view, which the animation of the player's climb scrolls to his new place.
+        handler.LocalLeaderboardPrefab.AddComponent<RectTransform>();
+        local.leaderboardAnimation.ScrollRect = handler.LocalLeaderboardPrefab.AddComponent<ScrollRect>();
+        local.leaderboardAnimation.ScrollContent = (RectTransform)local.contentPanel;
         board.SetActive(true);
         return handler;
     }

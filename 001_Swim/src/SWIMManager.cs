@@ -61,6 +61,7 @@ public class SWIMManager : MonoBehaviour
             SocialSDK.Instance.VersionTooOld -= onVersionTooOld;
             SocialSDK.Instance.MaintenanceMode -= onMaintenanceMode;
             SocialSDK.Instance.PlayerBanned -= onPlayerBanned;
+            SocialSDK.Instance.ConnectionStateChanged -= onConnectionStateChanged;
         }
     }
 
@@ -78,9 +79,19 @@ public class SWIMManager : MonoBehaviour
         SocialSDK.Instance.VersionTooOld += onVersionTooOld;
         SocialSDK.Instance.MaintenanceMode += onMaintenanceMode;
         SocialSDK.Instance.PlayerBanned += onPlayerBanned;
+        SocialSDK.Instance.ConnectionStateChanged += onConnectionStateChanged;
         SocialSDK.Instance.Setup(SDKSettings);
         SocialSDK.Instance.Start(true);
         IsInitialized = true;
+    }
+
+    // Each check-in fetches the messages that wait for the player: the results of tournament rounds that ended.
+    private void onConnectionStateChanged(EConnectionState state, string line, int code)
+    {
+        if (state == EConnectionState.CheckedIn)
+        {
+            RequestGetMessages();
+        }
     }
 
     private void onCheckInFromAnotherDevice(int deviceId)

@@ -4,7 +4,7 @@
  * second: the first gets CheckInFromAnotherDevice when it comes back.
  *
  * Seed lines read here: "banned <account> <reason name> <reason text> <reason other>" (its check-in gets
- * PlayerBanned). */
+ * PlayerBanned); "device <udid> <account>" (a device the server knows, last checked in as the account). */
 #include "session.h"
 
 #include <stdlib.h>
@@ -29,6 +29,21 @@ static device *s_devices;
 static int32_t s_device_count;
 static int32_t s_last_device_id;
 
+/* "device <udid> <account>" */
+static void seed_device(int argc, char **argv, void *user)
+{
+	device *added = (device *)user;
+	if (argc >= 2 && added->provided_id == 0 && strcmp(argv[0], added->udid) == 0)
+	{
+		added->account_id = atoi(argv[1]);
+		sdk_player *player = sdk_player_get(added->account_id);
+		if (player != NULL && player->device_id == 0)
+		{
+			player->device_id = added->device_id;
+		}
+	}
+}
+
 static device *device_for(const sdk_settings *settings)
 {
 	for (int32_t i = 0; i < s_device_count; i++)
@@ -46,6 +61,7 @@ static device *device_for(const sdk_settings *settings)
 	added->provided_id = settings->provided_device_id > 0 ? settings->provided_device_id : 0;
 	added->device_id = added->provided_id > 0 ? added->provided_id : ++s_last_device_id;
 	added->account_id = 0;
+	sdk_seed_each("device", seed_device, added);
 	return added;
 }
 

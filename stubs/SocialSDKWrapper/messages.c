@@ -287,6 +287,8 @@ SDK_EXPORT void SendMessagesToFriends(uint32_t ask_id, const char *label, void *
 /* The checked-in player's inbox, oldest first; these messages count as handed over. */
 SDK_EXPORT void GetMessages(uint32_t ask_id, const char *label, void *callback)
 {
+	/* The results of the rounds that have ended are in the inboxes first. */
+	tournaments_close_rounds();
 	sdk_player *player = sdk_checked_in_player();
 	sdk_array *messages = player == NULL ? NULL : sdk_array_new(&MESSAGE_TYPE);
 	for (int32_t i = 0; messages != NULL && i < s_inbox_count; i++)

@@ -178,6 +178,23 @@ int scores_open_board(uint32_t key, uint8_t direction)
 	return 1;
 }
 
+void scores_put(uint32_t key, int32_t account, uint32_t value)
+{
+	board *b = board_get(key);
+	if (b != NULL && board_position(b, account) < 0)
+	{
+		board_reorder(b, board_append(b, account, value, 0));
+	}
+}
+
+int32_t scores_position(uint32_t key, int32_t account, uint32_t *value)
+{
+	board *b = board_get(key);
+	int32_t position = b == NULL ? -1 : board_position(b, account);
+	*value = position < 0 ? 0 : b->entries[position].value;
+	return position;
+}
+
 /* SCAddScoreData */
 
 typedef struct add_score_data

@@ -177,4 +177,7 @@ BOOL32 sdk_are_friends(int32_t account, int32_t other);
  * recipient's inbox until deleted; every one reaches the message listener when to is the checked-in player. */
 void sdk_message_send(int32_t to, int32_t from, const char *title, const char *body, BOOL32 durable);
 
+/* Tournaments (tournaments.c): closes the rooms whose round has ended, sending their players the round's results. */
+void tournaments_close_rounds(void);
+
 #endif

@@ -18,14 +18,22 @@
  *   JoinTournament(id, league)   joins as above (unsuccessful when the tournament is unknown or not running, or
  *                                the league is not one of its leagues).
  * Listing needs no account; joining and the player's tournaments need a checked-in account.
+ * A room whose round has ended is closed at the server's next request (any of these, or GetMessages): each of its
+ * players gets the round's result, a durable message from the server (topic: the tournament's name) whose body is
+ * {"tid":<tournament>,"n":<name>,"bp":<position on the room's board, 0 first>,"sv":<score>,
+ * "tcfg":{"eventLevel":<config eventLevel>,"eventType":"<config eventType>"}}.
  *
  * Seed data (the file named by SWIM_SOCIAL_STANDIN_DATA), words without spaces, times in seconds since 1970:
  *   tournament <id> <start> <end> <room-time-span> <room-size> <time-buffer> <reward-expiration> <direction>
  *              <resource-id> <name>
  *   league <tournament-id> <league-id> <range-limit> [config]
- *   tournament_config <tournament-id> <key> <value> */
+ *   tournament_config <tournament-id> <key> <value>
+ *   room <tournament-id> <league-id> <round> <account> <score> [<account> <score>]...
+ *              players in a room of the league in a round of the tournament, with their scores on the room's board;
+ *              round 0 is the round running when the server reads its tournaments, -1 the one before, ... */
 #include "scores.h"
 
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 
@@ -269,6 +277,7 @@ typedef struct room
 	int64_t start;
 	int32_t count;
 	int32_t *members;
+	int closed;
 	struct room *next;
 } room;
 
@@ -339,6 +348,8 @@ static void seed_config(int argc, char **argv, void *user)
 	}
 }
 
+static void seed_room(int argc, char **argv, void *user);
+
 static void ensure_seeded(void)
 {
 	if (!s_seeded)
@@ -347,6 +358,7 @@ static void ensure_seeded(void)
 		sdk_seed_each("tournament", seed_tournament, NULL);
 		sdk_seed_each("league", seed_league, NULL);
 		sdk_seed_each("tournament_config", seed_config, NULL);
+		sdk_seed_each("room", seed_room, NULL);
 	}
 }
 
@@ -432,9 +444,9 @@ static int has_league(const tournament_data *t, int32_t league)
 	return 0;
 }
 
-static room *join_room(const tournament_data *t, int32_t league, int32_t account, int64_t now)
+/* Joins the first room of the league's round that starts at start and has space, or a new one. */
+static room *join_room(const tournament_data *t, int32_t league, int32_t account, int64_t start)
 {
-	int64_t start = round_start(t, now);
 	room *target = NULL;
 	for (room *r = s_rooms; r != NULL && target == NULL; r = r->next)
 	{
@@ -467,6 +479,55 @@ static room *join_room(const tournament_data *t, int32_t league, int32_t account
 	target->members = (int32_t *)realloc(target->members, sizeof(int32_t) * (size_t)(target->count + 1));
 	target->members[target->count++] = account;
 	return target;
+}
+
+/* "room <tournament-id> <league-id> <round> <account> <score> [<account> <score>]..." */
+static void seed_room(int argc, char **argv, void *user)
+{
+	(void)user;
+	tournament_data *t = argc >= 5 ? tournament_get(atoi(argv[0])) : NULL;
+	int64_t now = sdk_now();
+	if (t == NULL || !has_league(t, atoi(argv[1])) || !is_running(t, now))
+	{
+		return;
+	}
+	int64_t start = round_start(t, now) + strtoll(argv[2], NULL, 10) * t->room_time_span;
+	for (int i = 3; i + 1 < argc && start >= t->start_time; i += 2)
+	{
+		room *r = join_room(t, atoi(argv[1]), atoi(argv[i]), start);
+		scores_put((uint32_t)r->board, atoi(argv[i]), (uint32_t)strtoul(argv[i + 1], NULL, 10));
+	}
+}
+
+/* Closes the rooms whose round has ended: each player gets the round's result. */
+static void close_rounds(int64_t now)
+{
+	for (room *r = s_rooms; r != NULL; r = r->next)
+	{
+		tournament_data *t = tournament_get(r->tournament);
+		if (r->closed || t == NULL || round_end(t, r->start) > now)
+		{
+			continue;
+		}
+		r->closed = 1;
+		const char *level = config_value(t, "eventLevel");
+		const char *type = config_value(t, "eventType");
+		for (int32_t i = 0; i < r->count; i++)
+		{
+			uint32_t score;
+			int32_t position = scores_position((uint32_t)r->board, r->members[i], &score);
+			char body[512];
+			snprintf(body, sizeof(body), "{\"tid\":%d,\"n\":\"%s\",\"bp\":%d,\"sv\":%u,\"tcfg\":{\"eventLevel\":%s,\"eventType\":\"%s\"}}",
+				t->id, t->name, position, score, level != NULL ? level : "0", type != NULL ? type : "");
+			sdk_message_send(r->members[i], 0, t->name, body, 1);
+		}
+	}
+}
+
+void tournaments_close_rounds(void)
+{
+	ensure_seeded();
+	close_rounds(sdk_now());
 }
 
 /* Answers, delivered from Tick */
@@ -516,7 +577,7 @@ static void post_tournament(uint32_t ask_id, const char *label, tournament_fn fn
 
 SDK_EXPORT void GetTournament(uint32_t ask_id, const char *label, tournament_fn fn, int32_t tournament_id)
 {
-	ensure_seeded();
+	tournaments_close_rounds();
 	tournament_data *t = tournament_get(tournament_id);
 	if (t == NULL)
 	{
@@ -528,7 +589,7 @@ SDK_EXPORT void GetTournament(uint32_t ask_id, const char *label, tournament_fn 
 
 SDK_EXPORT void GetPlayerTournaments(uint32_t ask_id, const char *label, tournament_fn fn)
 {
-	ensure_seeded();
+	tournaments_close_rounds();
 	int32_t account = sdk_current_account();
 	if (account == 0)
 	{
@@ -549,7 +610,7 @@ SDK_EXPORT void GetPlayerTournaments(uint32_t ask_id, const char *label, tournam
 
 SDK_EXPORT void JoinTournament(uint32_t ask_id, const char *label, tournament_fn fn, int32_t tournament_id, int32_t league_id)
 {
-	ensure_seeded();
+	tournaments_close_rounds();
 	int32_t account = sdk_current_account();
 	int64_t now = sdk_now();
 	tournament_data *t = tournament_get(tournament_id);
@@ -560,14 +621,14 @@ SDK_EXPORT void JoinTournament(uint32_t ask_id, const char *label, tournament_fn
 	}
 	if (player_room(t, account, now) == NULL)
 	{
-		join_room(t, league_id, account, now);
+		join_room(t, league_id, account, round_start(t, now));
 	}
 	post_tournament(ask_id, label, fn, answer_for_player(t, account, now), 1);
 }
 
 SDK_EXPORT void ListTournaments(uint32_t ask_id, const char *label, tournament_fn fn)
 {
-	ensure_seeded();
+	tournaments_close_rounds();
 	int32_t account = sdk_current_account();
 	int64_t now = sdk_now();
 	sdk_array *list = sdk_array_new(&TOURNAMENT_TYPE);
@@ -583,7 +644,7 @@ SDK_EXPORT void ListTournaments(uint32_t ask_id, const char *label, tournament_f
 
 SDK_EXPORT void ListFutureTournaments(uint32_t ask_id, const char *label, tournament_fn fn, int32_t amount)
 {
-	ensure_seeded();
+	tournaments_close_rounds();
 	int64_t now = sdk_now();
 	sdk_array *list = sdk_array_new(&TOURNAMENT_TYPE);
 	int64_t after = now;

@@ -70,7 +70,8 @@ public partial class LiveEventsTests
         Assert.True(ConsoleCommandManager.RunConsoleCommand("gmov"));
     }
 
-    // A won horde run: Continue opens the league popup, whose board lists the player in his league.
+    // A won horde run: Continue opens the league popup, whose board lists the players of the league's room the player
+    // joined (server-data.txt: Deneb, Altair and Rigel in today's round) in their order.
     [Fact]
     public void AHordeWinShowsTheLeagueBoardInThePopup()
     {
@@ -87,7 +88,8 @@ public partial class LiveEventsTests
         TestScene.Run(2f);
         Assert.True(results.leaderboardsPopup.activeSelf);
         LocalLeaderboardHandler league = results.GetComponent<HordeSendLeaderboardScore>().leaderboardHandler.local;
-        Assert.Equal("1", league.contentPanel.GetComponentsInChildren<LeaderboardPlayerHandler>()[0].Rank.text);
+        string[] rows = league.contentPanel.GetComponentsInChildren<LeaderboardPlayerHandler>().Select(row => row.Name.text).ToArray();
+        Assert.Equal(new[] { "Deneb", "Altair", "Rigel" }, rows.Where(name => BoardNames.Contains(name)));
         Assert.True(results.GetComponent<HordeSendLeaderboardScore>().continueButton.interactable);
         results.backToMenu();
         TestScene.Run(2f);
@@ -111,6 +113,28 @@ public partial class LiveEventsTests
         boss = Tile<LiveEventsTileHandler>("BOSSFIGHT");
         Assert.False(boss.RequirementsPanelRoot.activeSelf);
         Assert.True(boss.PlayButton.GetComponent<Button>().interactable);
+    }
+
+    // The seed's finished round: Nova, the player of the phone "nova-phone", came 2nd in yesterday's boss fight room of
+    // league 1; his check-in fetches the result, the panel shows its tile, and claiming it pays its 20 gems once.
+    [Fact]
+    public void AFinishedTournamentShowsItsResultAndPaysOnce()
+    {
+        System.IO.Directory.CreateDirectory(SaveFolder);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(SaveFolder, "deviceUniqueIdentifier.txt"), "nova-phone");
+        // The game starts afresh on that phone: the SDK's session of an earlier test is gone.
+        Swim.Social.SocialSDK.Instance.CleanUp();
+        OpenMenu();
+        OpenPanel();
+        TournamentResultTileHandler tile = Tile<TournamentResultTileHandler>("BOSSFIGHT");
+        Assert.Equal("2", tile.playerTournamentPositionText.text);
+        int gems = GameData.Instance.getGems();
+        tile.claimReward();
+        TestScene.Run(0.5f);
+        SWIMManager.RequestGetMessages();
+        TestScene.Run(0.5f);
+        Assert.Equal(gems + 20, GameData.Instance.getGems());
+        Assert.Empty(GameData.Instance.GetTournamentEndMessages());
     }
 
     // Back in the menu after a live event, a planet of the galaxy map plays its campaign mission.
