@@ -188,8 +188,10 @@ public static class GameScene
         results.repeatButton.GetComponent<Button>().onClick.AddListener(results.repeatMission);
         results.continueButton = UI<Button>("Continue", panel).gameObject;
         results.continueButton.GetComponent<Button>().onClick.AddListener(results.continueClicked);
-        results.chestOpeningPanel = Child("ChestOpeningPanel", screen).AddComponent<ChestOpeningPanelHandler>();
+        // Beside the screen, which closes when the chest opens.
+        results.chestOpeningPanel = Child("ChestOpeningPanel", hud).AddComponent<ChestOpeningPanelHandler>();
         results.chestOpeningPanel.gameObject.SetActive(false);
+        UI<Button>("ChestContinue", results.chestOpeningPanel.gameObject).onClick.AddListener(results.chestOpeningPanel.ContinueClicked);
 
         // The popup wakes with the screen (its board makes its league list then); showHordeResults hides it.
         results.leaderboardsPopup = Child("LeaderboardsPopup", screen);

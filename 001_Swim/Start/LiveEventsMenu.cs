@@ -215,9 +215,15 @@ public static class LiveEventsMenu
         LocalLeaderboardHandler localBoard = local.AddComponent<LocalLeaderboardHandler>();
         localBoard.playerPrefab = row;
         localBoard.trophyGroupPrefab = EngineHost.CreatePrefab("TrophyGroup");
-        Fill(localBoard.trophyGroupPrefab.AddComponent<TrophyGroup>());
-        localBoard.coin = new System.Collections.Generic.List<LocalLeaderboardHandler.rewardCurrencyIcon>();
-        localBoard.hc = new System.Collections.Generic.List<LocalLeaderboardHandler.rewardCurrencyIcon>();
+        // A reward group: the reward's icon, its amount and the rank points (in a row a chest hides), each with its icon.
+        TrophyGroup trophies = localBoard.trophyGroupPrefab.AddComponent<TrophyGroup>();
+        trophies.secondRewardValue = UI<Text>("SecondRewardValue", Child("SecondReward", localBoard.trophyGroupPrefab));
+        Fill(trophies);
+        UI<Image>("Icon", trophies.firstRewardValue.gameObject);
+        UI<Image>("Icon", trophies.secondRewardValue.gameObject);
+        // One icon for every amount of coins or gems.
+        localBoard.coin = new System.Collections.Generic.List<LocalLeaderboardHandler.rewardCurrencyIcon> { new LocalLeaderboardHandler.rewardCurrencyIcon { startValue = -1 } };
+        localBoard.hc = new System.Collections.Generic.List<LocalLeaderboardHandler.rewardCurrencyIcon> { new LocalLeaderboardHandler.rewardCurrencyIcon { startValue = -1 } };
         Fill(localBoard);
         local.AddComponent<ScrollRectExtended>();
         board.LocalLeaderboardPrefab = local;

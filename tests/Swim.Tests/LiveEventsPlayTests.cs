@@ -71,7 +71,8 @@ public partial class LiveEventsTests
     }
 
     // A won horde run: Continue opens the league popup, whose board lists the players of the league's room the player
-    // joined (server-data.txt: Deneb, Altair and Rigel in today's round) in their order.
+    // joined (server-data.txt: Deneb, Altair and Rigel in today's round) in their order; the next run's top three
+    // show the board's best times.
     [Fact]
     public void AHordeWinShowsTheLeagueBoardInThePopup()
     {
@@ -90,9 +91,20 @@ public partial class LiveEventsTests
         LocalLeaderboardHandler league = results.GetComponent<HordeSendLeaderboardScore>().leaderboardHandler.local;
         string[] rows = league.contentPanel.GetComponentsInChildren<LeaderboardPlayerHandler>().Select(row => row.Name.text).ToArray();
         Assert.Equal(new[] { "Deneb", "Altair", "Rigel" }, rows.Where(name => BoardNames.Contains(name)));
-        Assert.True(results.GetComponent<HordeSendLeaderboardScore>().continueButton.interactable);
-        results.backToMenu();
+
+        // Back to the menu past the reward chest; in the next run the top three show the league's best times.
+        GameObject.Find("BackToMenu").GetComponent<Button>().onClick.Invoke();
+        GameObject.Find("ChestContinue").GetComponent<Button>().onClick.Invoke();
         TestScene.Run(2f);
+        GameData.Instance.addGems(20, "test", false);
+        OpenPanel();
+        Tile<LiveEventsHordeTileHandler>("HORDE").ClickPlay();
+        GameObject.Find("StartButton").GetComponent<Button>().onClick.Invoke();
+        RunUntilGame();
+        // The shown rows (the board's best three: the player and the league's, who may include earlier players' bests).
+        string[] times = Object.FindObjectOfType<HordeTopPlayers>().GetComponentsInChildren<HordeTopPlayerObject>().Select(row => row.Points.text).ToArray();
+        Assert.Equal(3, times.Length);
+        Assert.Equal(times.OrderBy(time => time), times);
     }
 
     // The boss fight asks for the standard weapon at level 2: its tile shows the requirement and its play button is
