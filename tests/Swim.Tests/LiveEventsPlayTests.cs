@@ -116,6 +116,7 @@ public partial class LiveEventsTests
         OpenPanel();
         LiveEventsTileHandler boss = Tile<LiveEventsTileHandler>("BOSSFIGHT");
         Assert.True(boss.RequirementsPanelRoot.activeSelf);
+        Assert.Equal("WEAPON_DEFAULT", boss.RequirementTextLine1Ref.text);
         Assert.False(boss.PlayButton.GetComponent<Button>().interactable);
 
         ConsoleCommandManager.RunConsoleCommand("eventWepReq 0");
