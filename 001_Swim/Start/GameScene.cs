@@ -203,11 +203,13 @@ public static class GameScene
         results.repeatButton.GetComponent<Button>().onClick.AddListener(results.repeatMission);
         results.continueButton = UI<Button>("Continue", panel).gameObject;
         results.continueButton.GetComponent<Button>().onClick.AddListener(results.continueClicked);
-        results.chestOpeningPanel = Child("ChestOpeningPanel", screen).AddComponent<ChestOpeningPanelHandler>();
+        // Beside the screen, which closes when the chest opens.
+        results.chestOpeningPanel = Child("ChestOpeningPanel", hud).AddComponent<ChestOpeningPanelHandler>();
         results.chestOpeningPanel.gameObject.SetActive(false);
+        UI<Button>("ChestContinue", results.chestOpeningPanel.gameObject).onClick.AddListener(results.chestOpeningPanel.ContinueClicked);
 
+        // The popup wakes with the screen (its board makes its league list then); showHordeResults hides it.
         results.leaderboardsPopup = Child("LeaderboardsPopup", screen);
-        results.leaderboardsPopup.SetActive(false);
         HordeSendLeaderboardScore sender = screen.AddComponent<HordeSendLeaderboardScore>();
         sender.leaderboardHandler = CreateLeaderboard(results.leaderboardsPopup);
         sender.leaderboardsResultPopup = results.leaderboardsPopup;
@@ -237,7 +239,7 @@ public static class GameScene
         handler.LocalLeaderboardParent = Child("Local", board);
         handler.LocalLeaderboardPrefab = EngineHost.CreatePrefab("LocalLeaderboard");
         LocalLeaderboardHandler local = handler.LocalLeaderboardPrefab.AddComponent<LocalLeaderboardHandler>();
-        local.contentPanel = Child("Content", handler.LocalLeaderboardPrefab).transform;
+        local.contentPanel = Child("Content", handler.LocalLeaderboardPrefab).AddComponent<RectTransform>();
         local.coin = new List<LocalLeaderboardHandler.rewardCurrencyIcon> { new LocalLeaderboardHandler.rewardCurrencyIcon { startValue = -1 } };
         local.hc = new List<LocalLeaderboardHandler.rewardCurrencyIcon> { new LocalLeaderboardHandler.rewardCurrencyIcon { startValue = -1 } };
         local.playerPrefab = EngineHost.CreatePrefab("LeaderboardPlayer");
@@ -258,6 +260,10 @@ public static class GameScene
         group.secondRewardValue = UI<Text>("Second", Child("SecondReward", local.trophyGroupPrefab));
         UI<Image>("Icon", group.secondRewardValue.gameObject);
         local.leaderboardAnimation = handler.LocalLeaderboardPrefab.AddComponent<LeaderboardAnimation>();
+        // The board's scroll view, which the animation of the player's climb scrolls to his new place.
+        handler.LocalLeaderboardPrefab.AddComponent<RectTransform>();
+        local.leaderboardAnimation.ScrollRect = handler.LocalLeaderboardPrefab.AddComponent<ScrollRect>();
+        local.leaderboardAnimation.ScrollContent = (RectTransform)local.contentPanel;
         board.SetActive(true);
         return handler;
     }
