@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The live events played from the start with the shipped data: the panel's tiles (their play buttons are tapped
-// through the tiles' ClickPlay, the handler the prefab's button calls), the "Game" scene's modes, the way back.
+// The live events played from the start with the shipped data: the panel's tiles (their play buttons tapped), the
+// "Game" scene's modes, the way back.
 public partial class LiveEventsTests
 {
     // The names on the events' global boards (server-data.txt), which the bots take.
@@ -30,7 +30,7 @@ public partial class LiveEventsTests
         OpenMenu();
         OpenPanel();
         LiveEventsCoopTileHandler tile = Tile<LiveEventsCoopTileHandler>("COOP");
-        tile.ClickPlay();
+        Tap(tile.PlayButton);
         TestScene.Run(2.1f);
         Assert.Contains(tile.namesTexts[1].text, BoardNames);
         RunUntilGame();
@@ -59,7 +59,7 @@ public partial class LiveEventsTests
         OpenMenu();
         OpenPanel();
         GameData.Instance.addCoins(100, "test", false);
-        Tile<LiveEventsVersusTileHandler>("VERSUS").ClickPlay();
+        Tap(Tile<LiveEventsVersusTileHandler>("VERSUS").PlayButton);
         GameObject.Find("StartButton").GetComponent<Button>().onClick.Invoke();
         RunUntilGame();
         Assert.Equal(3, GhostNames().Length);
@@ -78,7 +78,7 @@ public partial class LiveEventsTests
     {
         OpenMenu();
         OpenPanel();
-        Tile<LiveEventsHordeTileHandler>("HORDE").ClickPlay();
+        Tap(Tile<LiveEventsHordeTileHandler>("HORDE").PlayButton);
         RunUntilGame();
         ConsoleCommandManager.RunConsoleCommand("debugendgame true");
         TestScene.Run(3f);
@@ -98,7 +98,7 @@ public partial class LiveEventsTests
         TestScene.Run(2f);
         GameData.Instance.addGems(20, "test", false);
         OpenPanel();
-        Tile<LiveEventsHordeTileHandler>("HORDE").ClickPlay();
+        Tap(Tile<LiveEventsHordeTileHandler>("HORDE").PlayButton);
         GameObject.Find("StartButton").GetComponent<Button>().onClick.Invoke();
         RunUntilGame();
         // The shown rows (the board's best three: the player and the league's, who may include earlier players' bests).
@@ -142,7 +142,7 @@ public partial class LiveEventsTests
         TournamentResultTileHandler tile = Tile<TournamentResultTileHandler>("BOSSFIGHT");
         Assert.Equal("2", tile.playerTournamentPositionText.text);
         int gems = GameData.Instance.getGems();
-        tile.claimReward();
+        Tap(tile.claimButton);
         TestScene.Run(0.5f);
         SWIMManager.RequestGetMessages();
         TestScene.Run(0.5f);
