@@ -72,14 +72,10 @@ public class DebugToolsTests : GameDataTest
     }
 
     // B4 through the Game scene: its KeyboardInput holds the HUD's three skill buttons, and keys A, S and D, released,
-    // start the slots' items one by one (each slot goes into cooldown). The shipped skill prefabs come with issue 15;
-    // until then each of the new player's three skills is a weapon crate here.
+    // start the slots' shipped gear one by one (each slot goes into cooldown).
     [Fact]
     public void KeysASAndDUseTheGameScenesThreeSkills()
     {
-        GameObject crate = EngineHost.CreatePrefab("WeaponCrate");
-        crate.AddComponent<EquipWeapon>();
-        foreach (SkillIds id in new PlayerData().activeSkills) EngineHost.SetResource("Prefabs/Skills/" + id, crate);
         EngineHost.RethrowExceptions = false;
         EngineHost.RegisterScene("Game", GameScene.Create);
         Program.CreateFirstScene();
