@@ -10,6 +10,8 @@ using UnityStandardAssets.Characters.ThirdPerson;
 public static class GameScene
 {
     /// <summary>The player's attack as the player's prefab holds it: a ranged shot with the active weapon's bullet.</summary>
+    /// <summary>How long the intro ship's fly-in lasts before its clip fires ActivateRotation.</summary>
+    const float IntroFlyInSeconds = 10f;
     const string PlayerAttack = "{\"_specs\": {\"damage\": 12, \"range\": 8, \"isMeleeAttack\": false, \"attackInterval\": 0.3, \"bulletSpeed\": 20}}";
 
     /// <summary>
@@ -18,6 +20,8 @@ public static class GameScene
     /// </summary>
     public static void Create()
     {
+        // A new player's first mission opens with the intro alone; its end loads this scene again for the mission.
+        if (CreateIntro()) return;
         GameObject level = new GameObject("LevelController");
         level.SetActive(false);
         level.AddComponent<LevelInfo>();
@@ -60,6 +64,7 @@ public static class GameScene
         controller.resultsScreen = CreateResultsScreen(hud);
         controller.skillSlotsBase = CreateSkillSlots(hud, controller.player);
         CreateKeyboardInput(level, controller.skillSlotsBase);
+        Child("Joystick", hud).AddComponent<JoystickHandler>();
         UI<Button>("AttackButton", hud);
         controller.player.GetComponent<PlayerShootingHandler>().attackButton = GameObject.Find("AttackButton").GetComponent<Button>();
 
@@ -77,13 +82,13 @@ public static class GameScene
         if (mission != null)
         {
             // A boss mission's objective is its boss.
+            // The mission is one asset across loads: each load places its own objectives (or boss) afresh.
             if (GameData.Instance.isBossLevel(GameData.Instance.getSessionLevel())) mission.Objectives = new List<Objective> { CreateCampaignBoss(spawn.transform.position + Vector3.forward * 15f) };
-            foreach (Objective objective in mission.Objectives) if (objective.Handler == null) objective.Handler = CreateObjective(objective);
+            else foreach (Objective objective in mission.Objectives) objective.Handler = CreateObjective(objective);
             CreateObjectivesTracker(missions.ObjectivesTracker);
             // The star scripts are shared by the missions; each checks against this mission's value.
             foreach (StarCondition star in mission.starConditionsList) star.setStarConditionValue();
             CreateCutscene(controller, hud);
-            CreateIntro();
         }
         if (!GameData.Instance.isLiveEventSession())
         {
@@ -350,11 +355,11 @@ public static class GameScene
 
     // The intro, on a new player's first mission once per launch: the ship circling the planet, the beacon it drops,
     // the typed lines, the fader and the screen-wide skip button (two taps); its end starts the first mission again.
-    static void CreateIntro()
+    static bool CreateIntro()
     {
-        if (GameData.Instance.getHighestCompletedLevel() >= 0 || GameData.Instance.getSessionLevel() != 0 || GameObject.Find("IntroShown") != null)
+        if (GameData.Instance.isLiveEventSession() || GameData.Instance.getHighestCompletedLevel() >= 0 || GameData.Instance.getSessionLevel() != 0 || GameObject.Find("IntroShown") != null)
         {
-            return;
+            return false;
         }
         Object.DontDestroyOnLoad(new GameObject("IntroShown"));
         GameObject ship = new GameObject("IntroShip");
@@ -371,6 +376,9 @@ public static class GameScene
         intro.AllIntroTexts = new List<GameObject>();
         UI<Button>("SkipIntroButton", screen).onClick.AddListener(intro.skipIntro);
         ship.SetActive(true);
+        // The ship's fly-in clip ends with its animation event.
+        intro.Invoke("ActivateRotation", IntroFlyInSeconds);
+        return true;
     }
 
     static ResultsScreenHandler CreateResultsScreen(GameObject hud)

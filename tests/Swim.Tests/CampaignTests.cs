@@ -175,6 +175,20 @@ public class CampaignTests : GameDataTest
         Assert.Equal(0, GameData.Instance.getSessionLevel());
     }
 
+    // The intro comes before the mission, with no level running under it, and ends by itself when the ship's fly-in
+    // is over: its beacon, the fade and then the first mission, whose capture area runs.
+    [Fact]
+    public void J18_IntroShowsAloneAndEndsByItselfIntoTheFirstMission()
+    {
+        PlayGame(0);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<IntroShipController>());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<LevelController>());
+
+        TestScene.Run(16f);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<IntroShipController>());
+        Assert.True(GameData.Instance.GetCurrentMission().Objectives[0].Handler.GetProgress() > 0f);
+    }
+
     [Fact]
     public void J19_CombatMusicFadesInWhileAnEnemyHasATargetAndOutAfter()
     {

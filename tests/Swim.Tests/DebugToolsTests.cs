@@ -81,7 +81,7 @@ public class DebugToolsTests : GameDataTest
         Program.CreateFirstScene();
         EngineHost.Step(0f);
         GameData.Instance.startFirstLevel();
-        TestScene.Run(2f);
+        TestScene.SkipIntro();
         SkillSlot[] slots = LevelController.Instance.getSlots();
 
         KeyCode[] keys = { KeyCode.A, KeyCode.S, KeyCode.D };

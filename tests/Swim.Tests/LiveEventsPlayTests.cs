@@ -161,7 +161,7 @@ public partial class LiveEventsTests
         GameObject.Find("Planet1").GetComponent<Button>().onClick.Invoke();
         TestScene.Run(0.1f);
         GameObject.Find("PlayButton").GetComponent<Button>().onClick.Invoke();
-        TestScene.Run(1f);
+        TestScene.SkipIntro();
         Assert.False(GameData.Instance.isLiveEventSession());
         Assert.Same(GameData.Instance.getCampaign().Chapters[0].Missions[0], GameData.Instance.GetCurrentMission());
         Assert.Null(LevelController.Instance.liveEventResultsScreen);

@@ -283,9 +283,10 @@ public class ObjectiveTests : GameDataTest
 
     static Component Handler(int index) { return (Component)GameData.Instance.GetCurrentMission().Objectives[index].Handler; }
 
+    // Walks the player to the objective by dragging on the screen, then fights there.
     static void Stand(int objective, float seconds)
     {
-        LevelController.Instance.player.transform.position = Handler(objective).transform.position;
+        TestScene.Walk(Handler(objective).transform.position);
         TestScene.Fight(seconds, Handler(objective).transform.position);
     }
 
@@ -297,13 +298,15 @@ public class ObjectiveTests : GameDataTest
         TestScene.Run(2f);
     }
 
-    // The shipped missions from the first on, each reached by the results screen's Continue: mission 1's capture area
+    // The shipped missions from the first on (the intro skipped), each reached by the results screen's Continue, the player
+    // walking to each objective by a drag: mission 1's capture area
     // with its crystals, the tracker's rows and its three stars; mission 2's air drop and defended target; mission 3 (a boss
     // mission, its cutscene skipped); mission 4's defended chargers and poisonous factory.
     [Fact]
     public void J11_J12_ShippedMissionsCompleteTheirObjectivesListsAndStars()
     {
         PlayGame(0);
+        TestScene.SkipIntro();
         ObjectivesTracker tracker = UnityEngine.Object.FindObjectOfType<ObjectivesTracker>();
         var rows = tracker.GetComponentsInChildren<ObjectiveDisplay>().Where(r => r.gameObject != tracker.TemplateDisplay && r != tracker.MandatoryObjectivesHeader).ToArray();
         Assert.Equal(new[] { "OBJECTIVE_CAPTURE_AREA", "STAR_CONDITION_OPTIONAL_OBJECTIVES", "STAR_CONDITION_HEALTH", "STAR_CONDITION_TIME" }, rows.Select(r => r.ObjectiveName.text).ToArray());

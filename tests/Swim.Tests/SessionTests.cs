@@ -35,13 +35,13 @@ public class SessionTests : GameDataTest
     // also after a device pause, which keeps the panel open when the device resumes; the planet's enemies come and the
     // player shoots them with the attack button, standing in the area until the mission completes: the results show
     // success and grant the coins the kills dropped and the player picked up, and the progress is saved. The results
-    // screen plays the mission again and, after that one fails (no way on to the next), leads back to the menu.
+    // screen plays the mission again, with its capture area from the start and the enemies coming, and, after that one fails (no way on to the next), leads back to the menu.
     [Fact]
     public void MissionStartsPausesResumesAndEndsInSuccessWithProgressAndPickupsSaved()
     {
         Random.InitState(1);
         GameData.Instance.startFirstLevel();
-        TestScene.Run(2f);
+        TestScene.SkipIntro();
         GameObject player = LevelController.Instance.player;
         Assert.True(player.activeSelf);
         Assert.Contains(player, LevelController.Instance.getPlayers());
@@ -69,9 +69,12 @@ public class SessionTests : GameDataTest
         Assert.Equal(coins.ToString(), Results().coinsText.text);
 
         Tap("Repeat");
-        TestScene.Run(2f);
+        TestScene.Run(4f);
         Assert.False(Results().gameObject.activeSelf);
         Assert.Equal(0, GameData.Instance.getSessionLevel());
+        capture = GameData.Instance.GetCurrentMission().Objectives[0].Handler;
+        Assert.InRange(capture.GetProgress(), 0.01f, 0.5f);
+        Assert.NotEmpty(Object.FindObjectsOfType<AIHandler>());
         ConsoleCommandManager.RunConsoleCommand("debugendgame false");
         TestScene.Run(6f);
         Assert.Null(GameObject.Find("Continue"));
@@ -91,7 +94,7 @@ public class SessionTests : GameDataTest
     public void SkillButtonsDeployTheirGearWhichHurtsEnemies()
     {
         GameData.Instance.startFirstLevel();
-        TestScene.Run(2f);
+        TestScene.SkipIntro();
         GameObject player = LevelController.Instance.player;
         for (int i = 0; i < 200 && LevelInfo.Instance.findClosestPriorityAdjusted(player.transform.position, false, HealthType.TYPE_HOSTILE, 1.5f) == null; i++) EngineHost.Step(0.05f);
 
@@ -127,7 +130,7 @@ public class SessionTests : GameDataTest
     public void PlayersDeathFailsTheMission()
     {
         GameData.Instance.startFirstLevel();
-        TestScene.Run(2f);
+        TestScene.SkipIntro();
         GameData.Instance.recordCollectible(GameCurrency.GEMS, 2, CoinsSources.SOURCE_BONUS_OBJECTIVE);
         HealthHandler health = LevelController.Instance.player.GetComponent<HealthHandler>();
         health.getHit(Vector3.zero, health.getMaxHealth(), DamageType.TYPE_NORMAL, null);
@@ -149,7 +152,7 @@ public class SessionTests : GameDataTest
     public void DebugCommandsEndARunningMission(string command, bool success)
     {
         GameData.Instance.startFirstLevel();
-        TestScene.Run(2f);
+        TestScene.SkipIntro();
         ConsoleCommandManager.RunConsoleCommand(command);
         TestScene.Run(6f);
 
@@ -162,7 +165,7 @@ public class SessionTests : GameDataTest
     public void EmptyStarConditionSlotDoesNotStopTheMissionsEnd()
     {
         GameData.Instance.startFirstLevel();
-        TestScene.Run(2f);
+        TestScene.SkipIntro();
         GameData.Instance.GetCurrentMission().starConditionsList = new System.Collections.Generic.List<StarCondition> { null };
         ConsoleCommandManager.RunConsoleCommand("debugcompletemissions");
         TestScene.Run(6f);

@@ -24,8 +24,8 @@ static class TestScene
         UnityEngine.EngineHost.RethrowExceptions = true;
     }
 
-    // Taps the HUD's attack button every frame (the player shoots the nearest enemy in range) and the ground by the spot
-    // to walk there, or by a dropped pickup to pick it up when collecting.
+    // Taps the HUD's attack button every frame (the player shoots the nearest enemy in range) and drags on the screen to
+    // walk to the spot, or to a dropped pickup to pick it up when collecting; lets go at the end.
     public static void Fight(float seconds, UnityEngine.Vector3 spot, bool collect = false)
     {
         var attack = UnityEngine.GameObject.Find("AttackButton").GetComponent<UnityEngine.UI.Button>();
@@ -33,14 +33,47 @@ static class TestScene
         {
             attack.onClick.Invoke();
             var pickup = collect ? UnityEngine.Object.FindObjectOfType<CollectibleHandler>() : null;
-            LevelController.Instance.player.GetComponent<TapToMove>().setTarget(pickup != null ? pickup.transform.position : spot);
+            Drag((pickup != null ? pickup.transform.position : spot) - LevelController.Instance.player.transform.position);
             UnityEngine.EngineHost.Step(0.05f);
         }
+        UnityEngine.EngineHost.SetMouseButton(0, false);
+    }
+
+    // Drags on the screen until the player stands at the spot (at most 20 s), then lets go.
+    public static void Walk(UnityEngine.Vector3 spot)
+    {
+        for (int i = 0; i < 400 && UnityEngine.Input.GetMouseButton(0) | (spot - LevelController.Instance.player.transform.position).magnitude > 0.5f; i++)
+        {
+            Drag(spot - LevelController.Instance.player.transform.position);
+            UnityEngine.EngineHost.Step(0.05f);
+        }
+    }
+
+    // A finger down at the screen's centre, dragged 50 pixels the way to walk (up the screen is forward); lifted when
+    // the way is shorter than the player's step.
+    public static void Drag(UnityEngine.Vector3 way)
+    {
+        way.y = 0f;
+        bool walk = way.magnitude > 0.3f;
+        if (walk && !UnityEngine.Input.GetMouseButton(0)) UnityEngine.EngineHost.SetMousePosition(new UnityEngine.Vector3(400f, 300f, 0f));
+        else if (walk) UnityEngine.EngineHost.SetMousePosition(new UnityEngine.Vector3(400f, 300f, 0f) + new UnityEngine.Vector3(way.x, way.z, 0f).normalized * 50f);
+        UnityEngine.EngineHost.SetMouseButton(0, walk);
     }
 
     public static void Run(float seconds, float frame = 0.05f)
     {
         for (float t = 0; t < seconds - 1e-4f; t += frame) UnityEngine.EngineHost.Step(frame);
+    }
+
+    // A new player's intro skipped by its button's two taps; its end loads the first mission, whose player has landed.
+    public static void SkipIntro()
+    {
+        Run(1f);
+        var skip = UnityEngine.GameObject.Find("SkipIntroButton").GetComponent<UnityEngine.UI.Button>();
+        skip.onClick.Invoke();
+        Run(0.6f);
+        skip.onClick.Invoke();
+        Run(4.5f);
     }
 }
 
