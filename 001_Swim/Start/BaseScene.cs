@@ -8,8 +8,8 @@ public static class BaseScene
     /// <summary>
     /// The base: its config (the shipped BaseBuildingConfig), the "BaseController" in game mode with its canvas,
     /// texts, cameras, building list, upgrade, max, repair and complete-now panels, popups, currencies panel, gem
-    /// shop, crate crafting button and popup, the buttons and name typewriter that follow the selected slot, and the
-    /// first-visit tutorial.
+    /// shop, crate crafting button and popup, the buttons and name typewriter that follow the selected slot, the
+    /// first-visit tutorial and the back key.
     /// </summary>
     public static void Create()
     {
@@ -186,7 +186,10 @@ public static class BaseScene
         buttonsHandler.CNButton.GetComponent<Button>().onClick.AddListener(controller.CompleteBuildingNowFromButton);
         buttonsHandler.CButton = UI<Button>("CancelButton", buttons).gameObject;
         buttonsHandler.CButton.GetComponent<Button>().onClick.AddListener(controller.CancelBuilding);
-        UI<Button>("RepairButton", buttons).onClick.AddListener(repairPanel.ShowRepairSlotBuildingPanel);
+        Button repairButton = UI<Button>("RepairButton", buttons);
+        repairButton.onClick.AddListener(repairPanel.ShowRepairSlotBuildingPanel);
+        // Shown only on a disabled building, where the upgrade panel does not open.
+        controller.OnSlotIndexSelectedByPlayerChangedAction += slot => repairButton.gameObject.SetActive(slot > -1 && controller.SlotList[slot].IsDisabled);
 
         GameObject nameObject = new GameObject("BuildingName");
         IngameTextHandler nameText = nameObject.AddComponent<IngameTextHandler>();
@@ -223,6 +226,8 @@ public static class BaseScene
 
         // The building-upgrade offer's popup.
         controller.OfferPopup = CreateOfferPopup(ui);
+        // The back key (Escape): the open panel's back action, else the exit popup.
+        new GameObject("BackButton").AddComponent<BaseBuildingBackButtonHandler>();
 
         tutorialObject.SetActive(true);
         ui.SetActive(true);
@@ -257,6 +262,8 @@ public static class BaseScene
         panel.InstantUpgradeButtonTextHeader = UI<Text>("Text", panel.InstantUpgradeButton.gameObject);
         panel.CloseButton = UI<Button>("CloseButton", panelObject);
         panel.FakeButton = UI<Button>("FakeButton", panelObject);
+        panel.ButtonHint = Child("ButtonHint", panelObject);
+        UI<Text>("Text", panel.ButtonHint).gameObject.AddComponent<Typewriter>();
         // Unset in the scene: empty.
         panel.RobotLevels2And3 = new GameObject[0];
         panel.ArmourLevels2And3 = new GameObject[0];
@@ -354,6 +361,7 @@ public static class BaseScene
         CrateCraftingChestDetailsPanelHandler details = detailsObject.AddComponent<CrateCraftingChestDetailsPanelHandler>();
         details.Chest3DImage = UI<RawImage>("Chest", detailsObject);
         details.HeaderText = UI<Text>("Header", detailsObject);
+        details.ShowCraftForResourceButton = true;
         details.BuyButton = UI<Button>("BuyButton", detailsObject).gameObject;
         details.CraftingForResourceButtonWrapper = Child("CraftWrapper", detailsObject);
         details.CraftingForResourceButton = UI<Button>("CraftButton", details.CraftingForResourceButtonWrapper);
@@ -366,6 +374,7 @@ public static class BaseScene
         GameObject openingObject = Child("ChestOpeningPanel", parent);
         openingObject.SetActive(false);
         ChestOpeningPanelHandler opening = openingObject.AddComponent<ChestOpeningPanelHandler>();
+        UI<Button>("ContinueButton", openingObject).onClick.AddListener(opening.ContinueClicked);
 
         popup.CrateSlots = new BaseBuildingCrateSlotHandler[3];
         for (int i = 0; i < 3; i++)

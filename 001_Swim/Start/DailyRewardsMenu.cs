@@ -105,7 +105,7 @@ public static class DailyRewardsMenu
     }
 
     // A day's tile: its state marks, icon, day and amount, focus frame and tinted back panel. A tap on a tile calls its
-    // Select (the prefab's button event, which a copy made at run time does not carry here).
+    // Select (the prefab's button event, a persistent listener that each copy keeps).
     static GameObject CreateTilePrefab()
     {
         GameObject prefab = EngineHost.CreatePrefab("DailyRewardTile");
@@ -122,6 +122,7 @@ public static class DailyRewardsMenu
         tile.amountText = UI<Text>("Amount", tile.holderPanel);
         tile.focusPanel = Child("Focus", tile.holderPanel);
         tile.colorPanel = UI<Image>("Back", tile.holderPanel);
+        EngineHost.AddPersistentListener(prefab.AddComponent<Button>().onClick, tile.Select);
         return prefab;
     }
 

@@ -24,4 +24,8 @@ public class BaseBuilderData
 
 	// The slot whose building was completed away from the base, for the menu's hint.
 	public int BuildingCompletedSlotIdForNotification = -1;
+
+	// When the gem shop's free gems were last claimed, and last claimed for a rewarded video.
+	public long FreeCurrencyClaimTimestamp;
+	public long RewardedVideoWatchTimestamp;
 }

@@ -13,8 +13,9 @@ public abstract class ShopRewardedVideoTileHandler : MonoBehaviour
 	public int currencyAmount;
 	public long FreeCurrencyInterval;
 
-	protected long freeCurrencyClaimTimestamp;
-	protected long rewardedVideoWatchTimestamp;
+	// The claim times are kept in the saved base, so they hold across visits and restarts.
+	protected long freeCurrencyClaimTimestamp { get { return GameData.Instance.GetBaseBuilderData().FreeCurrencyClaimTimestamp; } set { GameData.Instance.GetBaseBuilderData().FreeCurrencyClaimTimestamp = value; } }
+	protected long rewardedVideoWatchTimestamp { get { return GameData.Instance.GetBaseBuilderData().RewardedVideoWatchTimestamp; } set { GameData.Instance.GetBaseBuilderData().RewardedVideoWatchTimestamp = value; } }
 	protected int claimFreeRewardCount;
 
 	public abstract void ClaimButtonClicked();

@@ -351,7 +351,8 @@ public class BaseBuildTests : GameDataTest, IDisposable
     }
 
     // J14: repairing a disabled building costs its level's crystal price; short of crystals, the popup sells that
-    // price in crystals for gems (150 at 31 a gem: 5), and buying them repairs it.
+    // price in crystals for gems (150 at 31 a gem: 5), and buying them repairs it. The repair button shows only on a
+    // disabled building.
     [Theory]
     [InlineData(200, 0, 50, 0)]
     [InlineData(100, 5, 100, 0)]
@@ -362,7 +363,8 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Open(crystals, gems, 0, damaged);
         Tap(2);
         BaseBuildingRepairPanel repair = controller.RepairBuildingPanel.GetComponent<BaseBuildingRepairPanel>();
-        Click(buttons.GetComponentsInChildren<Button>().Single(b => b.name == "RepairButton").gameObject);
+        GameObject repairButton = buttons.GetComponentsInChildren<Button>().Single(b => b.name == "RepairButton").gameObject;
+        Click(repairButton);
         Assert.Equal("150", repair.Resource1Amount.text);
 
         Click(repair.BuildUpgradeButton.gameObject);
@@ -376,6 +378,36 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.False(controller.SlotList[2].IsDisabled);
         Assert.False(Saved(2).IsDisabled);
         Assert.False(controller.RepairBuildingPanel.activeSelf);
+        Tap(2);
+        Assert.False(repairButton.activeSelf);
+    }
+
+    // Escape closes the repair panel, the crate popup and the gem shop (opened by an instant upgrade short of gems),
+    // and otherwise asks to leave the base.
+    [Fact]
+    public void EscapeClosesTheOpenPanel_ElseAsksToLeave()
+    {
+        BaseBuilderSlotData damaged = Slot(2, BaseBuildingType.BUILDING_STANDARD_A, 2);
+        damaged.IsDisabled = true;
+        Open(0, 0, 0, damaged, Slot(3, BaseBuildingType.BUILDING_STANDARD_G, 1), Slot(4, BaseBuildingType.BUILDING_STANDARD_C, 1));
+        Action escape = () => { EngineHost.SetKey(KeyCode.Escape, true); EngineHost.SetKey(KeyCode.Escape, false); EngineHost.Step(0.05f); };
+        Tap(2);
+        Click(GameObject.Find("RepairButton"));
+        Assert.True(controller.RepairBuildingPanel.activeSelf);
+        escape();
+        Assert.False(controller.RepairBuildingPanel.activeSelf);
+        Click(GameObject.Find("CrateCraftingButton"));
+        Assert.True(controller.BaseBuildingCrateCraftingPopup.gameObject.activeSelf);
+        escape();
+        Assert.False(controller.BaseBuildingCrateCraftingPopup.gameObject.activeSelf);
+        Tap(4);
+        Click(controller.UpgradeBuildingPanel.GetComponent<BaseBuildingPanel>().InstantUpgradeButton.gameObject);
+        Assert.True(controller.GemsShopPanel.activeSelf);
+        escape();
+        Assert.False(controller.GemsShopPanel.activeSelf);
+        Assert.False(controller.ExitToMenuPopupScreen.gameObject.activeSelf);
+        escape();
+        Assert.True(controller.ExitToMenuPopupScreen.gameObject.activeSelf);
     }
 
     // J16: the base's crate button while the Crate Builder is being built shows its hint instead of the popup.
@@ -387,6 +419,17 @@ public class BaseBuildTests : GameDataTest, IDisposable
         TestScene.Run(2f);
         Assert.Equal("BASE_BUILD_CRAFT_ICON_BUILDPROGRESS", controller.CrateCraftingButtonHint.GetComponentInChildren<Text>().text);
         Assert.False(controller.BaseBuildingCrateCraftingPopup.gameObject.activeSelf);
+    }
+
+    // With no Crate Builder the crate button opens the building list with the hint on the Crate Builder's tile.
+    [Fact]
+    public void CrateButtonWithoutCrateBuilder_ShowsTheBuildingListWithItsHint()
+    {
+        Open(0, 0, 0);
+        Click(GameObject.Find("CrateCraftingButton"));
+        TestScene.Run(2f);
+        Assert.True(controller.BuildingsScroll.activeSelf);
+        Assert.Equal("BASE_BUILD_CRAFT_ICON_BUILDFIRST", Tile(BaseBuildingType.BUILDING_STANDARD_G).ButtonHint.GetComponentInChildren<Text>().text);
     }
 
     // S2: when the config has no price and time for the next level (a level listed twice leaves a gap), the

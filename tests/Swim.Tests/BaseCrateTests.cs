@@ -56,9 +56,10 @@ public class BaseCrateTests : GameDataTest
         Assert.True(slot.gameObject.activeInHierarchy);
         Assert.Equal("CHEST_NAME_CRATECRAFT1", slot.GetChestConfig().ChestName);
 
-        // The slot's info opens the chest's details, whose craft button starts the craft.
+        // The slot's info opens the chest's details, whose craft button (shown) starts the craft.
         ButtonOf(slot, "InfoButton").onClick.Invoke();
         CrateCraftingChestDetailsPanelHandler details = slot.CrateCraftingChestDetailsPanelHandlerRef;
+        Assert.True(details.CraftingForResourceButton.gameObject.activeInHierarchy);
         Tap(details.CraftingForResourceButton.gameObject);
         Assert.False(details.gameObject.activeSelf);
         Assert.Equal(900, GameData.Instance.getCrystals());
@@ -79,6 +80,9 @@ public class BaseCrateTests : GameDataTest
         Assert.Equal(coins + 50, GameData.Instance.getCoins());
         Assert.Equal(5, Cards(PriceListIds.LIST_PRICE_COMMON));
         Assert.Equal(-1, controller.GetCrateCraftingSlotIndex());
+        // The opened chest's button closes it.
+        ButtonOf(slot.ChestOpeningPanel, "ContinueButton").onClick.Invoke();
+        Assert.False(slot.ChestOpeningPanel.gameObject.activeSelf);
 
         EngineHost.Reset();
         GameData saved = new GameObject("GameCore").AddComponent<GameData>();
@@ -166,7 +170,7 @@ public class BaseCrateTests : GameDataTest
 
     // J19: the free gems tile gives its gems once per interval; within it, a rewarded video gives
     // them once more, but only when an ad is there (the ads have no fill unless the test loads one)
-    // and only one video per interval.
+    // and only one video per interval. The claim times are saved: a restart gives nothing more.
     [Fact]
     public void FreeGemsTile_FreeOncePerInterval_ThenOneRewardedVideo()
     {
@@ -187,12 +191,17 @@ public class BaseCrateTests : GameDataTest
         claim.onClick.Invoke();
         Assert.Equal(10, GameData.Instance.getGems());
 
+        EngineHost.Reset();
+        controller = OpenBase();
+        claim = ButtonOf(controller.GemsShopPanel.transform, "ClaimButton");
+        AdvertisementManager.Instance.TestOnlyLoadRewardedVideo();
+        claim.onClick.Invoke();
+        Assert.Equal(10, GameData.Instance.getGems());
+
         // An hour later it is free again.
-        TestScene.Set(tile, "freeCurrencyClaimTimestamp", Utils.getSystemTimestamp() - 3601);
+        GameData.Instance.GetBaseBuilderData().FreeCurrencyClaimTimestamp -= 3601;
         claim.onClick.Invoke();
         Assert.Equal(15, GameData.Instance.getGems());
-        EngineHost.Reset();
-        Assert.Equal(15, new GameObject("GameCore").AddComponent<GameData>().getGems());
     }
 
     // J20: one finger drags both base cameras sideways by the viewport distance times the slide

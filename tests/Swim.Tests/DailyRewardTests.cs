@@ -87,7 +87,7 @@ public class DailyRewardTests : GameDataTest
         Assert.False(panel.rewardClaimTile.claimPanel.activeSelf);
     }
 
-    // J6: the calendar opens on today (day 3); today is claimed, then the missed day 1 is bought back with gems.
+    // J6: the calendar opens on today (day 3); today is claimed, then the missed day 1, tapped, is bought back with gems.
     [Fact]
     public void Calendar_ClaimToday_ThenBuyBackMissedDay()
     {
@@ -100,7 +100,7 @@ public class DailyRewardTests : GameDataTest
         Assert.True(GameData.Instance.IsCalendarCollected("2"));
 
         GameData.Instance.addGems(5, "test", false);
-        panel.rewardsPanels.GetChild(0).GetComponent<DailyRewardTile>().Select();
+        panel.rewardsPanels.GetChild(0).GetComponent<Button>().onClick.Invoke();
         Assert.Equal("MISSED_REWARD", panel.rewardClaimTile.ribbonText.text);
         Assert.Equal("10", panel.rewardClaimTile.gemsAmount.text);
         Tap(panel, "ClaimButton");
@@ -196,7 +196,7 @@ public class DailyRewardTests : GameDataTest
         Assert.Equal(-1, GameData.Instance.GetLastDailyReward());
         Assert.Equal(1, GameData.Instance.GetLastDailyRewardEndedTimes());
         Data.lastDailyReward = 2;
-        panel.SelectDay(3);
+        panel.rewardsPanels.GetChild(3).GetComponent<Button>().onClick.Invoke();
         Assert.Equal("+500", panel.rewardClaimTile.amountText.text);
     }
 
