@@ -59,6 +59,8 @@ public class VersusTests : GameDataTest
     public void J14_CountdownMatchKillsRespawnAndResults()
     {
         Join();
+        // The ghosts spawn at places picked from the clock, so their own fights would decide the score: they stand still.
+        foreach (GameObject ghost in Ghosts()) ghost.GetComponent<GhostAI>().enabled = false;
         VersusModeController versus = VersusModeController.Instance;
         GameObject player = LevelController.Instance.player;
         Assert.Equal(2, Ghosts().Count);
