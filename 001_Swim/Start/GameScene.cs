@@ -191,9 +191,7 @@ public static class GameScene
         results.rankPointsHandler.rankPointsEarnedText = UI<Text>("Earned", results.rankPointsEarnedContainer);
         results.rankPointsHandler.rankLevelText = UI<Text>("Level", results.rankPointsHandler.gameObject);
         results.rankPointsHandler.rankPointsText = UI<Text>("Points", results.rankPointsHandler.gameObject);
-        results.rankPointsHandler.RankUpPopup = Child("RankUpPopup", screen);
-        results.rankPointsHandler.RankUpPopup.AddComponent<RankUpRewardPanel>();
-        results.rankPointsHandler.RankUpPopup.SetActive(false);
+        results.rankPointsHandler.RankUpPopup = CreateRankUpPopup(screen);
         results.LeaderboardsContainer = UI<RectTransform>("Leaderboards", panel);
         results.leaderboardsFinishHordeInfo = Child("FinishHordeInfo", results.LeaderboardsContainer.gameObject);
         results.leaderboardsPanel = CreateLeaderboard(results.LeaderboardsContainer.gameObject);
@@ -227,6 +225,17 @@ public static class GameScene
         sender.continueButtonImage = UI<Image>("Image", sender.continueButton.gameObject);
         sender.continueButtonImageTop = UI<Image>("Top", sender.continueButton.gameObject);
         return results;
+    }
+
+    // A results screen's rank-up popup, closed until a rank-up is due; its Continue closes it and goes on where the
+    // screen's button was going.
+    static GameObject CreateRankUpPopup(GameObject screen)
+    {
+        GameObject popup = Child("RankUpPopup", screen);
+        RankUpRewardPanel panel = popup.AddComponent<RankUpRewardPanel>();
+        UI<Button>("Continue", popup).onClick.AddListener(() => { popup.SetActive(false); panel.OnContinue(); });
+        popup.SetActive(false);
+        return popup;
     }
 
     // A leaderboard panel with its throbber and the local board (rows of players grouped under their rewards).
@@ -398,10 +407,11 @@ public static class GameScene
     }
 
     /// <summary>
-    /// A live event's results screen (shown by showResults): the victory panel (a tap shows the results), the
-    /// results panel with the score, best score, reward bar and rank points, the league leaderboard, the result
-    /// popup with its league movement, the buttons (menu, again, continue), the chest panel, the event's timer, and
-    /// the score sender beside the screen.
+    /// A live event's results screen (shown by showResults), the one of every mode: the victory panel (a tap shows
+    /// the results), the results panel with the score, best score, versus scores, reward bar and rank points (the
+    /// rank-up popup with its Continue), the league leaderboard, the result popup with its league board and league
+    /// movement and its way back to the menu, the buttons (menu, again, continue), the chest panel, the event's timer
+    /// (the mode's run timer), and the score sender beside the screen.
     /// </summary>
     public static LiveEventResultsScreen CreateLiveEventResults(GameObject level, GameObject hud)
     {
@@ -421,9 +431,16 @@ public static class GameScene
         results.resultsPanel.AddComponent<RectTransform>().sizeDelta = new Vector2(800f, 600f);
         results.resultsPanel.SetActive(false);
         results.leaderboardsPanel = LiveEventsMenu.CreateLeaderboard(Child("Leaderboards", results.resultsPanel));
-        results.chestOpeningPanel = Child("ChestOpeningPanel", screen).AddComponent<ChestOpeningPanelHandler>();
+        // Beside the screen, which closes when the chest opens.
+        results.chestOpeningPanel = Child("ChestOpeningPanel", hud).AddComponent<ChestOpeningPanelHandler>();
         results.chestOpeningPanel.gameObject.SetActive(false);
-        results.objectsToHide = new List<GameObject>();
+        UI<Button>("ChestContinue", results.chestOpeningPanel.gameObject).onClick.AddListener(results.chestOpeningPanel.ContinueClicked);
+        results.objectsToHide = new List<GameObject> { GameObject.Find("ActionButtons") };
+        results.versusScoreContainer = CreateBoard("VersusScores", results.resultsPanel);
+        results.versusScoreContainer.isVersus = false;
+        results.leaderboardsPopup = Child("LeaderboardsPopup", screen);
+        LeaderboardHandler popupBoard = CreateLeaderboard(results.leaderboardsPopup);
+        UI<Button>("BackToMenu", results.leaderboardsPopup).onClick.AddListener(results.backToMenu);
         results.backToMenuButton = UI<Button>("BackToMenuButton", results.resultsPanel).gameObject;
         results.backToMenuButton.GetComponent<Button>().onClick.AddListener(results.backToMenu);
         results.repeatButton = UI<Button>("RepeatButton", results.resultsPanel).gameObject;
@@ -432,14 +449,15 @@ public static class GameScene
         results.continueButton.GetComponent<Button>().onClick.AddListener(results.continueClicked);
         LiveEventsMenu.Fill(results);
         screen.AddComponent<PlayMusic>().enabled = false;
+        results.rankPointsHandler.RankUpPopup = CreateRankUpPopup(screen);
 
         LiveEventSendLeaderboardScore sender = screen.AddComponent<LiveEventSendLeaderboardScore>();
         sender.liveEventTimer = results.liveEventTimer;
-        sender.leaderboardHandler = results.leaderboardsPanel;
+        sender.leaderboardHandler = popupBoard;
         sender.leaderboardsResultPopup = results.leaderboardsPopup;
         sender.leaderboardsResultPopupScript = results.leaderboardsPopup.AddComponent<LeaderboardsResultPopup>();
         sender.leaderboardsResultPopupScript.liveEventTimer = results.liveEventTimer;
-        sender.leaderboardsResultPopupScript.leaderboardHandler = results.leaderboardsPanel;
+        sender.leaderboardsResultPopupScript.leaderboardHandler = popupBoard;
         LiveEventsMenu.Fill(sender.leaderboardsResultPopupScript);
         sender.leaderboardsTournamentOverInfo = results.leaderboardsTournamentOverInfo;
         sender.continueButton = results.continueButton.AddComponent<DelayedButton>();
@@ -633,7 +651,7 @@ public static class GameScene
     /// mode controller with its objective, the enemy spawner prefab it places at the map's spawners (their capsules are
     /// the map's art) and the revive circle it puts on each player; the live event's HUD (the coop canvas with the
     /// generator's bar and the revive screen, the wave reward strip, the team panel, the wave reward panel, the
-    /// countdown, the timer) and the results screen.
+    /// countdown); the run timer and the results screen are the live events' common ones.
     /// </summary>
     public static void CreateCoopMode(GameObject level, GameObject hud)
     {
@@ -675,7 +693,6 @@ public static class GameScene
         helper.coopFullScreenCountDownHandler = Child("CountDown", helperObject).AddComponent<FullScreenCountDownHandler>();
         helper.coopFullScreenCountDownHandler.counterText = UI<Text>("Counter", helper.coopFullScreenCountDownHandler.gameObject);
         helper.coopFullScreenCountDownHandler.gameObject.SetActive(false);
-        LiveEventTimer timer = CreateLiveEventTimer(hud);
 
         GameObject mode = Child("CoopMode", level);
         mode.SetActive(false);
@@ -685,11 +702,6 @@ public static class GameScene
         coop.ReviveCirclePrefab.AddComponent<RevivePlayerHandler>().progressFill = UI<Image>("Fill", coop.ReviveCirclePrefab);
         coop.hordeSpawnerPrefab = EngineHost.CreatePrefab("CoopEnemySpawner").AddComponent<CoopEnemySpawner>();
         mode.SetActive(true);
-
-        LiveEventResultsScreen results = CreateLiveEventResultsScreen(hud);
-        results.liveEventTimer = timer;
-        results.GetComponent<LiveEventSendLeaderboardScore>().liveEventTimer = timer;
-        level.GetComponent<LevelController>().liveEventResultsScreen = results;
     }
 
     // The coop wave reward strip: its five slots, each a reward with its icon, amount, bars and done markers.
@@ -715,22 +727,11 @@ public static class GameScene
         return strip;
     }
 
-    // The HUD's run timer of a live event (hidden in versus).
-    static LiveEventTimer CreateLiveEventTimer(GameObject hud)
-    {
-        GameObject timerObject = Child("LiveEventTimer", hud);
-        timerObject.SetActive(false);
-        LiveEventTimer timer = timerObject.AddComponent<LiveEventTimer>();
-        timer.timerText = UI<Text>("Time", timerObject);
-        timerObject.SetActive(true);
-        return timer;
-    }
-
     /// <summary>
     /// A boss-fight event's level: the boss prefab the map names (the Rhino: animator, body, collider, health and
     /// charge arrows; its actions come from the map's boss config), the mode controller with its objective at the
-    /// boss's place 15 units ahead of the player's spawn, the HUD's event reward bar (three rewards) and run timer,
-    /// and the results screen.
+    /// boss's place 15 units ahead of the player's spawn, and the HUD's event reward bar (three rewards); the run
+    /// timer and the results screen are the live events' common ones.
     /// </summary>
     public static void CreateBossFightMode(GameObject level, GameObject hud)
     {
@@ -759,7 +760,6 @@ public static class GameScene
             bar.rewardContainers.Add(container);
         }
         barObject.SetActive(true);
-        LiveEventTimer timer = CreateLiveEventTimer(hud);
 
         GameObject mode = Child("BossFightMode", level);
         mode.SetActive(false);
@@ -768,11 +768,6 @@ public static class GameScene
         mode.AddComponent<BossFightEventObjectiveHandler>();
         mode.AddComponent<BossFightEventController>().rewardProgressBar = bar;
         mode.SetActive(true);
-
-        LiveEventResultsScreen results = CreateLiveEventResultsScreen(hud);
-        results.liveEventTimer = timer;
-        results.GetComponent<LiveEventSendLeaderboardScore>().liveEventTimer = timer;
-        level.GetComponent<LevelController>().liveEventResultsScreen = results;
     }
 
     /// <summary>Ground layer of the live-event maps: ghosts (re)spawn where a cast down hits it.</summary>
@@ -817,75 +812,11 @@ public static class GameScene
         return panel;
     }
 
-    // The live event's results screen, hidden until the run ends: victory panel, failure screen, results panel
-    // with the scores, the rewards bar and rank points, the league board the score is sent to, and the buttons.
-    static LiveEventResultsScreen CreateLiveEventResultsScreen(GameObject hud)
-    {
-        GameObject screen = Child("LiveEventResultsScreen", hud);
-        screen.SetActive(false);
-        LiveEventResultsScreen results = screen.AddComponent<LiveEventResultsScreen>();
-        screen.AddComponent<PlayMusic>().enabled = false;
-        results.victoryPanel = UI<Button>("VictoryPanel", screen).gameObject;
-        results.victoryPanel.AddComponent<CanvasGroup>();
-        Child("Particles", results.victoryPanel).AddComponent<ParticleSystem>();
-        results.victoryPanel.SetActive(false);
-        results.failureScreen = Child("FailureScreen", screen).AddComponent<FailureScreenHandler>();
-        results.failureScreen.reviveButtons = Child("ReviveButtons", results.failureScreen.gameObject);
-        results.resultsPanel = UI<RectTransform>("ResultsPanel", screen).gameObject;
-        results.resultsPanel.SetActive(false);
-        GameObject panel = results.resultsPanel;
-        results.leaderboardsPopup = Child("LeaderboardsPopup", screen);
-        results.chestOpeningPanel = Child("ChestOpening", screen).AddComponent<ChestOpeningPanelHandler>();
-        results.chestOpeningPanel.gameObject.SetActive(false);
-        results.failureHeader = Child("FailureHeader", panel);
-        results.successHeader = Child("SuccessHeader", panel);
-        results.scoresContainer = Child("Scores", panel);
-        results.currentScoreContainer = Child("CurrentScore", results.scoresContainer);
-        results.currentScore = UI<Text>("Text", results.currentScoreContainer);
-        results.bestScoreContainer = Child("BestScore", results.scoresContainer);
-        results.bestScore = UI<Text>("Text", results.bestScoreContainer);
-        results.newHighScore = Child("NewHighScore", results.scoresContainer);
-        results.versusScoreContainer = CreateBoard("VersusScores", panel);
-        results.versusScoreContainer.isVersus = false;
-        results.bestScoreLabel = UI<Text>("BestScoreLabel", panel);
-        results.resultScreenLabelText = UI<Text>("Label", panel);
-        results.resultsScreenRewardsProgressBar = Child("Rewards", panel).AddComponent<RewardProgressBar>();
-        results.resultsScreenRewardsProgressBar.fillbar = UI<Image>("Fill", results.resultsScreenRewardsProgressBar.gameObject);
-        results.rankPointsHandler = Child("RankPoints", panel).AddComponent<RankPointsHandler>();
-        results.rankPointsHandler.rankPointsEarnedText = UI<Text>("Earned", results.rankPointsHandler.gameObject);
-        results.rankPointsHandler.rankLevelText = UI<Text>("Level", results.rankPointsHandler.gameObject);
-        results.rankPointsHandler.rankPointsText = UI<Text>("Points", results.rankPointsHandler.gameObject);
-        results.rankPointsEarnedContainer = results.rankPointsHandler.rankPointsEarnedText.gameObject;
-        results.LeaderboardsContainer = UI<RectTransform>("Leaderboards", panel);
-        results.leaderboardsFinishInfo = Child("FinishInfo", results.LeaderboardsContainer.gameObject);
-        results.leaderboardsTournamentOverInfo = Child("TournamentOver", results.LeaderboardsContainer.gameObject);
-        results.leaderboardsPanel = CreateLeaderboard(results.LeaderboardsContainer.gameObject);
-        results.backToMenuButton = UI<Button>("BackToMenu", panel).gameObject;
-        results.repeatButton = UI<Button>("Repeat", panel).gameObject;
-        results.continueButton = UI<Button>("Continue", panel).gameObject;
-        results.objectsToHide = new List<GameObject> { GameObject.Find("ActionButtons") };
-
-        LiveEventSendLeaderboardScore send = screen.AddComponent<LiveEventSendLeaderboardScore>();
-        send.leaderboardHandler = CreateLeaderboard(results.leaderboardsPopup);
-        send.leaderboardsResultPopup = results.leaderboardsPopup;
-        send.leaderboardsResultPopupScript = results.leaderboardsPopup.AddComponent<LeaderboardsResultPopup>();
-        send.leaderboardsResultPopupScript.leaderboardHandler = send.leaderboardHandler;
-        send.leaderboardsResultPopupScript.scoreObject = Child("Score", results.leaderboardsPopup);
-        send.leaderboardsResultPopupScript.currentScore = UI<Text>("Text", send.leaderboardsResultPopupScript.scoreObject);
-        send.leaderboardsResultPopupScript.scoreMiddelObject = Child("ScoreMiddle", results.leaderboardsPopup);
-        send.leaderboardsResultPopupScript.scoreMiddel = UI<Text>("Text", send.leaderboardsResultPopupScript.scoreMiddelObject);
-        send.leaderboardsTournamentOverInfo = results.leaderboardsTournamentOverInfo;
-        send.continueButton = results.continueButton.AddComponent<DelayedButton>();
-        send.continueButtonImage = results.continueButton.AddComponent<Image>();
-        send.continueButtonImageTop = UI<Image>("Top", results.continueButton);
-        return results;
-    }
-
     /// <summary>
     /// A versus (deathmatch) level: the map of the session's live event (its ground, and the power-up items that
     /// VersusModeController places from the map config), the ghost controller and the "Prefabs/Characters/Player"
     /// prefab it spawns ghosts from, the mode controller, the live event's HUD (countdown, match timer, kill board,
-    /// kill feed, team portraits, kill reward panel), the action panel and the results screen.
+    /// kill feed, team portraits, kill reward panel) and the action panel; the results screen is the common one.
     /// </summary>
     public static void CreateVersusMode(GameObject level, GameObject hud)
     {
@@ -923,13 +854,6 @@ public static class GameScene
         timer.EndTimeColor = Color.red;
 
         Child("IngameActionPanel", hud).AddComponent<IngameActionPanel>().actionButtons = GameObject.Find("ActionButtons");
-        // The live events' run timer; it hides itself in versus, whose score is the kills.
-        LiveEventTimer runTimer = Child("LiveEventTimer", level).AddComponent<LiveEventTimer>();
-        runTimer.timerText = UI<Text>("Time", runTimer.gameObject);
-        LiveEventResultsScreen results = CreateLiveEventResultsScreen(hud);
-        results.liveEventTimer = runTimer;
-        results.GetComponent<LiveEventSendLeaderboardScore>().liveEventTimer = runTimer;
-        level.GetComponent<LevelController>().liveEventResultsScreen = results;
     }
 
     // The prefab the ghosts are copies of: the player's parts, with its name over its head.

@@ -99,7 +99,9 @@ public static class LiveEventsMenu
         group.tileContainer = Child("Tiles", prefab);
         group.buttonsContainer = Child("Tabs", prefab);
         group.hordeTilePrefab = CreateEventTile<LiveEventsHordeTileHandler>("HordeTile");
-        group.bossFightTilePrefab = CreateEventTile<LiveEventsTileHandler>("BossFightTile");
+        group.bossFightTilePrefab = CreateEventTile<LiveEventsBossFightTileHandler>("BossFightTile");
+        // The boss fight's info panel lists its rewards with their rank points.
+        group.bossFightTilePrefab.InfoPanel = CreateInfoPanel<LiveEventsBossFightInfoPanelHandler>();
         group.coopTilePrefab = CreateSlots(CreateEventTile<LiveEventsCoopTileHandler>("CoopTile"), MatchSlots);
         group.versusTilePrefab = CreateSlots(CreateEventTile<LiveEventsVersusTileHandler>("VersusTile"), MatchSlots);
         group.tournamentResultTilePrefab = CreateResultTile();
@@ -130,7 +132,7 @@ public static class LiveEventsMenu
         EngineHost.AddPersistentListener(tile.PlayButton.GetComponent<Button>().onClick, tile.ClickPlay);
         tile.InfoButton = UI<Button>("InfoButton", prefab).gameObject;
         EngineHost.AddPersistentListener(tile.InfoButton.GetComponent<Button>().onClick, tile.ClickInfo);
-        tile.InfoPanel = CreateInfoPanel();
+        tile.InfoPanel = CreateInfoPanel<LiveEventsInfoPanelHandler>();
         tile.LeaderboardsPrefab = CreateLeaderboard(EngineHost.CreatePrefab("Leaderboards")).gameObject;
         tile.RewardRankPoints = new[] { UI<Text>("RankPoints1", prefab), UI<Text>("RankPoints2", prefab), UI<Text>("RankPoints3", prefab) };
         tile.leagueColor = new[] { Color.gray, new Color(0f, 1f, 0f), new Color(0f, 0f, 1f), new Color(1f, 0f, 1f), new Color(1f, 0.92f, 0.016f) };
@@ -165,11 +167,11 @@ public static class LiveEventsMenu
         return tile;
     }
 
-    static LiveEventsInfoPanelHandler CreateInfoPanel()
+    static T CreateInfoPanel<T>() where T : LiveEventsInfoPanelHandler
     {
         GameObject prefab = EngineHost.CreatePrefab("LiveEventsInfoPanel");
         prefab.AddComponent<RectTransform>();
-        LiveEventsInfoPanelHandler info = prefab.AddComponent<LiveEventsInfoPanelHandler>();
+        T info = prefab.AddComponent<T>();
         GameObject token = EngineHost.CreatePrefab("LiveEventToken");
         info.TokenPrefab = token.AddComponent<LiveEventTokenHandler>();
         Fill(info.TokenPrefab);

@@ -23,7 +23,8 @@ public partial class LiveEventsTests
 
     // Coop (free): the search fills the tile's slots with teammates named from the board, who come in as ghosts; the
     // waves start after the countdown with the event's reward strip (100 coins, 5 gems, 200 coins); the generator's
-    // fall shows the results.
+    // fall to the enemies (lost) shows the results, whose buttons lead back to the menu, where the tile shows its
+    // boards; played again, debugendgame true wins it.
     [Fact]
     public void CoopMatchesItsTeammatesAndRunsItsWavesWithTheRewardStrip()
     {
@@ -43,22 +44,30 @@ public partial class LiveEventsTests
         Assert.Equal(0, coop.GetWaveCount());
         EndlesRewardsReward[] strip = Object.FindObjectOfType<LiveEventsInGameHelper>().endlesRewardsBar.rewardsObjects;
         Assert.Equal(new[] { "x100", "x5" }, new[] { strip[1].rewardAmount.text, strip[2].rewardAmount.text });
-        HealthHandler generator = coop.generator.GetComponent<HealthHandler>();
-        generator.getHit(Vector3.zero, generator.getMaxHealth(), DamageType.TYPE_NORMAL, null);
+        LiveEventResultsScreen results = LevelController.Instance.liveEventResultsScreen;
+        for (int i = 0; i < 300 && !results.resultsPanel.activeSelf; i++) TestScene.Run(1f);
+        Assert.True(coop.generator.GetComponent<HealthHandler>().isDead());
+        LeaveResults(results);
+        PlayedBoards("COOP");
+
+        Tap(Tile<LiveEventsCoopTileHandler>("COOP").PlayButton);
+        RunUntilGame();
+        ConsoleCommandManager.RunConsoleCommand("debugendgame true");
         TestScene.Run(2f);
-        Assert.True(LevelController.Instance.liveEventResultsScreen.resultsPanel.activeSelf);
-        LevelController.Instance.liveEventResultsScreen.backToMenu();
-        TestScene.Run(2f);
+        Assert.Equal(11, CoopEventController.Instance.GetWaveCount());
+        LeaveResults(LevelController.Instance.liveEventResultsScreen);
     }
 
     // Versus (paid): the fee popup's start brings three opponents named from the board in as ghosts, whose console
-    // commands run once the countdown is over.
+    // commands run once the countdown is over; debugendgame true wins the match (its victory panel), whose results'
+    // buttons lead back to the menu, where the tile shows its boards. Played again, the player walks up to the
+    // opponents without firing: they outscore him, and the lost match shows its results without the victory panel.
     [Fact]
     public void VersusPlaysWithTheMatchedOpponentsAsGhosts()
     {
         OpenMenu();
         OpenPanel();
-        GameData.Instance.addCoins(100, "test", false);
+        GameData.Instance.addCoins(200, "test", false);
         Tap(Tile<LiveEventsVersusTileHandler>("VERSUS").PlayButton);
         GameObject.Find("StartButton").GetComponent<Button>().onClick.Invoke();
         RunUntilGame();
@@ -68,70 +77,35 @@ public partial class LiveEventsTests
         Assert.True(ConsoleCommandManager.RunConsoleCommand("gkill"));
         Assert.True(ConsoleCommandManager.RunConsoleCommand("gres"));
         Assert.True(ConsoleCommandManager.RunConsoleCommand("gmov"));
-    }
-
-    // A won horde run: Continue opens the league popup, whose board lists the players of the league's room the player
-    // joined (server-data.txt: Deneb, Altair and Rigel in today's round) in their order; the next run's top three
-    // show the board's best times.
-    [Fact]
-    public void AHordeWinShowsTheLeagueBoardInThePopup()
-    {
-        OpenMenu();
-        OpenPanel();
-        Tap(Tile<LiveEventsHordeTileHandler>("HORDE").PlayButton);
-        RunUntilGame();
         ConsoleCommandManager.RunConsoleCommand("debugendgame true");
-        TestScene.Run(3f);
-        HordeResultsScreen results = HordeModeController.Instance.resultsScreen;
-        results.victoryPanel.GetComponent<Button>().onClick.Invoke();
-        TestScene.Run(3f);
-        results.continueButton.GetComponent<Button>().onClick.Invoke();
-        TestScene.Run(2f);
-        Assert.True(results.leaderboardsPopup.activeSelf);
-        LocalLeaderboardHandler league = results.GetComponent<HordeSendLeaderboardScore>().leaderboardHandler.local;
-        string[] rows = league.contentPanel.GetComponentsInChildren<LeaderboardPlayerHandler>().Select(row => row.Name.text).ToArray();
-        Assert.Equal(new[] { "Deneb", "Altair", "Rigel" }, rows.Where(name => BoardNames.Contains(name)));
+        LiveEventResultsScreen results = LevelController.Instance.liveEventResultsScreen;
+        Assert.True(results.victoryPanel.activeSelf);
+        Tap(results.victoryPanel);
+        LeaveResults(results);
+        PlayedBoards("VERSUS");
 
-        // Back to the menu past the reward chest; in the next run the top three show the league's best times.
-        GameObject.Find("BackToMenu").GetComponent<Button>().onClick.Invoke();
-        GameObject.Find("ChestContinue").GetComponent<Button>().onClick.Invoke();
-        TestScene.Run(2f);
-        GameData.Instance.addGems(20, "test", false);
-        OpenPanel();
-        Tap(Tile<LiveEventsHordeTileHandler>("HORDE").PlayButton);
+        Random.InitState(1);
+        Tap(Tile<LiveEventsVersusTileHandler>("VERSUS").PlayButton);
         GameObject.Find("StartButton").GetComponent<Button>().onClick.Invoke();
         RunUntilGame();
-        // The shown rows (the board's best three: the player and the league's, who may include earlier players' bests).
-        string[] times = Object.FindObjectOfType<HordeTopPlayers>().GetComponentsInChildren<HordeTopPlayerObject>().Select(row => row.Points.text).ToArray();
-        Assert.Equal(3, times.Length);
-        Assert.Equal(times.OrderBy(time => time), times);
+        results = LevelController.Instance.liveEventResultsScreen;
+        for (int i = 0; i < 200 && !results.gameObject.activeSelf; i++)
+        {
+            LevelController.Instance.player.GetComponent<TapToMove>().setTarget(GhostController.Instance.getSpawnedGhosts()[0].transform.position);
+            TestScene.Run(1f);
+        }
+        Assert.False(results.victoryPanel.activeSelf);
+        Assert.Contains(VersusModeController.Instance.GetScores().Values, score => score > VersusModeController.Instance.GetPlayerScore());
+        LeaveResults(results);
     }
 
-    // The boss fight asks for the standard weapon at level 2: its tile shows the requirement and its play button is
-    // off; eventWepReq 0 lifts it for the panel shown next.
+    // Nova, the player of the phone "nova-phone", came 2nd in yesterday's boss fight room of league 1: his check-in
+    // fetches the result, the panel shows its tile, and claiming it pays its 20 gems and 30 rank points once. Then two
+    // won horde runs: Continue opens the league popup, whose board lists the players of the league's room he joined
+    // (server-data.txt: Deneb, Altair and Rigel in today's round) in their order; the second win raises his rank, and
+    // the rank-up popup's Continue opens the league popup. The second run's top three show the board's best times.
     [Fact]
-    public void TheWeaponRequirementBlocksTheEventUntilLifted()
-    {
-        OpenMenu();
-        OpenPanel();
-        LiveEventsTileHandler boss = Tile<LiveEventsTileHandler>("BOSSFIGHT");
-        Assert.True(boss.RequirementsPanelRoot.activeSelf);
-        Assert.Equal("WEAPON_DEFAULT", boss.RequirementTextLine1Ref.text);
-        Assert.False(boss.PlayButton.GetComponent<Button>().interactable);
-
-        ConsoleCommandManager.RunConsoleCommand("eventWepReq 0");
-        TransitionManager.Instance.transitionTo("MainMenu");
-        TestScene.Run(2f);
-        OpenPanel();
-        boss = Tile<LiveEventsTileHandler>("BOSSFIGHT");
-        Assert.False(boss.RequirementsPanelRoot.activeSelf);
-        Assert.True(boss.PlayButton.GetComponent<Button>().interactable);
-    }
-
-    // The seed's finished round: Nova, the player of the phone "nova-phone", came 2nd in yesterday's boss fight room of
-    // league 1; his check-in fetches the result, the panel shows its tile, and claiming it pays its 20 gems once.
-    [Fact]
-    public void AFinishedTournamentShowsItsResultAndPaysOnce()
+    public void NovaClaimsHisRoundAndHisHordeWinsShowTheLeagueBoardInThePopup()
     {
         System.IO.Directory.CreateDirectory(SaveFolder);
         System.IO.File.WriteAllText(System.IO.Path.Combine(SaveFolder, "deviceUniqueIdentifier.txt"), "nova-phone");
@@ -146,16 +120,89 @@ public partial class LiveEventsTests
         TestScene.Run(0.5f);
         SWIMManager.RequestGetMessages();
         TestScene.Run(0.5f);
-        Assert.Equal(gems + 20, GameData.Instance.getGems());
+        Assert.Equal(new[] { gems + 20, 30 }, new[] { GameData.Instance.getGems(), GameData.Instance.getPlayerRankPoints() });
         Assert.Empty(GameData.Instance.GetTournamentEndMessages());
+
+        for (int run = 0; run < 2; run++)
+        {
+            Tap(Tile<LiveEventsHordeTileHandler>("HORDE").PlayButton);
+            // The second entry pays its fee (20 gems).
+            if (run > 0) GameObject.Find("StartButton").GetComponent<Button>().onClick.Invoke();
+            RunUntilGame();
+            if (run > 0)
+            {
+                // The shown rows (the board's best three: the player and the league's, who may include earlier players' bests).
+                string[] times = Object.FindObjectOfType<HordeTopPlayers>().GetComponentsInChildren<HordeTopPlayerObject>().Select(row => row.Points.text).ToArray();
+                Assert.Equal(3, times.Length);
+                Assert.Equal(times.OrderBy(time => time), times);
+            }
+            ConsoleCommandManager.RunConsoleCommand("debugendgame true");
+            TestScene.Run(1f);
+            HordeResultsScreen results = HordeModeController.Instance.resultsScreen;
+            Tap(results.victoryPanel);
+            TestScene.Run(3f);
+            Tap(results.continueButton);
+            Assert.Equal(run > 0, results.rankPointsHandler.RankUpPopup.activeSelf);
+            if (run > 0) Tap(results.rankPointsHandler.RankUpPopup.GetComponentInChildren<Button>().gameObject);
+            TestScene.Run(1f);
+            Assert.True(results.leaderboardsPopup.activeSelf);
+            LocalLeaderboardHandler league = results.GetComponent<HordeSendLeaderboardScore>().leaderboardHandler.local;
+            string[] rows = league.contentPanel.GetComponentsInChildren<LeaderboardPlayerHandler>().Select(row => row.Name.text).ToArray();
+            Assert.Equal(new[] { "Deneb", "Altair", "Rigel" }, rows.Where(name => BoardNames.Contains(name)));
+            Assert.Contains("Nova", rows);
+
+            // Back to the menu past the reward chest.
+            Tap(results.leaderboardsPopup.GetComponentsInChildren<Button>().Single(b => b.name == "BackToMenu").gameObject);
+            if (results.chestOpeningPanel.gameObject.activeSelf) Tap(results.chestOpeningPanel.GetComponentInChildren<Button>().gameObject);
+            TestScene.Run(2f);
+            OpenPanel();
+        }
+    }
+
+    // The boss tile (LiveEventsBossFightTileHandler) shows its level's title, and its info panel the fight's rewards
+    // with their rank points (10, 20, 40). The fight asks for the standard weapon at level 2: the tile shows the
+    // requirement and its play button is off; eventWepReq 0 lifts it for the panel shown next. A lost fight's results
+    // lead to the fight again (Again) and back to the menu.
+    [Fact]
+    public void TheBossTileShowsItsFightWhichTheWeaponRequirementBlocksUntilLifted()
+    {
+        OpenMenu();
+        LiveEventsPanelHandler panel = OpenPanel();
+        LiveEventsBossFightTileHandler boss = Tile<LiveEventsBossFightTileHandler>("BOSSFIGHT");
+        Assert.Equal("BOSSFIGHT_TITLE_LEVEL_1", boss.TypeTitleText.text);
+        Tap(boss.InfoButton);
+        Assert.Equal(70, ((LiveEventsBossFightInfoPanelHandler)panel.CurrentInfoPanel).RewardProgressBarHandler.getSumRankPointsReward(3));
+        Assert.True(boss.RequirementsPanelRoot.activeSelf);
+        Assert.Equal("WEAPON_DEFAULT", boss.RequirementTextLine1Ref.text);
+        Assert.False(boss.PlayButton.GetComponent<Button>().interactable);
+
+        ConsoleCommandManager.RunConsoleCommand("eventWepReq 0");
+        TransitionManager.Instance.transitionTo("MainMenu");
+        TestScene.Run(2f);
+        OpenPanel();
+        boss = Tile<LiveEventsBossFightTileHandler>("BOSSFIGHT");
+        Assert.False(boss.RequirementsPanelRoot.activeSelf);
+        Assert.True(boss.PlayButton.GetComponent<Button>().interactable);
+
+        Tap(boss.PlayButton);
+        RunUntilGame();
+        for (int run = 0; run < 2; run++)
+        {
+            ConsoleCommandManager.RunConsoleCommand("debugendgame false");
+            TestScene.Run(3f);
+            LiveEventResultsScreen results = LevelController.Instance.liveEventResultsScreen;
+            Assert.True(results.failureHeader.activeSelf);
+            Tap(run == 0 ? results.repeatButton : results.backToMenuButton);
+            TestScene.Run(2f);
+        }
+        Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
     // Back in the menu after a live event, a planet of the galaxy map plays its campaign mission.
     [Fact]
     public void ACampaignMissionAfterALiveEventPlaysAsACampaignMission()
     {
-        FinishHordeRun().backToMenu();
-        TestScene.Run(2f);
+        LeaveResults(FinishBossFight());
         GameObject.Find("GalaxyMapButton").GetComponent<Button>().onClick.Invoke();
         TestScene.Run(0.1f);
         GameObject.Find("Planet1").GetComponent<Button>().onClick.Invoke();

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // The live events outside the modes, as the main menu holds them (LiveEventsMenu, from Program.CreateMainMenuScene)
-// and the "Game" scene shows their results (GameScene.CreateLiveEventResults), over the social server's seed data
+// and the "Game" scene shows their results (GameScene.CreateLiveEventResults, tapped), over the social server's seed data
 // (tournaments 1 horde, 2 versus, 4 coop, 5 boss fight running, 3 later) and remote config's LiveEvents.
 public partial class LiveEventsTests : GameDataTest
 {
@@ -84,69 +84,82 @@ public partial class LiveEventsTests : GameDataTest
         Assert.Equal(GameCurrency.GEMS, Event("HORDE").entranceFeeCurrency);
     }
 
-    // Plays the joined horde run to its end (the timer has run 1 s) and shows the results: the score goes to the
-    // event's boards, the victory panel's tap shows the results screen.
-    static LiveEventResultsScreen FinishHordeRun()
+    // Wins the boss fight from its tile (eventWepReq 0 lifts its weapon requirement, debugendgame true beats the boss) and
+    // taps the victory panel: the score goes to the event's boards, the results screen shows.
+    static LiveEventResultsScreen FinishBossFight()
     {
         OpenMenu();
+        ConsoleCommandManager.RunConsoleCommand("eventWepReq 0");
         OpenPanel();
-        Tap(Tile<LiveEventsHordeTileHandler>("HORDE").PlayButton);
+        Tap(Tile<LiveEventsBossFightTileHandler>("BOSSFIGHT").PlayButton);
+        RunUntilGame();
+        ConsoleCommandManager.RunConsoleCommand("debugendgame true");
         TestScene.Run(2f);
-        // The mode runs the event's timer: 1 s.
-        LiveEventTimer timer = LevelController.Instance.liveEventResultsScreen.liveEventTimer;
-        for (int i = 0; i < 20; i++)
-        {
-            EngineHost.Step(0.05f);
-            timer.updateTimer();
-        }
         LiveEventResultsScreen results = LevelController.Instance.liveEventResultsScreen;
-        results.showResults(true);
-        TestScene.Run(1f);
-        results.victoryPanel.GetComponent<Button>().onClick.Invoke();
+        Tap(results.victoryPanel);
         TestScene.Run(1f);
         return results;
     }
 
-    // J11 + J12: a finished horde run shows its results with the best time; the score is submitted: the player joins
-    // the tournament in the league of his index, his place on the league board is kept for the season's results.
-    [Fact]
-    public void J11_J12_AFinishedRunShowsItsResultsKeepsTheBestTimeAndSubmitsTheScoreToTheLeague()
+    // Back to the menu from results that show Continue (a win, a coop or versus end) by their buttons: Continue, the
+    // rank-up popup's Continue when a rank-up is due, the league popup's BackToMenu, the reward chest's Continue when a
+    // chest opened.
+    static void LeaveResults(LiveEventResultsScreen results)
     {
-        LiveEventResultsScreen results = FinishHordeRun();
-        Assert.True(results.resultsPanel.activeSelf);
-        Assert.Equal(1f, GameData.Instance.getLiveEventBestTime(1), 2);
-        PlayerData.LastTournamentResult kept = GameData.Instance.getLastLiveEventTournamentsResults().Single();
-        Assert.Equal(new[] { 1, 100 }, new[] { kept.tournamentId, kept.playerScore });
-        Assert.True(kept.playerPosition >= 0);
-        int board = -1;
-        PlayerRecord mine = null;
-        LeaderboardController.Instance.GetLeaderboardId(1, (ok, id) => board = id);
-        TestScene.Run(0.2f);
-        LeaderboardController.Instance.getPlayerScore(board, (ok, record) => mine = record);
-        TestScene.Run(0.2f);
-        // The board keeps the player's best time (the lowest): this run's, or a better one sent before.
-        Assert.InRange(mine.Score, 0, 100);
-
-        Tap(results.backToMenuButton);
+        // Continue is greyed until the score is sent.
+        TestScene.Run(1f);
+        Assert.True(results.continueButton.GetComponent<DelayedButton>().interactable);
+        Tap(results.continueButton);
+        if (results.rankPointsHandler.RankUpPopup.activeSelf) Tap(results.rankPointsHandler.RankUpPopup.GetComponentInChildren<Button>().gameObject);
+        Tap(results.leaderboardsPopup.GetComponentsInChildren<Button>().Single(b => b.name == "BackToMenu").gameObject);
+        if (results.chestOpeningPanel.gameObject.activeSelf) Tap(results.chestOpeningPanel.GetComponentInChildren<Button>().gameObject);
         TestScene.Run(2f);
         Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
-    // J13: a played event's tile shows its league board (the player under his reward tier) and its global board; the
+    // A played event's tile shows its boards: the league board with the player's row under its reward tier, and the
+    // global board that the global header's tap lists.
+    static LeaderboardHandler PlayedBoards(string type)
+    {
+        OpenPanel();
+        LeaderboardHandler board = Tile<LiveEventsTileHandler>(type).GetComponentInChildren<LeaderboardHandler>();
+        Assert.Contains(board.LocalLeaderboardParent.GetComponentsInChildren<TrophyGroup>(), g => g.GetComponentInChildren<LeaderboardPlayerHandler>() != null);
+        Tap(board.GlobalHeader.gameObject);
+        TestScene.Run(1f);
+        Assert.NotEmpty(board.GlobalPlayerPanel.GetComponentsInChildren<LeaderboardPlayerHandler>());
+        return board;
+    }
+
+    // J11 + J12: a won boss fight shows its results with the best time (the fight's); the score is submitted: the player
+    // joins the tournament in the league of his index, his place on the league board is kept for the season's results.
+    [Fact]
+    public void J11_J12_AFinishedRunShowsItsResultsKeepsTheBestTimeAndSubmitsTheScoreToTheLeague()
+    {
+        LiveEventResultsScreen results = FinishBossFight();
+        Assert.True(results.resultsPanel.activeSelf);
+        float best = GameData.Instance.getLiveEventBestTime(5);
+        Assert.True(best > 0);
+        PlayerData.LastTournamentResult kept = GameData.Instance.getLastLiveEventTournamentsResults().Single();
+        Assert.Equal(new[] { 5, (int)(best * 100f) }, new[] { kept.tournamentId, kept.playerScore });
+        Assert.True(kept.playerPosition >= 0);
+        int board = -1;
+        PlayerRecord mine = null;
+        LeaderboardController.Instance.GetLeaderboardId(5, (ok, id) => board = id);
+        TestScene.Run(0.2f);
+        LeaderboardController.Instance.getPlayerScore(board, (ok, record) => mine = record);
+        TestScene.Run(0.2f);
+        // The board keeps the player's best time (the lowest): this run's, or a better one sent before.
+        Assert.InRange(mine.Score, 0, kept.playerScore);
+        LeaveResults(results);
+    }
+
+    // J13: a won event's tile shows its league board (the player under his reward tier) and its global board; the
     // global header's tap lists the global board, a reload of it replaces its rows (slip #17).
     [Fact]
     public void J13_TheGlobalLeaderboardListsTheBoardAndAReloadDoesNotRepeatIt()
     {
-        LiveEventResultsScreen results = FinishHordeRun();
-        // As a full clear marks it.
-        GameData.Instance.setLiveEventFinished(1);
-        Tap(results.backToMenuButton);
-        TestScene.Run(2f);
-        OpenPanel();
-        LeaderboardHandler board = Tile<LiveEventsHordeTileHandler>("HORDE").GetComponentInChildren<LeaderboardHandler>();
-        Assert.NotEmpty(board.LocalLeaderboardParent.GetComponentsInChildren<LeaderboardPlayerHandler>());
-        Tap(board.GlobalHeader.gameObject);
-        TestScene.Run(1f);
+        LeaveResults(FinishBossFight());
+        LeaderboardHandler board = PlayedBoards("BOSSFIGHT");
         int rows = board.GlobalPlayerPanel.transform.childCount;
         Assert.Contains(board.GlobalPlayerPanel.GetComponentsInChildren<LeaderboardPlayerHandler>(), p => p.Name.text == "Vega");
         board.ResfreshLeaderboard();
@@ -344,7 +357,9 @@ public partial class LiveEventsTests : GameDataTest
     [Fact]
     public void TheRankPointsScaleInWithASpring()
     {
-        LiveEventResultsScreen results = FinishHordeRun();
+        LiveEventResultsScreen results = FinishBossFight();
+        // The screen's own pops of the fight's three rewards are over.
+        TestScene.Run(2f);
         results.StartCoroutine((System.Collections.IEnumerator)typeof(LiveEventResultsScreen).GetMethod("scaleInRankPoints", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(results, new object[] { 0f, 10 }));
         // The wait of the routine ends on the next frame; the reference pop starts with it.
         EngineHost.Step(0.05f);
@@ -352,8 +367,7 @@ public partial class LiveEventsTests : GameDataTest
         iTween.ScaleFrom(reference, new System.Collections.Hashtable { { "scale", Vector3.one * 3f }, { "time", .5f }, { "ignoretimescale", true }, { "easetype", "spring" } });
         TestScene.Run(0.15f);
         Assert.Equal(reference.transform.localScale.x, results.rankPointsEarnedContainer.transform.localScale.x, 3);
-        Tap(results.backToMenuButton);
-        TestScene.Run(2f);
+        LeaveResults(results);
     }
 
     // The engine's running coroutines of the component named like routine.
