@@ -61,13 +61,13 @@ public partial class LiveEventsTests
     // Versus (paid): the fee popup's start brings three opponents named from the board in as ghosts, whose console
     // commands run once the countdown is over; debugendgame true wins the match (its victory panel), whose results'
     // buttons lead back to the menu, where the tile shows its boards. Played again, the player walks up to the
-    // opponents without firing: they outscore him, and the lost match shows its results without the victory panel.
+    // opponents by a drag without firing: they outscore him, and the lost match shows its results without the victory panel.
     [Fact]
     public void VersusPlaysWithTheMatchedOpponentsAsGhosts()
     {
         OpenMenu();
         OpenPanel();
-        GameData.Instance.addCoins(200, "test", false);
+        GameData.Instance.addCoins(1000, "test", false);
         Tap(Tile<LiveEventsVersusTileHandler>("VERSUS").PlayButton);
         GameObject.Find("StartButton").GetComponent<Button>().onClick.Invoke();
         RunUntilGame();
@@ -84,17 +84,24 @@ public partial class LiveEventsTests
         LeaveResults(results);
         PlayedBoards("VERSUS");
 
-        Random.InitState(1);
-        Tap(Tile<LiveEventsVersusTileHandler>("VERSUS").PlayButton);
-        GameObject.Find("StartButton").GetComponent<Button>().onClick.Invoke();
-        RunUntilGame();
-        results = LevelController.Instance.liveEventResultsScreen;
-        for (int i = 0; i < 200 && !results.gameObject.activeSelf; i++)
+        // The match seeds its spawns from the clock and the ghosts' fights are random: a won match is left and played
+        // again, up to five times, until one is lost.
+        bool won = true;
+        for (int match = 0; match < 5 && won; match++)
         {
-            LevelController.Instance.player.GetComponent<TapToMove>().setTarget(GhostController.Instance.getSpawnedGhosts()[0].transform.position);
-            TestScene.Run(1f);
+            if (match > 0) { LeaveResults(results); OpenPanel(); }
+            Tap(Tile<LiveEventsVersusTileHandler>("VERSUS").PlayButton);
+            GameObject.Find("StartButton").GetComponent<Button>().onClick.Invoke();
+            RunUntilGame();
+            results = LevelController.Instance.liveEventResultsScreen;
+            for (int i = 0; i < 4000 && !results.gameObject.activeSelf; i++)
+            {
+                TestScene.Drag(GhostController.Instance.getSpawnedGhosts()[0].transform.position - LevelController.Instance.player.transform.position);
+                EngineHost.Step(0.05f);
+            }
+            won = results.victoryPanel.activeSelf;
         }
-        Assert.False(results.victoryPanel.activeSelf);
+        Assert.False(won);
         Assert.Contains(VersusModeController.Instance.GetScores().Values, score => score > VersusModeController.Instance.GetPlayerScore());
         LeaveResults(results);
     }
