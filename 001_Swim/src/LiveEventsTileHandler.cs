@@ -204,6 +204,7 @@ public class LiveEventsTileHandler : MonoBehaviour
 		SetupChest();
 
 		SetUpTileComponents();
+		ShowRewards();
 
 		UpdateTimerAndPlayButtonActivity();
 		// Stops any search started for the previous event on this tile.

@@ -166,8 +166,8 @@ public partial class LiveEventsTests
         }
     }
 
-    // The boss tile (LiveEventsBossFightTileHandler) shows its level's title, and its info panel the fight's rewards
-    // with their rank points (10, 20, 40). The fight asks for the standard weapon at level 2: the tile shows the
+    // The boss tile (LiveEventsBossFightTileHandler) shows its level's title and its rewards bar, and its info panel
+    // the fight's rewards, with their rank points (10, 20, 40). The fight asks for the standard weapon at level 2: the tile shows the
     // requirement and its play button is off; eventWepReq 0 lifts it for the panel shown next. A lost fight's results
     // lead to the fight again (Again) and back to the menu.
     [Fact]
@@ -177,6 +177,7 @@ public partial class LiveEventsTests
         LiveEventsPanelHandler panel = OpenPanel();
         LiveEventsBossFightTileHandler boss = Tile<LiveEventsBossFightTileHandler>("BOSSFIGHT");
         Assert.Equal("BOSSFIGHT_TITLE_LEVEL_1", boss.TypeTitleText.text);
+        Assert.Equal(new[] { "+10", "+20", "+40" }, boss.RewardRankPoints.Select(t => t.text));
         Tap(boss.InfoButton);
         Assert.Equal(70, ((LiveEventsBossFightInfoPanelHandler)panel.CurrentInfoPanel).RewardProgressBarHandler.getSumRankPointsReward(3));
         Assert.True(boss.RequirementsPanelRoot.activeSelf);
