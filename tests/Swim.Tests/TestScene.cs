@@ -36,13 +36,13 @@ static class TestScene
             Drag((pickup != null ? pickup.transform.position : spot) - LevelController.Instance.player.transform.position);
             UnityEngine.EngineHost.Step(0.05f);
         }
-        UnityEngine.EngineHost.SetMouseButton(0, false);
+        UnityEngine.EngineHost.SetTouches();
     }
 
     // Drags on the screen until the player stands at the spot (at most 20 s), then lets go.
     public static void Walk(UnityEngine.Vector3 spot)
     {
-        for (int i = 0; i < 400 && UnityEngine.Input.GetMouseButton(0) | (spot - LevelController.Instance.player.transform.position).magnitude > 0.5f; i++)
+        for (int i = 0; i < 400 && UnityEngine.Input.touchCount > 0 | (spot - LevelController.Instance.player.transform.position).magnitude > 0.5f; i++)
         {
             Drag(spot - LevelController.Instance.player.transform.position);
             UnityEngine.EngineHost.Step(0.05f);
@@ -54,10 +54,11 @@ static class TestScene
     public static void Drag(UnityEngine.Vector3 way)
     {
         way.y = 0f;
-        bool walk = way.magnitude > 0.3f;
-        if (walk && !UnityEngine.Input.GetMouseButton(0)) UnityEngine.EngineHost.SetMousePosition(new UnityEngine.Vector3(400f, 300f, 0f));
-        else if (walk) UnityEngine.EngineHost.SetMousePosition(new UnityEngine.Vector3(400f, 300f, 0f) + new UnityEngine.Vector3(way.x, way.z, 0f).normalized * 50f);
-        UnityEngine.EngineHost.SetMouseButton(0, walk);
+        if (way.magnitude <= 0.3f) { UnityEngine.EngineHost.SetTouches(); return; }
+        bool down = UnityEngine.Input.touchCount > 0;
+        UnityEngine.Vector2 centre = new UnityEngine.Vector2(400f, 300f);
+        UnityEngine.Vector2 at = down ? centre + (UnityEngine.Vector2)(new UnityEngine.Vector3(way.x, way.z, 0f).normalized * 50f) : centre;
+        UnityEngine.EngineHost.SetTouches(new UnityEngine.Touch { phase = down ? UnityEngine.TouchPhase.Moved : UnityEngine.TouchPhase.Began, position = at });
     }
 
     public static void Run(float seconds, float frame = 0.05f)
