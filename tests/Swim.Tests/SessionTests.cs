@@ -8,8 +8,6 @@ public class SessionTests : GameDataTest
 {
     public SessionTests()
     {
-        // The first scene's LiveEventsController asks for tournaments, which this build lacks: logged, as in the game.
-        EngineHost.RethrowExceptions = false;
         EngineHost.RegisterScene("Game", GameScene.Create);
         Program.CreateFirstScene();
         EngineHost.Step(0f);

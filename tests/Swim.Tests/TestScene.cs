@@ -105,8 +105,6 @@ public abstract class GameDataTest : IDisposable
     {
         System.IO.Directory.CreateDirectory(SaveFolder);
         System.IO.File.WriteAllText(System.IO.Path.Combine(SaveFolder, "playerdata.json"), UnityEngine.JsonUtility.ToJson(new PlayerData { highestCompletedLevel = completedMissions - 1 }));
-        // The first scene's LiveEventsController asks for tournaments, which this build lacks: logged, as in the game.
-        UnityEngine.EngineHost.RethrowExceptions = false;
         UnityEngine.EngineHost.RegisterScene("Game", GameScene.Create);
         Program.CreateFirstScene();
         UnityEngine.EngineHost.Step(0f);
