@@ -2,6 +2,7 @@
 // sets their fields; this class creates them and sets the fields the base's code reads.
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneParts;
 
 public static class BaseScene
 {
@@ -432,19 +433,5 @@ public static class BaseScene
         popup.ActivePurchaser.onPurchaseComplete.AddListener(product => popup.PurchaseCompleted());
         UI<Button>("CloseButton", popupObject).onClick.AddListener(popup.ClosePopup);
         return popup;
-    }
-
-    static GameObject Child(string name, GameObject parent)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        return child;
-    }
-
-    static T UI<T>(string name, GameObject parent) where T : Component
-    {
-        GameObject child = Child(name, parent);
-        child.AddComponent<RectTransform>();
-        return child.AddComponent<T>();
     }
 }

@@ -5,6 +5,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneParts;
 
 public static class DailyRewardsMenu
 {
@@ -211,22 +212,5 @@ public static class DailyRewardsMenu
             running = rewards.calendarName;
         }
         popup.SetActive(running != string.Empty && running != GameData.Instance.getLastSawCalendarPopup());
-    }
-
-    static GameObject Child(string name, GameObject parent)
-    {
-        GameObject child = new GameObject(name);
-        if (parent != null)
-        {
-            child.transform.SetParent(parent.transform, false);
-        }
-        return child;
-    }
-
-    static T UI<T>(string name, GameObject parent) where T : Component
-    {
-        GameObject child = Child(name, parent);
-        child.AddComponent<RectTransform>();
-        return child.AddComponent<T>();
     }
 }

@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneParts;
 
 public static class GalaxyMenu
 {
@@ -232,19 +233,5 @@ public static class GalaxyMenu
         continueButton.onClick.AddListener(panel.OnContinueClicked);
         panel.ContinueButton = continueButton.gameObject;
         return panel;
-    }
-
-    static GameObject Child(string name, GameObject parent)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        return child;
-    }
-
-    static T UI<T>(string name, GameObject parent) where T : Component
-    {
-        GameObject child = Child(name, parent);
-        child.AddComponent<RectTransform>();
-        return child.AddComponent<T>();
     }
 }

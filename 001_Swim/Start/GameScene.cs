@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
 using UnityStandardAssets.Characters.ThirdPerson;
+using static SceneParts;
 
 public static class GameScene
 {
@@ -916,19 +917,5 @@ public static class GameScene
         feed.tilePrefab.killSourceImage = UI<Image>("Source", tile);
         feedObject.SetActive(true);
         return feed;
-    }
-
-    static GameObject Child(string name, GameObject parent)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        return child;
-    }
-
-    static T UI<T>(string name, GameObject parent) where T : Component
-    {
-        GameObject child = Child(name, parent);
-        child.AddComponent<RectTransform>();
-        return child.AddComponent<T>();
     }
 }

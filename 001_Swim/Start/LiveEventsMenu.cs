@@ -6,6 +6,7 @@ using System;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneParts;
 
 public static class LiveEventsMenu
 {
@@ -287,19 +288,5 @@ public static class LiveEventsMenu
                 field.SetValue(component, new Sprite());
             }
         }
-    }
-
-    static GameObject Child(string name, GameObject parent)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        return child;
-    }
-
-    static T UI<T>(string name, GameObject parent) where T : Component
-    {
-        GameObject child = Child(name, parent);
-        child.AddComponent<RectTransform>();
-        return child.AddComponent<T>();
     }
 }

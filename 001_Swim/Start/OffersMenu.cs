@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneParts;
 
 public static class OffersMenu
 {
@@ -90,19 +91,5 @@ public static class OffersMenu
         popup.SpecialOfferTile = specialTile;
         popup.CustomOfferTile = customTile;
         holder.SetActive(true);
-    }
-
-    static GameObject Child(string name, GameObject parent)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        return child;
-    }
-
-    static T UI<T>(string name, GameObject parent) where T : Component
-    {
-        GameObject child = Child(name, parent);
-        RectTransform rect = child.AddComponent<RectTransform>();
-        return typeof(T) == typeof(RectTransform) ? rect as T : child.AddComponent<T>();
     }
 }

@@ -10,6 +10,7 @@ using Swim.Social;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
+using static SceneParts;
 
 public static class Program
 {
@@ -189,19 +190,6 @@ public static class Program
     /// </summary>
     static void CreateSpaceBaseInMenu()
     {
-        GameObject Child(string name, GameObject parent)
-        {
-            GameObject child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            return child;
-        }
-        T UI<T>(string name, GameObject parent) where T : Component
-        {
-            GameObject child = Child(name, parent);
-            child.AddComponent<RectTransform>();
-            return child.AddComponent<T>();
-        }
-
         UnityEngine.Object.Instantiate(Resources.Load("Config/BaseBuildingConfig"));
 
         GameObject menu = new GameObject("MenuCanvas");

@@ -3,6 +3,7 @@
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneParts;
 
 public static class ShopMenu
 {
@@ -58,19 +59,5 @@ public static class ShopMenu
 
         ShopManager.Instance.Popup = popup;
         ShopManager.Instance.ShopPanel = panel;
-    }
-
-    static GameObject Child(string name, GameObject parent)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        return child;
-    }
-
-    static T UI<T>(string name, GameObject parent) where T : Component
-    {
-        GameObject child = Child(name, parent);
-        child.AddComponent<RectTransform>();
-        return child.AddComponent<T>();
     }
 }

@@ -42,7 +42,7 @@ static class TestScene
     // Drags on the screen until the player stands at the spot (at most 20 s), then lets go.
     public static void Walk(UnityEngine.Vector3 spot)
     {
-        for (int i = 0; i < 400 && UnityEngine.Input.touchCount > 0 | (spot - LevelController.Instance.player.transform.position).magnitude > 0.5f; i++)
+        for (int i = 0; i < 400 && (UnityEngine.Input.touchCount > 0 || (spot - LevelController.Instance.player.transform.position).magnitude > 0.5f); i++)
         {
             Drag(spot - LevelController.Instance.player.transform.position);
             UnityEngine.EngineHost.Step(0.05f);
