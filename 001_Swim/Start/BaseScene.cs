@@ -135,6 +135,7 @@ public static class BaseScene
         repairPanel.BuildUpgradeButton = UI<Button>("RepairButton", repair);
         UI<Text>("Text", repairPanel.BuildUpgradeButton.gameObject);
         repairPanel.BuildUpgradeButton.onClick.AddListener(repairPanel.RepairPressed);
+        UI<Button>("CloseButton", repair).onClick.AddListener(repairPanel.HideRepairSlotBuildingPanel);
         controller.RepairBuildingPanel = repair;
 
         GameObject inProgress = Child("UpgradeInProgressPanel", ui);
@@ -343,6 +344,7 @@ public static class BaseScene
         popupObject.SetActive(false);
         BaseBuildingCrateCraftingPopupHandler popup = popupObject.AddComponent<BaseBuildingCrateCraftingPopupHandler>();
         popup.BaseControllerRef = controller;
+        UI<Button>("CloseButton", popupObject).onClick.AddListener(popup.Close);
 
         GameObject completeObject = Child("CrateCompleteNowPanel", parent);
         completeObject.SetActive(false);

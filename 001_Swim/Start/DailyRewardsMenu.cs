@@ -122,6 +122,7 @@ public static class DailyRewardsMenu
         tile.dayText = UI<Text>("Day", tile.holderPanel);
         tile.amountText = UI<Text>("Amount", tile.holderPanel);
         tile.focusPanel = Child("Focus", tile.holderPanel);
+        tile.focusPanel.SetActive(false);
         tile.colorPanel = UI<Image>("Back", tile.holderPanel);
         EngineHost.AddPersistentListener(prefab.AddComponent<Button>().onClick, tile.Select);
         return prefab;

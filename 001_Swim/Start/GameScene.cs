@@ -10,14 +10,15 @@ using static SceneParts;
 
 public static class GameScene
 {
-    /// <summary>The player's attack as the player's prefab holds it: a ranged shot with the active weapon's bullet.</summary>
     /// <summary>How long the intro ship's fly-in lasts before its clip fires ActivateRotation.</summary>
     const float IntroFlyInSeconds = 10f;
+    /// <summary>The player's attack as the player's prefab holds it: a ranged shot with the active weapon's bullet.</summary>
     const string PlayerAttack = "{\"_specs\": {\"damage\": 12, \"range\": 8, \"isMeleeAttack\": false, \"attackInterval\": 0.3, \"bulletSpeed\": 20}}";
 
     /// <summary>
     /// The level: its controller with the enemy spawner, spawn points and music; the player; the HUD and screens;
-    /// and the current mission's objectives and star conditions, as its data names them.
+    /// and the current mission's objectives and star conditions, as its data names them. A new player's first load
+    /// builds only the intro.
     /// </summary>
     public static void Create()
     {

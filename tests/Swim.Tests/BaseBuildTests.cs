@@ -410,6 +410,29 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.True(controller.ExitToMenuPopupScreen.gameObject.activeSelf);
     }
 
+    // The repair panel's close button closes it, also after the gem shop was opened from it (too few crystals and
+    // gems) and closed.
+    [Fact]
+    public void RepairPanelCloseButton_ClosesItAfterTheGemShop()
+    {
+        BaseBuilderSlotData damaged = Slot(2, BaseBuildingType.BUILDING_STANDARD_A, 2);
+        damaged.IsDisabled = true;
+        Open(0, 0, 0, damaged);
+        Tap(2);
+        Click(GameObject.Find("RepairButton"));
+        BaseBuildingRepairPanel repair = controller.RepairBuildingPanel.GetComponent<BaseBuildingRepairPanel>();
+        Click(repair.BuildUpgradeButton.gameObject);
+        Click(controller.BaseBuildingPopup.firstButtonText.transform.parent.gameObject);
+        Assert.True(controller.GemsShopPanel.activeSelf);
+        EngineHost.SetKey(KeyCode.Escape, true);
+        EngineHost.SetKey(KeyCode.Escape, false);
+        EngineHost.Step(0.05f);
+        Assert.False(controller.GemsShopPanel.activeSelf);
+        Assert.True(controller.RepairBuildingPanel.activeSelf);
+        Click(repair.GetComponentsInChildren<Button>().Single(b => b.name == "CloseButton").gameObject);
+        Assert.False(controller.RepairBuildingPanel.activeSelf);
+    }
+
     // J16: the base's crate button while the Crate Builder is being built shows its hint instead of the popup.
     [Fact]
     public void CrateButtonWhileCrateBuilderIsBuilt_ShowsTheHint()

@@ -83,6 +83,9 @@ public class BaseCrateTests : GameDataTest
         // The opened chest's button closes it.
         ButtonOf(slot.ChestOpeningPanel, "ContinueButton").onClick.Invoke();
         Assert.False(slot.ChestOpeningPanel.gameObject.activeSelf);
+        // The popup's close button closes it after the chest.
+        Tap(ButtonOf(controller.BaseBuildingCrateCraftingPopup, "CloseButton").gameObject);
+        Assert.False(controller.BaseBuildingCrateCraftingPopup.gameObject.activeSelf);
 
         EngineHost.Reset();
         GameData saved = new GameObject("GameCore").AddComponent<GameData>();

@@ -87,7 +87,8 @@ public class DailyRewardTests : GameDataTest
         Assert.False(panel.rewardClaimTile.claimPanel.activeSelf);
     }
 
-    // J6: the calendar opens on today (day 3); today is claimed, then the missed day 1, tapped, is bought back with gems.
+    // J6: the calendar opens on today (day 3), its frame on that day alone; today is claimed, then the missed day 1,
+    // tapped (the frame moves to it), is bought back with gems.
     [Fact]
     public void Calendar_ClaimToday_ThenBuyBackMissedDay()
     {
@@ -95,12 +96,17 @@ public class DailyRewardTests : GameDataTest
         OpenMenu();
         DailyRewardPanel panel = OpenPanel("EventRewardsButton", "EventRewardsPanel");
         Assert.Equal("TODAY_REWARD", panel.rewardClaimTile.ribbonText.text);
+        Func<int, bool> focused = day => panel.rewardsPanels.GetChild(day).GetComponent<DailyRewardTile>().focusPanel.activeSelf;
+        Assert.Equal(new[] { false, false, true, false, false }, new[] { focused(0), focused(1), focused(2), focused(3), focused(4) });
+
         Tap(panel, "ClaimButton");
         Assert.Equal(7, GameData.Instance.getGems());
         Assert.True(GameData.Instance.IsCalendarCollected("2"));
 
         GameData.Instance.addGems(5, "test", false);
         panel.rewardsPanels.GetChild(0).GetComponent<Button>().onClick.Invoke();
+        Assert.True(focused(0));
+        Assert.False(focused(3));
         Assert.Equal("MISSED_REWARD", panel.rewardClaimTile.ribbonText.text);
         Assert.Equal("10", panel.rewardClaimTile.gemsAmount.text);
         Tap(panel, "ClaimButton");
