@@ -310,6 +310,7 @@ public static class BaseScene
         snap.CrystalsFirstElement = Child("Crystals", snap.contentPanel.gameObject).AddComponent<RectTransform>();
         snap.GemsFirstElement = Child("Gems", snap.contentPanel.gameObject).AddComponent<RectTransform>();
         snap.BlackBackgroundClickable = UI<Image>("Background", shop).gameObject;
+        snap.BlackBackgroundClickable.AddComponent<Button>().onClick.AddListener(controller.HideGemsShop);
 
         GameObject tileObject = Child("CrystalsForGemsTile", snap.CrystalsFirstElement.gameObject);
         BaseShopCrystalsForGemsTileHandler tile = tileObject.AddComponent<BaseShopCrystalsForGemsTileHandler>();

@@ -411,7 +411,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
     }
 
     // The repair panel's close button closes it, also after the gem shop was opened from it (too few crystals and
-    // gems) and closed.
+    // gems) and closed by a tap on its background.
     [Fact]
     public void RepairPanelCloseButton_ClosesItAfterTheGemShop()
     {
@@ -424,9 +424,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Click(repair.BuildUpgradeButton.gameObject);
         Click(controller.BaseBuildingPopup.firstButtonText.transform.parent.gameObject);
         Assert.True(controller.GemsShopPanel.activeSelf);
-        EngineHost.SetKey(KeyCode.Escape, true);
-        EngineHost.SetKey(KeyCode.Escape, false);
-        EngineHost.Step(0.05f);
+        Click(controller.GemsShopPanel.GetComponent<BaseShpPanelSnapHandler>().BlackBackgroundClickable);
         Assert.False(controller.GemsShopPanel.activeSelf);
         Assert.True(controller.RepairBuildingPanel.activeSelf);
         Click(repair.GetComponentsInChildren<Button>().Single(b => b.name == "CloseButton").gameObject);
