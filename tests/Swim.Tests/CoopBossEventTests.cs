@@ -131,19 +131,20 @@ public class CoopBossEventTests : GameDataTest
         Assert.True(GameData.Instance.getLiveEventBestTime(5) > 0);
     }
 
-    // The player's fire hurts the event's Rhino; the player's death ends the boss fight as a failure that keeps the rewards
-    // its damage reached.
+    // The player's fire hurts the event's Rhino; walked at the Rhino, the player is killed by it, which ends the boss fight
+    // as a failure that keeps the rewards its damage reached.
     [Fact]
     public void PlayersDeathEndsTheBossFightWithTheRewardsReached()
     {
+        Random.InitState(3);
         Join(Event("BOSSFIGHT", "Config/LiveEvents/BOSSFIGHT/BossFightEventMapConfig01", 5));
         HealthHandler bossHealth = Object.FindObjectOfType<BossBehaviour>().GetComponent<HealthHandler>();
         UnityEngine.UI.Button attack = GameObject.Find("AttackButton").GetComponent<UnityEngine.UI.Button>();
         for (int i = 0; i < 200 && bossHealth.getHealth() == 1000; i++) { attack.onClick.Invoke(); EngineHost.Step(0.05f); }
         Assert.True(bossHealth.getHealth() < 1000);                 // the player's fire hurts the Rhino
         bossHealth.getHit(Vector3.zero, 700, DamageType.TYPE_NORMAL, LevelController.Instance.player);
-        HealthHandler player = LevelController.Instance.player.GetComponent<HealthHandler>();
-        player.getHit(Vector3.zero, player.getMaxHealth(), DamageType.TYPE_NORMAL, null);
+        Transform boss = bossHealth.transform, player = LevelController.Instance.player.transform;
+        for (int i = 0; i < 3000 && !player.GetComponent<HealthHandler>().isDead(); i++) { TestScene.Drag(boss.position - player.position); EngineHost.Step(0.05f); }
         TestScene.Run(3f);
 
         Assert.True(Results().resultsPanel.activeSelf);

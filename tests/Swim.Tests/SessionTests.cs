@@ -123,6 +123,30 @@ public class SessionTests : GameDataTest
         Assert.True(Results().successPanel.activeSelf);
     }
 
+    // Walked at mission 3's Rhino, the player stops at its face, where the Rhino's charge and breath hurt it until it dies:
+    // the mission is lost.
+    [Fact]
+    public void BossMissionIsLostByWalkingAtTheRhino()
+    {
+        Random.InitState(1);
+        GameData.Instance.setSessionDataForLevel(2, null);
+        TransitionManager.Instance.transitionTo("Game");
+        TestScene.Run(2f);
+        Tap("SkipButton");
+        Transform boss = Object.FindObjectOfType<BossBehaviour>().transform;
+        Transform player = LevelController.Instance.player.transform;
+        HealthHandler health = player.GetComponent<HealthHandler>();
+        for (int i = 0; i < 3000 && !health.isDead(); i++)
+        {
+            TestScene.Drag(boss.position - player.position);
+            EngineHost.Step(0.05f);
+            if (i == 100) Assert.InRange(Vector3.Distance(boss.position, player.position), 2f, 2.1f);   // at the 2×2×3 body's face, not in it
+        }
+        TestScene.Run(3f);
+        Assert.True(health.isDead());
+        Assert.True(Results().failurePanel.activeSelf);
+    }
+
     // The player's death fails the mission: no progress, but what was picked up is still granted.
     [Fact]
     public void PlayersDeathFailsTheMission()

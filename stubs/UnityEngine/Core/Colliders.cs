@@ -41,6 +41,11 @@ namespace UnityEngine
 			get { return m_Enabled && !m_Destroyed && m_GameObject != null && m_GameObject.IsLive; }
 		}
 
+		public Rigidbody attachedRigidbody
+		{
+			get { return AttachedRigidbody; }
+		}
+
 		// The nearest Rigidbody on this object or above it.
 		internal Rigidbody AttachedRigidbody
 		{

@@ -44,6 +44,11 @@ namespace UnityEngine
 		{
 			get { return m_Collider != null ? m_Collider.transform : null; }
 		}
+
+		public float distance
+		{
+			get { return m_Distance; }
+		}
 	}
 
 	// What OnCollisionEnter/Stay/Exit receive: the other side of the contact.
