@@ -548,12 +548,13 @@ public static class GameScene
         }
         if (handler is ObjectiveDefendTarget)
         {
-            // The targets: one, or a charger each side for the chargers; their wrecks and explosions.
+            // The targets: one, or a charger each side for the chargers; their health bars, wrecks and explosions.
             int targets = handler is ObjectiveDefendChargers ? 2 : 1;
             HealthHandler[] health = new HealthHandler[targets];
             AttackTarget[] attack = new AttackTarget[targets];
             ParticleSystem[] explosions = new ParticleSystem[targets];
             GameObject[] wrecks = new GameObject[targets];
+            Image[] bars = new Image[targets];
             for (int i = 0; i < targets; i++)
             {
                 GameObject target = Child("Target" + i, prefab);
@@ -566,8 +567,9 @@ public static class GameScene
                 explosions[i] = Child("Explosion", target).AddComponent<ParticleSystem>();
                 wrecks[i] = Child("Wreck", target);
                 wrecks[i].SetActive(false);
+                bars[i] = UI<Image>("HealthBar", target);
             }
-            ((ObjectiveDefendTarget)handler).healthBase = new Image[0];
+            ((ObjectiveDefendTarget)handler).healthBase = bars;
             FieldInfo[] fields = { typeof(ObjectiveDefendTarget).GetField("_healthHandler", BindingFlags.Instance | BindingFlags.NonPublic), typeof(ObjectiveDefendTarget).GetField("_attackTarget", BindingFlags.Instance | BindingFlags.NonPublic), typeof(ObjectiveDefendTarget).GetField("_explosionEffect", BindingFlags.Instance | BindingFlags.NonPublic), typeof(ObjectiveDefendTarget).GetField("_destroyedEffect", BindingFlags.Instance | BindingFlags.NonPublic) };
             object[] values = { health, attack, explosions, wrecks };
             for (int i = 0; i < fields.Length; i++) fields[i].SetValue(handler, values[i]);
@@ -588,6 +590,8 @@ public static class GameScene
             ((ObjectiveDestroySwarm)handler).nestPrefab = Child("Nest", prefab);
             ((ObjectiveDestroySwarm)handler).nestColapsedPrefab = Child("NestCollapsed", prefab);
             ((ObjectiveDestroySwarm)handler).nestColapsedPrefab.SetActive(false);
+            // The swarm is one wave: the size CoopEnemySpawner, "taken from Spawner", gives a wave by default.
+            prefab.GetComponent<EnemySpawner>().enemiesToSpawn = 3;
         }
         if (handler is ObjectiveCrystals)
         {

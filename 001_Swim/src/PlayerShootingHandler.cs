@@ -5,8 +5,10 @@ using UnityEngine.UI;
 /// <summary>
 /// The player's weapon: an AttackHandler that fires the active weapon's pooled bullets. A ghost's
 /// weapon fires on its own at the target its AI sets (auto attack); the human player's weapon aims
-/// at the nearest hostile in range and fires one shot per tap of the attack button. Each shot heats
-/// the weapon; an overheated weapon does not fire until it has cooled below the limit.
+/// at the nearest of the other side in range (hostiles, or in versus, where the player is the
+/// hostile, the ghosts) and fires one shot per tap of the attack button. A bullet carries its
+/// shooter's side. Each shot heats the weapon; an overheated weapon does not fire until it has
+/// cooled below the limit.
 /// </summary>
 public class PlayerShootingHandler : AttackHandler
 {
@@ -29,10 +31,12 @@ public class PlayerShootingHandler : AttackHandler
     private bool _autoAttack;
     private bool _attackRequested;
     private float _customDamageMultiplier = 1f;
+    private HealthHandler _healthHandler;
 
     protected override void Start()
     {
         base.Start();
+        _healthHandler = GetComponent<HealthHandler>();
         if (_activeWeapon == null)
         {
             _activeWeapon = GameData.Instance.getActiveWeapon();
@@ -52,7 +56,8 @@ public class PlayerShootingHandler : AttackHandler
 
         if (!_autoAttack)
         {
-            _target = LevelInfo.Instance != null ? LevelInfo.Instance.findClosestPriorityAdjusted(transform.position, false, HealthType.TYPE_HOSTILE, getRange()) : null;
+            HealthType enemyType = _healthHandler != null && _healthHandler.type == HealthType.TYPE_HOSTILE ? HealthType.GHOST : HealthType.TYPE_HOSTILE;
+            _target = LevelInfo.Instance != null ? LevelInfo.Instance.findClosestPriorityAdjusted(transform.position, false, enemyType, getRange()) : null;
         }
 
         bool overheated = _overheatHandler.OverheatWeaponTemperature > 0f && _overheatHandler.WeaponTemperature >= _overheatHandler.OverheatWeaponTemperature;
@@ -91,7 +96,12 @@ public class PlayerShootingHandler : AttackHandler
 
     protected override GameObject getBullet()
     {
-        return _activeWeapon == null ? null : ListConfig<WeaponSpecs, WeaponIds>.getFromPool(_activeWeapon.id);
+        GameObject bullet = _activeWeapon == null ? null : ListConfig<WeaponSpecs, WeaponIds>.getFromPool(_activeWeapon.id);
+        if (bullet != null && _healthHandler != null)
+        {
+            bullet.GetComponent<BulletHandler>().type = _healthHandler.type;
+        }
+        return bullet;
     }
 
     public void setActiveWeapon(WeaponSpecs weapon)

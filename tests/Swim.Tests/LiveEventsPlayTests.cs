@@ -58,10 +58,11 @@ public partial class LiveEventsTests
         LeaveResults(LevelController.Instance.liveEventResultsScreen);
     }
 
-    // Versus (paid): the fee popup's start brings three opponents named from the board in as ghosts, whose console
-    // commands run once the countdown is over; debugendgame true wins the match (its victory panel), whose results'
-    // buttons lead back to the menu, where the tile shows its boards. Played again, the player walks up to the
-    // opponents by a drag without firing: they outscore him, and the lost match shows its results without the victory panel.
+    // Versus (paid): the fee popup's start brings three opponents named from the board in as ghosts; the player walks at
+    // the nearest by a drag, tapping AttackButton, till the time is up: his shots kill them, each kill counted for him on
+    // the board, and his kills win the match (its victory panel), whose results' buttons lead back to the menu, where the
+    // tile shows its boards. Played again, the player walks up to the opponents by a drag without firing: they outscore
+    // him, and the lost match shows its results without the victory panel.
     [Fact]
     public void VersusPlaysWithTheMatchedOpponentsAsGhosts()
     {
@@ -73,14 +74,22 @@ public partial class LiveEventsTests
         RunUntilGame();
         Assert.Equal(3, GhostNames().Length);
         Assert.All(GhostNames(), name => Assert.Contains(name, BoardNames));
-        TestScene.Run(4f);
-        Assert.True(ConsoleCommandManager.RunConsoleCommand("gkill"));
-        Assert.True(ConsoleCommandManager.RunConsoleCommand("gres"));
-        Assert.True(ConsoleCommandManager.RunConsoleCommand("gmov"));
-        ConsoleCommandManager.RunConsoleCommand("debugendgame true");
         LiveEventResultsScreen results = LevelController.Instance.liveEventResultsScreen;
+        Button attack = GameObject.Find("AttackButton").GetComponent<Button>();
+        for (int i = 0; i < 4000 && !results.gameObject.activeSelf; i++)
+        {
+            Vector3 at = LevelController.Instance.player.transform.position;
+            GameObject ghost = GhostController.Instance.getSpawnedGhosts().OrderBy(g => g.GetComponent<HealthHandler>().isDead()).ThenBy(g => (g.transform.position - at).sqrMagnitude).First();
+            attack.onClick.Invoke();
+            TestScene.Drag(ghost.transform.position - at);
+            EngineHost.Step(0.05f);
+        }
         Assert.True(results.victoryPanel.activeSelf);
         Tap(results.victoryPanel);
+        TestScene.Run(6f);
+        LiveEventTopPlayerObject top = results.versusScoreContainer.boardScoreItems[0];
+        Assert.Equal(new[] { GameData.Instance.getPlayerName(), VersusModeController.Instance.GetPlayerScore().ToString() }, new[] { top.nick.text, top.score.text });
+        Assert.True(VersusModeController.Instance.GetPlayerScore() > 0);
         LeaveResults(results);
         PlayedBoards("VERSUS");
 

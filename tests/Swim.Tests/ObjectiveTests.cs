@@ -145,47 +145,6 @@ public class ObjectiveTests : GameDataTest
         Assert.All(robots, p => Assert.Equal(6f, new Vector2(p.x, p.z).magnitude, 3));
     }
 
-    // The swarm's spawner sends its enemies (pooled from the enemy specs) once the player enters
-    // the circle; when they are all killed the bomb is planted in the circle and the nest blows up.
-    [Fact]
-    public void J11_SwarmCompletesOnceItsEnemiesAreKilledAndTheBombIsPlanted()
-    {
-        Level();
-        var enemy = EngineHost.CreatePrefab("enemy");
-        var specs = ScriptableObject.CreateInstance<ListConfig<EnemySpecs, EnemyIds>>();
-        specs.list.Add(null);
-        specs.list.Add(new EnemySpecs { prefab = enemy, initialPoolSize = 2 });
-        EngineHost.SetResource("Config/Lists/EnemySpecs", specs);
-        ListConfig<EnemySpecs, EnemyIds>.createPools(null);
-
-        var swarm = Objective<ObjectiveDestroySwarm>(new Vector3(10f, 0f, 0f), o =>
-        {
-            o.bombPlantingTime = 1f;
-            o.nestPrefab = new GameObject("nest");
-            o.nestColapsedPrefab = new GameObject("collapsed");
-            var spawner = o.GetComponent<EnemySpawner>();
-            spawner.enemies = new[] { (EnemyIds)1 };
-            spawner.enemiesToSpawn = 2;
-            spawner.spawnInterval = 0.1f;
-        });
-        Play();
-        StandIn(swarm, 0.5f);
-        var spawned = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name.StartsWith("enemy")).ToArray();
-        Assert.Equal(2, spawned.Length);
-        Assert.Equal(0f, swarm.GetProgress());
-
-        TestScene.Run(1.5f);
-        Assert.False(swarm.IsFinished());
-        foreach (var t in spawned) t.gameObject.SetActive(false);
-        TestScene.Run(1.2f);
-        Assert.True(swarm.IsFinished());
-        Assert.False(LevelEnded);
-        TestScene.Run(1.6f);
-        Assert.False(swarm.nestPrefab.activeSelf);
-        Assert.True(swarm.nestColapsedPrefab.activeSelf);
-        Assert.True(LevelEnded);
-    }
-
     // The crystals (optional) are three piles at the level's spawns, each picked up in its circle
     // and counted; the base objective counts the kills made while it is active.
     [Fact]
@@ -300,7 +259,8 @@ public class ObjectiveTests : GameDataTest
 
     // The shipped missions from the first on (the intro skipped), each reached by the results screen's Continue, the player
     // walking to each objective by a drag: mission 1's capture area
-    // with its crystals, the tracker's rows and its three stars; mission 2's air drop and defended target; mission 3 (a boss
+    // with its crystals, the tracker's rows and its three stars; mission 2's swarm (its wave fought down, the bomb planted), air
+    // drop and defended target, and its three stars; mission 3 (a boss
     // mission, its cutscene skipped); mission 4's defended chargers and poisonous factory.
     [Fact]
     public void J11_J12_ShippedMissionsCompleteTheirObjectivesListsAndStars()
@@ -324,12 +284,15 @@ public class ObjectiveTests : GameDataTest
         Assert.Equal(1, GameData.Instance.getSessionLevel());
         Assert.IsType<ObjectiveActivateAirDrop>(Handler(0));
         Assert.Same(Handler(0).transform, ((ObjectiveArrow)LevelController.Instance.player.GetComponent<PlayerController>().objectiveIndicator).getTargetObjective());
+        Stand(2, 12f);
+        Assert.True(((ObjectiveDestroySwarm)Handler(2)).nestColapsedPrefab.activeSelf);
         Stand(0, 3.5f);
         Assert.True(((IObjectiveHandler)Handler(0)).IsFinished());
         Stand(1, 10.5f);
         Assert.True(((IObjectiveHandler)Handler(1)).IsFinished());
         TestScene.Run(6f);
         Assert.True(Results().successPanel.activeSelf);
+        Assert.All(Results().stars, star => Assert.True(star.CompletedStar.activeSelf));
 
         Tap("Continue");
         Tap("SkipButton");
