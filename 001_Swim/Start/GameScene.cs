@@ -212,10 +212,13 @@ public static class GameScene
         results.chestOpeningPanel.gameObject.SetActive(false);
         UI<Button>("ChestContinue", results.chestOpeningPanel.gameObject).onClick.AddListener(results.chestOpeningPanel.ContinueClicked);
 
-        // The popup wakes with the screen (its board makes its league list then); showHordeResults hides it.
+        // The popup, closed until Continue, shows the sender's board, which is beside it: sendScore switches the board
+        // on, and it stays on while the score's answers are on their way.
         results.leaderboardsPopup = Child("LeaderboardsPopup", screen);
+        results.leaderboardsPopup.SetActive(false);
         HordeSendLeaderboardScore sender = screen.AddComponent<HordeSendLeaderboardScore>();
-        sender.leaderboardHandler = CreateLeaderboard(results.leaderboardsPopup);
+        sender.leaderboardHandler = CreateLeaderboard(screen);
+        sender.leaderboardHandler.gameObject.SetActive(false);
         sender.leaderboardsResultPopup = results.leaderboardsPopup;
         sender.leaderboardsResultPopupScript = results.leaderboardsPopup.AddComponent<LeaderboardsResultPopup>();
         sender.leaderboardsResultPopupScript.leaderboardHandler = sender.leaderboardHandler;
@@ -231,17 +234,6 @@ public static class GameScene
         sender.continueButtonImage = UI<Image>("Image", sender.continueButton.gameObject);
         sender.continueButtonImageTop = UI<Image>("Top", sender.continueButton.gameObject);
         return results;
-    }
-
-    // A results screen's rank-up popup, closed until a rank-up is due; its Continue closes it and goes on where the
-    // screen's button was going.
-    static GameObject CreateRankUpPopup(GameObject screen)
-    {
-        GameObject popup = Child("RankUpPopup", screen);
-        RankUpRewardPanel panel = popup.AddComponent<RankUpRewardPanel>();
-        UI<Button>("Continue", popup).onClick.AddListener(() => { popup.SetActive(false); panel.OnContinue(); });
-        popup.SetActive(false);
-        return popup;
     }
 
     // A leaderboard panel with its throbber and the local board (rows of players grouped under their rewards).
@@ -447,8 +439,11 @@ public static class GameScene
         results.objectsToHide = new List<GameObject> { GameObject.Find("ActionButtons") };
         results.versusScoreContainer = CreateBoard("VersusScores", results.resultsPanel);
         results.versusScoreContainer.isVersus = false;
+        // The popup, closed until Continue, shows the sender's board, which is beside it (as on the horde's screen).
         results.leaderboardsPopup = Child("LeaderboardsPopup", screen);
-        LeaderboardHandler popupBoard = CreateLeaderboard(results.leaderboardsPopup);
+        results.leaderboardsPopup.SetActive(false);
+        LeaderboardHandler popupBoard = CreateLeaderboard(screen);
+        popupBoard.gameObject.SetActive(false);
         UI<Button>("BackToMenu", results.leaderboardsPopup).onClick.AddListener(results.backToMenu);
         results.backToMenuButton = UI<Button>("BackToMenuButton", results.resultsPanel).gameObject;
         results.backToMenuButton.GetComponent<Button>().onClick.AddListener(results.backToMenu);
@@ -755,19 +750,7 @@ public static class GameScene
         BossFightEventRewardProgressBar bar = barObject.AddComponent<BossFightEventRewardProgressBar>();
         bar.fillbar = UI<Image>("Fill", barObject);
         bar.fillbar.GetComponent<RectTransform>().sizeDelta = new Vector2(400f, 40f);
-        for (int i = 0; i < 3; i++)
-        {
-            RewardProgressBar.RewardContainer container = new RewardProgressBar.RewardContainer();
-            container.rewardContainer = Child("Reward" + i, barObject);
-            container.rewardContainer.AddComponent<RectTransform>().sizeDelta = new Vector2(60f, 60f);
-            container.rewardBG = UI<Image>("Background", container.rewardContainer);
-            container.rewardIcon = UI<Image>("Icon", container.rewardContainer);
-            container.checkmark = Child("Checkmark", container.rewardContainer);
-            container.checkmark.SetActive(false);
-            container.archievedParticle = Child("Achieved", container.rewardContainer);
-            container.archievedParticle.SetActive(false);
-            bar.rewardContainers.Add(container);
-        }
+        RewardContainers(bar);
         barObject.SetActive(true);
 
         GameObject mode = Child("BossFightMode", level);

@@ -16,7 +16,7 @@ public static class LiveEventsMenu
     /// <summary>
     /// The live events panel ("LiveEventsPanel", closed until "LiveEventsButton" opens it) with its tile container
     /// in a scroll view, the group tile prefab, the entry fee popup, the loading and waiting-for-results panels, the
-    /// rank points, the chest switcher and the 3d backgrounds of the event tiles.
+    /// rank points with the rank-up popup, the chest switcher and the 3d backgrounds of the event tiles.
     /// </summary>
     public static void Create()
     {
@@ -48,6 +48,10 @@ public static class LiveEventsMenu
         panel.HordeBackgroundsHandler = CreateBackgrounds("HordeBackgrounds", canvas);
         panel.BossFightsBackgroundsHandler = CreateBackgrounds("BossFightBackgrounds", canvas);
         panel.CustomEventBackgroundsHandler = CreateBackgrounds("CustomEventBackgrounds", canvas);
+        // A claim that raises the rank opens the rank-up popup of the panel's rank points.
+        panel.rankPointsHandler = UI<RankPointsHandler>("RankPoints", panelObject);
+        panel.rankPointsHandler.RankUpPopup = CreateRankUpPopup(panelObject);
+        Fill(panel.rankPointsHandler);
         Fill(panel);
         panel.WaitingForRewardsPanel.SetActive(false);
 
@@ -135,6 +139,7 @@ public static class LiveEventsMenu
         EngineHost.AddPersistentListener(tile.InfoButton.GetComponent<Button>().onClick, tile.ClickInfo);
         tile.InfoPanel = CreateInfoPanel<LiveEventsInfoPanelHandler>();
         tile.LeaderboardsPrefab = CreateLeaderboard(EngineHost.CreatePrefab("Leaderboards")).gameObject;
+        tile.RewardProgressBarHandler = CreateRewardBar(prefab);
         tile.RewardRankPoints = new[] { UI<Text>("RankPoints1", prefab), UI<Text>("RankPoints2", prefab), UI<Text>("RankPoints3", prefab) };
         tile.leagueColor = new[] { Color.gray, new Color(0f, 1f, 0f), new Color(0f, 0f, 1f), new Color(1f, 0f, 1f), new Color(1f, 0.92f, 0.016f) };
         tile.LeaderboardLocalScrollRectExtendedRef = UI<ScrollRectExtended>("LocalScroll", prefab);
@@ -176,9 +181,21 @@ public static class LiveEventsMenu
         GameObject token = EngineHost.CreatePrefab("LiveEventToken");
         info.TokenPrefab = token.AddComponent<LiveEventTokenHandler>();
         Fill(info.TokenPrefab);
+        // An info panel with a rewards bar (the boss fight's) lists the rewards on it.
+        FieldInfo bar = typeof(T).GetField("RewardProgressBarHandler");
+        if (bar != null) bar.SetValue(info, CreateRewardBar(prefab));
         Fill(info);
         EngineHost.AddPersistentListener(UI<Button>("CloseButton", prefab).onClick, info.ClosePanel);
         return info;
+    }
+
+    // A tile's or an info panel's rewards bar with its three reward containers.
+    static RewardProgressBar CreateRewardBar(GameObject parent)
+    {
+        RewardProgressBar bar = UI<RewardProgressBar>("RewardProgressBarHandler", parent);
+        RewardContainers(bar);
+        Fill(bar);
+        return bar;
     }
 
     /// <summary>A finished tournament's tile: place, best time, reward, league change and the claim button.</summary>

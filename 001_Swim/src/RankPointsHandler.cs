@@ -45,6 +45,7 @@ public class RankPointsHandler : MonoBehaviour
         if (delay <= 0f && duration <= 0f)
         {
             showRankPoints(rankPoints);
+            countEnded();
             return;
         }
         _countCoroutine = StartCoroutine(countRankPoints(rankPoints, delay, duration));
@@ -67,6 +68,16 @@ public class RankPointsHandler : MonoBehaviour
         }
         showRankPoints(targetPoints);
         _countCoroutine = null;
+        countEnded();
+    }
+
+    // A claim in the menu that raised the rank (RankUpRewardPanel.isShown) ends its count on the rank-up popup.
+    private void countEnded()
+    {
+        if (RankUpRewardPanel.isShown && RankUpPopup != null)
+        {
+            RankUpPopup.GetComponent<RankUpRewardPanel>().Show();
+        }
     }
 
     private void showRankPoints(int points)

@@ -108,9 +108,10 @@ public partial class LiveEventsTests
 
     // Nova, the player of the phone "nova-phone", came 2nd in yesterday's boss fight room of league 1: his check-in
     // fetches the result, the panel shows its tile, and claiming it pays its 20 gems and 30 rank points once. Then two
-    // won horde runs: Continue opens the league popup, whose board lists the players of the league's room he joined
-    // (server-data.txt: Deneb, Altair and Rigel in today's round) in their order; the second win raises his rank, and
-    // the rank-up popup's Continue opens the league popup. The second run's top three show the board's best times.
+    // won horde runs, each victory panel tapped at once: Continue opens the league popup, whose board lists the players
+    // of the league's room he joined (server-data.txt: Deneb, Altair and Rigel in today's round) in their order; the
+    // second win raises his rank, and the rank-up popup's Continue opens the league popup. The second run's top three
+    // show the board's best times.
     [Fact]
     public void NovaClaimsHisRoundAndHisHordeWinsShowTheLeagueBoardInThePopup()
     {
@@ -144,32 +145,28 @@ public partial class LiveEventsTests
                 Assert.Equal(times.OrderBy(time => time), times);
             }
             ConsoleCommandManager.RunConsoleCommand("debugendgame true");
-            TestScene.Run(1f);
             HordeResultsScreen results = HordeModeController.Instance.resultsScreen;
-            Tap(results.victoryPanel);
+            TapAtOnce(results.victoryPanel);
             TestScene.Run(3f);
             Tap(results.continueButton);
             Assert.Equal(run > 0, results.rankPointsHandler.RankUpPopup.activeSelf);
             if (run > 0) Tap(results.rankPointsHandler.RankUpPopup.GetComponentInChildren<Button>().gameObject);
             TestScene.Run(1f);
             Assert.True(results.leaderboardsPopup.activeSelf);
-            LocalLeaderboardHandler league = results.GetComponent<HordeSendLeaderboardScore>().leaderboardHandler.local;
-            string[] rows = league.contentPanel.GetComponentsInChildren<LeaderboardPlayerHandler>().Select(row => row.Name.text).ToArray();
+            string[] rows = PopupRows(results.GetComponent<HordeSendLeaderboardScore>().leaderboardHandler);
             Assert.Equal(new[] { "Deneb", "Altair", "Rigel" }, rows.Where(name => BoardNames.Contains(name)));
             Assert.Contains("Nova", rows);
 
-            // Back to the menu past the reward chest.
-            Tap(results.leaderboardsPopup.GetComponentsInChildren<Button>().Single(b => b.name == "BackToMenu").gameObject);
-            if (results.chestOpeningPanel.gameObject.activeSelf) Tap(results.chestOpeningPanel.GetComponentInChildren<Button>().gameObject);
-            TestScene.Run(2f);
+            LeaveHordePopup(results);
             OpenPanel();
         }
     }
 
     // The boss tile (LiveEventsBossFightTileHandler) shows its level's title and its rewards bar, and its info panel
-    // the fight's rewards, with their rank points (10, 20, 40). The fight asks for the standard weapon at level 2: the tile shows the
-    // requirement and its play button is off; eventWepReq 0 lifts it for the panel shown next. A lost fight's results
-    // lead to the fight again (Again) and back to the menu.
+    // the fight's rewards, with their rank points (10, 20, 40); each event tile's bar and the info panel show their three
+    // rewards. The fight asks for the standard weapon at level 2: the tile shows the requirement and its play button is
+    // off; eventWepReq 0 lifts it for the panel shown next. A lost fight's results lead to the fight again (Again) and
+    // back to the menu.
     [Fact]
     public void TheBossTileShowsItsFightWhichTheWeaponRequirementBlocksUntilLifted()
     {
@@ -178,8 +175,11 @@ public partial class LiveEventsTests
         LiveEventsBossFightTileHandler boss = Tile<LiveEventsBossFightTileHandler>("BOSSFIGHT");
         Assert.Equal("BOSSFIGHT_TITLE_LEVEL_1", boss.TypeTitleText.text);
         Assert.Equal(new[] { "+10", "+20", "+40" }, boss.RewardRankPoints.Select(t => t.text));
+        // Each event's tile and the boss's info panel show their three rewards.
+        Assert.All(new[] { "HORDE", "VERSUS", "COOP", "BOSSFIGHT" }, type => Assert.Equal(3, ShownRewards(Tile<LiveEventsTileHandler>(type).RewardProgressBarHandler)));
         Tap(boss.InfoButton);
-        Assert.Equal(70, ((LiveEventsBossFightInfoPanelHandler)panel.CurrentInfoPanel).RewardProgressBarHandler.getSumRankPointsReward(3));
+        RewardProgressBar info = ((LiveEventsBossFightInfoPanelHandler)panel.CurrentInfoPanel).RewardProgressBarHandler;
+        Assert.Equal(new[] { 70, 3 }, new[] { info.getSumRankPointsReward(3), ShownRewards(info) });
         Assert.True(boss.RequirementsPanelRoot.activeSelf);
         Assert.Equal("WEAPON_DEFAULT", boss.RequirementTextLine1Ref.text);
         Assert.False(boss.PlayButton.GetComponent<Button>().interactable);
@@ -204,6 +204,11 @@ public partial class LiveEventsTests
             TestScene.Run(2f);
         }
         Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    static int ShownRewards(RewardProgressBar bar)
+    {
+        return bar.rewardContainers.Count(reward => reward.rewardContainer.activeSelf);
     }
 
     // Back in the menu after a live event, a planet of the galaxy map plays its campaign mission.

@@ -85,7 +85,7 @@ public partial class LiveEventsTests : GameDataTest
     }
 
     // Wins the boss fight from its tile (eventWepReq 0 lifts its weapon requirement, debugendgame true beats the boss) and
-    // taps the victory panel: the score goes to the event's boards, the results screen shows.
+    // taps the victory panel at once: the score goes to the event's boards, the results screen shows.
     static LiveEventResultsScreen FinishBossFight()
     {
         OpenMenu();
@@ -94,11 +94,23 @@ public partial class LiveEventsTests : GameDataTest
         Tap(Tile<LiveEventsBossFightTileHandler>("BOSSFIGHT").PlayButton);
         RunUntilGame();
         ConsoleCommandManager.RunConsoleCommand("debugendgame true");
-        TestScene.Run(2f);
         LiveEventResultsScreen results = LevelController.Instance.liveEventResultsScreen;
-        Tap(results.victoryPanel);
+        TapAtOnce(results.victoryPanel);
         TestScene.Run(1f);
         return results;
+    }
+
+    // Taps the victory panel as soon as it shows, while the score's answers are still on their way.
+    static void TapAtOnce(GameObject victoryPanel)
+    {
+        for (int i = 0; i < 100 && !victoryPanel.activeSelf; i++) EngineHost.Step(0.05f);
+        Tap(victoryPanel);
+    }
+
+    // The names that the league popup's board (the score sender's) lists.
+    static string[] PopupRows(LeaderboardHandler board)
+    {
+        return board.local.contentPanel.GetComponentsInChildren<LeaderboardPlayerHandler>().Select(row => row.Name.text).ToArray();
     }
 
     // Back to the menu from results that show Continue (a win, a coop or versus end) by their buttons: Continue, the
@@ -117,6 +129,14 @@ public partial class LiveEventsTests : GameDataTest
         Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
+    // Back to the menu from the horde's league popup, past the reward chest.
+    static void LeaveHordePopup(HordeResultsScreen results)
+    {
+        Tap(results.leaderboardsPopup.GetComponentsInChildren<Button>().Single(b => b.name == "BackToMenu").gameObject);
+        if (results.chestOpeningPanel.gameObject.activeSelf) Tap(results.chestOpeningPanel.GetComponentInChildren<Button>().gameObject);
+        TestScene.Run(2f);
+    }
+
     // A played event's tile shows its boards: the league board with the player's row under its reward tier, and the
     // global board that the global header's tap lists.
     static LeaderboardHandler PlayedBoards(string type)
@@ -131,12 +151,14 @@ public partial class LiveEventsTests : GameDataTest
     }
 
     // J11 + J12: a won boss fight shows its results with the best time (the fight's); the score is submitted: the player
-    // joins the tournament in the league of his index, his place on the league board is kept for the season's results.
+    // joins the tournament in the league of his index, his place on the league board is kept for the season's results,
+    // and the league popup's board lists him (its victory panel was tapped at once).
     [Fact]
     public void J11_J12_AFinishedRunShowsItsResultsKeepsTheBestTimeAndSubmitsTheScoreToTheLeague()
     {
         LiveEventResultsScreen results = FinishBossFight();
         Assert.True(results.resultsPanel.activeSelf);
+        Assert.Contains(GameData.Instance.getPlayerName(), PopupRows(results.GetComponent<LiveEventSendLeaderboardScore>().leaderboardHandler));
         float best = GameData.Instance.getLiveEventBestTime(5);
         Assert.True(best > 0);
         PlayerData.LastTournamentResult kept = GameData.Instance.getLastLiveEventTournamentsResults().Single();
@@ -174,24 +196,46 @@ public partial class LiveEventsTests : GameDataTest
     }
 
     // J14: a finished horde tournament shows its result tile instead of the event; 2nd place in league 1 claims
-    // 20 gems and 30 rank points and promotes to league 2.
+    // 20 gems and 30 rank points and promotes to league 2. After a won boss fight (70 rank points) the claim raises the
+    // rank: the rank-up panel opens in the menu, the tiles' Play waits until its Continue closes it and then starts the
+    // horde, whose won run has no rank-up due.
     [Fact]
     public void J14_ClaimingASecondPlacePaysTheLeaguesRewardAndPromotes()
     {
-        OpenMenu();
+        LeaveResults(FinishBossFight());
         EndedTournament(1);
-        OpenPanel();
+        LiveEventsPanelHandler panel = OpenPanel();
         TournamentResultTileHandler tile = Tile<TournamentResultTileHandler>("HORDE");
         Assert.Equal("2", tile.playerTournamentPositionText.text);
         Assert.Equal("+20", tile.currencyRewardAmountText.text);
         int gems = GameData.Instance.getGems();
 
         Tap(tile.claimButton);
-        TestScene.Run(0.5f);
+        TestScene.Run(1.5f);
         Assert.Equal(gems + 20, GameData.Instance.getGems());
-        Assert.Equal(30, GameData.Instance.getPlayerRankPoints());
+        Assert.Equal(100, GameData.Instance.getPlayerRankPoints());
         Assert.Equal(1, GameData.Instance.getTournamentLeagueIndex("HORDE", 0));
         Assert.Empty(GameData.Instance.GetTournamentEndMessages());
+
+        GameObject rankUp = panel.rankPointsHandler.RankUpPopup;
+        Assert.True(rankUp.activeSelf);
+        Tap(Tile<LiveEventsHordeTileHandler>("HORDE").PlayButton);
+        TestScene.Run(1f);
+        Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Tap(rankUp.GetComponentInChildren<Button>().gameObject);
+        Assert.False(rankUp.activeSelf);
+        Tap(Tile<LiveEventsHordeTileHandler>("HORDE").PlayButton);
+        // Not the first entry: it pays its fee (20 gems).
+        GameObject.Find("StartButton").GetComponent<Button>().onClick.Invoke();
+        RunUntilGame();
+        ConsoleCommandManager.RunConsoleCommand("debugendgame true");
+        HordeResultsScreen results = HordeModeController.Instance.resultsScreen;
+        TapAtOnce(results.victoryPanel);
+        TestScene.Run(3f);
+        Tap(results.continueButton);
+        Assert.False(results.rankPointsHandler.RankUpPopup.activeSelf);
+        Assert.True(results.leaderboardsPopup.activeSelf);
+        LeaveHordePopup(results);
     }
 
     // Slip #15: a place beyond every reward tier (51st of a room of 50 ranks) earns nothing instead of breaking the tile.
