@@ -44,14 +44,8 @@ public class BaseMenuTests : GameDataTest
     // The start: the first scene, then the main menu, as Program.Run loads them.
     static BaseController OpenMenu()
     {
-        // The first scene's LiveEventsController asks for tournaments, which this build lacks: logged, as in the game.
-        EngineHost.RethrowExceptions = false;
-        EngineHost.RegisterScene("MainMenu", Program.CreateMainMenuScene);
         EngineHost.RegisterScene("BaseBuilding", BaseScene.Create);
-        Program.CreateFirstScene();
-        EngineHost.Step(0f);
-        TransitionManager.Instance.transitionTo("MainMenu");
-        TestScene.Run(0.1f);
+        TestScene.OpenMainMenu();
         return UnityEngine.Object.FindObjectOfType<BaseController>();
     }
 

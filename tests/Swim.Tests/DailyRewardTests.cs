@@ -14,19 +14,6 @@ public class DailyRewardTests : GameDataTest
 {
     static PlayerData Data { get { return (PlayerData)typeof(GameData).GetField("_data", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameData.Instance); } }
 
-    // The start: the first scene, then the main menu, as Program.Run loads them.
-    static void OpenMenu()
-    {
-        // The first scene's LiveEventsController asks for tournaments, which this build lacks: logged, as in the game.
-        EngineHost.RethrowExceptions = false;
-        EngineHost.RegisterScene("MainMenu", Program.CreateMainMenuScene);
-        Program.CreateFirstScene();
-        EngineHost.Step(0f);
-        TransitionManager.Instance.transitionTo("MainMenu");
-        TestScene.Run(0.1f);
-        EngineHost.RethrowExceptions = true;
-    }
-
     static DailyRewardPanel OpenPanel(string button, string panel)
     {
         GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
@@ -73,7 +60,7 @@ public class DailyRewardTests : GameDataTest
     [Fact]
     public void DailyReward_Claim_GivesCoinsAndMovesToTomorrow()
     {
-        OpenMenu();
+        TestScene.OpenMainMenu();
         DailyRewardPanel panel = OpenPanel("DailyRewardsButton", "DailyRewardsPanel");
         Assert.Equal(7, panel.rewardsPanels.childCount);
         Assert.Equal("TODAY_REWARD", panel.rewardClaimTile.ribbonText.text);
@@ -93,7 +80,7 @@ public class DailyRewardTests : GameDataTest
     public void Calendar_ClaimToday_ThenBuyBackMissedDay()
     {
         CalendarStartedTwoDaysAgo();
-        OpenMenu();
+        TestScene.OpenMainMenu();
         DailyRewardPanel panel = OpenPanel("EventRewardsButton", "EventRewardsPanel");
         Assert.Equal("TODAY_REWARD", panel.rewardClaimTile.ribbonText.text);
         Func<int, bool> focused = day => panel.rewardsPanels.GetChild(day).GetComponent<DailyRewardTile>().focusPanel.activeSelf;
@@ -123,7 +110,7 @@ public class DailyRewardTests : GameDataTest
     public void CalendarPopup_Ok_SavesSeenAndOpensCalendar()
     {
         CalendarStartedTwoDaysAgo();
-        OpenMenu();
+        TestScene.OpenMainMenu();
         GameObject popup = Under(GameObject.Find("DailyRewardsCanvas").transform, "DailyCalendarPopup");
         Assert.True(popup.activeSelf);
         DailyCalendarPopupUIHandler handler = popup.GetComponent<DailyCalendarPopupUIHandler>();
@@ -145,7 +132,7 @@ public class DailyRewardTests : GameDataTest
     [Fact]
     public void DailyReward_NextDay_ActiveOnlyAfterDayChange()
     {
-        OpenMenu();
+        TestScene.OpenMainMenu();
         OpenPanel("DailyRewardsButton", "DailyRewardsPanel");
         GameData.Instance.CollectDailyReward();
         Assert.Equal(DailyRewardState.COLLECTED, DailyReward.GetDailyRewardStatus(0));
@@ -161,7 +148,7 @@ public class DailyRewardTests : GameDataTest
     [Fact]
     public void DailyReward_VideoDoubles_ChestSeriesBreaksOnMissedDay()
     {
-        OpenMenu();
+        TestScene.OpenMainMenu();
         AdvertisementManager.Instance.TestOnlyLoadRewardedVideo();
         DailyRewardPanel panel = OpenPanel("DailyRewardsButton", "DailyRewardsPanel");
         Assert.True(panel.rewardClaimTile.rewardedVideoButton.activeSelf);
@@ -181,7 +168,7 @@ public class DailyRewardTests : GameDataTest
     [Fact]
     public void DailyReward_SkillDayRevealsCard_ListEndStartsAgainGeneric()
     {
-        OpenMenu();
+        TestScene.OpenMainMenu();
         Data.lastDailyReward = 2;
         DailyRewardPanel panel = OpenPanel("DailyRewardsButton", "DailyRewardsPanel");
         Tap(panel, "ClaimButton");
@@ -210,7 +197,7 @@ public class DailyRewardTests : GameDataTest
     [Fact]
     public void DailyRewardPanel_ListGrows_OneTilePerDay()
     {
-        OpenMenu();
+        TestScene.OpenMainMenu();
         DailyRewardPanel panel = OpenPanel("DailyRewardsButton", "DailyRewardsPanel");
         panel.gameObject.SetActive(false);
         List<DailyReward> list = GameData.Instance.dailyRewardsDatabase.dailyRewardsList;
@@ -226,7 +213,7 @@ public class DailyRewardTests : GameDataTest
     [Fact]
     public void Calendar_BannerField_KeepsLaterFieldsInPlace()
     {
-        OpenMenu();
+        TestScene.OpenMainMenu();
         Dictionary<string, DailyRewardType> types = GameData.Instance.dailyRewardsDatabase.GetDailyRewardTypeDict();
         DailyRewardCalendar calendar = DailyRewardCalendar.Deserialize(new[] { "C", "L", "T", "1", "01-03", "Chest", "", "0", "", "5", "2" }, types);
         Assert.Equal(5, calendar.inRow);
@@ -238,7 +225,7 @@ public class DailyRewardTests : GameDataTest
     [Fact]
     public void DailyReward_LongFormatBadCost_Costs30()
     {
-        OpenMenu();
+        TestScene.OpenMainMenu();
         Dictionary<string, DailyRewardType> types = GameData.Instance.dailyRewardsDatabase.GetDailyRewardTypeDict();
         DailyReward day = DailyReward.Deserialize(new[] { "Coins", "COINS", "10", "#FFD700FF", "Gems", "GEMS", "2", "#3FA9F5FF", "x" }, 0, types);
         Assert.Equal(30, day.calendarCost);

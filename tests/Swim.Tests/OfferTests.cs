@@ -25,14 +25,7 @@ public class OfferTests : GameDataTest
     static void OpenMenu()
     {
         StandInStoreForTests.Reset();
-        // The first scene's LiveEventsController asks for tournaments, which this build lacks: logged, as in the game.
-        EngineHost.RethrowExceptions = false;
-        EngineHost.RegisterScene("MainMenu", Program.CreateMainMenuScene);
-        Program.CreateFirstScene();
-        EngineHost.Step(0f);
-        TransitionManager.Instance.transitionTo("MainMenu");
-        TestScene.Run(0.1f);
-        EngineHost.RethrowExceptions = true;
+        TestScene.OpenMainMenu();
     }
 
     // The record as saved.

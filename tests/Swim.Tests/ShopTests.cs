@@ -17,13 +17,7 @@ public class ShopTests : GameDataTest
     // shop half a second after they are shown.
     static void OpenShop()
     {
-        EngineHost.RethrowExceptions = false;
-        EngineHost.RegisterScene("MainMenu", Program.CreateMainMenuScene);
-        Program.CreateFirstScene();
-        EngineHost.Step(0f);
-        TransitionManager.Instance.transitionTo("MainMenu");
-        TestScene.Run(0.1f);
-        EngineHost.RethrowExceptions = true;
+        TestScene.OpenMainMenu();
         GameObject.Find("ShopButton").GetComponent<Button>().onClick.Invoke();
         TestScene.Run(0.6f);
     }

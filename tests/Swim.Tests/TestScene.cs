@@ -76,6 +76,19 @@ static class TestScene
         skip.onClick.Invoke();
         Run(4.5f);
     }
+
+    // The start: the first scene, then the main menu, as Program.Run loads them; the first scene's exceptions (its
+    // LiveEventsController asks for tournaments, which this build lacks) are only logged, as in the game.
+    public static void OpenMainMenu()
+    {
+        UnityEngine.EngineHost.RethrowExceptions = false;
+        UnityEngine.EngineHost.RegisterScene("MainMenu", Program.CreateMainMenuScene);
+        Program.CreateFirstScene();
+        UnityEngine.EngineHost.Step(0f);
+        TransitionManager.Instance.transitionTo("MainMenu");
+        Run(0.1f);
+        UnityEngine.EngineHost.RethrowExceptions = true;
+    }
 }
 
 // A test of the game's own data: Resources.Load reads the game's Resources folder (found by walking up

@@ -313,12 +313,7 @@ public class PioneerSlideTests : GameDataTest
     [Fact]
     public void ClassSlide_PagesPioneerOncePerDrag()
     {
-        EngineHost.RethrowExceptions = false;
-        EngineHost.RegisterScene("MainMenu", Program.CreateMainMenuScene);
-        Program.CreateFirstScene();
-        EngineHost.Step(0f);
-        TransitionManager.Instance.transitionTo("MainMenu");
-        TestScene.Run(0.1f);
+        TestScene.OpenMainMenu();
         var slide = GameObject.Find("PassiveSkillsPanel").GetComponent<ClassSlideToucherHandler>();
         var panel = slide.PassiveSkillsPanelHandlerRef;
 
