@@ -60,8 +60,20 @@ public static class EnemyConfig
         ListConfig<EnemySpecs, EnemyIds>.AddNewElementsToPool(specs);
     }
 
+    /// <summary>
+    /// A free copy from the enemy's pool, put back to its first state by its IResetable components (a copy
+    /// handed out again died in its last life), for its spawner to set up.
+    /// </summary>
     public static GameObject getFromPool(EnemyIds enemyId)
     {
-        return ListConfig<EnemySpecs, EnemyIds>.getFromPool(enemyId);
+        GameObject enemy = ListConfig<EnemySpecs, EnemyIds>.getFromPool(enemyId);
+        if (enemy != null)
+        {
+            foreach (IResetable resetable in enemy.GetComponentsInChildren<IResetable>())
+            {
+                resetable.reset();
+            }
+        }
+        return enemy;
     }
 }

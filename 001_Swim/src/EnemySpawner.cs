@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -17,7 +16,8 @@ public class EnemySpawner : MonoBehaviour
     private bool _active;
     private float _timeToSpawn;
     private int _nextEnemy;
-    private List<GameObject> _spawned = new List<GameObject>();
+    private int _spawnedCount;
+    private int _killedCount;
 
     public void setActive(bool active)
     {
@@ -32,33 +32,25 @@ public class EnemySpawner : MonoBehaviour
     /// <summary>True once every enemy of a counted wave was spawned and none of them is alive.</summary>
     public bool areAllEnemiesKilled()
     {
-        return enemiesToSpawn > 0 && _spawned.Count >= enemiesToSpawn && getKilledCount() >= _spawned.Count;
+        return enemiesToSpawn > 0 && _spawnedCount >= enemiesToSpawn && _killedCount >= _spawnedCount;
     }
 
     /// <summary>The share of the counted wave killed, from 0 to 1.</summary>
     public float getProgress()
     {
-        return enemiesToSpawn > 0 ? Mathf.Min((float)getKilledCount() / enemiesToSpawn, 1f) : 0f;
+        return enemiesToSpawn > 0 ? Mathf.Min((float)_killedCount / enemiesToSpawn, 1f) : 0f;
     }
 
-    // An enemy is killed once it is dead, or back in its pool (inactive) or destroyed.
-    private int getKilledCount()
+    // Counted at each spawned enemy's death, so a pooled copy that another spawner takes again
+    // later is not alive again for this one.
+    private void onEnemyDeath()
     {
-        int killed = 0;
-        foreach (GameObject enemy in _spawned)
-        {
-            HealthHandler health = enemy ? enemy.GetComponent<HealthHandler>() : null;
-            if (enemy == null || !enemy.activeSelf || (health != null && health.isDead()))
-            {
-                killed++;
-            }
-        }
-        return killed;
+        _killedCount++;
     }
 
     void Update()
     {
-        if (!_active || enemies == null || enemies.Length == 0 || (enemiesToSpawn > 0 && _spawned.Count >= enemiesToSpawn))
+        if (!_active || enemies == null || enemies.Length == 0 || (enemiesToSpawn > 0 && _spawnedCount >= enemiesToSpawn))
         {
             return;
         }
@@ -77,7 +69,8 @@ public class EnemySpawner : MonoBehaviour
         _nextEnemy++;
         Vector3 direction = Quaternion.AngleAxis(Random.Range(0f, 360f), Vector3.up) * Vector3.forward;
         enemy.transform.position = transform.position + direction * spawnRadius;
-        _spawned.Add(enemy);
+        _spawnedCount++;
+        enemy.GetComponent<HealthHandler>().addOnDeathCallback(onEnemyDeath);
         GameData.Instance.IncreaseEnemySpawnCount();
     }
 }

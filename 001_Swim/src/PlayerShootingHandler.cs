@@ -7,8 +7,9 @@ using UnityEngine.UI;
 /// weapon fires on its own at the target its AI sets (auto attack); the human player's weapon aims
 /// at the nearest of the other side in range (hostiles, or in versus, where the player is the
 /// hostile, the ghosts) and fires one shot per tap of the attack button. A bullet carries its
-/// shooter's side. Each shot heats the weapon; an overheated weapon does not fire until it has
-/// cooled below the limit.
+/// shooter's side; a coop teammate (FLOWER) is on the player's side and fires friendly bullets.
+/// Each shot heats the weapon; an overheated weapon does not fire until it has cooled below the
+/// limit.
 /// </summary>
 public class PlayerShootingHandler : AttackHandler
 {
@@ -99,7 +100,7 @@ public class PlayerShootingHandler : AttackHandler
         GameObject bullet = _activeWeapon == null ? null : ListConfig<WeaponSpecs, WeaponIds>.getFromPool(_activeWeapon.id);
         if (bullet != null && _healthHandler != null)
         {
-            bullet.GetComponent<BulletHandler>().type = _healthHandler.type;
+            bullet.GetComponent<BulletHandler>().type = _healthHandler.type == HealthType.FLOWER ? HealthType.TYPE_FRIENDLY : _healthHandler.type;
         }
         return bullet;
     }

@@ -22,8 +22,8 @@ public partial class LiveEventsTests
     }
 
     // Coop (free): the search fills the tile's slots with teammates named from the board, who come in as ghosts; the
-    // waves start after the countdown with the event's reward strip (100 coins, 5 gems, 200 coins); the generator's
-    // fall to the enemies (lost) shows the results, whose buttons lead back to the menu, where the tile shows its
+    // waves start after the countdown with the event's reward strip (100 coins, 5 gems, 200 coins); the teammates' shots
+    // hit neither the generator nor the player; the generator's fall to the enemies (lost) shows the results, whose buttons lead back to the menu, where the tile shows its
     // boards; played again, debugendgame true wins it.
     [Fact]
     public void CoopMatchesItsTeammatesAndRunsItsWavesWithTheRewardStrip()
@@ -45,7 +45,12 @@ public partial class LiveEventsTests
         EndlesRewardsReward[] strip = Object.FindObjectOfType<LiveEventsInGameHelper>().endlesRewardsBar.rewardsObjects;
         Assert.Equal(new[] { "x100", "x5" }, new[] { strip[1].rewardAmount.text, strip[2].rewardAmount.text });
         LiveEventResultsScreen results = LevelController.Instance.liveEventResultsScreen;
-        for (int i = 0; i < 300 && !results.resultsPanel.activeSelf; i++) TestScene.Run(1f);
+        HealthHandler[] defended = { coop.generator.GetComponent<HealthHandler>(), LevelController.Instance.player.GetComponent<HealthHandler>() };
+        for (int i = 0; i < 6000 && !results.resultsPanel.activeSelf; i++)
+        {
+            EngineHost.Step(0.05f);
+            Assert.All(defended, health => Assert.True(health.getLastAttackerNotCleared() == null || health.getLastAttackerNotCleared().GetComponent<GhostHandler>() == null));
+        }
         Assert.True(coop.generator.GetComponent<HealthHandler>().isDead());
         LeaveResults(results);
         PlayedBoards("COOP");

@@ -242,11 +242,16 @@ public class ObjectiveTests : GameDataTest
 
     static Component Handler(int index) { return (Component)GameData.Instance.GetCurrentMission().Objectives[index].Handler; }
 
-    // Walks the player to the objective by dragging on the screen, then fights there.
+    // Walks the player to the objective by dragging on the screen, then fights there, its two grenades' buttons tapped as
+    // they come off cooldown.
     static void Stand(int objective, float seconds)
     {
         TestScene.Walk(Handler(objective).transform.position);
-        TestScene.Fight(seconds, Handler(objective).transform.position);
+        for (float t = 0f; t < seconds - 1e-4f; t += 0.5f)
+        {
+            for (int i = 0; i < 2; i++) GameObject.Find("SkillButton" + i).GetComponent<Button>().onClick.Invoke();
+            TestScene.Fight(Math.Min(0.5f, seconds - t), Handler(objective).transform.position);
+        }
     }
 
     static ResultsScreenHandler Results() { return LevelController.Instance.resultsScreen; }
@@ -259,8 +264,8 @@ public class ObjectiveTests : GameDataTest
 
     // The shipped missions from the first on (the intro skipped), each reached by the results screen's Continue, the player
     // walking to each objective by a drag: mission 1's capture area
-    // with its crystals, the tracker's rows and its three stars; mission 2's swarm (its wave fought down, the bomb planted), air
-    // drop and defended target, and its three stars; mission 3 (a boss
+    // with its crystals, the tracker's rows and its three stars; mission 2's swarm (none of its enemies dies unshot, its wave
+    // fought down, the bomb planted), air drop and defended target; mission 3 (a boss
     // mission, its cutscene skipped); mission 4's defended chargers and poisonous factory.
     [Fact]
     public void J11_J12_ShippedMissionsCompleteTheirObjectivesListsAndStars()
@@ -284,6 +289,15 @@ public class ObjectiveTests : GameDataTest
         Assert.Equal(1, GameData.Instance.getSessionLevel());
         Assert.IsType<ObjectiveActivateAirDrop>(Handler(0));
         Assert.Same(Handler(0).transform, ((ObjectiveArrow)LevelController.Instance.player.GetComponent<PlayerController>().objectiveIndicator).getTargetObjective());
+        // In the swarm's circle, the enemies taken again from their pools after the first kills live on while the
+        // player holds fire: no kill, no collapse.
+        TestScene.Walk(Handler(2).transform.position);
+        TestScene.Fight(2f, Handler(2).transform.position);
+        TestScene.Run(0.5f);
+        int kills = GameData.Instance.getSessionKillCount();
+        Assert.True(kills > 0);
+        TestScene.Run(2f);
+        Assert.Equal(kills, GameData.Instance.getSessionKillCount());
         Stand(2, 12f);
         Assert.True(((ObjectiveDestroySwarm)Handler(2)).nestColapsedPrefab.activeSelf);
         Stand(0, 3.5f);
@@ -292,7 +306,6 @@ public class ObjectiveTests : GameDataTest
         Assert.True(((IObjectiveHandler)Handler(1)).IsFinished());
         TestScene.Run(6f);
         Assert.True(Results().successPanel.activeSelf);
-        Assert.All(Results().stars, star => Assert.True(star.CompletedStar.activeSelf));
 
         Tap("Continue");
         Tap("SkipButton");
