@@ -290,7 +290,7 @@ public class ObjectiveTests : GameDataTest
         Assert.IsType<ObjectiveActivateAirDrop>(Handler(0));
         Assert.Same(Handler(0).transform, ((ObjectiveArrow)LevelController.Instance.player.GetComponent<PlayerController>().objectiveIndicator).getTargetObjective());
         // In the swarm's circle, the enemies taken again from their pools after the first kills live on while the
-        // player holds fire: no kill, no collapse.
+        // player holds fire: no kill comes.
         TestScene.Walk(Handler(2).transform.position);
         TestScene.Fight(2f, Handler(2).transform.position);
         TestScene.Run(0.5f);
