@@ -12,8 +12,11 @@ public static class GameScene
 {
     /// <summary>How long the intro ship's fly-in lasts before its clip fires ActivateRotation.</summary>
     const float IntroFlyInSeconds = 10f;
-    /// <summary>The player's attack as the player's prefab holds it: a ranged shot with the active weapon's bullet.</summary>
-    const string PlayerAttack = "{\"_specs\": {\"damage\": 12, \"range\": 8, \"isMeleeAttack\": false, \"attackInterval\": 0.3, \"bulletSpeed\": 20}}";
+    /// <summary>
+    /// The player's attack as the player's prefab holds it: a ranged shot with the active weapon's bullet, from a muzzle
+    /// 1.3 ahead (past the body's 0.5 and the bullet's box, up to 0.71 from its centre when turned).
+    /// </summary>
+    const string PlayerAttack = "{\"_specs\": {\"damage\": 12, \"range\": 8, \"isMeleeAttack\": false, \"attackInterval\": 0.3, \"bulletSpeed\": 20}, \"muzzleDistance\": 1.3}";
 
     /// <summary>
     /// The level: its controller with the enemy spawner, spawn points and music; the player; the HUD and screens;
@@ -139,6 +142,9 @@ public static class GameScene
         top.SetActive(true);
     }
 
+    /// <summary>The horde turret's gun as its prefab holds it: the player's shot, with the pooled bullet.</summary>
+    const string TurretAttack = "{\"_specs\": {\"damage\": 12, \"range\": 8, \"isMeleeAttack\": false, \"attackInterval\": 0.3, \"bullet\": \"POOLED_ELECTRIC_BULLET\", \"bulletSpeed\": 20}}";
+
     // A turret: its health with the bar, gun and aim, the repair circle, text and the wreck's smoke.
     static GameObject CreateTurret()
     {
@@ -149,7 +155,7 @@ public static class GameScene
         health.healthBase = 300f;
         health.hideHealthBarOnDeath = false;
         health.healthbar = UI<Image>("HealthBar", Child("HealthBarRoot", turret));
-        turret.AddComponent<TurretShootingHandler>();
+        JsonUtility.FromJsonOverwrite(TurretAttack, turret.AddComponent<TurretShootingHandler>());
         turret.AddComponent<TurretAI>();
         turret.AddComponent<IngameTextHandler>().textBase = UI<Text>("Text", turret);
         Child("RepairCircle", turret).AddComponent<ObjectiveCircle>().Radius = 4f;
@@ -670,7 +676,8 @@ public static class GameScene
         EngineHost.SetResource("Prefabs/Characters/Player", CreatePlayerPrefab());
         new GameObject("GhostController").AddComponent<GhostController>();
 
-        GameObject generator = new GameObject("Generator");
+        LayerMask.SetLayerName(PlayerOnlyLayer, "ColliderPlayerOnly");
+        GameObject generator = new GameObject("Generator") { layer = PlayerOnlyLayer };
         generator.SetActive(false);
         generator.tag = "CoopGenerator";
         generator.transform.position = new Vector3(map.mapSize.x / 2f, 0f, map.mapSize.y / 2f);
@@ -769,6 +776,8 @@ public static class GameScene
 
     /// <summary>Ground layer of the live-event maps: ghosts (re)spawn where a cast down hits it.</summary>
     public const int TerrainLayer = 8;
+    /// <summary>The coop generator's layer, of colliders for players only: the ghosts' line of sight passes it to the enemies at it.</summary>
+    public const int PlayerOnlyLayer = 9;
 
     static LiveEventTopPlayers CreateBoard(string name, GameObject parent)
     {

@@ -62,7 +62,7 @@ public static class EnemyConfig
 
     /// <summary>
     /// A free copy from the enemy's pool, put back to its first state by its IResetable components (a copy
-    /// handed out again died in its last life), for its spawner to set up.
+    /// handed out again would otherwise keep what its last life left), for its spawner to set up.
     /// </summary>
     public static GameObject getFromPool(EnemyIds enemyId)
     {

@@ -41,8 +41,9 @@ public class EnemySpawner : MonoBehaviour
         return enemiesToSpawn > 0 ? Mathf.Min((float)_killedCount / enemiesToSpawn, 1f) : 0f;
     }
 
-    // Counted at each spawned enemy's death, so a pooled copy that another spawner takes again
-    // later is not alive again for this one.
+    // Counted at each spawned enemy's death. A death calls the copy's callbacks once and drops them;
+    // HealthHandler.reset keeps them, so a copy put back alive that another spawner takes again
+    // still reports its death to this one.
     private void onEnemyDeath()
     {
         _killedCount++;

@@ -27,6 +27,9 @@ public class PlayerShootingHandler : AttackHandler
     public GameObject targetingIndicatorPrefab;
     public Button attackButton;
     public OverheatHandler _overheatHandler = new OverheatHandler();
+    // How far ahead of the shooter, toward its target, a shot starts (the muzzle): past its body and the bullet's
+    // own size, so a bullet of another side than its shooter's (a teammate's) does not end on the shooter.
+    public float muzzleDistance;
 
     private WeaponSpecs _activeWeapon;
     private bool _autoAttack;
@@ -93,6 +96,13 @@ public class PlayerShootingHandler : AttackHandler
         {
             attackCallback.Invoke();
         }
+    }
+
+    protected override Vector3 getBulletSpawnPosition()
+    {
+        Vector3 ahead = _attackTarget.transform.position - transform.position;
+        ahead.y = 0f;
+        return base.getBulletSpawnPosition() + ahead.normalized * muzzleDistance;
     }
 
     protected override GameObject getBullet()

@@ -23,7 +23,7 @@ public partial class LiveEventsTests
 
     // Coop (free): the search fills the tile's slots with teammates named from the board, who come in as ghosts; the
     // waves start after the countdown with the event's reward strip (100 coins, 5 gems, 200 coins); the teammates' shots
-    // hit neither the generator nor the player; the generator's fall to the enemies (lost) shows the results, whose buttons lead back to the menu, where the tile shows its
+    // hit the enemies, and neither the generator nor the player; the generator's fall to the enemies (lost) shows the results, whose buttons lead back to the menu, where the tile shows its
     // boards; played again, debugendgame true wins it.
     [Fact]
     public void CoopMatchesItsTeammatesAndRunsItsWavesWithTheRewardStrip()
@@ -46,12 +46,15 @@ public partial class LiveEventsTests
         Assert.Equal(new[] { "x100", "x5" }, new[] { strip[1].rewardAmount.text, strip[2].rewardAmount.text });
         LiveEventResultsScreen results = LevelController.Instance.liveEventResultsScreen;
         HealthHandler[] defended = { coop.generator.GetComponent<HealthHandler>(), LevelController.Instance.player.GetComponent<HealthHandler>() };
+        bool enemyHitByTeammate = false;
         for (int i = 0; i < 6000 && !results.resultsPanel.activeSelf; i++)
         {
             EngineHost.Step(0.05f);
             Assert.All(defended, health => Assert.True(health.getLastAttackerNotCleared() == null || health.getLastAttackerNotCleared().GetComponent<GhostHandler>() == null));
+            enemyHitByTeammate |= Object.FindObjectsOfType<AIHandler>().Any(enemy => enemy.GetComponent<HealthHandler>().getLastAttackerNotCleared()?.GetComponent<GhostHandler>() != null);
         }
         Assert.True(coop.generator.GetComponent<HealthHandler>().isDead());
+        Assert.True(enemyHitByTeammate);
         LeaveResults(results);
         PlayedBoards("COOP");
 
@@ -61,6 +64,31 @@ public partial class LiveEventsTests
         TestScene.Run(2f);
         Assert.Equal(11, CoopEventController.Instance.GetWaveCount());
         LeaveResults(LevelController.Instance.liveEventResultsScreen);
+    }
+
+    // Horde (its first entry, free): the player holds his spot by AttackButton and the two grenade buttons while the map's
+    // turrets shoot too; each wave brings all its enemies (every spawner's subwaves whole), and clearing the last wins.
+    [Fact]
+    public void HordeWavesBringAllTheirEnemiesAndAreClearedByPlay()
+    {
+        OpenMenu();
+        OpenPanel();
+        Tap(Tile<LiveEventsHordeTileHandler>("HORDE").PlayButton);
+        RunUntilGame();
+        HordeLevelConfig map = (HordeLevelConfig)GameData.Instance.getEventLevelConfig();
+        HordeResultsScreen results = HordeModeController.Instance.resultsScreen;
+        Vector3 spot = LevelController.Instance.player.transform.position;
+        for (int i = 0; i < 4000 && !results.gameObject.activeSelf; i++)
+        {
+            if (i % 10 == 0) for (int k = 0; k < 2; k++) GameObject.Find("SkillButton" + k).GetComponent<Button>().onClick.Invoke();
+            TestScene.Fight(0.05f, spot);
+        }
+        Assert.True(results.victoryPanel.activeSelf);
+        Assert.Equal(map.spawners.Count * map.waves.Sum(wave => wave.numberOfSubwaves * wave.numberOfEnemiesPerSubwave), GameData.Instance.GetSessionEnemySpawnCount());
+        TapAtOnce(results.victoryPanel);
+        TestScene.Run(3f);
+        Tap(results.continueButton);
+        LeaveHordePopup(results);
     }
 
     // Versus (paid): the fee popup's start brings three opponents named from the board in as ghosts; the player walks at
