@@ -32,6 +32,10 @@ public static class GameScene
         level.AddComponent<LevelInfo>();
         Spawner(level.AddComponent<EnemySpawner>());
         level.AddComponent<CollectibleSourcesPoolHandler>();
+        // The kills' coins and gems lie on their own layer, which the project's collision matrix keeps off Default:
+        // shots pass them, and they are picked up by distance.
+        LayerMask.SetLayerName(PickupLayer, "Pickup");
+        Physics.IgnoreLayerCollision(PickupLayer, 0);
         LevelGenerator generator = level.AddComponent<LevelGenerator>();
         generator.pieceSize = 10f;
         PlayerSpawnPoint spawn = Child("PlayerSpawn", level).AddComponent<PlayerSpawnPoint>();
@@ -778,6 +782,8 @@ public static class GameScene
     public const int TerrainLayer = 8;
     /// <summary>The coop generator's layer, of colliders for players only: the ghosts' line of sight passes it to the enemies at it.</summary>
     public const int PlayerOnlyLayer = 9;
+    /// <summary>The layer of the pickups' prefabs (<c>Prefabs/Pooled/POOLED_COLLECTIBLE_*</c>).</summary>
+    public const int PickupLayer = 10;
 
     static LiveEventTopPlayers CreateBoard(string name, GameObject parent)
     {

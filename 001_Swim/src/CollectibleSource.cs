@@ -22,6 +22,8 @@ public class CollectibleSource : MonoBehaviour
         GameObject item = ListConfig<PoolSpecs, PoolIds>.getFromPool(collectible);
         if (item != null)
         {
+            // Reset, or a copy picked up before would come back still drawn to its last collector.
+            item.GetComponent<CollectibleHandler>().reset();
             item.transform.position = transform.position;
         }
     }

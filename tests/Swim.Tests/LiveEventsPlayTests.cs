@@ -67,7 +67,8 @@ public partial class LiveEventsTests
     }
 
     // Horde (its first entry, free): the player holds his spot by AttackButton and the two grenade buttons while the map's
-    // turrets shoot too; each wave brings all its enemies (every spawner's subwaves whole), and clearing the last wins.
+    // turrets shoot too; each wave brings all its enemies (every spawner's subwaves whole), each kill drops its coin (lying
+    // or picked up), and clearing the last wins.
     [Fact]
     public void HordeWavesBringAllTheirEnemiesAndAreClearedByPlay()
     {
@@ -85,6 +86,7 @@ public partial class LiveEventsTests
         }
         Assert.True(results.victoryPanel.activeSelf);
         Assert.Equal(map.spawners.Count * map.waves.Sum(wave => wave.numberOfSubwaves * wave.numberOfEnemiesPerSubwave), GameData.Instance.GetSessionEnemySpawnCount());
+        Assert.Equal(GameData.Instance.GetSessionEnemySpawnCount(), CollectibleHandler.getCollectibles().Count + GameData.Instance.getSessionCollected(GameCurrency.COINS));
         TapAtOnce(results.victoryPanel);
         TestScene.Run(3f);
         Tap(results.continueButton);

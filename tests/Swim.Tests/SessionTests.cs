@@ -104,6 +104,40 @@ public class SessionTests : GameDataTest
         Assert.True(Object.FindObjectOfType<ProximityExploder>().gameObject.activeSelf);
     }
 
+    // A kill's coin lies where the spider died; one lying between the player and the spider he shoots, out of his
+    // reach, does not stop the shot: a pickup is no wall. Picked up, a coin goes back to its pool, and the next kill's
+    // coin (a copy picked up before) lies where that spider died, out of the player's reach.
+    [Fact]
+    public void ShotsPassACoinLyingBeforeTheirTarget()
+    {
+        Random.InitState(1);
+        GameData.Instance.startFirstLevel();
+        TestScene.SkipIntro();
+        Vector3 spot = LevelController.Instance.player.transform.position;
+        for (int i = 0; i < 400 && CollectibleHandler.getCollectibles().Count == 0; i++) TestScene.Fight(0.05f, spot);
+        CollectibleHandler coin = CollectibleHandler.getCollectibles()[0];
+        GameObject spider = null;
+        for (int i = 0; i < 400 && spider == null; i++)
+        {
+            EngineHost.Step(0.05f);
+            spider = LevelInfo.Instance.findClosestPriorityAdjusted(spot, false, HealthType.TYPE_HOSTILE, 8f);
+            if (spider != null && Vector3.Distance(spider.transform.position, spot) < 6f) spider = null;
+        }
+        coin.transform.position = spider.transform.position + (spot - spider.transform.position).normalized * 1.5f;
+        HealthHandler health = spider.GetComponent<HealthHandler>();
+        float before = health.getHealth();
+        Tap("AttackButton");
+        TestScene.Run(0.5f);
+        Assert.True(health.getHealth() < before);
+        Assert.True(coin.gameObject.activeSelf);
+
+        TestScene.Fight(3f, spot, true);
+        System.Func<bool> lying = () => CollectibleHandler.getCollectibles().Exists(c => Vector3.Distance(c.transform.position, LevelController.Instance.player.transform.position) > 4f);
+        for (int i = 0; i < 400 && !lying(); i++) TestScene.Fight(0.05f, LevelController.Instance.player.transform.position);
+        TestScene.Run(1.5f);
+        Assert.True(lying());
+    }
+
     // Mission 3 of the campaign is a boss mission: the planet's Play brings (after its cutscene) the Rhino with the campaign's boss fight,
     // which attacks; the player's fire kills it, and that wins the mission.
     [Fact]

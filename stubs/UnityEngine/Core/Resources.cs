@@ -13,7 +13,7 @@ namespace UnityEngine
 	// component gives a prefab with that component, filled from the file. Other art types without a
 	// file (Sprite, Material, AudioClip, ...) are blank instances named after the path. A loaded
 	// asset is kept: loading the same path again gives the same object, like Unity. A file whose "$type" is
-	// GameObject is a prefab of several parts: {"$type": "GameObject", "tag": ..., "components": [{"$type": ...,
+	// GameObject is a prefab of several parts: {"$type": "GameObject", "tag": ..., "layer": ..., "components": [{"$type": ...,
 	// fields}, ...], "children": [{"name": ..., "components": ..., "children": ...}]}; in a part's fields a string
 	// "./" (the prefab) or "./Child/Grandchild" names an object of the prefab, or that object's component of the
 	// field's type.
@@ -210,6 +210,10 @@ namespace UnityEngine
 			{
 				part.tag = value.GetString();
 			}
+			if (element.TryGetProperty("layer", out value))
+			{
+				part.layer = value.GetInt32();
+			}
 			if (element.TryGetProperty("children", out value))
 			{
 				foreach (System.Text.Json.JsonElement childElement in value.EnumerateArray())
@@ -233,6 +237,16 @@ namespace UnityEngine
 						if (property != null && property.CanWrite)
 						{
 							property.SetValue(component, JsonUtility.ReadMember(member.Value, property.PropertyType));
+						}
+						// A module's settings (a particle system's "main"): the module writes them through to its component.
+						else if (property != null && member.Value.ValueKind == System.Text.Json.JsonValueKind.Object)
+						{
+							object module = property.GetValue(component);
+							foreach (System.Text.Json.JsonProperty setting in member.Value.EnumerateObject())
+							{
+								System.Reflection.PropertyInfo moduleProperty = module.GetType().GetProperty(setting.Name);
+								moduleProperty.SetValue(module, JsonUtility.ReadMember(setting.Value, moduleProperty.PropertyType));
+							}
 						}
 					}
 				}

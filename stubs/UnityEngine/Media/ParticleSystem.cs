@@ -9,11 +9,25 @@ namespace UnityEngine
 		Box = 5
 	}
 
+	public enum ParticleSystemStopAction
+	{
+		None = 0,
+		Disable = 1
+	}
+
 	// Simulates nothing; keeps its play state and the module settings. Like Unity, the
-	// modules are small structs that read and write through to their particle system.
+	// modules are small structs that read and write through to their particle system. With
+	// playOnAwake (off unless a prefab sets it) it plays from the start when its object comes on;
+	// one that does not loop stops after its duration, and with stopAction Disable then switches
+	// its object off, as a pooled one-shot effect does.
 	public sealed class ParticleSystem : Component
 	{
 		private bool playing;
+
+		private bool playOnAwakeValue;
+		private float durationValue = 5f;
+		private bool loopValue = true;
+		private ParticleSystemStopAction stopActionValue;
 
 		private MinMaxGradient startColorValue = new MinMaxGradient(Color.white);
 		private bool emissionEnabled = true;
@@ -61,6 +75,32 @@ namespace UnityEngine
 			playing = false;
 		}
 
+		private void OnEnable()
+		{
+			if (playOnAwakeValue)
+			{
+				time = 0f;
+				playing = true;
+			}
+		}
+
+		private void Update()
+		{
+			if (!playing)
+			{
+				return;
+			}
+			time += Time.deltaTime;
+			if (!loopValue && time >= durationValue)
+			{
+				playing = false;
+				if (stopActionValue == ParticleSystemStopAction.Disable)
+				{
+					gameObject.SetActive(false);
+				}
+			}
+		}
+
 		// No particles are simulated.
 		public void Emit(int count)
 		{
@@ -79,6 +119,30 @@ namespace UnityEngine
 			{
 				get { return system.startColorValue; }
 				set { system.startColorValue = value; }
+			}
+
+			public bool playOnAwake
+			{
+				get { return system.playOnAwakeValue; }
+				set { system.playOnAwakeValue = value; }
+			}
+
+			public float duration
+			{
+				get { return system.durationValue; }
+				set { system.durationValue = value; }
+			}
+
+			public bool loop
+			{
+				get { return system.loopValue; }
+				set { system.loopValue = value; }
+			}
+
+			public ParticleSystemStopAction stopAction
+			{
+				get { return system.stopActionValue; }
+				set { system.stopActionValue = value; }
 			}
 		}
 
