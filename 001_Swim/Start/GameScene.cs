@@ -34,7 +34,6 @@ public static class GameScene
         level.AddComponent<CollectibleSourcesPoolHandler>();
         // The kills' coins and gems lie on their own layer, which the project's collision matrix keeps off Default:
         // shots pass them, and they are picked up by distance.
-        LayerMask.SetLayerName(PickupLayer, "Pickup");
         Physics.IgnoreLayerCollision(PickupLayer, 0);
         LevelGenerator generator = level.AddComponent<LevelGenerator>();
         generator.pieceSize = 10f;
