@@ -32,8 +32,8 @@ public static class GameScene
         level.AddComponent<LevelInfo>();
         Spawner(level.AddComponent<EnemySpawner>());
         level.AddComponent<CollectibleSourcesPoolHandler>();
-        // The kills' coins and gems lie on their own layer, which the project's collision matrix keeps off Default:
-        // shots pass them, and they are picked up by distance.
+        // The kills' coins and gems and the versus map's items lie on their own layer, which the project's collision
+        // matrix keeps off Default: shots pass them, and they are picked up by distance.
         Physics.IgnoreLayerCollision(PickupLayer, 0);
         LevelGenerator generator = level.AddComponent<LevelGenerator>();
         generator.pieceSize = 10f;
@@ -781,7 +781,7 @@ public static class GameScene
     public const int TerrainLayer = 8;
     /// <summary>The coop generator's layer, of colliders for players only: the ghosts' line of sight passes it to the enemies at it.</summary>
     public const int PlayerOnlyLayer = 9;
-    /// <summary>The layer of the pickups' prefabs (<c>Prefabs/Pooled/POOLED_COLLECTIBLE_*</c>).</summary>
+    /// <summary>The layer of the pickups' prefabs (<c>Prefabs/Pooled/POOLED_COLLECTIBLE_*</c>) and the versus map's items.</summary>
     public const int PickupLayer = 10;
 
     static LiveEventTopPlayers CreateBoard(string name, GameObject parent)
@@ -896,6 +896,7 @@ public static class GameScene
     {
         GameObject prefab = EngineHost.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
         prefab.AddComponent<CapsuleCollider>().radius = 0.5f;
+        prefab.layer = PickupLayer;
         RespawnableItem item = path.Contains("ItemHealth") ? prefab.AddComponent<ItemHealth>()
             : path.Contains("ItemDamage") ? prefab.AddComponent<ItemDamage>()
             : path.Contains("ItemSpeed") ? (RespawnableItem)prefab.AddComponent<ItemSpeed>()

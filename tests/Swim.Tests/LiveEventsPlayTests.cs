@@ -68,7 +68,8 @@ public partial class LiveEventsTests
 
     // Horde (its first entry, free): the player holds his spot by AttackButton and the two grenade buttons while the map's
     // turrets shoot too; each wave brings all its enemies (every spawner's subwaves whole), each kill drops its coin (lying
-    // or picked up), and clearing the last wins.
+    // or picked up), a shot whose target died before it arrived stops and is gone within a second, and clearing the last
+    // wins.
     [Fact]
     public void HordeWavesBringAllTheirEnemiesAndAreClearedByPlay()
     {
@@ -79,10 +80,17 @@ public partial class LiveEventsTests
         HordeLevelConfig map = (HordeLevelConfig)GameData.Instance.getEventLevelConfig();
         HordeResultsScreen results = HordeModeController.Instance.resultsScreen;
         Vector3 spot = LevelController.Instance.player.transform.position;
+        var stoppedSince = new System.Collections.Generic.Dictionary<BulletHandler, float>();
         for (int i = 0; i < 4000 && !results.gameObject.activeSelf; i++)
         {
             if (i % 10 == 0) for (int k = 0; k < 2; k++) GameObject.Find("SkillButton" + k).GetComponent<Button>().onClick.Invoke();
             TestScene.Fight(0.05f, spot);
+            foreach (BulletHandler bullet in Object.FindObjectsOfType<BulletHandler>())
+            {
+                if (!bullet.gameObject.activeInHierarchy || bullet.MovementHandler.hasTarget()) stoppedSince.Remove(bullet);
+                else if (!stoppedSince.ContainsKey(bullet)) stoppedSince[bullet] = Time.time;
+                else Assert.True(Time.time - stoppedSince[bullet] < 1f);
+            }
         }
         Assert.True(results.victoryPanel.activeSelf);
         Assert.Equal(map.spawners.Count * map.waves.Sum(wave => wave.numberOfSubwaves * wave.numberOfEnemiesPerSubwave), GameData.Instance.GetSessionEnemySpawnCount());
