@@ -23,7 +23,7 @@ public partial class LiveEventsTests
 
     // Coop (free): the search fills the tile's slots with teammates named from the board, who come in as ghosts; the
     // waves start after the countdown with the event's reward strip (100 coins, 5 gems, 200 coins); the teammates' shots
-    // hit the enemies, and neither the generator nor the player; the generator's fall to the enemies (lost) shows the results, whose buttons lead back to the menu, where the tile shows its
+    // and their gear (the profile's) hit the enemies, and neither the generator nor the player; the generator's fall to the enemies (lost) shows the results, whose buttons lead back to the menu, where the tile shows its
     // boards; played again, debugendgame true wins it.
     [Fact]
     public void CoopMatchesItsTeammatesAndRunsItsWavesWithTheRewardStrip()
@@ -46,15 +46,21 @@ public partial class LiveEventsTests
         Assert.Equal(new[] { "x100", "x5" }, new[] { strip[1].rewardAmount.text, strip[2].rewardAmount.text });
         LiveEventResultsScreen results = LevelController.Instance.liveEventResultsScreen;
         HealthHandler[] defended = { coop.generator.GetComponent<HealthHandler>(), LevelController.Instance.player.GetComponent<HealthHandler>() };
-        bool enemyHitByTeammate = false;
+        bool enemyHitByTeammate = false, gearUsed = false, enemyHitByGear = false;
+        SkillSlot[] gear = GhostController.Instance.getSpawnedGhosts().SelectMany(g => g.GetComponent<GhostHandler>().getActivableSkillSlots()).ToArray();
+        Assert.NotEmpty(gear);
+        var enemies = new System.Collections.Generic.HashSet<HealthHandler>();  // also those lying dead, till taken again
         for (int i = 0; i < 6000 && !results.resultsPanel.activeSelf; i++)
         {
             EngineHost.Step(0.05f);
             Assert.All(defended, health => Assert.True(health.getLastAttackerNotCleared() == null || health.getLastAttackerNotCleared().GetComponent<GhostHandler>() == null));
             enemyHitByTeammate |= Object.FindObjectsOfType<AIHandler>().Any(enemy => enemy.GetComponent<HealthHandler>().getLastAttackerNotCleared()?.GetComponent<GhostHandler>() != null);
+            gearUsed |= gear.Any(slot => slot.isInCooldown());
+            enemies.UnionWith(Object.FindObjectsOfType<AIHandler>().Select(enemy => enemy.GetComponent<HealthHandler>()));
+            enemyHitByGear |= enemies.Any(enemy => enemy.getTotalDamageFromGear() > 0f);
         }
         Assert.True(coop.generator.GetComponent<HealthHandler>().isDead());
-        Assert.True(enemyHitByTeammate);
+        Assert.True(enemyHitByTeammate && gearUsed && enemyHitByGear);
         LeaveResults(results);
         PlayedBoards("COOP");
 

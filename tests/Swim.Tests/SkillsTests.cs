@@ -340,6 +340,58 @@ public class SkillsTests : GameDataTest
         return strike;
     }
 
+    // The nearest spider within that distance of the player in the running mission, or null.
+    static HealthHandler Spider(float within)
+    {
+        GameObject spider = LevelInfo.Instance.findClosestPriorityAdjusted(LevelController.Instance.player.transform.position, false, HealthType.TYPE_HOSTILE, within);
+        return spider == null ? null : spider.GetComponent<HealthHandler>();
+    }
+
+    // The air strike in the save's first gear slot, mission 1 by play (the intro skipped): tapped with a spider at the
+    // player, its button drops it beside that spider (beacon, cooldown) and its blast kills it; off cooldown, with no
+    // spider within its 12, it drops beside the player.
+    [Fact]
+    public void AirStrikeDropsBesideTheNearestSpiderOrThePlayer()
+    {
+        Random.InitState(1);
+        PlayGame(0, SkillIds.PLAYER_SKILL_AIR_STRIKE);
+        TestScene.SkipIntro();
+        GameObject player = LevelController.Instance.player;
+        Button button = GameObject.Find("SkillButton0").GetComponent<Button>();
+        HealthHandler spider = null;
+        for (int i = 0; i < 400 && (spider = Spider(1.5f)) == null; i++) EngineHost.Step(0.05f);
+        button.onClick.Invoke();
+        Assert.True(button.GetComponent<SkillSlot>().isInCooldown());
+        Assert.InRange(Vector3.Distance(Object.FindObjectOfType<ItemBeacon>().transform.position, spider.transform.position), 2f, 3f);
+        TestScene.Run(3f);
+        Assert.True(GameData.Instance.getSessionKillCount() > 0);      // the player has not fired
+
+        Vector3 away = new Vector3(0f, 0f, -12f);                      // off the capture area, which would end the mission
+        TestScene.Walk(away);
+        TestScene.Fight(23f, away);
+        for (int i = 0; i < 400 && Spider(12f) != null; i++) TestScene.Fight(0.05f, away);
+        button.onClick.Invoke();
+        Vector3 spot = Object.FindObjectOfType<ItemBeacon>().transform.position;
+        Assert.InRange(Vector3.Distance(spot, player.transform.position), 2f, 3f);
+        TestScene.Run(3f);
+        Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), blast => blast.name.Contains("POOLED_GROUND_EXPLOSION") && Vector3.Distance(blast.transform.position, spot) < 0.5f);
+    }
+
+    // The drone in the save's first gear slot, mission 1 by play: deployed with a spider at the player, who holds fire,
+    // its shots fly to that spider and kill it.
+    [Fact]
+    public void DroneShootsTheSpiderWithinItsRange()
+    {
+        Random.InitState(1);
+        PlayGame(0, SkillIds.PLAYER_SKILL_ASSISTANT_DRONE);
+        TestScene.SkipIntro();
+        HealthHandler spider = null;
+        for (int i = 0; i < 400 && (spider = Spider(1.5f)) == null; i++) EngineHost.Step(0.05f);
+        GameObject.Find("SkillButton0").GetComponent<Button>().onClick.Invoke();
+        TestScene.Run(3f);
+        Assert.True(GameData.Instance.getSessionKillCount() > 0);
+    }
+
     #endregion
 
     #region J9 and J10 pickups

@@ -112,12 +112,14 @@ public abstract class GameDataTest : IDisposable
         Environment.SetEnvironmentVariable(SaveVariable, SaveFolder);
     }
 
-    // The start's "Game" scene on a save with that many missions completed: the first scene, then the player's
-    // current mission, as the galaxy map's play button starts it.
-    protected void PlayGame(int completedMissions)
+    // The start's "Game" scene on a save with that many missions completed (and the gear given in the loadout's first
+    // slots): the first scene, then the player's current mission, as the galaxy map's play button starts it.
+    protected void PlayGame(int completedMissions, params SkillIds[] gear)
     {
+        PlayerData save = new PlayerData { highestCompletedLevel = completedMissions - 1 };
+        for (int i = 0; i < gear.Length; i++) save.activeSkills[i] = gear[i];
         System.IO.Directory.CreateDirectory(SaveFolder);
-        System.IO.File.WriteAllText(System.IO.Path.Combine(SaveFolder, "playerdata.json"), UnityEngine.JsonUtility.ToJson(new PlayerData { highestCompletedLevel = completedMissions - 1 }));
+        System.IO.File.WriteAllText(System.IO.Path.Combine(SaveFolder, "playerdata.json"), UnityEngine.JsonUtility.ToJson(save));
         UnityEngine.EngineHost.RegisterScene("Game", GameScene.Create);
         Program.CreateFirstScene();
         UnityEngine.EngineHost.Step(0f);

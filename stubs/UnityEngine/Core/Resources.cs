@@ -13,7 +13,7 @@ namespace UnityEngine
 	// component gives a prefab with that component, filled from the file. Other art types without a
 	// file (Sprite, Material, AudioClip, ...) are blank instances named after the path. A loaded
 	// asset is kept: loading the same path again gives the same object, like Unity. A file whose "$type" is
-	// GameObject is a prefab of several parts: {"$type": "GameObject", "tag": ..., "layer": ..., "components": [{"$type": ...,
+	// GameObject is a prefab of several parts: {"$type": "GameObject", "tag": ..., "layer": ..., "active": ..., "components": [{"$type": ...,
 	// fields}, ...], "children": [{"name": ..., "components": ..., "children": ...}]}; in a part's fields a string
 	// "./" (the prefab) or "./Child/Grandchild" names an object of the prefab, or that object's component of the
 	// field's type.
@@ -213,6 +213,10 @@ namespace UnityEngine
 			if (element.TryGetProperty("layer", out value))
 			{
 				part.layer = value.GetInt32();
+			}
+			if (element.TryGetProperty("active", out value))
+			{
+				part.SetActive(value.GetBoolean());
 			}
 			if (element.TryGetProperty("children", out value))
 			{
