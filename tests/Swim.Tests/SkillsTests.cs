@@ -378,7 +378,7 @@ public class SkillsTests : GameDataTest
     }
 
     // The drone in the save's first gear slot, mission 1 by play: deployed with a spider at the player, who holds fire,
-    // its shots fly to that spider and kill it.
+    // its shots fly from it to that spider and kill it.
     [Fact]
     public void DroneShootsTheSpiderWithinItsRange()
     {
@@ -388,7 +388,14 @@ public class SkillsTests : GameDataTest
         HealthHandler spider = null;
         for (int i = 0; i < 400 && (spider = Spider(1.5f)) == null; i++) EngineHost.Step(0.05f);
         GameObject.Find("SkillButton0").GetComponent<Button>().onClick.Invoke();
-        TestScene.Run(3f);
+        float flight = 0f;
+        for (int i = 0; i < 60; i++)
+        {
+            EngineHost.Step(0.05f);
+            AssistantDroneAI drone = Object.FindObjectOfType<AssistantDroneAI>();
+            foreach (BulletHandler shot in Object.FindObjectsOfType<BulletHandler>()) flight = Mathf.Max(flight, Vector3.Distance(shot.transform.position, drone.transform.position));
+        }
+        Assert.True(flight > 1f);                                   // past the drone's body and over the ground
         Assert.True(GameData.Instance.getSessionKillCount() > 0);
     }
 
