@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
  
 /// <summary>
@@ -372,8 +373,8 @@ public class BaseBuildingConfig : MonoBehaviour
                     {
                         string[] CurrentParams = SwrveArmoryParams[ParamIndex].Split('_');
                         BaseBuildingConfigArmoryBuildingParams ArmoryParamsForCurrentLevel = BaseBuildingConfig.Instance.ArmoryIngameParams[ParamIndex];
-                        ArmoryParamsForCurrentLevel.XPBoost = float.Parse(CurrentParams[0]);
-                        ArmoryParamsForCurrentLevel.HPBoost = float.Parse(CurrentParams[1]);
+                        ArmoryParamsForCurrentLevel.XPBoost = float.Parse(CurrentParams[0], CultureInfo.InvariantCulture);
+                        ArmoryParamsForCurrentLevel.HPBoost = float.Parse(CurrentParams[1], CultureInfo.InvariantCulture);
                         // Written back so the change holds even if the element type is a value
                         // type.
                         BaseBuildingConfig.Instance.ArmoryIngameParams[ParamIndex] = ArmoryParamsForCurrentLevel;
@@ -418,8 +419,8 @@ public class BaseBuildingConfig : MonoBehaviour
                     {
                         string[] CurrentParams = SwrveRobotIngameParams[ParamIndex].Split('_');
                         BaseBuildingConfigRobotWorkshopParams RobotParamsForCurrentLevel = BaseBuildingConfig.Instance.RobotWorkshopIngameParams[ParamIndex];
-                        RobotParamsForCurrentLevel.DamageBoost = float.Parse(CurrentParams[0]);
-                        RobotParamsForCurrentLevel.HPBoost = float.Parse(CurrentParams[1]);
+                        RobotParamsForCurrentLevel.DamageBoost = float.Parse(CurrentParams[0], CultureInfo.InvariantCulture);
+                        RobotParamsForCurrentLevel.HPBoost = float.Parse(CurrentParams[1], CultureInfo.InvariantCulture);
                         BaseBuildingConfig.Instance.RobotWorkshopIngameParams[ParamIndex] = RobotParamsForCurrentLevel;
                     }
                 }
@@ -532,7 +533,7 @@ public class BaseBuildingConfig : MonoBehaviour
                     Unit = BaseController.StringAbrevToTimeUnit(CurrentParams[2]);
                     BuildingGrindConfig NewLevelConfig = new BuildingGrindConfig();
                     NewLevelConfig.Level = LevelIndex + 1;
-                    NewLevelConfig.AmountPerTime = float.Parse(CurrentParams[0]);
+                    NewLevelConfig.AmountPerTime = float.Parse(CurrentParams[0], CultureInfo.InvariantCulture);
                     NewLevelConfig.TimeUnitsAmount = int.Parse(CurrentParams[1]);
                     NewLevelConfig.TimeUnit = Unit;
                     BuildingCfg.GrindLevels[LevelIndex] = NewLevelConfig;
