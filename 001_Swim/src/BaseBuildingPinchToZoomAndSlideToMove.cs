@@ -185,6 +185,10 @@ public class BaseBuildingPinchToZoomAndSlideToMove : MonoBehaviour
                 else
                 {
                     IsPanning = false;
+                    if (Input.touchCount == 0)
+                    {
+                        IsSliding = false;
+                    }
                 }
             }
             else
