@@ -200,6 +200,7 @@ public class BaseDetailsPopupHandler : MonoBehaviour {
 	void OnDisable(){
 		oneTimeProcessingIsDone = false;
 
+		if (RT != null) { Destroy (RT); }
 		RT = null;
 
 		DestroyCurrentBuilding();
@@ -361,6 +362,7 @@ public class BaseDetailsPopupHandler : MonoBehaviour {
 		if (QualityManager.GetSelectedQuality () == 0) {
 			size = 256;
 		}
+		if (RT != null) { Destroy (RT); }
 		RT = new RenderTexture (size, size, 16, format);
 		RT.antiAliasing = 2;
 		RT.Create();
