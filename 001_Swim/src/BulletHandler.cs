@@ -529,7 +529,10 @@ public class BulletHandler : MonoBehaviour
 
                 if (_hitReaction)
                 {
-                    _owner.enemyHit();
+                    if (_owner != null)
+                    {
+                        _owner.enemyHit();
+                    }
                     _hitReaction.react(obj.gameObject);
                 }
             }
