@@ -39,7 +39,7 @@ public class CrateCraftingChestDetailsPanelHandler : ChestDetailsPanelHandler {
 		} 
 		else 
 		{
-			CraftingForResourceButtonWrapper.SetActive (true);
+			CraftingForResourceButtonWrapper.SetActive (ShowCraftForResourceButton && canStartCrafting);
 			ClaimButtonWrapper.SetActive (false);
 		}
 	}
