@@ -43,6 +43,11 @@ public class DailyCalendarPopupUIHandler : MonoBehaviour
 		setTitleAndDescription();
 	}
 
+	private void OnDisable()
+	{
+		renderedTextureHandler.OnOfferObjectAsyncLoadingCompleted -= onLoading3DObjectCompleted;
+	}
+
 	private void setTitleAndDescription()
 	{
 		//find Calendar name and title and description
