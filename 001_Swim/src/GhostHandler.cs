@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class GhostHandler : MonoBehaviour
@@ -178,7 +179,10 @@ public class GhostHandler : MonoBehaviour
     {
       int index = Mathf.Clamp(ghostLeagueIndex, 0, damageMultList.Length - 1);
       float ghostDamageMultiplier = 1.0f;
-      float.TryParse(damageMultList[index].Trim(), out ghostDamageMultiplier);
+      if (!float.TryParse(damageMultList[index].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out ghostDamageMultiplier))
+      {
+        ghostDamageMultiplier = 1.0f;
+      }
 
       shootingHandler.SetCustomDamageMultiplier(shootingHandler.GetCustomDamagerMultiplier() * ghostDamageMultiplier);
     }
@@ -188,7 +192,10 @@ public class GhostHandler : MonoBehaviour
     {
       int index = Mathf.Clamp(ghostLeagueIndex, 0, healthMultList.Length - 1);
       float ghostHealthMultiplier = 1.0f;
-      float.TryParse(healthMultList[index].Trim(), out ghostHealthMultiplier);
+      if (!float.TryParse(healthMultList[index].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out ghostHealthMultiplier))
+      {
+        ghostHealthMultiplier = 1.0f;
+      }
 
       // Max health is truncated to int, so 100 with 1.15 becomes 114.
       _healthHandler.setMaxHealth((int)(_healthHandler.getMaxHealth() * ghostHealthMultiplier));

@@ -99,6 +99,7 @@ public abstract class GameDataTest : IDisposable
     const string SaveVariable = "UNITY_PERSISTENT_DATA_PATH";
     readonly string previousResources = UnityEngine.EngineHost.ResourcesPath;
     readonly string previousSave = Environment.GetEnvironmentVariable(SaveVariable);
+    readonly System.Globalization.CultureInfo previousCulture = System.Globalization.CultureInfo.CurrentCulture;
     protected readonly string SaveFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "swim-tests-" + Guid.NewGuid().ToString("N"));
 
     protected GameDataTest()
@@ -133,6 +134,7 @@ public abstract class GameDataTest : IDisposable
         UnityEngine.EngineHost.Reset();
         UnityEngine.EngineHost.ResourcesPath = previousResources;
         Environment.SetEnvironmentVariable(SaveVariable, previousSave);
+        System.Globalization.CultureInfo.CurrentCulture = previousCulture;
         if (System.IO.Directory.Exists(SaveFolder)) System.IO.Directory.Delete(SaveFolder, true);
     }
 }

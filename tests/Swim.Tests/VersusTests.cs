@@ -104,10 +104,12 @@ public class VersusTests : GameDataTest
 
     // Each ghost comes down with its beacon onto a spawn of the map, under its name and team; it waits out the
     // countdown, then its AI moves it (to an item or a fight); killed, it comes back 3 s later on a spawn with
-    // god mode.
+    // god mode. The device writes decimals with a comma, and the remote config's ghost multipliers of 1.0 leave the
+    // ghosts as strong as the player.
     [Fact]
     public void J16_GhostsSpawnFromBeaconsMoveOnceTheMatchRunsAndRespawn()
     {
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         Join();
         List<Vector2> spawns = GameData.Instance.getEventLevelConfig().spawnPositions;
         GameObject player = LevelController.Instance.player;
@@ -115,6 +117,7 @@ public class VersusTests : GameDataTest
         Assert.Equal(new[] { 4, 5 }, Ghosts().Select(g => g.GetComponent<PlayerController>().teamID));
         Assert.All(Ghosts(), g => Assert.Contains(spawns, s => Flat(g.transform.position, new Vector3(s.x, 0f, s.y)) < 0.01f));
         Assert.All(Ghosts(), g => Assert.Contains(g, LevelController.Instance.getPlayers()));
+        Assert.All(Ghosts(), g => Assert.Equal(player.GetComponent<HealthHandler>().getMaxHealth(), g.GetComponent<HealthHandler>().getMaxHealth()));
 
         GameObject rex = Ghosts()[0];
         Vector3 spawned = rex.transform.position;
