@@ -193,10 +193,13 @@ public class HomingMissileAI : MonoBehaviour
                 }
             }
 
-            _hitFx.transform.position = transform.position;
-            // Rewinding the particle system lets a reused effect play from the start.
-            _hitFx.time = 0;
-            _hitFx.gameObject.SetActive(true);
+            if (_hitFx)
+            {
+                _hitFx.transform.position = transform.position;
+                // Rewinding the particle system lets a reused effect play from the start.
+                _hitFx.time = 0;
+                _hitFx.gameObject.SetActive(true);
+            }
             AudioManager.Instance.playSoundAttenuated(HitSound, other.transform);
 
             // Cleared before deactivation so a reused missile starts with no target.
