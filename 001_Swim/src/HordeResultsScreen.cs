@@ -199,7 +199,7 @@ public class HordeResultsScreen : MonoBehaviour
     void showFailureScreen()
     {
         failureScreen.showFailureScreen();
-        showHordeResults(false);
+        _autoContinueRoutine = StartCoroutine(delayedShowHordeResults(false));
         AudioManager.Instance.playMusic(SoundIds.MUSIC_FAIL_JINGLE);
     }
 

@@ -143,8 +143,8 @@ public class HordeTests : GameDataTest, System.IDisposable
         Assert.True(GameData.Instance.isLiveEventFinished(1));
     }
 
-    // The player's death fails the run: the failure screen with the leaderboard; the time is no best time and the
-    // rank points are only those of the waves cleared.
+    // The player's death fails the run: the failure screen, then the results with the leaderboard; the time is no best
+    // time and the rank points are only those of the waves cleared.
     [Fact]
     public void J13_ThePlayersDeathFailsTheRunWithoutABestTime()
     {
@@ -157,6 +157,9 @@ public class HordeTests : GameDataTest, System.IDisposable
         TestScene.Run(1f);
         Assert.False(Results().gameObject.activeSelf);
         TestScene.Run(1.5f);
+        Assert.True(Results().failureScreen.gameObject.activeSelf);
+        Assert.False(Results().resultsPanel.activeSelf);
+        TestScene.Run(5f);
         Assert.True(Results().gameObject.activeSelf);
         Assert.True(Results().failureHeader.activeSelf);
         Assert.True(Results().LeaderboardsContainer.gameObject.activeSelf);
@@ -245,7 +248,7 @@ public class HordeTests : GameDataTest, System.IDisposable
         KillAll();
         TestScene.Run(0.5f);
         Results().showResults(false);
-        TestScene.Run(3f);
+        TestScene.Run(8f);
         Assert.Equal(rankPoints + 10, GameData.Instance.getPlayerRankPoints());
 
         TestScene.Set(HordeModeController.Instance, "_wavesCleared", 2);
