@@ -47,6 +47,7 @@ public class LeaderboardHandler : MonoBehaviour
 
     private bool _disableByTile = false;
     private bool _isNotTime = false;
+    private bool _started;
 
     private ProcessPlayersDelegate _processPlayersDelegate;
 
@@ -68,6 +69,16 @@ public class LeaderboardHandler : MonoBehaviour
         _localLeaderboardDownloaded = true;
         _globalLeaderboardDownloaded = true;
         SetLeaderboards(true);
+        _started = true;
+    }
+
+    void OnEnable()
+    {
+        // Restarts any request that was interrupted while disabled.
+        if (_started)
+        {
+            SetLeaderboards(_isLocal);
+        }
     }
 
     void Update()
@@ -496,6 +507,17 @@ public class LeaderboardHandler : MonoBehaviour
         if (requestLocalPlayersCoroutineHandler != null)
         {
             StopCoroutine(requestLocalPlayersCoroutineHandler);
+        }
+        // Unfinished boards are marked for a new request when enabled again.
+        if (!_globalLeaderboardDownloaded)
+        {
+            _globalLeaderboardInitialized = false;
+            _globalLeaderboardDownloaded = true;
+        }
+        if (!_localLeaderboardDownloaded)
+        {
+            _localLeaderboardInitialized = false;
+            _localLeaderboardDownloaded = true;
         }
     }
 
