@@ -260,7 +260,7 @@ public class LiveEventTopPlayers : MonoBehaviour
         if (isVersus && _boardScores != null)
         {
             //Live update
-            for (int i = 0; i < _boardScores.Count; i++)
+            for (int i = 0; i < _boardScores.Count && i < boardScoreItems.Length; i++)
             {
                 CheckDeathState(i);
             }
