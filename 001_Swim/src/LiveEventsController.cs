@@ -121,7 +121,7 @@ public class LiveEventsController : MonoBehaviour
 
 		if (!success)
 		{
-			requestTournaments(0.5f);
+			StartCoroutine(requestTournamentsCoroutine(0.5f));
 			return;
 		}
 
@@ -155,6 +155,8 @@ public class LiveEventsController : MonoBehaviour
 
 		if (SocialSDK.Instance != null)
 			LeaderboardController.Instance.GetTournaments(getTournamentsCompleted);
+		else
+			StartCoroutine(requestTournamentsCoroutine(0.5f));
 	}
 
 	/// <summary>
@@ -289,7 +291,7 @@ public class LiveEventsController : MonoBehaviour
 						{
 							float multiplier = 1.0f;
 							// A value that fails to parse yields 0, not 1.
-							float.TryParse(rawIndexAndValue[1].Trim(), out multiplier);
+							float.TryParse(rawIndexAndValue[1].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out multiplier);
 
 							return multiplier;
 						}

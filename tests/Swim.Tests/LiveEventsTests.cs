@@ -62,16 +62,20 @@ public partial class LiveEventsTests : GameDataTest
     }
 
     // J8: the panel lists the running events, one group tile each with its tab; the horde's first entry is free, so
-    // its play button starts the horde session in the "Game" scene at once; the next entry costs the fee (slip #6).
+    // its play button starts the horde session in the "Game" scene at once; the next entry costs the fee (slip #6). The
+    // device writes decimals with a comma, and the remote config's difficulty of 1.0 is still 1.
     [Fact]
     public void J8_ThePanelListsTheEventsAndTheFirstHordeEntryIsFreeTheNextCostsItsFee()
     {
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         OpenMenu();
         LiveEventsPanelHandler panel = OpenPanel();
         Assert.Equal(new[] { "HORDE", "VERSUS", "COOP", "BOSSFIGHT" }, LiveEventsController.Instance.getEvents(true).Select(e => e.eventType));
         Assert.Equal(4, panel.tileContainer.transform.childCount);
         LiveEventsHordeTileHandler horde = Tile<LiveEventsHordeTileHandler>("HORDE");
         Assert.Equal(0, Event("HORDE").entranceFeeCost);
+        Assert.Equal(1f, Event("HORDE").difficultyDamageMultiplier);
+        Assert.Equal(1f, Event("HORDE").difficultyHealthMultiplier);
         Assert.True(horde.PlayButton.GetComponent<Button>().interactable);
 
         Tap(horde.PlayButton);
