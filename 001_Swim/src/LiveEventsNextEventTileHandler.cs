@@ -78,6 +78,11 @@ public class LiveEventsNextEventTileHandler : LiveEventsTileHandler
         
         this._liveEvent = nextLiveEvent; 
         // If no event starts after now, nextLiveEvent is still null here.
+        if (nextLiveEvent == null)
+        {
+            this._nextEventStartTimestamp = long.MaxValue;
+            return;
+        }
         this._nextEventStartTimestamp = nextLiveEvent.startTimestamp;  
         this.SetUpTileComponents(false);
     }
