@@ -102,9 +102,9 @@ public class LiveEventsVersusTileHandler : LiveEventsTileHandler
         {
             // An empty chest name adds the reward without a chest icon.
             RewardProgressBarHandler.addReward(item.rewardType, item.amount, item.chestName == string.Empty ? null : RewardChest, -1);
-            // Labels and rank points use the reward's own index, so both need at least as many
-            // entries as rewards. Unlike the info panel, nothing is clamped here.
-            RewardRankPoints[i].text = "+" + _liveEvent.rankPointsRewards[i];
+            // Labels use the reward's own index, so they need at least as many entries as
+            // rewards. Rank points are clamped to the last entry, as in the info panel.
+            RewardRankPoints[i].text = "+" + _liveEvent.rankPointsRewards[Mathf.Min(i, _liveEvent.rankPointsRewards.Count - 1)];
             i++;
         }
 
