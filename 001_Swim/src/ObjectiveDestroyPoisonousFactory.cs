@@ -212,6 +212,7 @@ public class ObjectiveDestroyPoisonousFactory : ObjectiveCommon, IObjectiveHandl
         // Model, particles, progress bar and collider are removed before completion is reported.
         Destroy(ModelAnimator.gameObject);
         disableParticles();
+        enableObjects();
         progressBase.gameObject.SetActive(false);
         Destroy(GetComponent<Collider>());
         MissionController.Instance.ObjectiveCompleted(this);
