@@ -488,6 +488,8 @@ public static class GameScene
         ObjectivesTracker tracker = go.AddComponent<ObjectivesTracker>();
         tracker.MandatoryObjectivesHeader = UI<ObjectiveDisplay>("MandatoryHeader", go);
         tracker.MandatoryObjectivesHeader.ObjectiveName = UI<Text>("Name", tracker.MandatoryObjectivesHeader.gameObject);
+        tracker.OptionalObjectivesHeader = UI<ObjectiveDisplay>("OptionalHeader", go);
+        tracker.OptionalObjectivesHeader.ObjectiveName = UI<Text>("Name", tracker.OptionalObjectivesHeader.gameObject);
         tracker.StarConditionsHeader = Child("StarsHeader", go);
         tracker.HideArrow = UI<RectTransform>("HideArrow", go);
         GameObject row = Child("Row", go);

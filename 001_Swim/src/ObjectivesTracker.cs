@@ -62,6 +62,20 @@ public class ObjectivesTracker : MonoBehaviour
 					displayObject.transform.SetSiblingIndex(currentDisplayIndex);
 					currentDisplayIndex++;
 				}
+				else
+				{
+					var displayObject = (GameObject)Instantiate(TemplateDisplay, this.transform);
+					var displayScript = displayObject.GetComponent<ObjectiveDisplay>();
+					_objectivesDisplays.Add(displayScript);
+					displayScript.SetObjective(_currentMisison.Objectives[i]);
+
+					_optionalObjectives.Add(_currentMisison.Objectives[i]);
+
+					if (OptionalObjectivesHeader != null)
+					{
+						displayObject.transform.SetSiblingIndex(OptionalObjectivesHeader.transform.GetSiblingIndex() + _optionalObjectives.Count);
+					}
+				}
 
 			}
 		}

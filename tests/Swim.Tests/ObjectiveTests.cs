@@ -273,8 +273,8 @@ public class ObjectiveTests : GameDataTest
         PlayGame(0);
         TestScene.SkipIntro();
         ObjectivesTracker tracker = UnityEngine.Object.FindObjectOfType<ObjectivesTracker>();
-        var rows = tracker.GetComponentsInChildren<ObjectiveDisplay>().Where(r => r.gameObject != tracker.TemplateDisplay && r != tracker.MandatoryObjectivesHeader).ToArray();
-        Assert.Equal(new[] { "OBJECTIVE_CAPTURE_AREA", "STAR_CONDITION_OPTIONAL_OBJECTIVES", "STAR_CONDITION_HEALTH", "STAR_CONDITION_TIME" }, rows.Select(r => r.ObjectiveName.text).ToArray());
+        var rows = tracker.GetComponentsInChildren<ObjectiveDisplay>().Where(r => r.gameObject != tracker.TemplateDisplay && r != tracker.MandatoryObjectivesHeader && r != tracker.OptionalObjectivesHeader).ToArray();
+        Assert.Equal(new[] { "OBJECTIVE_CAPTURE_AREA", "OBJECTIVE_CRYSTALS", "STAR_CONDITION_OPTIONAL_OBJECTIVES", "STAR_CONDITION_HEALTH", "STAR_CONDITION_TIME" }, rows.Select(r => r.ObjectiveName.text).ToArray());
         Stand(1, 2.2f);
         Assert.True(((IObjectiveHandler)Handler(1)).IsFinished());
         Assert.False(rows[0].Checkmark.gameObject.activeSelf);
