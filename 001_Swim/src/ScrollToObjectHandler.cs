@@ -23,7 +23,7 @@ public class ScrollToObjectHandler : MonoBehaviour {
 		// This call also refreshes scrollWidth and contentWidth, which the check below reads.
 		// Content narrower than the viewport can't scroll, so nothing happens.
 		float horizontalNormalizedPosition = GetHorizontalNormalizedPosition (rectTransform);
-		if (contentWidth < scrollWidth) {
+		if (contentWidth <= 0) {
 			return;
 		}
 		iTween.Stop(gameObject);
