@@ -216,9 +216,12 @@ public class ShopCardsBundleOfferGenerator {
 
 		for(int i = 0; i < equippedSkills.Length; i++) {
 			string skillId = equippedSkills[i].ToString();
-			// Find returns null for an active skill with no matching equipment entry, and that
-			// null is later passed to isSkillAvailable.
-			gearSkills.Add(equipment.Find(x => x.AssociatedSpecsId.Equals(skillId)));
+			// Find returns null for an active skill with no matching equipment entry; such skills
+			// are left out of the list.
+			Skill gearSkill = equipment.Find(x => x.AssociatedSpecsId.Equals(skillId));
+			if (gearSkill != null) {
+				gearSkills.Add(gearSkill);
+			}
 		}
 
 		return gearSkills;
@@ -316,6 +319,9 @@ public class ShopCardsBundleOfferGenerator {
 		List<Skill> equippedGearSkills = getEquippedGearSkills();
 		// The equipment offer is all or nothing: any equipped gear skill that cannot be upgraded
 		// drops the whole offer, and its item count follows the number of equipped skills.
+		if (equippedGearSkills.Count < 3) {
+			return null;
+		}
 		for(int i = 0; i < equippedGearSkills.Count; i++) {
 			if(!isSkillAvailable(equippedGearSkills[i])) {
 				return null;
