@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class CoopEventController : MonoBehaviour
@@ -113,22 +114,22 @@ public class CoopEventController : MonoBehaviour
             float tempData = 0;
             int tempData2 = 0;
 
-            if( float.TryParse( data[0], out tempData ) )
+            if( float.TryParse( data[0], NumberStyles.Float, CultureInfo.InvariantCulture, out tempData ) )
             {
                 levelConfig.waves[i].damageMultiplier = tempData;
             }
 
-            if( float.TryParse( data[1], out tempData ) )
+            if( float.TryParse( data[1], NumberStyles.Float, CultureInfo.InvariantCulture, out tempData ) )
             {
                 levelConfig.waves[i].healthMultiplier = tempData;
             }
 
-            if( float.TryParse( data[2], out tempData ) )
+            if( float.TryParse( data[2], NumberStyles.Float, CultureInfo.InvariantCulture, out tempData ) )
             {
                 levelConfig.waves[i].damageMultiplierTurret = tempData;
             }
 
-            if( float.TryParse( data[3], out tempData ) )
+            if( float.TryParse( data[3], NumberStyles.Float, CultureInfo.InvariantCulture, out tempData ) )
             {
                 levelConfig.waves[i].healthMultiplierTurret = tempData;
             }
