@@ -108,7 +108,7 @@ public class LiveEventsCoopTileHandler : LiveEventsTileHandler
             // Rewards whose chest name is empty get no chest icon. RewardRankPoints must have at
             // least as many entries as there are rewards.
             RewardProgressBarHandler.addReward(reward.rewardType, reward.amount, reward.chestName == string.Empty ? null : RewardChest, -1);
-            RewardRankPoints[index].text = "+" + _liveEvent.rankPointsRewards[index];
+            RewardRankPoints[index].text = "+" + _liveEvent.rankPointsRewards[Mathf.Min(index, _liveEvent.rankPointsRewards.Count - 1)];
             index++;
         }
 
