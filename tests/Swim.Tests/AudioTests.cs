@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using Xunit;
 
-// The audio jobs (D1-D4) on the game's sound list (Resources/Config/Lists/SoundSpecs.json).
+// The audio jobs on the game's sound list (Resources/Config/Lists/SoundSpecs.json).
 public class AudioTests : GameDataTest
 {
     // What the first scene holds for audio: the player's data and the audio manager with its mixer.

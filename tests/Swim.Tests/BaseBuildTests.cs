@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Building in the space base (issue 7), played through the start's "BaseBuilding" scene (BaseScene) after its
+// Building in the space base, played through the start's "BaseBuilding" scene (BaseScene) after its
 // first scene, with the player's save in a temp folder. A tap is the onClick of the button the scene made.
 public class BaseBuildTests : GameDataTest, IDisposable
 {
@@ -106,7 +106,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
 
     BaseBuildingButtonsHandler buttons;
 
-    // J1, J15: the saved base comes back (buildings, levels, the build in progress); a pause the game was closed in
+    // The saved base comes back (buildings, levels, the build in progress); a pause the game was closed in
     // ends at most 300 s after it began and moves the build on by its length; the buildings' bonuses are set for
     // missions.
     [Fact]
@@ -149,7 +149,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal(1, game.robotTier);
     }
 
-    // J6: a tap on a slot under construction selects it and puts the complete-now (with its gem price) and cancel
+    // A tap on a slot under construction selects it and puts the complete-now (with its gem price) and cancel
     // buttons on it, and types its name; a second tap unselects it and the buttons go.
     [Fact]
     public void TapSlotBeingBuilt_ShowsCompleteNowAndCancelAndName()
@@ -172,7 +172,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.False(buttons.gameObject.activeSelf);
     }
 
-    // J7: a tap on an empty slot opens the list of what it can take (not what is already built); building the
+    // A tap on an empty slot opens the list of what it can take (not what is already built); building the
     // Armory spends its price, saves the build, and when its minute is over the building stands at level 1.
     [Fact]
     public void BuildOnEmptySlot_SpendsPriceAndCompletes()
@@ -204,7 +204,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal("BASE_BUILDING_NAME_A BASE_BUILD_LEVEL", controller.BaseBuildingObjectivePopup.GetComponent<BaseBuildingObjectivePopup>().ContentsText.text);
     }
 
-    // J8: short of crystals, the popup offers the missing ones for gems (31 a gem, rounded up); buying them buys
+    // Short of crystals, the popup offers the missing ones for gems (31 a gem, rounded up); buying them buys
     // the building at once. Short of gems too, the gem shop opens on its gems section and nothing is spent.
     [Theory]
     [InlineData(10, 9, 0, BaseSlotState.STATE_BUILDING)]
@@ -226,7 +226,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal(gems == 0, controller.GemsShopPanel.activeSelf);
     }
 
-    // J9: a tap on a built slot opens its upgrade panel with the next level's price and time; upgrading spends
+    // A tap on a built slot opens its upgrade panel with the next level's price and time; upgrading spends
     // crystals and coins and starts the 30-minute upgrade.
     [Fact]
     public void UpgradeBuilding_SpendsPriceAndStartsUpgrade()
@@ -252,7 +252,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal(BaseSlotState.STATE_BUILDING, Saved(2).State);
     }
 
-    // J10: the instant upgrade costs price / 40 gems (at least 1) and no crystals; the building is at the next level.
+    // The instant upgrade costs price / 40 gems (at least 1) and no crystals; the building is at the next level.
     [Fact]
     public void InstantUpgrade_ChargesGemsOnce()
     {
@@ -269,7 +269,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal(-1, controller.SlotBeingBuiltIndex);
     }
 
-    // J11: complete now on the slot's button charges the price of the time left and the building is done;
+    // Complete now on the slot's button charges the price of the time left and the building is done;
     // short of gems, the shop opens and the build goes on.
     [Theory]
     [InlineData(50, true)]
@@ -289,7 +289,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal(!done, controller.GemsShopPanel.activeSelf);
     }
 
-    // J11, S3: with one building under construction, selecting another built slot opens the in-progress panel;
+    // With one building under construction, selecting another built slot opens the in-progress panel;
     // completing there charges the time price once, and the selected slot's upgrade panel opens.
     [Fact]
     public void CompleteNowInProgressPanel_ChargesOnceAndOpensSelectedUpgrade()
@@ -311,7 +311,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal(5, controller.GetSlotIndexSelectedByPlayer());
     }
 
-    // J12: cancelling a first build leaves the slot empty and the building can be built again; nothing is given back.
+    // Cancelling a first build leaves the slot empty and the building can be built again; nothing is given back.
     [Fact]
     public void CancelBuild_EmptiesSlot()
     {
@@ -332,7 +332,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal(50, GameData.Instance.getCrystals());
     }
 
-    // J13: a tap on a building at its top level opens the max panel, not the upgrade panel; closing unselects it.
+    // A tap on a building at its top level opens the max panel, not the upgrade panel; closing unselects it.
     [Fact]
     public void TapMaxLevelBuilding_ShowsMaxPanel()
     {
@@ -350,7 +350,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal(-1, controller.GetSlotIndexSelectedByPlayer());
     }
 
-    // J14: repairing a disabled building costs its level's crystal price; short of crystals, the popup sells that
+    // Repairing a disabled building costs its level's crystal price; short of crystals, the popup sells that
     // price in crystals for gems (150 at 31 a gem: 5), and buying them repairs it. The repair button shows only on a
     // disabled building.
     [Theory]
@@ -431,7 +431,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.False(controller.RepairBuildingPanel.activeSelf);
     }
 
-    // J16: the base's crate button while the Crate Builder is being built shows its hint instead of the popup.
+    // The base's crate button while the Crate Builder is being built shows its hint instead of the popup.
     [Fact]
     public void CrateButtonWhileCrateBuilderIsBuilt_ShowsTheHint()
     {
@@ -453,7 +453,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal("BASE_BUILD_CRAFT_ICON_BUILDFIRST", Tile(BaseBuildingType.BUILDING_STANDARD_G).ButtonHint.GetComponentInChildren<Text>().text);
     }
 
-    // S2: when the config has no price and time for the next level (a level listed twice leaves a gap), the
+    // When the config has no price and time for the next level (a level listed twice leaves a gap), the
     // upgrade panel opens with the hour it falls back to instead of failing, and the instant upgrade works.
     [Fact]
     public void UpgradePanelWithoutNextLevelPriceOrTime_FallsBackToAnHour()
@@ -472,7 +472,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal(2, controller.SlotList[2].Level);
     }
 
-    // S4: a Coin Mint that is gone no longer gives its drop bonus.
+    // A Coin Mint that is gone no longer gives its drop bonus.
     [Fact]
     public void RemovedCoinMint_LosesDropBonus()
     {
@@ -485,7 +485,7 @@ public class BaseBuildTests : GameDataTest, IDisposable
         Assert.Equal(0f, GameData.Instance.CoinsDropRateBoost);
     }
 
-    // S8: a building type the config disables cannot be placed: false, not a failed lookup.
+    // A building type the config disables cannot be placed: false, not a failed lookup.
     [Fact]
     public void AddBuildingOfDisabledType_ReturnsFalse()
     {

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // The base's crates, its gem shop tiles, its camera, its first-visit tutorial and its console
-// commands (issue 7), played through the base scene (BaseScene) as the start joins it.
+// commands, played through the base scene (BaseScene) as the start joins it.
 public class BaseCrateTests : GameDataTest
 {
     // The game's core, then the base scene, for a player who has (or has not) seen the base tutorial.
@@ -43,7 +43,7 @@ public class BaseCrateTests : GameDataTest
         return cards;
     }
 
-    // J16: with a Crate Builder the player opens the crate popup, crafts the first crate for its 100
+    // With a Crate Builder the player opens the crate popup, crafts the first crate for its 100
     // crystals; when its two hours are over it is claimed and opened: its cards and coins are the
     // player's, and the saved base has no craft left.
     [Fact]
@@ -94,7 +94,7 @@ public class BaseCrateTests : GameDataTest
         Assert.Equal(-1, saved.GetBaseBuilderData().CrateClaimSlotIndex);
     }
 
-    // J17: while the first crate crafts, choosing the second opens "finish current and start
+    // While the first crate crafts, choosing the second opens "finish current and start
     // next": the gems for the time left are spent, the first crate opens and the second starts
     // for its crystals.
     [Fact]
@@ -123,7 +123,7 @@ public class BaseCrateTests : GameDataTest
         Assert.False(panel.gameObject.activeSelf);
     }
 
-    // J17, Craft Now on the crafting slot: the gems for the time left (a day: 260) are spent and the
+    // Craft Now on the crafting slot: the gems for the time left (a day: 260) are spent and the
     // crate opens with its cards of each rarity. (Short of gems the gem shop opens, whose
     // ShopManager comes with the shop.)
     [Fact]
@@ -147,7 +147,7 @@ public class BaseCrateTests : GameDataTest
         Assert.Equal(1, Cards(PriceListIds.LIST_PRICE_EPIC));
     }
 
-    // J18: the gem shop's exchange tile gives its 310 crystals for 10 gems and saves; short of
+    // The gem shop's exchange tile gives its 310 crystals for 10 gems and saves; short of
     // gems it spends nothing.
     [Fact]
     public void GemShopTile_ExchangesGemsForCrystals()
@@ -171,7 +171,7 @@ public class BaseCrateTests : GameDataTest
         Assert.Equal(310, new GameObject("GameCore").AddComponent<GameData>().getCrystals());
     }
 
-    // J19: the free gems tile gives its gems once per interval; within it, a rewarded video gives
+    // The free gems tile gives its gems once per interval; within it, a rewarded video gives
     // them once more, but only when an ad is there (the ads have no fill unless the test loads one)
     // and only one video per interval. The claim times are saved: a restart gives nothing more.
     [Fact]
@@ -207,7 +207,7 @@ public class BaseCrateTests : GameDataTest
         Assert.Equal(15, GameData.Instance.getGems());
     }
 
-    // J20: one finger drags both base cameras sideways by the viewport distance times the slide
+    // One finger drags both base cameras sideways by the viewport distance times the slide
     // speed; two fingers moving apart zoom them in along their view, down to the zoom range.
     [Fact]
     public void DragPansAndPinchZoomsTheBaseCameras()
@@ -250,7 +250,7 @@ public class BaseCrateTests : GameDataTest
         Assert.Equal(Vector3.zero, controller.BaseCamera.transform.position);
     }
 
-    // J26: console commands typed at the start of the base scene: a slot is cleared and saved, the
+    // Console commands typed at the start of the base scene: a slot is cleared and saved, the
     // crystals set to 500 and saved, a pause start saved, the tutorial marked unseen and saved; then
     // unlocked in memory only (+50 crystals), the slots' debug info shown, and the whole base cleared
     // in memory only (the debug info follows).
@@ -287,7 +287,7 @@ public class BaseCrateTests : GameDataTest
         Assert.False(data.GetBaseBuilderData().TutorialSeen);
     }
 
-    // J26: resumebase closes the pause that pausebase opened (the next update ends it and saves);
+    // resumebase closes the pause that pausebase opened (the next update ends it and saves);
     // resetbasecrystals empties the crystals and saves.
     [Fact]
     public void ConsoleCommands_ResumeClosesThePause_CrystalsReset()
@@ -327,7 +327,7 @@ public class BaseCrateTests : GameDataTest
         Assert.False(GameObject.Find("BaseController").GetComponent<BaseController>().GetTutorialSeen());
     }
 
-    // J21: on the first visit a Crystal Generator stands at level 1 and the tutorial welcomes the
+    // On the first visit a Crystal Generator stands at level 1 and the tutorial welcomes the
     // player, asks for a drag, moves the camera to its slot, opens the list on the tap and builds
     // the Armory there, then the Crate Builder at the second slot, each completed now for free;
     // it then upgrades the Generator for free, shows the completion screen, unlocks the base
@@ -404,7 +404,7 @@ public class BaseCrateTests : GameDataTest
         Assert.Contains("event basetutorial.complete", SWRVE.SentItems);
     }
 
-    // S1: the zoom indicator stops listening to the camera's zoom when it is disabled.
+    // The zoom indicator stops listening to the camera's zoom when it is disabled.
     [Fact]
     public void ZoomIndicator_Disabled_StopsListeningToZoom()
     {
@@ -420,7 +420,7 @@ public class BaseCrateTests : GameDataTest
         Assert.Null(pinch.OnCameraZoomAction);
     }
 
-    // S12: panning to a slot puts the camera's place on the main camera's view (0..1, times 10)
+    // Panning to a slot puts the camera's place on the main camera's view (0..1, times 10)
     // into the slide position that the slide clamps start from.
     [Fact]
     public void PanToSlot_SlidePositionIsTheCameraOnTheMainView()
@@ -440,7 +440,7 @@ public class BaseCrateTests : GameDataTest
         Assert.Equal(6f, pinch.CameraSlidePosition.y, 3);
     }
 
-    // S9: without remote crate slots the crate popup opens with its slots left as they are.
+    // Without remote crate slots the crate popup opens with its slots left as they are.
     [Fact]
     public void CratePopup_WithoutRemoteCrateSlots_Opens()
     {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Base-defence results (J25) and the player's XP, played through the start's first scene and base scene.
+// Base-defence results and the player's XP, played through the start's first scene and base scene.
 public class BaseDefenceTests : GameDataTest
 {
     // A level-2 player with 150 XP towards level 3 wins a base defence in which enemies dropped 40
@@ -74,7 +74,7 @@ public class BaseDefenceTests : GameDataTest
         Assert.Equal(0, saved.getCrystals());
     }
 
-    // Slip S11: the level bar counts the won XP up from the player's level and XP before the win,
+    // The level bar counts the won XP up from the player's level and XP before the win,
     // not from level 0.
     [Fact]
     public void DefenceWin_LevelBarStartsFromThePlayersLevel()

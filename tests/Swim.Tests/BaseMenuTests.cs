@@ -75,7 +75,7 @@ public class BaseMenuTests : GameDataTest
         return notification == null ? (DateTime?)null : (DateTime)notification.GetType().GetField("fireTime").GetValue(notification);
     }
 
-    // J2: the card shows the crystals ready of a generator that has run two hours and five minutes (3 an hour: 6 of
+    // The card shows the crystals ready of a generator that has run two hours and five minutes (3 an hour: 6 of
     // the storage's 100), clears the "building completed" note, and its Enter button loads the base scene.
     [Fact]
     public void MenuCard_ShowsCrystalsReadyAndEntersTheBase()
@@ -100,7 +100,7 @@ public class BaseMenuTests : GameDataTest
         Assert.NotNull(Base());
     }
 
-    // J2: below the unlock level (7) the card shows the lock and the unlock hint, not the play button; a building
+    // Below the unlock level (7) the card shows the lock and the unlock hint, not the play button; a building
     // under construction is shown with its level and time left.
     [Fact]
     public void MenuCard_LockedBelowUnlockLevel_ShowsBuildingUnderConstruction()
@@ -123,7 +123,7 @@ public class BaseMenuTests : GameDataTest
         Assert.NotEqual("", card.BuildingTimerText.text);
     }
 
-    // J3: an upgraded building not yet announced and a full storage (40 hours at 3 an hour) count 2 on the badge,
+    // An upgraded building not yet announced and a full storage (40 hours at 3 an hour) count 2 on the badge,
     // and the hint tells of the upgrade; the base model is shown on its panel and moved away on another.
     [Fact]
     public void MenuBadgeAndHint_CountNewsAndShowTheModelOnItsPanel()
@@ -145,9 +145,9 @@ public class BaseMenuTests : GameDataTest
         Assert.Equal(987.41f, model.position.y, 2);
     }
 
-    // J4 + J23: Claim pays the generator's 6 crystals (two whole hours), saves them, flies crystals to the menu's
+    // Claim pays the generator's 6 crystals (two whole hours), saves them, flies crystals to the menu's
     // counter and schedules the "storage full" notification for when the emptied storage fills again (100 at 3 an
-    // hour). S7: the 300 s of the third hour are kept, and the generator's next run starts from them.
+    // hour). The 300 s of the third hour are kept, and the generator's next run starts from them.
     [Fact]
     public void ClaimFromMenu_PaysSavesFliesCrystalsAndKeepsThePartOfACycle()
     {
@@ -170,7 +170,7 @@ public class BaseMenuTests : GameDataTest
         Assert.Equal(6, new GameObject("GameCore").AddComponent<GameData>().getCrystals());
     }
 
-    // J23: reaching the base's unlock level (7) through XP schedules the "base unlocked" notification a day ahead;
+    // Reaching the base's unlock level (7) through XP schedules the "base unlocked" notification a day ahead;
     // entering the base (its tutorial) cancels it.
     [Fact]
     public void ReachingUnlockLevel_SchedulesBaseUnlockedNotification_EnteringTheBaseCancelsIt()
@@ -188,7 +188,7 @@ public class BaseMenuTests : GameDataTest
         Assert.Null(Scheduled(LocalPushNotificationIds.NOTIFY_BASE_UNLOCKED));
     }
 
-    // S7: a run in which the generator was upgraded half an hour ago pays each side at its level's rate (the half
+    // A run in which the generator was upgraded half an hour ago pays each side at its level's rate (the half
     // hour at 5 an hour makes 2) and the next run starts after the time those 2 took (1440 s), not 2 hours back.
     [Fact]
     public void ClaimAfterAnUpgradeInTheRun_KeepsTheUnpaidPart()
@@ -200,7 +200,7 @@ public class BaseMenuTests : GameDataTest
         Assert.InRange(Saved(0).GrindStartOverride, Now - 362, Now - 358);
     }
 
-    // J4: a claim pays at most the storage's capacity (40 hours make 120; the storage holds 100).
+    // A claim pays at most the storage's capacity (40 hours make 120; the storage holds 100).
     [Fact]
     public void ClaimFromMenu_IsCappedAtStorageCapacity()
     {
@@ -209,7 +209,7 @@ public class BaseMenuTests : GameDataTest
         Assert.Equal(100, GameData.Instance.getCrystals());
     }
 
-    // J4 + J24: with crystals for two crates the card's button goes to crafting: it enters the base, which opens
+    // With crystals for two crates the card's button goes to crafting: it enters the base, which opens
     // the crate popup two seconds after its first check.
     [Fact]
     public void ClaimButtonWithCratesAffordable_EntersTheBaseAndOpensCrafting()
@@ -228,7 +228,7 @@ public class BaseMenuTests : GameDataTest
         Assert.False(GameData.Instance.ShowCraftingMenuOnBaseEnter);
     }
 
-    // J5: entering the base pays what the generator made while the player was away (6 for two hours and five
+    // Entering the base pays what the generator made while the player was away (6 for two hours and five
     // minutes) on the first frame, saves it, and the generator runs on from the unpaid 300 s.
     [Fact]
     public void EnteringTheBase_PaysOfflineProduction()
@@ -247,7 +247,7 @@ public class BaseMenuTests : GameDataTest
         Assert.Equal(6, new GameObject("GameCore").AddComponent<GameData>().getCrystals());
     }
 
-    // J22 + J23: the exit button asks first; "exit" schedules the "storage full" notification and goes back to the
+    // The exit button asks first; "exit" schedules the "storage full" notification and goes back to the
     // main menu, whose base model then shows the same save.
     [Fact]
     public void LeavingTheBase_AsksThenReturnsToTheMenu()
@@ -268,7 +268,7 @@ public class BaseMenuTests : GameDataTest
         Assert.Equal(BaseControllerMode.MODE_MENU, UnityEngine.Object.FindObjectOfType<BaseController>().ControllerMode);
     }
 
-    // S5: a grind rate given per day is the amount over the day's seconds (it was divided by 0).
+    // A grind rate given per day is the amount over the day's seconds (it was divided by 0).
     [Fact]
     public void GrindRatePerDay_IsPerSecondOfTheDay()
     {
@@ -276,7 +276,7 @@ public class BaseMenuTests : GameDataTest
         Assert.Equal(2f, controller.GrindAmountPerSecond(TimeUnit.TIMEUNIT_DAY, 1, 172800f));
     }
 
-    // S6: a building under its first construction (level 0) adds no storage, no crafting factor and no grind rate
+    // A building under its first construction (level 0) adds no storage, no crafting factor and no grind rate
     // (these read its level-1 entry, index -1).
     [Theory]
     [InlineData(BaseBuildingType.BUILDING_STANDARD_F)]
@@ -296,7 +296,7 @@ public class BaseMenuTests : GameDataTest
         Assert.InRange(menu.SecondsLeftToFullResourceCapacity(), 119999, 120000);
     }
 
-    // S10: a building with a single level keeps its own storage and grind tables when the remote config has none
+    // A building with a single level keeps its own storage and grind tables when the remote config has none
     // (the one-entry defaults gave capacity 0 and threw for the generator).
     [Fact]
     public void SingleLevelBuildings_KeepTheirTablesWithoutRemoteConfig()

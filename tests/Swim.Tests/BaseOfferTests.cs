@@ -3,7 +3,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-// The base's building-upgrade offer (J24), played through the start's first scene and base scene.
+// The base's building-upgrade offer, played through the start's first scene and base scene.
 public class BaseOfferTests : GameDataTest
 {
     // A player whose Coin Mint stands complete at level 2 enters the base: 3 s after the first check

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The space base (issue 7), played through the start's BaseBuilding scene (BaseScene) after its first scene.
+// The space base, played through the start's BaseBuilding scene (BaseScene) after its first scene.
 public class BaseTests : GameDataTest
 {
     // A returning player opens the base, builds the Armory on an empty slot; when its build time has

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using Xunit;
 
-// Boss fights (J6): the Rhino boss's action assets run by its BossBehaviour, and the ultra-boss portal.
+// Boss fights: the Rhino boss's action assets run by its BossBehaviour, and the ultra-boss portal.
 public class BossTests : GameDataTest
 {
     GameObject player;
@@ -111,7 +111,7 @@ public class BossTests : GameDataTest
 
     float PlayerHealth { get { return player.GetComponent<HealthHandler>().getHealth(); } }
 
-    // J6: the boss walks to within 8 units of the player (speed 4, 1 s), idles, charges into the player
+    // The boss walks to within 8 units of the player (speed 4, 1 s), idles, charges into the player
     // (20 damage, recoil), is stunned (hits on it doubled), then breathes fire on the player.
     [Fact]
     public void RhinoRunsItsActionsAgainstThePlayer()
@@ -190,9 +190,9 @@ public class BossTests : GameDataTest
         return child.AddComponent<ParticleSystem>();
     }
 
-    // Slips: a charge that runs out of time without hitting anything stuns for the fatigue time, not
-    // the collision time (S8); a looping stun sound loops (S9); a breath cut off mid-roar breathes
-    // fire again when next started (S10).
+    // A charge that runs out of time without hitting anything stuns for the fatigue time, not
+    // the collision time; a looping stun sound loops; a breath cut off mid-roar breathes
+    // fire again when next started.
     [Fact]
     public void ChargeWithoutHitStunsForTheFatigueTime()
     {

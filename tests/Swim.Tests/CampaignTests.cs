@@ -6,7 +6,7 @@ using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
 
-// Campaign (J17), cutscene and intro (J18), level music (J19), then the rules they rest on.
+// Campaign, cutscene and intro, level music, then the rules they rest on.
 // The shipped campaign: chapter 1 = missions 1-3 (3 is a boss), chapter 2 = missions 4-11
 // (11 is a boss), then generated chapters of 8 from mission 12.
 public class CampaignTests : GameDataTest
@@ -30,7 +30,7 @@ public class CampaignTests : GameDataTest
     }
 
     [Fact]
-    public void J17_MissionsAreNumberedAcrossChaptersWithBossesAndXeldar()
+    public void MissionsAreNumberedAcrossChaptersWithBossesAndXeldar()
     {
         GalaxyCampaign campaign = MakeGameData().getCampaign();
 
@@ -45,7 +45,7 @@ public class CampaignTests : GameDataTest
     }
 
     [Fact]
-    public void J17_NextChapterUnlocksWithStarsFromTheSave()
+    public void NextChapterUnlocksWithStarsFromTheSave()
     {
         // A player who finished every authored mission and holds 11 stars: chapter 3 needs 12.
         var save = new PlayerData { highestCompletedLevel = 10 };
@@ -75,7 +75,7 @@ public class CampaignTests : GameDataTest
     }
 
     [Fact]
-    public void J17_ChaptersPastTheAuthoredOnesAreGeneratedTheSameEachTime()
+    public void ChaptersPastTheAuthoredOnesAreGeneratedTheSameEachTime()
     {
         GameData data = MakeGameData();
         GalaxyCampaign campaign = data.getCampaign();
@@ -129,7 +129,7 @@ public class CampaignTests : GameDataTest
     // The Game scene's cutscene plays on mission 3 while it is not completed: the HUD is hidden and the beacon held
     // back until its skip button gives the level back.
     [Fact]
-    public void J18_CutscenePlaysOnMission3AndItsSkipButtonGivesTheLevelBack()
+    public void CutscenePlaysOnMission3AndItsSkipButtonGivesTheLevelBack()
     {
         PlayGame(2);
         CutsceneController cutscene = CutsceneController.Instance;
@@ -150,7 +150,7 @@ public class CampaignTests : GameDataTest
     // A new player's first mission opens with the intro (once per launch); two taps of its skip button more than
     // half a second apart fade it out and start the first mission, without the intro.
     [Fact]
-    public void J18_IntroIsSkippedByTwoTapsMoreThanHalfASecondApartAndStartsTheFirstLevel()
+    public void IntroIsSkippedByTwoTapsMoreThanHalfASecondApartAndStartsTheFirstLevel()
     {
         PlayGame(0);
         IntroShipController intro = UnityEngine.Object.FindObjectOfType<IntroShipController>();
@@ -178,7 +178,7 @@ public class CampaignTests : GameDataTest
     // The intro comes before the mission, with no level running under it, and ends by itself when the ship's fly-in
     // is over: its beacon, the fade and then the first mission, whose capture area runs.
     [Fact]
-    public void J18_IntroShowsAloneAndEndsByItselfIntoTheFirstMission()
+    public void IntroShowsAloneAndEndsByItselfIntoTheFirstMission()
     {
         PlayGame(0);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<IntroShipController>());
@@ -190,7 +190,7 @@ public class CampaignTests : GameDataTest
     }
 
     [Fact]
-    public void J19_CombatMusicFadesInWhileAnEnemyHasATargetAndOutAfter()
+    public void CombatMusicFadesInWhileAnEnemyHasATargetAndOutAfter()
     {
         MakeGameData();                 // a new player's session: mission 1, on the jungle
         new GameObject("AudioManager").AddComponent<AudioManager>().AudioMixerRef = new AudioMixer();
@@ -238,7 +238,7 @@ public class CampaignTests : GameDataTest
     }
 
     [Fact]
-    public void S29_NoCutscenePathsOnLevel3PlaysNoCutscene()
+    public void NoCutscenePathsOnLevel3PlaysNoCutscene()
     {
         GameData data = MakeGameData();
         TestScene.Set(data, "_sessionLevel", 2);

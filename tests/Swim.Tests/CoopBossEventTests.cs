@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Coop defence through its waves (J15) and the boss-fight event (J6's event part), in the start's "Game" scene,
+// Coop defence through its waves and the boss-fight event, in the start's "Game" scene,
 // joined as the game joins a live event (LiveEventsController.playLiveEvent), with the player's data in a temp folder.
 public class CoopBossEventTests : GameDataTest
 {
@@ -59,7 +59,7 @@ public class CoopBossEventTests : GameDataTest
         }
     }
 
-    // J15: a 7 s countdown ("3", "2", "1"), then wave 1 starts two of the map's spawners (the third is blocked until
+    // A 7 s countdown ("3", "2", "1"), then wave 1 starts two of the map's spawners (the third is blocked until
     // wave 2) and shows the generator's bar; when wave 1's 30 s are up wave 2 starts and its reward shows; the
     // generator's death ends the mode: the results show the waves survived, their rewards and rank points.
     [Fact]
@@ -101,7 +101,7 @@ public class CoopBossEventTests : GameDataTest
         Assert.Equal(10, GameData.Instance.getPlayerRankPoints());
     }
 
-    // J6, the event: the map's Rhino comes in with its actions and health; the HUD bar shows the event's three
+    // The event: the map's Rhino comes in with its actions and health; the HUD bar shows the event's three
     // rewards, gained as the boss loses health; the debug end beats it: success, every reward, their rank points
     // and the fight's time as the best time.
     [Fact]
@@ -171,7 +171,7 @@ public class CoopBossEventTests : GameDataTest
         Assert.Equal(objectives.Upgrades[0].valuesPerLevel[2], local.getSkillValue(objectives.Id));
     }
 
-    // S7: an elite spawned once stays in the level config, so the waves that reuse the last wave keep their elite.
+    // An elite spawned once stays in the level config, so the waves that reuse the last wave keep their elite.
     [Fact]
     public void EliteStaysInTheLevelConfigAfterItSpawned()
     {
@@ -194,7 +194,7 @@ public class CoopBossEventTests : GameDataTest
         Assert.NotSame(config.waves[1].elites[0], spawner.eliteEnemy);
     }
 
-    // Slip 4.1 #3: the coop info panel shows the rewards around the progress reached (saved progress 4: rewards
+    // The coop info panel shows the rewards around the progress reached (saved progress 4: rewards
     // 4 to 7 of 8 in its four places), each with its own rank points.
     [Fact]
     public void CoopInfoPanelShowsEachRewardWithItsOwnRankPoints()

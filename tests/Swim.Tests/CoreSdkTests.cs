@@ -82,7 +82,7 @@ public class CoreSdkTests : GameDataTest, System.IDisposable
         return ask;
     }
 
-    // A1: configured from the asset, the SDK connects and checks in (a new account named as asked)
+    // Configured from the asset, the SDK connects and checks in (a new account named as asked)
     // from the frames' Tick; a lost connection stays down until reconnected by hand, and the
     // account checks in again.
     [Fact]
@@ -113,7 +113,7 @@ public class CoreSdkTests : GameDataTest, System.IDisposable
         Assert.Equal(account, sdk.AccountID);
     }
 
-    // A1, slip 5.1 #3: the asset's SilentReconnectEnabled reaches the SDK, which then reconnects
+    // The asset's SilentReconnectEnabled reaches the SDK, which then reconnects
     // and checks in again by itself, using one of its quick reconnections.
     [Fact]
     public void SilentReconnect_FromTheAsset_ReconnectsByItself()
@@ -128,7 +128,7 @@ public class CoreSdkTests : GameDataTest, System.IDisposable
         Assert.Equal(1, sdk.QuickReconnectionsLeft);
     }
 
-    // A1: a game older than the server's minimum version gets VersionTooOld and stays off until
+    // A game older than the server's minimum version gets VersionTooOld and stays off until
     // the error is reset; a banned account's check-in gets PlayerBanned with the server's reasons.
     [Fact]
     public void CriticalErrors_VersionTooOld_And_Banned()
@@ -174,7 +174,7 @@ public class CoreSdkTests : GameDataTest, System.IDisposable
         finally { sdk.PlayerBanned -= onBanned; }
     }
 
-    // A1: an account checked in from another device (settings naming another device) is taken
+    // An account checked in from another device (settings naming another device) is taken
     // over; back as the first device, the SDK reports CheckInFromAnotherDevice with that device.
     [Fact]
     public void CheckInFromAnotherDevice_IsReportedToTheFirstDevice()
@@ -214,7 +214,7 @@ public class CoreSdkTests : GameDataTest, System.IDisposable
         Assert.Equal(EConnectionState.Disconnected, sdk.ConnectionState);
     }
 
-    // A2: a network identity links to the checked-in account; a second one of the same type is a
+    // A network identity links to the checked-in account; a second one of the same type is a
     // duplicate unless replaced; another account's identity is a conflict; unlinking frees it.
     [Fact]
     public void AddNetwork_Duplicate_Conflict_Remove()
@@ -248,7 +248,7 @@ public class CoreSdkTests : GameDataTest, System.IDisposable
         Assert.Equal(0, sdk.GetNetworks().Length);
     }
 
-    // A11: the server censors listed words (built-in or from the seed file) in any case.
+    // The server censors listed words (built-in or from the seed file) in any case.
     [Fact]
     public void ProfanityCheck_CensorsListedWords()
     {
@@ -269,7 +269,7 @@ public class CoreSdkTests : GameDataTest, System.IDisposable
         Assert.Equal("Vega", check.Result_CensoredString);
     }
 
-    // A12: Redis commands run against the server's store: a hash is set and read back, and a
+    // Redis commands run against the server's store: a hash is set and read back, and a
     // string command on it fails with an error code.
     [Fact]
     public void RedisCommand_SetsAndReadsAHash()
@@ -290,7 +290,7 @@ public class CoreSdkTests : GameDataTest, System.IDisposable
         Assert.Null(otherStore.Result_Strings);
     }
 
-    // A13: the server echoes the message and label while connected; before connecting it fails.
+    // The server echoes the message and label while connected; before connecting it fails.
     [Fact]
     public void Echo_ComesBackWhileConnected()
     {
@@ -308,7 +308,7 @@ public class CoreSdkTests : GameDataTest, System.IDisposable
         Assert.Equal("ping", echo.Result_Label);
     }
 
-    // A14: the server's clock is known once connected; both clocks read the time now.
+    // The server's clock is known once connected; both clocks read the time now.
     [Fact]
     public void Clock_ServerTimeIsActualOnceConnected()
     {
@@ -322,7 +322,7 @@ public class CoreSdkTests : GameDataTest, System.IDisposable
         Assert.InRange(sdk.GetLocalTime(), now - 2, now + 2);
     }
 
-    // A15: the native log lines reach LogReceived from Tick; raising the level filters info lines.
+    // The native log lines reach LogReceived from Tick; raising the level filters info lines.
     [Fact]
     public void LogLines_AreForwarded()
     {
@@ -345,7 +345,7 @@ public class CoreSdkTests : GameDataTest, System.IDisposable
         finally { sdk.LogReceived -= onLog; }
     }
 
-    // A16: the native objects the managed side owns are counted until released.
+    // The native objects the managed side owns are counted until released.
     [Fact]
     public void LiveObjectCount_FallsBackAfterRelease()
     {

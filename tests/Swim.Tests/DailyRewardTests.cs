@@ -56,7 +56,7 @@ public class DailyRewardTests : GameDataTest
         EngineHost.ResourcesPath = resources;
     }
 
-    // J5: a new player opens the daily rewards, claims day 1's 100 coins (no ad to double it), and day 2 waits.
+    // A new player opens the daily rewards, claims day 1's 100 coins (no ad to double it), and day 2 waits.
     [Fact]
     public void DailyReward_Claim_GivesCoinsAndMovesToTomorrow()
     {
@@ -74,7 +74,7 @@ public class DailyRewardTests : GameDataTest
         Assert.False(panel.rewardClaimTile.claimPanel.activeSelf);
     }
 
-    // J6: the calendar opens on today (day 3), its frame on that day alone; today is claimed, then the missed day 1,
+    // The calendar opens on today (day 3), its frame on that day alone; today is claimed, then the missed day 1,
     // tapped (the frame moves to it), is bought back with gems.
     [Fact]
     public void Calendar_ClaimToday_ThenBuyBackMissedDay()
@@ -104,7 +104,7 @@ public class DailyRewardTests : GameDataTest
         Assert.Contains("event dailyLogin.dailyCalendarMiss {day=0, calendar=TestEvent}", SWRVE.SentItems);
     }
 
-    // J7: the main menu opens the popup of a new calendar; OK saves it as seen, closes and opens the calendar by its
+    // The main menu opens the popup of a new calendar; OK saves it as seen, closes and opens the calendar by its
     // deeplink. The menu loaded again does not open it again.
     [Fact]
     public void CalendarPopup_Ok_SavesSeenAndOpensCalendar()
@@ -193,7 +193,7 @@ public class DailyRewardTests : GameDataTest
         Assert.Equal("+500", panel.rewardClaimTile.amountText.text);
     }
 
-    // Slip 9: a list that grew while the panel was closed gets one tile per new day, no second tile of the last.
+    // A list that grew while the panel was closed gets one tile per new day, no second tile of the last.
     [Fact]
     public void DailyRewardPanel_ListGrows_OneTilePerDay()
     {
@@ -208,7 +208,7 @@ public class DailyRewardTests : GameDataTest
         Assert.Equal(8, panel.rewardsPanels.childCount);
     }
 
-    // Slip 10: an empty banner field leaves the per-row and rows fields in their places; a 9-field calendar with a
+    // An empty banner field leaves the per-row and rows fields in their places; a 9-field calendar with a
     // banner parses.
     [Fact]
     public void Calendar_BannerField_KeepsLaterFieldsInPlace()
@@ -221,7 +221,7 @@ public class DailyRewardTests : GameDataTest
         Assert.Equal(4, DailyRewardCalendar.Deserialize(new[] { "C", "L", "T", "1", "01-03", "Chest", "", "0", "4" }, types).banerid);
     }
 
-    // Slip 11: a long-format day with an unreadable cost costs 30 gems to buy back, not nothing.
+    // A long-format day with an unreadable cost costs 30 gems to buy back, not nothing.
     [Fact]
     public void DailyReward_LongFormatBadCost_Costs30()
     {

@@ -4,10 +4,10 @@ using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
 
-// The developer tools: the ads debug overlay (B2) and the keyboard skill shortcuts (B4).
+// The developer tools: the ads debug overlay and the keyboard skill shortcuts.
 public class DebugToolsTests : GameDataTest
 {
-    // B2: once a host adds it, the overlay draws each frame; with no ads manager (slip 5.1 #8: its right column threw)
+    // Once a host adds it, the overlay draws each frame; with no ads manager (its right column threw)
     // CREATE MANAGER makes one; an interstitial finds no fill, and the environment buttons set the manager's unit ids.
     [Fact]
     public void AdsOverlayCreatesTheManagerFindsNoFillAndSwitchesUnitIds()
@@ -36,7 +36,7 @@ public class DebugToolsTests : GameDataTest
         Assert.Equal("YOUR_TEST_INTERSTITIAL_UNIT_ID", AdvertisementManager.AndroidInterstitialUnitID);
     }
 
-    // B4: A and S released in one frame: A's unassigned button is skipped (slip 5.1 #9: it threw) and S
+    // A and S released in one frame: A's unassigned button is skipped (it threw) and S
     // activates the second skill slot, which starts its cooldown.
     [Fact]
     public void KeySActivatesTheSecondSkillSlotAndAnUnassignedButtonIsSkipped()
@@ -71,7 +71,7 @@ public class DebugToolsTests : GameDataTest
         Assert.True(slot.isInCooldown());
     }
 
-    // B4 through the Game scene: its KeyboardInput holds the HUD's three skill buttons, and keys A, S and D, released,
+    // Through the Game scene: its KeyboardInput holds the HUD's three skill buttons, and keys A, S and D, released,
     // start the slots' shipped gear one by one (each slot goes into cooldown).
     [Fact]
     public void KeysASAndDUseTheGameScenesThreeSkills()

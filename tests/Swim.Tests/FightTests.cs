@@ -91,7 +91,7 @@ public class FightTests : GameDataTest
         specs.poolSize = 4;
     }
 
-    // J2: hits lower health and the session's lowest health; god mode blocks them; the last hit
+    // Hits lower health and the session's lowest health; god mode blocks them; the last hit
     // kills: the death callbacks run once and the unit is switched off.
     [Fact]
     public void Health_DamageGodModeAndDeath()
@@ -121,7 +121,7 @@ public class FightTests : GameDataTest
         Assert.False(enemy.gameObject.activeSelf);
     }
 
-    // J3: a tap on the attack button fires the weapon's pooled bullet at the nearest hostile in
+    // A tap on the attack button fires the weapon's pooled bullet at the nearest hostile in
     // range; it flies there and deals the weapon's damage, credited to the player.
     [Fact]
     public void Bullets_PlayerShotHitsNearestEnemy()
@@ -160,7 +160,7 @@ public class FightTests : GameDataTest
         return handler;
     }
 
-    // J3 reactions: a split gives half the hit to each unit near the target, a shotgun divides
+    // Reactions: a split gives half the hit to each unit near the target, a shotgun divides
     // the hit among them; a freezing bullet stops the player's movement and attack button for 2 s.
     [Fact]
     public void Bullets_SplitShotgunAndFreeze()
@@ -205,7 +205,7 @@ public class FightTests : GameDataTest
         Assert.True(attackButton.interactable);
     }
 
-    // J4: a grenade blows up when its fuse ends, hurting and slowing what stands in its radius; a
+    // A grenade blows up when its fuse ends, hurting and slowing what stands in its radius; a
     // mine arms 1 s after landing and then blows up when an enemy comes near; a frag shell bursts
     // on a level piece into shards that fly outward and hit.
     [Fact]
@@ -290,7 +290,7 @@ public class FightTests : GameDataTest
         return exploder;
     }
 
-    // J5: an enemy finds the player, walks up to it and hits it every second, and the level
+    // An enemy finds the player, walks up to it and hits it every second, and the level
     // counts as in combat while it attacks.
     [Fact]
     public void EnemyAI_ChasesAndAttacksThePlayer()
@@ -417,9 +417,9 @@ public class FightTests : GameDataTest
         Assert.Empty(pathfinder.findPath(new Vector3(2.5f, 0, 5.5f), new Vector3(8.5f, 0, 5.5f), 3));
     }
 
-    // S19: a unit reset to full health shows a full bar at once, not one filling up from empty.
+    // A unit reset to full health shows a full bar at once, not one filling up from empty.
     [Fact]
-    public void Slip_ResetFillsTheHealthBar()
+    public void ResetFillsTheHealthBar()
     {
         HealthHandler unit = Unit("Unit", HealthType.TYPE_HOSTILE, Vector3.zero, 100, false);
         unit.healthbar = new GameObject("Bar").AddComponent<Image>();
@@ -431,9 +431,9 @@ public class FightTests : GameDataTest
         Assert.Equal(1f, unit.healthbar.fillAmount, 3);
     }
 
-    // S21: a renderer without a mesh filter gets its own, not one on the root.
+    // A renderer without a mesh filter gets its own, not one on the root.
     [Fact]
-    public void Slip_MeshBoundsFilterGoesOnTheRenderer()
+    public void MeshBoundsFilterGoesOnTheRenderer()
     {
         GameObject root = new GameObject("Piece");
         GameObject child = new GameObject("Model");
@@ -444,9 +444,9 @@ public class FightTests : GameDataTest
         Assert.Null(root.GetComponent<MeshFilter>());
     }
 
-    // S30: a pooled mine put back for reuse is disarmed and back on its layer.
+    // A pooled mine put back for reuse is disarmed and back on its layer.
     [Fact]
-    public void Slip_ReusedMineIsDisarmed()
+    public void ReusedMineIsDisarmed()
     {
         GameData.Instance.skills = ScriptableObject.CreateInstance<PioneerSkills>();
         ProximityExploder mine = Explosive<ProximityExploder>(Vector3.zero, -1f);

@@ -54,10 +54,10 @@ public class GalaxyTrophyTests : GameDataTest
         return (PlayerData)typeof(GameData).GetField("_data", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameData.Instance);
     }
 
-    // J16: a player on mission 5 opens the map at chapter 2 with the ship on planet 5; a tap on a later planet shows
+    // A player on mission 5 opens the map at chapter 2 with the ship on planet 5; a tap on a later planet shows
     // which one to play; chapter 3 shows the stars it needs; planet 5's details start mission 5 in the "Game" scene.
     [Fact]
-    public void J16_MapOpensAtTheCurrentChapterAndThePlanetsPlayButtonStartsItsMission()
+    public void MapOpensAtTheCurrentChapterAndThePlanetsPlayButtonStartsItsMission()
     {
         Save(4);
         OpenMenu();
@@ -114,7 +114,7 @@ public class GalaxyTrophyTests : GameDataTest
         Assert.False(popup.Stars[1].gameObject.activeSelf);
     }
 
-    // J16: a new player's map shows the ship on planet 1.
+    // A new player's map shows the ship on planet 1.
     [Fact]
     public void NewPlayersShipSitsOnPlanet1()
     {
@@ -145,10 +145,10 @@ public class GalaxyTrophyTests : GameDataTest
         Assert.Equal(6, GameData.Instance.getCampaign().GetPlayerCurrentMissionNumber());
     }
 
-    // S16: with a last authored chapter of 3 missions (8 + 3 = 11), generated chapter 4 starts at mission 20, as
+    // With a last authored chapter of 3 missions (8 + 3 = 11), generated chapter 4 starts at mission 20, as
     // GetMissionChapterNumber counts it (the old line gave 25).
     [Fact]
-    public void S16_GeneratedChaptersStartAfterTheAuthoredMissions()
+    public void GeneratedChaptersStartAfterTheAuthoredMissions()
     {
         string mission = "\"Config/Galaxy/Missions/MissionJungle\"";
         string json = "{\"Chapters\": [{\"Missions\": [" + string.Join(",", Enumerable.Repeat(mission, 8)) + "]}, {\"Missions\": [" + string.Join(",", Enumerable.Repeat(mission, 3)) + "]}]}";
@@ -160,10 +160,10 @@ public class GalaxyTrophyTests : GameDataTest
         Assert.Equal(3, campaign.GetMissionChapterNumber(19));
     }
 
-    // J17: a new player's 100th kill completes the bronze kill trophy; its tile offers the claim, the claim credits
+    // A new player's 100th kill completes the bronze kill trophy; its tile offers the claim, the claim credits
     // the bronze tier's cards at once and shows them, Continue closes the panel, and the claim is saved.
     [Fact]
-    public void J17_CompletedTrophysRewardIsClaimedFromItsTile()
+    public void CompletedTrophysRewardIsClaimedFromItsTile()
     {
         OpenMenu();
         TrophiesManager.AddListTrophyProgress(GameData.Instance.getTrophies().KillEnemiesTrophies, 100, null, true);
@@ -211,12 +211,12 @@ public class GalaxyTrophyTests : GameDataTest
         Assert.Equal(0, GameData.Instance.getTokenCount("GEAR_GRENADE"));
     }
 
-    // J19: each detector's alert flags the player (saved at once) and reports the check to SWRVE as cheater.action.
+    // Each detector's alert flags the player (saved at once) and reports the check to SWRVE as cheater.action.
     [Theory]
     [InlineData("SpeedHackDetected", "speedChanger")]
     [InlineData("TimeHackDetected", "timeChanger")]
     [InlineData("ObscuredHackDetected", "illegalCurrency")]
-    public void J19_DetectorsAlertFlagsThePlayerAndReportsTheCheat(string handler, string type)
+    public void DetectorsAlertFlagsThePlayerAndReportsTheCheat(string handler, string type)
     {
         OpenMenu();
         // The anti-cheat detector's detection event, pointed at the alert as the scene sets it.
@@ -229,10 +229,10 @@ public class GalaxyTrophyTests : GameDataTest
         Assert.True(JsonUtility.FromJson<PlayerData>(File.ReadAllText(Path.Combine(SaveFolder, "playerdata.json"))).isCheatingPlayer);
     }
 
-    // J20: the developer overview on the trophy room draws a row for every shipped trophy with the player's progress
+    // The developer overview on the trophy room draws a row for every shipped trophy with the player's progress
     // (the engine calls its OnGUI each frame); its labels are read from the last frame.
     [Fact]
-    public void J20_DeveloperOverviewDrawsEveryTrophysProgress()
+    public void DeveloperOverviewDrawsEveryTrophysProgress()
     {
         OpenMenu();
         TrophiesManager.AddListTrophyProgress(GameData.Instance.getTrophies().KillBossesTrophies, 3, null, false);

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J13: a horde live event in the start's "Game" scene, joined as the game joins it (LiveEventsController.playLiveEvent
+// A horde live event in the start's "Game" scene, joined as the game joins it (LiveEventsController.playLiveEvent
 // through TransitionManager), with the player's data in a temp folder and the social server's seed data (tournament 1,
 // leagues 101-103; board 900 stands for the event's global board).
 public class HordeTests : GameDataTest, System.IDisposable
@@ -95,7 +95,7 @@ public class HordeTests : GameDataTest, System.IDisposable
     // after the last is cleared; the timer runs; clearing the last wave wins: time as best time, both rewards and
     // their rank points, claimed on the way back to the menu.
     [Fact]
-    public void J13_HordeWavesComeInSubwavesAndClearingTheLastWins()
+    public void HordeWavesComeInSubwavesAndClearingTheLastWins()
     {
         int rankPoints = GameData.Instance.getPlayerRankPoints();
         Join();
@@ -146,7 +146,7 @@ public class HordeTests : GameDataTest, System.IDisposable
     // The player's death fails the run: the failure screen, then the results with the leaderboard; the time is no best
     // time and the rank points are only those of the waves cleared.
     [Fact]
-    public void J13_ThePlayersDeathFailsTheRunWithoutABestTime()
+    public void ThePlayersDeathFailsTheRunWithoutABestTime()
     {
         int rankPoints = GameData.Instance.getPlayerRankPoints();
         Join();
@@ -172,7 +172,7 @@ public class HordeTests : GameDataTest, System.IDisposable
     // A destroyed turret stops shooting and shows its repair circle; standing in it for its repair time brings it
     // back at full health.
     [Fact]
-    public void J13_ADestroyedTurretIsRepairedInItsCircle()
+    public void ADestroyedTurretIsRepairedInItsCircle()
     {
         Join();
         HordeTurretHandler turret = Object.FindObjectOfType<HordeTurretHandler>();
@@ -199,7 +199,7 @@ public class HordeTests : GameDataTest, System.IDisposable
     // the league first), stores the position and lets Continue through; the in-game top three then show the best
     // times of the board as minutes, seconds and hundredths (83.05 s as "01:23.05").
     [Fact]
-    public void J13_AWinsTimeIsSentToTheTournamentsBoardAndTheTopThreeShowIt()
+    public void AWinsTimeIsSentToTheTournamentsBoardAndTheTopThreeShowIt()
     {
         Join();
         TestScene.Run(1f);
@@ -231,7 +231,7 @@ public class HordeTests : GameDataTest, System.IDisposable
         System.TimeSpan time = System.TimeSpan.FromMilliseconds(mine.Score * 10);
         Assert.Equal(string.Format("{0:00}:{1:00}.{2:00}", time.Minutes, time.Seconds, time.Milliseconds / 10), row.Points.text);
 
-        // S14: a board answer of 83.05 s shows as 01:23.05, hundredths below ten included.
+        // A board answer of 83.05 s shows as 01:23.05, hundredths below ten included.
         typeof(HordeTopPlayers).GetMethod("DisplayTopPlayers", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
             .Invoke(top, new object[] { true, new List<PlayerRecord> { new PlayerRecord { Name = "Vega", Score = 8305, IsPlayer = true } } });
         Assert.Equal("01:23.05", row.Points.text);
@@ -240,7 +240,7 @@ public class HordeTests : GameDataTest, System.IDisposable
     // Results shown again with more waves gained (as after a revive): the first newly gained wave gets its rank
     // points popup, and only the new waves' points are added.
     [Fact]
-    public void J13_ResultsShownAgainPopTheRankPointsOfTheNewlyGainedWaves()
+    public void ResultsShownAgainPopTheRankPointsOfTheNewlyGainedWaves()
     {
         int rankPoints = GameData.Instance.getPlayerRankPoints();
         Join();

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// Server-side IAP verification and consumption (A10): the shop as ShopVerificationOnSWIM, the billing stand-in
+// Server-side IAP verification and consumption: the shop as ShopVerificationOnSWIM, the billing stand-in
 // (unpaid unless the test pays) and the social SDK's native stand-in, which verifies receipts from their text.
 public class IapSdkTests : GameDataTest, IDisposable
 {
@@ -72,9 +72,9 @@ public class IapSdkTests : GameDataTest, IDisposable
         return ShopManager.Instance.GetPurchaseArgs();
     }
 
-    // A10: a paid purchase is verified by the server, its 100 gems granted and recorded, and its transaction
+    // A paid purchase is verified by the server, its 100 gems granted and recorded, and its transaction
     // consumed there; the same transaction verified again is a consumed duplicate, and the shop refuses it (its
-    // verification run with no items, which threw before the null check, slip jobs-meta 4.1 #13).
+    // verification run with no items, which threw before the null check).
     [Fact]
     public void PaidPurchase_VerifiedOnServerGrantedAndConsumed_RepeatRefused()
     {
@@ -154,7 +154,7 @@ public class IapSdkTests : GameDataTest, IDisposable
         Assert.False(Answer(SocialSDK.Instance.IAPConsume(EAppStore.GooglePlay, null)).Result_Succeded);
     }
 
-    // B1: the SWIM debug overlay. Opening it switches game input off and registers its data, which its
+    // The SWIM debug overlay. Opening it switches game input off and registers its data, which its
     // once-a-second refresh fills from the SDK; its buttons, pressed as the engine calls its OnGUI each frame:
     // Facebook sign-in, which never signs in; adding the fake Facebook id as a network and checking in with it;
     // sending the local profile; downloading it, which after the countdown replaces the local profile and goes back

@@ -61,11 +61,11 @@ public partial class LiveEventsTests : GameDataTest
         return Get<PlayerData>(GameData.Instance, "_data");
     }
 
-    // J8: the panel lists the running events, one group tile each with its tab; the horde's first entry is free, so
-    // its play button starts the horde session in the "Game" scene at once; the next entry costs the fee (slip #6). The
+    // The panel lists the running events, one group tile each with its tab; the horde's first entry is free, so
+    // its play button starts the horde session in the "Game" scene at once; the next entry costs the fee. The
     // device writes decimals with a comma, and the remote config's difficulty of 1.0 is still 1.
     [Fact]
-    public void J8_ThePanelListsTheEventsAndTheFirstHordeEntryIsFreeTheNextCostsItsFee()
+    public void ThePanelListsTheEventsAndTheFirstHordeEntryIsFreeTheNextCostsItsFee()
     {
         System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         OpenMenu();
@@ -154,11 +154,11 @@ public partial class LiveEventsTests : GameDataTest
         return board;
     }
 
-    // J11 + J12: a won boss fight shows its results with the best time (the fight's); the score is submitted: the player
+    // A won boss fight shows its results with the best time (the fight's); the score is submitted: the player
     // joins the tournament in the league of his index, his place on the league board is kept for the season's results,
     // and the league popup's board lists him (its victory panel was tapped at once).
     [Fact]
-    public void J11_J12_AFinishedRunShowsItsResultsKeepsTheBestTimeAndSubmitsTheScoreToTheLeague()
+    public void AFinishedRunShowsItsResultsKeepsTheBestTimeAndSubmitsTheScoreToTheLeague()
     {
         LiveEventResultsScreen results = FinishBossFight();
         Assert.True(results.resultsPanel.activeSelf);
@@ -179,10 +179,10 @@ public partial class LiveEventsTests : GameDataTest
         LeaveResults(results);
     }
 
-    // J13: a won event's tile shows its league board (the player under his reward tier) and its global board; the
-    // global header's tap lists the global board, a reload of it replaces its rows (slip #17).
+    // A won event's tile shows its league board (the player under his reward tier) and its global board; the
+    // global header's tap lists the global board, a reload of it replaces its rows.
     [Fact]
-    public void J13_TheGlobalLeaderboardListsTheBoardAndAReloadDoesNotRepeatIt()
+    public void TheGlobalLeaderboardListsTheBoardAndAReloadDoesNotRepeatIt()
     {
         LeaveResults(FinishBossFight());
         LeaderboardHandler board = PlayedBoards("BOSSFIGHT");
@@ -199,12 +199,12 @@ public partial class LiveEventsTests : GameDataTest
         GameData.Instance.AddTournamentEndMessage(message);
     }
 
-    // J14: a finished horde tournament shows its result tile instead of the event; 2nd place in league 1 claims
+    // A finished horde tournament shows its result tile instead of the event; 2nd place in league 1 claims
     // 20 gems and 30 rank points and promotes to league 2. After a won boss fight (70 rank points) the claim raises the
     // rank: the rank-up panel opens in the menu, the tiles' Play waits until its Continue closes it and then starts the
     // horde, whose won run has no rank-up due.
     [Fact]
-    public void J14_ClaimingASecondPlacePaysTheLeaguesRewardAndPromotes()
+    public void ClaimingASecondPlacePaysTheLeaguesRewardAndPromotes()
     {
         LeaveResults(FinishBossFight());
         EndedTournament(1);
@@ -242,7 +242,7 @@ public partial class LiveEventsTests : GameDataTest
         LeaveHordePopup(results);
     }
 
-    // Slip #15: a place beyond every reward tier (51st of a room of 50 ranks) earns nothing instead of breaking the tile.
+    // A place beyond every reward tier (51st of a room of 50 ranks) earns nothing instead of breaking the tile.
     [Fact]
     public void APlaceBeyondEveryRewardTierClaimsNothing()
     {
@@ -255,9 +255,9 @@ public partial class LiveEventsTests : GameDataTest
         Assert.Equal(new[] { gems, coins, 0 }, new[] { GameData.Instance.getGems(), GameData.Instance.getCoins(), GameData.Instance.getPlayerRankPoints() });
     }
 
-    // J9: the info button opens the event's info panel (one at a time); closing it frees the slot.
+    // The info button opens the event's info panel (one at a time); closing it frees the slot.
     [Fact]
-    public void J9_TheInfoButtonOpensOneInfoPanelAndClosingItFreesIt()
+    public void TheInfoButtonOpensOneInfoPanelAndClosingItFreesIt()
     {
         OpenMenu();
         LiveEventsPanelHandler panel = OpenPanel();
@@ -273,9 +273,9 @@ public partial class LiveEventsTests : GameDataTest
         Assert.Null(panel.CurrentInfoPanel);
     }
 
-    // J10: the listed events schedule the events notification at the soonest end and the horde's an hour before.
+    // The listed events schedule the events notification at the soonest end and the horde's an hour before.
     [Fact]
-    public void J10_TheEventsNotificationsAreScheduledAtTheSoonestEnd()
+    public void TheEventsNotificationsAreScheduledAtTheSoonestEnd()
     {
         OpenMenu();
         long end = LiveEventsController.Instance.getUpcomingTimeOfNextEvent();
@@ -308,7 +308,7 @@ public partial class LiveEventsTests : GameDataTest
     }
 
     // A paid entry: the fee popup takes the versus fee (100 coins) and starts the match; too few coins start nothing.
-    // While a transition runs no match starts, and the fee stays with the player (slip #7).
+    // While a transition runs no match starts, and the fee stays with the player.
     [Fact]
     public void APaidEntryTakesTheFeeOnlyWhenTheMatchStarts()
     {
@@ -335,7 +335,7 @@ public partial class LiveEventsTests : GameDataTest
     }
 
     // A versus tile's matchmaking: the global board's window around the player is fetched after his rank, so the
-    // bots take the board's names (slip #2).
+    // bots take the board's names.
     class SearchingTile : LiveEventsTileHandler
     {
         public void Search() { StartCoroutine(RequestTopGlobalScores()); }
@@ -353,7 +353,7 @@ public partial class LiveEventsTests : GameDataTest
         Assert.Equal(new[] { "Vega", "Orion", "Lyra", "Deneb", "Altair", "Rigel" }, tile.Names.Select(r => r.Name));
     }
 
-    // Slip #1: with no event running the list is not asked for again on every frame; slip #5: an event without
+    // With no event running the list is not asked for again on every frame; an event without
     // rewards has none (no phantom chest).
     [Fact]
     public void WithNoRunningEventTheListIsNotReRequestedAndAnEventWithoutRewardsHasNone()
@@ -375,7 +375,7 @@ public partial class LiveEventsTests : GameDataTest
         Assert.Empty(coop.rewards);
     }
 
-    // Slip #4: a group with an event of a type the game does not know builds its other tiles and is destroyed
+    // A group with an event of a type the game does not know builds its other tiles and is destroyed
     // without error.
     [Fact]
     public void AGroupWithAnUnknownEventTypeIsBuiltAndDestroyed()
@@ -388,7 +388,7 @@ public partial class LiveEventsTests : GameDataTest
         group.HandleDestroy();
     }
 
-    // Slip #21: a tile disabled without its object and enabled again runs one play-button timer, not two.
+    // A tile disabled without its object and enabled again runs one play-button timer, not two.
     [Fact]
     public void ATileEnabledAgainRunsOneTimer()
     {
@@ -401,7 +401,7 @@ public partial class LiveEventsTests : GameDataTest
         Assert.Equal(1, Running(versus, "TimerUpdate"));
     }
 
-    // Slip #20: the rank points pop in with the spring ease the screen asks for.
+    // The rank points pop in with the spring ease the screen asks for.
     [Fact]
     public void TheRankPointsScaleInWithASpring()
     {
@@ -427,7 +427,7 @@ public partial class LiveEventsTests : GameDataTest
             && Get<System.Collections.IEnumerator>(c, "m_Routine").GetType().Name.Contains(routine));
     }
 
-    // Slip #8: a season's results overdue with no place kept: the panel keeps one results checker, not one more a second.
+    // A season's results overdue with no place kept: the panel keeps one results checker, not one more a second.
     [Fact]
     public void OverdueResultsWithoutAPlaceKeepOneChecker()
     {

@@ -6,7 +6,7 @@ using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
 
-// Objectives (J11) and their HUD (J12): the shipped missions played in the start's Game scene; then rules of
+// Objectives and their HUD: the shipped missions played in the start's Game scene; then rules of
 // the objectives, on a level whose mission (mission 1 of the shipped campaign) holds the objects a test places.
 public class ObjectiveTests : GameDataTest
 {
@@ -120,10 +120,10 @@ public class ObjectiveTests : GameDataTest
         });
     }
 
-    // S13: the robots land on the terrain around the pod even when only a few points of the ring
+    // The robots land on the terrain around the pod even when only a few points of the ring
     // around it are terrain (4 pieces under 5 of its 37 casts; 0 and 360 degrees both hit).
     [Fact]
-    public void J11_AirDropLandsItsRobotsOnAFewTerrainPoints()
+    public void AirDropLandsItsRobotsOnAFewTerrainPoints()
     {
         Level();
         LayerMask.SetLayerName(8, "TerrainPlane");
@@ -148,7 +148,7 @@ public class ObjectiveTests : GameDataTest
     // The crystals (optional) are three piles at the level's spawns, each picked up in its circle
     // and counted; the base objective counts the kills made while it is active.
     [Fact]
-    public void J11_CrystalsAreCountedAndKillCountEndsTheLevel()
+    public void CrystalsAreCountedAndKillCountEndsTheLevel()
     {
         Level();
         foreach (float distance in new[] { 25f, 30f, 35f })
@@ -222,7 +222,7 @@ public class ObjectiveTests : GameDataTest
         Assert.False(circle.isActivated());
     }
 
-    // S25: the spawner stops once the player leaves the circle; S26: outside the circle the
+    // The spawner stops once the player leaves the circle; outside the circle the
     // tutorial's "enter the circle" text is shown.
     [Fact]
     public void FactorySpawnsOnlyWhileThePlayerPlants()
@@ -268,7 +268,7 @@ public class ObjectiveTests : GameDataTest
     // fought down, the bomb planted), air drop and defended target; mission 3 (a boss
     // mission, its cutscene skipped); mission 4's defended chargers and poisonous factory.
     [Fact]
-    public void J11_J12_ShippedMissionsCompleteTheirObjectivesListsAndStars()
+    public void ShippedMissionsCompleteTheirObjectivesListsAndStars()
     {
         PlayGame(0);
         TestScene.SkipIntro();
@@ -325,7 +325,7 @@ public class ObjectiveTests : GameDataTest
 
     // Mission 2's defended target dies: the mission fails.
     [Fact]
-    public void J11_DefendedTargetsDeathFailsTheMission()
+    public void DefendedTargetsDeathFailsTheMission()
     {
         PlayGame(1);
         Stand(0, 3.5f);

@@ -5,7 +5,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-// The shop's limited-time offers (J2), the welcome offer popups (J3) and the achievement offer tile (J4), as the start
+// The shop's limited-time offers, the welcome offer popups and the achievement offer tile, as the start
 // holds them in the main menu (OffersMenu) with the offers list its first scene loads; the save in a temp folder.
 public class OfferTests : GameDataTest
 {
@@ -48,7 +48,7 @@ public class OfferTests : GameDataTest
         return Array.Find(UnityEngine.Object.FindObjectsOfType<WelcomeOfferPopupHandler>(), p => p.TypeOfWelcomeOffer == type);
     }
 
-    // J2: a new player's special offer tile shows the first welcome offer, and a tap opens it in the offer popup
+    // A new player's special offer tile shows the first welcome offer, and a tap opens it in the offer popup
     // (its product, header, the popup marked seen). A day later the offer has expired: it is marked seen, the period
     // restarts where the day ended and the tile shows the next offer of the chain (ext_off_11), whose buy button buys
     // its own product.
@@ -82,7 +82,7 @@ public class OfferTests : GameDataTest
         Assert.Contains("ext_off_11", GameData.Instance.GetVerifiedPurchasesIds());
     }
 
-    // J3: a new player sees the first welcome popup: its coins pack, the store's price on the buy button; its day
+    // A new player sees the first welcome popup: its coins pack, the store's price on the buy button; its day
     // starts at the first showing. Closing it records that it was seen; once its day is over the popup hides.
     [Fact]
     public void WelcomeOffer_ShowsCountsDownAndCloses()
@@ -111,7 +111,7 @@ public class OfferTests : GameDataTest
         Assert.False(GameData.Instance.SawWelcomeOfferPopup1);
     }
 
-    // J3 expired: the first welcome offer's day is over and it is marked seen (the special slot has moved on), but
+    // Expired: the first welcome offer's day is over and it is marked seen (the special slot has moved on), but
     // the player never closed its popup: the popup is not opened again; the second welcome offer, still running, is.
     [Fact]
     public void WelcomeOffer_ExpiredIsNotOfferedAgain()
@@ -123,7 +123,7 @@ public class OfferTests : GameDataTest
         Assert.True(Welcome(WelcomeOfferType.WelcomeOffer3).MainObject.activeSelf);
     }
 
-    // J4: an achievement offer registered by a top-3 tournament finish shows its tile in the shop (the offer's
+    // An achievement offer registered by a top-3 tournament finish shows its tile in the shop (the offer's
     // header, product and price); when its duration is over it is marked seen, cleared and saved, and the tile leaves
     // the row, moving the other tiles left by its width and the gap.
     [Fact]
@@ -150,7 +150,7 @@ public class OfferTests : GameDataTest
         Assert.Equal(0, Saved().achievementOfferTimestamp);
     }
 
-    // Slip 4.1 #14: an offer given to the tile while its row is hidden (the tile active, its parent not) gets its
+    // An offer given to the tile while its row is hidden (the tile active, its parent not) gets its
     // price once the row shows; the tile used to start the price lookup while inactive, which fails, and the buy
     // button kept the plain label.
     [Fact]
@@ -172,7 +172,7 @@ public class OfferTests : GameDataTest
         Assert.Equal("BUY_NOW_FOR", tile.BuyNowForText.text);
     }
 
-    // J2 bought: the test pays the special offer bought from its popup: its items are granted (9000 coins, 10
+    // Bought: the test pays the special offer bought from its popup: its items are granted (9000 coins, 10
     // grenade cards) and saved, it is marked seen and bought, its period restarts, the popup closes and the tile shows
     // the next offer.
     [Fact]
@@ -198,7 +198,7 @@ public class OfferTests : GameDataTest
         Assert.Equal("SPECIAL_OFFER", tile.HeaderText.text);
     }
 
-    // J3 bought: the test pays the second welcome offer (wel_off_3) bought from its popup: the welcome offer of that
+    // Bought: the test pays the second welcome offer (wel_off_3) bought from its popup: the welcome offer of that
     // product is granted (9000 coins, 25 air strike cards), it is marked seen, the popup closes and the custom offer
     // tile moves on to the next offer of its chain (cards_off_2).
     [Fact]
@@ -221,7 +221,7 @@ public class OfferTests : GameDataTest
         Assert.Equal(Product("cards_off_2"), popup.CustomOfferTile.OfferPopup.ActivePurchaser.ProductID);
     }
 
-    // J4 bought: the test pays the achievement offer bought on its tile: its three coin packs are granted once, it
+    // Bought: the test pays the achievement offer bought on its tile: its three coin packs are granted once, it
     // is marked seen and cleared, and the tile leaves the row.
     [Fact]
     public void AchievementOffer_BoughtGrantsItsItemsAndLeaves()

@@ -70,7 +70,7 @@ public class PlayerSdkTests : GameDataTest, IDisposable
     [Serializable]
     public class Look { public int level; public string ship; }
 
-    // A3: the player's name, state and custom data are kept by the server; another player looks
+    // The player's name, state and custom data are kept by the server; another player looks
     // them up by account id or by linked network id (each player once, unknown ids left out), with
     // presence and network links.
     [Fact]
@@ -136,7 +136,7 @@ public class PlayerSdkTests : GameDataTest, IDisposable
         Assert.False(Run(messages).Result_Succeded);
     }
 
-    // A4: the game uploads its saved profile as the account's data package and downloads it back
+    // The game uploads its saved profile as the account's data package and downloads it back
     // (SWIMManager, as the SWIM debug overlay calls it); another account gets its own package or
     // none, and GetPackages fetches several accounts' packages at once.
     [Fact]
@@ -185,7 +185,7 @@ public class PlayerSdkTests : GameDataTest, IDisposable
         Assert.True(failed);
     }
 
-    // A5: a player adds friends by account id and by linked network id (both ways: the friend sees
+    // A player adds friends by account id and by linked network id (both ways: the friend sees
     // them too) with their name, presence and state; removing one ends it for both.
     [Fact]
     public void Friends_AddGetRemove_WithPresence()
@@ -237,7 +237,7 @@ public class PlayerSdkTests : GameDataTest, IDisposable
         Assert.Equal(0, Run(sdk.CreateAsk<GetFriendsAsk>()).Result_Friends.Length);
     }
 
-    // A6: messages sent to accounts and to friends wait, durable ones only, in the recipient's
+    // Messages sent to accounts and to friends wait, durable ones only, in the recipient's
     // inbox with sender, title, body and time; deleting removes those fetched. A message to the
     // checked-in player also reaches the SDK's message listener. An unknown recipient fails the
     // sending, and nothing is sent.
@@ -302,7 +302,7 @@ public class PlayerSdkTests : GameDataTest, IDisposable
         }
     }
 
-    // A6 in the game: SWIMManager.RequestGetMessages keeps each tournament result the server sent
+    // In the game: SWIMManager.RequestGetMessages keeps each tournament result the server sent
     // in the saved profile (for the live events' results) and deletes it on the server.
     [Fact]
     public void RequestGetMessages_KeepsTournamentResults()

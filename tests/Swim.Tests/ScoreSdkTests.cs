@@ -5,7 +5,7 @@ using Swim.Social;
 using UnityEngine;
 using Xunit;
 
-// Scores and boards (A7), tournaments (A8), remote configs and events (A9) through the social SDK and its native
+// Scores and boards, tournaments, remote configs and events through the social SDK and its native
 // stand-in, with the server's seed data of stubs/SocialSDKWrapper/server-data.txt; and the start's live events.
 public class ScoreSdkTests : GameDataTest
 {
@@ -75,7 +75,7 @@ public class ScoreSdkTests : GameDataTest
     }
 
     [Fact]
-    public void A7_ScoresSubmittedRankOnTheBoardReadByRangePlayerPositionsAndFriends()
+    public void ScoresSubmittedRankOnTheBoardReadByRangePlayerPositionsAndFriends()
     {
         CheckIn();
         LeaderboardController controller = Controller();
@@ -110,7 +110,7 @@ public class ScoreSdkTests : GameDataTest
     }
 
     [Fact]
-    public void A7_AScoreForABoardTheServerDoesNotKeepIsNotStored()
+    public void AScoreForABoardTheServerDoesNotKeepIsNotStored()
     {
         CheckIn();
         bool? stored = null;
@@ -120,7 +120,7 @@ public class ScoreSdkTests : GameDataTest
     }
 
     [Fact]
-    public void A8_TournamentsListedJoinedInALeagueRoomAndFoundAsThePlayers()
+    public void TournamentsListedJoinedInALeagueRoomAndFoundAsThePlayers()
     {
         CheckIn();
         LeaderboardController controller = Controller();
@@ -160,7 +160,7 @@ public class ScoreSdkTests : GameDataTest
     }
 
     [Fact]
-    public void A8_JoiningALeagueTheTournamentHasNotFails()
+    public void JoiningALeagueTheTournamentHasNotFails()
     {
         CheckIn();
         bool? ok = null;
@@ -172,7 +172,7 @@ public class ScoreSdkTests : GameDataTest
     }
 
     [Fact]
-    public void A9_RemoteConfigsAndEventsComeFromTheServer()
+    public void RemoteConfigsAndEventsComeFromTheServer()
     {
         GetConfigsAsk configs = SocialSDK.Instance.CreateAsk<GetConfigsAsk>();
         configs.Names.Add("Unknown");
@@ -193,7 +193,7 @@ public class ScoreSdkTests : GameDataTest
     }
 
     [Fact]
-    public void A9_AnEventsAnswerNoAskWaitsForIsLoggedUnderItsOwnCallback()
+    public void AnEventsAnswerNoAskWaitsForIsLoggedUnderItsOwnCallback()
     {
         CheckIn();
         var log = new System.IO.StringWriter();
@@ -209,7 +209,7 @@ public class ScoreSdkTests : GameDataTest
     }
 
     [Fact]
-    public void A9_RankPointsReachingTheServersNextRankLevelShowTheRankUpPopupOnce()
+    public void RankPointsReachingTheServersNextRankLevelShowTheRankUpPopupOnce()
     {
         CheckIn();
         GameObject core = new GameObject("GameCore");

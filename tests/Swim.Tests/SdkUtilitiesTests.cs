@@ -64,7 +64,7 @@ public class SdkUtilitiesTests
         Assert.Equal(expected, go.GetComponent<MeshFilter>().mesh.triangles);
     }
 
-    // C1: breadcrumbs are joined with spaces, a null argument keeping an empty slot; keys are
+    // Breadcrumbs are joined with spaces, a null argument keeping an empty slot; keys are
     // sent as their ToString form.
     [Fact]
     public void Crashlytics_JoinsBreadcrumbsAndStringifiesKeys()
@@ -134,7 +134,7 @@ public class SdkUtilitiesTests
         return output.ToString();
     }
 
-    // B3: the support page opens (Application.OpenURL logs it) at the address given to Initialize,
+    // The support page opens (Application.OpenURL logs it) at the address given to Initialize,
     // with the app id of the SDK's settings, the SDK's account and device, Swrve's user id, the
     // escaped device model, the store code (Google Play: 1) and the game version.
     [Fact]
@@ -157,7 +157,7 @@ public class SdkUtilitiesTests
         finally { sdk.CleanUp(); }
     }
 
-    // C2: the push notifications manager registers the game's listener with Swrve; a notification
+    // The push notifications manager registers the game's listener with Swrve; a notification
     // (received while running, or opened from) hands its "_sd" link to the Deeplink, which opens its screen.
     [Fact]
     public void PushNotification_DeepLinkOpensItsScreen()
@@ -178,7 +178,7 @@ public class SdkUtilitiesTests
         Assert.True(panel.activeSelf);
     }
 
-    // C3, slip 5.1 #6: the file at the download address (served here, 1 MB taking over 1 s) is
+    // The file at the download address (served here, 1 MB taking over 1 s) is
     // downloaded into the data folder and deleted; the speed kept is 1 MB over the time, in MB/s.
     // Nothing reads the kept speeds, so the test reads the list.
     [Fact]
@@ -218,7 +218,7 @@ public class SdkUtilitiesTests
         Assert.InRange(speeds.Last().Value, 0.25, 1.0);
     }
 
-    // C4, slip 5.1 #7: the count comes from the cpuN folders of /sys, on this Linux machine too;
+    // The count comes from the cpuN folders of /sys, on this Linux machine too;
     // the frequency from the cores' cpufreq files (kHz), or where a core has none, from the
     // system's own figure (MHz).
     [Fact]

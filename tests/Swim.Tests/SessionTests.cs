@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J1: a mission session in the start's "Game" scene, reached as the game reaches it (GameData.startFirstLevel
+// A mission session in the start's "Game" scene, reached as the game reaches it (GameData.startFirstLevel
 // through TransitionManager), with the player's data in a temp folder.
 public class SessionTests : GameDataTest
 {
@@ -216,7 +216,7 @@ public class SessionTests : GameDataTest
         Assert.Equal(success ? 0 : -1, GameData.Instance.getHighestCompletedLevel());
     }
 
-    // S22: an empty star condition slot of the mission is reported "n/a" and the mission's end is still recorded.
+    // An empty star condition slot of the mission is reported "n/a" and the mission's end is still recorded.
     [Fact]
     public void EmptyStarConditionSlotDoesNotStopTheMissionsEnd()
     {

@@ -6,7 +6,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-// The store purchase flow (J1) through the main menu's shop (ShopMenu): the gem packs' buy buttons, the billing
+// The store purchase flow through the main menu's shop (ShopMenu): the gem packs' buy buttons, the billing
 // stand-in (unpaid unless the test pays) and the social server stand-in's receipt verification (the start's shop is
 // ShopVerificationOnSWIM), with the player's save in a temp folder.
 public class ShopTests : GameDataTest
@@ -46,7 +46,7 @@ public class ShopTests : GameDataTest
         StandInStoreForTests.SetPrice(Id("small_hc"), 1.99m, "USD");
     }
 
-    // J1 unpaid: the small gem pack's button shows its store price; a tap with the stand-in unpaid ends in the
+    // Unpaid: the small gem pack's button shows its store price; a tap with the stand-in unpaid ends in the
     // failed path (PaymentDeclined to the button, which takes taps again) with nothing granted nor recorded.
     [Fact]
     public void UnpaidPurchase_FailsAndGrantsNothing()
@@ -71,7 +71,7 @@ public class ShopTests : GameDataTest
         Assert.False(ShopManager.Instance.IsNormalPurchase);
     }
 
-    // J1 paid: the test pays the next purchase; the server verifies its receipt, the pack's 100 gems are granted and saved,
+    // Paid: the test pays the next purchase; the server verifies its receipt, the pack's 100 gems are granted and saved,
     // the purchase is recorded (verified id, count, dollars, analytics) and the button hears of the completion.
     // The store delivering the same transaction again grants nothing.
     [Fact]
@@ -105,7 +105,7 @@ public class ShopTests : GameDataTest
         Assert.Equal(100, new GameObject("GameCore").AddComponent<GameData>().getGems());
     }
 
-    // J1 restore: on a new install (a new save) the restore button asks the store, which delivers the paid pack
+    // Restore: on a new install (a new save) the restore button asks the store, which delivers the paid pack
     // again; the server knows its transaction, so the consumable pack is refused as a duplicate and nothing is
     // granted again. The restore finishes: the button takes taps again and the shop is out of restoring.
     [Fact]

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using UnityStandardAssets.Characters.ThirdPerson;
 using Xunit;
 
-// Skills, gear and pickups (J7-J10) on the game's skills data (Resources/Config/Skills, Lists/SkillSpecs.json),
+// Skills, gear and pickups on the game's skills data (Resources/Config/Skills, Lists/SkillSpecs.json),
 // and the cardsOff console command.
 public class SkillsTests : GameDataTest
 {
@@ -101,7 +101,7 @@ public class SkillsTests : GameDataTest
         return weapon == null ? WeaponIds.WEAPON_PLAYER_DEFAULT : weapon.id;
     }
 
-    #region J7 skill slots
+    #region skill slots
 
     // A tap drops the item from orbit: a beacon marks the spot, the item falls from 100 up after the
     // activation time, lands on the spot and acts (here: the player's weapon is swapped); the cooldown starts.
@@ -133,7 +133,7 @@ public class SkillsTests : GameDataTest
 
     #endregion
 
-    #region J8 gear
+    #region gear
 
     // The charge: the player dashes ahead in god mode with tap movement and attacks off, hits each hostile
     // it passes once for the skill's damage, and gets control back after the skill's charging time.
@@ -401,7 +401,7 @@ public class SkillsTests : GameDataTest
 
     #endregion
 
-    #region J9 and J10 pickups
+    #region pickups
 
     GameObject Coin(Vector3 position, int amount)
     {
@@ -614,7 +614,7 @@ public class SkillsTests : GameDataTest
         Assert.Equal(40f, player.GetComponent<PlayerSkillsData>().getSkillValue("GEAR_GRENADE", 0, skills.DamageIncreaseUpgrade));
     }
 
-    // Slip S11: a coin entering the drone's reach between its 1 s ticks is chased at once.
+    // A coin entering the drone's reach between its 1 s ticks is chased at once.
     [Fact]
     public void DroneChasesANewCoinAtOnce()
     {
@@ -626,7 +626,7 @@ public class SkillsTests : GameDataTest
         Assert.Equal(0.5f, drone.GetComponent<TargetChaseHandler>().minDistance);
     }
 
-    // Slip S12: with the only free coin far away, nothing is collected close to the drone.
+    // With the only free coin far away, nothing is collected close to the drone.
     [Fact]
     public void NoCollectibleCloseToAnObjectIsReportedAsNone()
     {
@@ -635,7 +635,7 @@ public class SkillsTests : GameDataTest
         Assert.False(CollectibleHandler.CollectCollectiblesCloseToObject(player));
     }
 
-    // Slip S20: a pooled strike reused within 1 s of its last explosion fires again.
+    // A pooled strike reused within 1 s of its last explosion fires again.
     [Fact]
     public void StrikeReusedWithinASecondFiresAgain()
     {

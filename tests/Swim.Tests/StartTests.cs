@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The start (Program) and the main menu's settings screen (J18), with the player's data in a temp folder.
+// The start (Program) and the main menu's settings screen, with the player's data in a temp folder.
 public class StartTests : GameDataTest
 {
     public StartTests()

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J14 versus (deathmatch) and J16 ghosts: the start's "Game" scene joined through LiveEventsController.playLiveEvent
+// Versus (deathmatch) and ghosts: the start's "Game" scene joined through LiveEventsController.playLiveEvent
 // with the session's ghosts, as the event tile joins it; the map is Config/LiveEvents/VERSUS/VersusMapConfig01.
 public class VersusTests : GameDataTest
 {
@@ -56,7 +56,7 @@ public class VersusTests : GameDataTest
     }
 
     [Fact]
-    public void J14_CountdownMatchKillsRespawnAndResults()
+    public void CountdownMatchKillsRespawnAndResults()
     {
         Join();
         // The ghosts spawn at places picked from the clock, so their own fights would decide the score: they stand still.
@@ -107,7 +107,7 @@ public class VersusTests : GameDataTest
     // god mode. The device writes decimals with a comma, and the remote config's ghost multipliers of 1.0 leave the
     // ghosts as strong as the player.
     [Fact]
-    public void J16_GhostsSpawnFromBeaconsMoveOnceTheMatchRunsAndRespawn()
+    public void GhostsSpawnFromBeaconsMoveOnceTheMatchRunsAndRespawn()
     {
         System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         Join();
@@ -139,7 +139,7 @@ public class VersusTests : GameDataTest
     // sends it there (with its AI off), gkill kills it, the kill going to the player who last hit it, and it
     // respawns.
     [Fact]
-    public void J16_ConsoleCommandsMoveRespawnAndKillTheGhost()
+    public void ConsoleCommandsMoveRespawnAndKillTheGhost()
     {
         Join();
         TestScene.Run(4f);
@@ -166,9 +166,9 @@ public class VersusTests : GameDataTest
         Assert.False(nova.GetComponent<HealthHandler>().isDead());
     }
 
-    // S17: a ghost uses its gear through its own skill slot (the slot once had no health handler to check).
+    // A ghost uses its gear through its own skill slot (the slot once had no health handler to check).
     [Fact]
-    public void S17_AGhostUsesItsGear()
+    public void AGhostUsesItsGear()
     {
         // The item the gear deploys, as a level's prefab (a weapon crate here).
         GameObject crate = EngineHost.CreatePrefab("Crate");
@@ -194,10 +194,10 @@ public class VersusTests : GameDataTest
         return "Config/LiveEvents/TestMap";
     }
 
-    // S4: two players respawning together take two spawns, the first one's spawn being reserved (the
+    // Two players respawning together take two spawns, the first one's spawn being reserved (the
     // reservation once marked the index in the list of acceptable spawns, not in the map's).
     [Fact]
-    public void S4_PlayersRespawningTogetherTakeDifferentSpawns()
+    public void PlayersRespawningTogetherTakeDifferentSpawns()
     {
         LiveEventsController.Instance.playLiveEvent(Versus(Map(new Vector2(10f, 10f), new Vector2(50f, 50f))), new List<SessionPlayerGhostData> { Ghost("Rex", 4) });
         TestScene.Run(6f);
@@ -217,9 +217,9 @@ public class VersusTests : GameDataTest
         }
     }
 
-    // S27: a map with no power-up items starts its match.
+    // A map with no power-up items starts its match.
     [Fact]
-    public void S27_AMapWithoutPowerUpsStartsItsMatch()
+    public void AMapWithoutPowerUpsStartsItsMatch()
     {
         LiveEventsController.Instance.playLiveEvent(Versus(Map(new Vector2(10f, 10f), new Vector2(50f, 50f))), new List<SessionPlayerGhostData> { Ghost("Rex", 4) });
         TestScene.Run(6f);
@@ -246,9 +246,9 @@ public class VersusTests : GameDataTest
         Assert.Equal(0, GameData.Instance.getPlayerRankPoints());
     }
 
-    // S18: the debug spawn (no ghost data) gives a ghost named GHOST with no skills at the player.
+    // The debug spawn (no ghost data) gives a ghost named GHOST with no skills at the player.
     [Fact]
-    public void S18_TheDebugSpawnGivesAGhostWithoutData()
+    public void TheDebugSpawnGivesAGhostWithoutData()
     {
         Join();
         TestScene.Run(4f);
@@ -260,10 +260,10 @@ public class VersusTests : GameDataTest
         Assert.True(ghost.activeSelf);
     }
 
-    // S24: five configured names are the config's own list for a new name too; the names left after the
+    // Five configured names are the config's own list for a new name too; the names left after the
     // exclusions decide (none left: the tick count).
     [Fact]
-    public void S24_ChangeNameUsesTheConfiguredNamesThatAreLeft()
+    public void ChangeNameUsesTheConfiguredNamesThatAreLeft()
     {
         GhostProfileConfig config = ScriptableObject.CreateInstance<GhostProfileConfig>();
         string[] names = { "A", "B", "C", "D", "E" };
