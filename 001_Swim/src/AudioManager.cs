@@ -256,8 +256,7 @@ public class AudioManager : MonoBehaviour
         float totalPitch = Pitch;
         if(PitchShiftRangeFrom != 1.0f || PitchShiftRangeTo != 1.0f)
         {
-            float temp = UnityEngine.Random.Range(PitchShiftRangeFrom, PitchShiftRangeTo);
-            totalPitch *= temp;
+            totalPitch *= UnityEngine.Random.Range(PitchShiftRangeFrom, PitchShiftRangeTo);
         }
 
         if(totalPitch != 1.0f)

@@ -317,14 +317,14 @@ public class BaseDetailsPopupHandler : MonoBehaviour {
 			}while(LastRandomBuildingIndex == Index);
 			LastRandomBuildingIndex = Index;
 			//Name
-			BaseDetails3dRandomBuilding Hello = RandomBuildings[Index];
-			CurrentRandomBuilding = GameObject.Instantiate (Resources.Load<GameObject>(RandomBuildingsPrefabPath + Hello.PrefabPath), RandomBuilding3dSceneRoot.transform);
-			CurrentRandomBuilding.transform.localPosition = Hello.Position;
-			CurrentRandomBuilding.transform.eulerAngles = Hello.Rotation;
-			CurrentRandomBuilding.transform.localScale = Hello.Scale;
+			BaseDetails3dRandomBuilding RandomBuilding = RandomBuildings[Index];
+			CurrentRandomBuilding = GameObject.Instantiate (Resources.Load<GameObject>(RandomBuildingsPrefabPath + RandomBuilding.PrefabPath), RandomBuilding3dSceneRoot.transform);
+			CurrentRandomBuilding.transform.localPosition = RandomBuilding.Position;
+			CurrentRandomBuilding.transform.eulerAngles = RandomBuilding.Rotation;
+			CurrentRandomBuilding.transform.localScale = RandomBuilding.Scale;
 
-			if (Hello.BuildingType != BaseBuildingType.BUILDING_NONE) {
-				BuildingConfig Config = BaseBuildingConfig.Instance.BuildingsConfigurationDictionary [Hello.BuildingType];
+			if (RandomBuilding.BuildingType != BaseBuildingType.BUILDING_NONE) {
+				BuildingConfig Config = BaseBuildingConfig.Instance.BuildingsConfigurationDictionary [RandomBuilding.BuildingType];
 				RandomBuildingNameText.text = Localizer.text (Config.Name);
 				RandomBuildingDescriptionText.text = Localizer.text (Config.Description);
 			}

@@ -78,18 +78,18 @@ public class CrateCraftingCompleteNowPanel : MonoBehaviour
 	{
 		// The price is recomputed from the remaining seconds at the moment of the click, truncated
 		// to int. It can be lower than the amount last shown, which refreshes every 250 ms.
-		int Tmp = BaseController.GetCraftingHCAmountFromSeconds ((int)(BaseController.GetCrateCraftingEndTime () - Utils.getSystemTimestamp ()));
-		GameData.Instance.spendGems(Tmp);
+		int GemsPrice = BaseController.GetCraftingHCAmountFromSeconds ((int)(BaseController.GetCrateCraftingEndTime () - Utils.getSystemTimestamp ()));
+		GameData.Instance.spendGems(GemsPrice);
 		SWRVE.EventBuilder Event = new SWRVE.EventBuilder ();
 		// Reads the crafting slot index before ClaimClicked below runs, so the event names the
 		// crate being skipped.
 		Event.AddParam ("item", BaseBuildingCrateCraftingPopupHandlerRef.CrateSlots[BaseController.GetCrateCraftingSlotIndex()].GetChestConfig().ChestName);
 		Event.AddParam ("currency", "HC");
-		Event.AddParam ("amount", Tmp );
+		Event.AddParam ("amount", GemsPrice );
 		Event.AddParam ("user_level", GameData.Instance.getPlayerLevel());
 		SWRVE.SendEvent ("base.craftskip", Event );
 		SWRVE.SendUserAttributes(false);
-		SWRVE.SendPurchase("Base_CraftSkipTimegate", "HC", Tmp, 1);
+		SWRVE.SendPurchase("Base_CraftSkipTimegate", "HC", GemsPrice, 1);
 		BaseController.GemsAmountDecreesedFX ();
 		BaseController.GemsAmountTextUpdate ();
 
