@@ -154,8 +154,11 @@ public class BaseBuildingUpgradePanelHandler : MonoBehaviour
             BaseController.UpdateBuildingOrUpgradePanels();
 
             // Each opened panel pushes itself on the window stack; OnDisable pops the top entry,
-            // so pushes and disables must stay paired.
-            GameData.Instance.pushWindowOnStack(gameObject);
+            // so pushes and disables must stay paired. A panel that did not open is not pushed.
+            if (BaseController.GetUpgradePanelIsActive())
+            {
+                GameData.Instance.pushWindowOnStack(gameObject);
+            }
         }
     }
 

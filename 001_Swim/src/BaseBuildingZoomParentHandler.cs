@@ -13,7 +13,7 @@ public class BaseBuildingZoomParentHandler : MonoBehaviour
 
     private bool ShowingInProgress;
 
-    private long LastZoomActionTime;
+    private float LastZoomActionTime = float.MinValue;
     private long TimeSinceSceneStart;
 
     // Awake is called when the script instance is being loaded.
@@ -45,7 +45,7 @@ public class BaseBuildingZoomParentHandler : MonoBehaviour
         }
         else if (BC.GetTutorialSeen())
         {
-            if (Utils.getSystemTimestamp() - LastZoomActionTime > 0.3f && CanvasGrp.alpha > 0)
+            if (Time.time - LastZoomActionTime > 0.3f && CanvasGrp.alpha > 0)
             {
                 // Fades out at one alpha unit per second, taking a second from fully visible.
                 CanvasGrp.alpha -= 1 * Time.deltaTime;
@@ -55,7 +55,7 @@ public class BaseBuildingZoomParentHandler : MonoBehaviour
                 }
             }
 
-            if (Utils.getSystemTimestamp() - LastZoomActionTime < 0.3f && CanvasGrp.alpha < 1.0f)
+            if (Time.time - LastZoomActionTime < 0.3f && CanvasGrp.alpha < 1.0f)
             {
                 // Fades in twice as fast as it fades out, half a second from hidden to visible.
                 CanvasGrp.alpha += 2 * Time.deltaTime;
@@ -83,7 +83,7 @@ public class BaseBuildingZoomParentHandler : MonoBehaviour
         // zoom-in to the default does not show the indicators.
         if (Time.timeSinceLevelLoad > 3)
         {
-            LastZoomActionTime = Utils.getSystemTimestamp();
+            LastZoomActionTime = Time.time;
         }
     }
 

@@ -225,7 +225,7 @@ public class CoopEnemySpawner : MonoBehaviour
 
             if (spawnElite && i == 0 && currentWave >= numberOfWaves - 1)
             {
-                CoopEventLevelConfig.CoopEnemyConfig enemy = eliteEnemy != null ?
+                CoopEventLevelConfig.CoopEnemyConfig enemy = eliteEnemy != null && eliteEnemy.enemyId != EnemyIds.ENEMY_NONE ?
                     eliteEnemy : getRandomEnemyFromSpawnTable();
                 spawnEnemyAt(enemy, spawns[i], true);
             }
@@ -281,8 +281,8 @@ public class CoopEnemySpawner : MonoBehaviour
         
         if (spawnElite)
         {
-            // If the fallback enemy is a plain config, this cast throws.
-            CoopEventLevelConfig.CoopElite coopElite = (CoopEventLevelConfig.CoopElite) enemy;
+            // The fallback enemy is a plain config, with no elite actions.
+            CoopEventLevelConfig.CoopElite coopElite = enemy as CoopEventLevelConfig.CoopElite;
 
             // add Elite uber (colour modulation)
             obj.AddComponent<EliteEnemyHandler>();
@@ -295,9 +295,9 @@ public class CoopEnemySpawner : MonoBehaviour
                 bb.BossFightConfig.ActionContainers.Add(coopElite.eliteActions[idx]);
             }
             
-            // After one use, eliteEnemy no longer has a valid ID. A later elite spawn resolves
-            // ENEMY_NONE from the pool, so it counts as a failed spawn.
-            eliteEnemy = new CoopEventLevelConfig.CoopElite(eliteEnemy) { enemyId = EnemyIds.ENEMY_NONE }; // elite can be spawned once, further elites will take random enemies
+            // After one use, eliteEnemy no longer has a valid ID, so a later elite spawn takes a
+            // random enemy.
+            eliteEnemy = new CoopEventLevelConfig.CoopElite(enemy) { enemyId = EnemyIds.ENEMY_NONE }; // elite can be spawned once, further elites will take random enemies
         }
         
         // disable spawning collectibles (coins, gems)

@@ -94,15 +94,15 @@ public class CoopEventController : MonoBehaviour
             return;
         }
 
-        levelConfig.lastWaveModifierHealth = SWRVE.GetResourceAttribute<float>( "CoopConfig", "LastWaveHealthMultiplier", levelConfig.lastWaveModifierHealth );
-        levelConfig.lastWaveModifierDamage = SWRVE.GetResourceAttribute<float>( "CoopConfig", "LastWaveDamageMultiplier", levelConfig.lastWaveModifierDamage );
+        levelConfig.lastWaveModifierHealth = SWRVE.GetResourceAttribute<float>( currentLiveEvent.configSWRVE, "LastWaveHealthMultiplier", levelConfig.lastWaveModifierHealth );
+        levelConfig.lastWaveModifierDamage = SWRVE.GetResourceAttribute<float>( currentLiveEvent.configSWRVE, "LastWaveDamageMultiplier", levelConfig.lastWaveModifierDamage );
 
-        levelConfig.lastWaveHealthMultiplierTurret = SWRVE.GetResourceAttribute<float>( "CoopConfig", "LastWaveHealthMultiplierTurret", levelConfig.lastWaveHealthMultiplierTurret );
-        levelConfig.lastWaveDamageMultiplierTurret = SWRVE.GetResourceAttribute<float>( "CoopConfig", "LastWaveDamageMultiplierTurret", levelConfig.lastWaveDamageMultiplierTurret );
+        levelConfig.lastWaveHealthMultiplierTurret = SWRVE.GetResourceAttribute<float>( currentLiveEvent.configSWRVE, "LastWaveHealthMultiplierTurret", levelConfig.lastWaveHealthMultiplierTurret );
+        levelConfig.lastWaveDamageMultiplierTurret = SWRVE.GetResourceAttribute<float>( currentLiveEvent.configSWRVE, "LastWaveDamageMultiplierTurret", levelConfig.lastWaveDamageMultiplierTurret );
 
         for( int i = 0; i < levelConfig.waves.Count; i++ )
         {
-            string[] data = SWRVE.GetResourceAttributeArray<string>( "CoopConfig", "Wave_" + i, new string[0] );
+            string[] data = SWRVE.GetResourceAttributeArray<string>( currentLiveEvent.configSWRVE, "Wave_" + i, new string[0] );
             // A wave entry needs all five fields in this order: damage, health, turret damage,
             // turret health, enemy limit. A shorter array leaves that wave untouched, and a field
             // that fails to parse keeps its configured value.

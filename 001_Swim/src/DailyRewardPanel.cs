@@ -94,10 +94,10 @@ public class DailyRewardPanel : MonoBehaviour {
                     if (gridLayout != null) {
                         gridLayout.constraintCount = calendar.inRow;
                         Rect parentRect = ((RectTransform)gridLayout.transform).rect;
-                        // Cells fill the parent. Rows come from calendar.rows, or, when inRow is
+                        // Cells fill the parent. Rows come from calendar.rows, or, when rows is
                         // below 1, from ceil(count / columns); for example 30 days at 7 per row
                         // gives 5 rows.
-                        gridLayout.cellSize = new Vector2(parentRect.width / gridLayout.constraintCount - gridLayout.spacing.x, parentRect.height / (calendar.inRow < 1 ? Mathf.CeilToInt((float)calendar.dailyRewardsList.Count / gridLayout.constraintCount) : calendar.rows) - gridLayout.spacing.y);
+                        gridLayout.cellSize = new Vector2(parentRect.width / gridLayout.constraintCount - gridLayout.spacing.x, parentRect.height / (calendar.rows < 1 ? Mathf.CeilToInt((float)calendar.dailyRewardsList.Count / gridLayout.constraintCount) : calendar.rows) - gridLayout.spacing.y);
                     }
                 }
             }

@@ -168,8 +168,12 @@ public class MultiLiveEventsTileHandler : MonoBehaviour
             return;
         }
 
-        _buttons[_activeTab].Select(false);
-        _tiles[_activeTab].SetActive(false);
+        // A first event of an unknown type has neither tab nor tile.
+        if (_tiles[_activeTab] != null)
+        {
+            _buttons[_activeTab].Select(false);
+            _tiles[_activeTab].SetActive(false);
+        }
         _activeTab = buttonIndex;
         _tiles[_activeTab].SetActive(true);
         _buttons[_activeTab].Select(true);

@@ -280,8 +280,10 @@ public class RhinoChargeToPlayerAction : BossAction
             LevelController.Instance.StopCoroutine(movementCoroutine);
             _parent.GetComponent<ChargeIndicatorArrows>().Hide();
             // Resets the damage multiplier so an interrupted stun does not leave the boss taking
-            // extra damage.
+            // extra damage, and the stun itself, so the next start charges again.
             ApplyInStunDamageMoltiplier(1);
+            IsStunned = false;
+            animator.SetBool("IsStunned", false);
         }
     }
 

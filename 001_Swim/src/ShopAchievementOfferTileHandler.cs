@@ -223,8 +223,7 @@ public class ShopAchievementOfferTileHandler : MonoBehaviour
         bool isNonConsumable = ShopOffersManager.Instance.IsOfferNonConsumable(displayedOffer);
         activePurchaser.typeOfProduct = isNonConsumable ? ProductType.NonConsumable : ProductType.Consumable;
 
-        // No prefab name means no 3D preview; the loading indicator then stays as set by
-        // ShowLoadingIndicator.
+        // No prefab name means no 3D preview, so nothing is loading and the indicator is hidden.
         bool hasValid3DObject = !string.IsNullOrEmpty(displayedOffer.Rendered3DPrefabName);
         if (hasValid3DObject)
         {
@@ -233,6 +232,10 @@ public class ShopAchievementOfferTileHandler : MonoBehaviour
                 RenderedToTextureObjectHandler.OnOfferObjectAsyncLoadingCompleted += OnLoading3DObjectCompleted;
             }
             RenderedToTextureObjectHandler.ShowOfferObject(displayedOffer.Rendered3DPrefabName);
+        }
+        else if (LoadingIndicator != null)
+        {
+            LoadingIndicator.SetActive(false);
         }
 
         Shop3DOfferUIHandler.SetDisplayedOffer(displayedOffer);

@@ -192,7 +192,7 @@ public class BossTests : GameDataTest
 
     // A charge that runs out of time without hitting anything stuns for the fatigue time, not
     // the collision time; a looping stun sound loops; a breath cut off mid-roar breathes
-    // fire again when next started.
+    // fire again when next started, and a charge cut off in its stun charges again.
     [Fact]
     public void ChargeWithoutHitStunsForTheFatigueTime()
     {
@@ -241,5 +241,22 @@ public class BossTests : GameDataTest
         breath.StartAction(boss, player);
         TestScene.Run(0.5f, 0.01f);
         Assert.True(PlayerHealth < before);
+    }
+
+    [Fact]
+    public void ChargeCutOffInItsStunChargesAgain()
+    {
+        Level();
+        player.transform.position = new Vector3(0, 0, -30);
+        GameObject boss = Rhino();
+        RhinoChargeToPlayerAction charge = Charge(0.1f, 3, 3);
+        charge.StartAction(boss, player);
+        TestScene.Run(0.45f, 0.01f);
+        Assert.True(boss.GetComponent<Animator>().GetBool("IsStunned"));
+        charge.StopAction();
+
+        charge.StartAction(boss, player);
+        Assert.False(boss.GetComponent<Animator>().GetBool("IsStunned"));
+        RunUntil(() => boss.GetComponent<HomingMovementHandler>() != null, 1f);
     }
 }

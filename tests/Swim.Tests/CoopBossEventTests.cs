@@ -171,6 +171,22 @@ public class CoopBossEventTests : GameDataTest
         Assert.Equal(objectives.Upgrades[0].valuesPerLevel[2], local.getSkillValue(objectives.Id));
     }
 
+    // The first spawner started on the map's second wave: one enemy a wave, a wave a second, and the
+    // wave's elite.
+    static CoopEnemySpawner EliteSpawner(CoopEventLevelConfig config, int waves)
+    {
+        CoopEnemySpawner spawner = Spawners()[0];
+        spawner.numberOfWaves = waves;
+        spawner.numberOfEnemiesPerWave = 1;
+        spawner.waveInterval = 1;
+        spawner.enemiesSpawnTable = config.waves[1].enemySpawnConfig;
+        spawner.spawnElite = true;
+        spawner.eliteEnemy = config.waves[1].elites[0];
+        spawner.initialize();
+        spawner.startSpawner();
+        return spawner;
+    }
+
     // An elite spawned once stays in the level config, so the waves that reuse the last wave keep their elite.
     [Fact]
     public void EliteStaysInTheLevelConfigAfterItSpawned()
@@ -178,20 +194,29 @@ public class CoopBossEventTests : GameDataTest
         Join(Event("COOP", "Config/LiveEvents/COOP/CoopMapConfig01", 4));
         CoopEventLevelConfig config = (CoopEventLevelConfig)GameData.Instance.getEventLevelConfig();
 
-        CoopEnemySpawner spawner = Spawners()[0];
-        spawner.numberOfWaves = 1;
-        spawner.numberOfEnemiesPerWave = 1;
-        spawner.enemiesSpawnTable = config.waves[1].enemySpawnConfig;
-        spawner.spawnElite = true;
-        spawner.eliteEnemy = config.waves[1].elites[0];
-        spawner.initialize();
-        spawner.startSpawner();
+        CoopEnemySpawner spawner = EliteSpawner(config, 1);
         TestScene.Run(1.5f);
 
         Assert.NotNull(Object.FindObjectOfType<EliteEnemyHandler>());
         Assert.Equal(EnemyIds.ENEMY_NONE, spawner.eliteEnemy.enemyId);
         Assert.Equal(3f, config.waves[1].elites[0].healthMultiplier);
         Assert.NotSame(config.waves[1].elites[0], spawner.eliteEnemy);
+    }
+
+    // A spawner whose waves never run out (-1) has the elite's slot in each wave: the elite comes
+    // once, and the later slots take random enemies from the spawn table.
+    [Fact]
+    public void LaterEliteSlotsTakeRandomEnemies()
+    {
+        Join(Event("COOP", "Config/LiveEvents/COOP/CoopMapConfig01", 4));
+        CoopEventLevelConfig config = (CoopEventLevelConfig)GameData.Instance.getEventLevelConfig();
+
+        CoopEnemySpawner spawner = EliteSpawner(config, -1);
+        TestScene.Run(4.5f);
+
+        System.Func<string, int> count = field => (int)typeof(CoopEnemySpawner).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(spawner);
+        Assert.True(count("_spawnedEnemyCount") >= 2);
+        Assert.Equal(0, count("_failedSpawnCount"));
     }
 
     // The coop info panel shows the rewards around the progress reached (saved progress 4: rewards

@@ -38,7 +38,7 @@ public class DailyRewardTests : GameDataTest
     }
 
     // The game's resources with a remote-config calendar "TestEvent" of five days that started two days ago.
-    void CalendarStartedTwoDaysAgo(string deeplink = "")
+    void CalendarStartedTwoDaysAgo(string deeplink = "", string rows = "1")
     {
         string resources = Path.Combine(SaveFolder, "Resources");
         foreach (string file in Directory.GetFiles(EngineHost.ResourcesPath, "*", SearchOption.AllDirectories))
@@ -49,7 +49,7 @@ public class DailyRewardTests : GameDataTest
         }
         DateTime start = Utils.getDateTimeFromTimestamp(Utils.getPlayerTimestamp()).AddDays(-2);
         string swrve = File.ReadAllText(Path.Combine(resources, "SwrveResources.json")).Trim().TrimEnd('}');
-        swrve += ", \"DailyRewardsCalendar\": {\"Count\": 1, \"DailyCalendar_0\": \"TestEvent, TEST_EVENT, TEST_TAB, 5, " + start.ToString("dd-MM") + ", TestChest, " + deeplink + ", 1, , 5, 1\"},"
+        swrve += ", \"DailyRewardsCalendar\": {\"Count\": 1, \"DailyCalendar_0\": \"TestEvent, TEST_EVENT, TEST_TAB, 5, " + start.ToString("dd-MM") + ", TestChest, " + deeplink + ", 1, , 5, " + rows + "\"},"
             + " \"DailyRewardsCalendarConfig\": {\"TestEvent_0\": \"Coins, COINS, 100, #FFD700FF, 10\", \"TestEvent_1\": \"Coins, COINS, 150, #FFD700FF, 10\","
             + " \"TestEvent_2\": \"Gems, GEMS, 7, #3FA9F5FF, 10\", \"TestEvent_3\": \"Coins, COINS, 300, #FFD700FF, 10\", \"TestEvent_4\": \"Gems, GEMS, 9, #3FA9F5FF, 10\"}}";
         File.WriteAllText(Path.Combine(resources, "SwrveResources.json"), swrve);
@@ -102,6 +102,18 @@ public class DailyRewardTests : GameDataTest
         Assert.Equal(100, GameData.Instance.getCoins());
         Assert.True(GameData.Instance.IsCalendarCollected("0"));
         Assert.Contains("event dailyLogin.dailyCalendarMiss {day=0, calendar=TestEvent}", SWRVE.SentItems);
+    }
+
+    // A calendar that gives 0 rows lays its days out in the rows its columns need: five days at five a row fill
+    // the panel's height with one row.
+    [Fact]
+    public void Calendar_WithoutRows_FillsTheRowsItsColumnsNeed()
+    {
+        CalendarStartedTwoDaysAgo(rows: "0");
+        TestScene.OpenMainMenu();
+        DailyRewardPanel panel = OpenPanel("EventRewardsButton", "EventRewardsPanel");
+        GridLayoutGroup grid = panel.rewardsPanels.GetComponent<GridLayoutGroup>();
+        Assert.Equal(((RectTransform)panel.rewardsPanels).rect.height - grid.spacing.y, grid.cellSize.y);
     }
 
     // The main menu opens the popup of a new calendar; OK saves it as seen, closes and opens the calendar by its

@@ -375,8 +375,8 @@ public partial class LiveEventsTests : GameDataTest
         Assert.Empty(coop.rewards);
     }
 
-    // A group with an event of a type the game does not know builds its other tiles and is destroyed
-    // without error.
+    // A group with an event of a type the game does not know builds its other tiles, opens their tabs and
+    // is destroyed without error.
     [Fact]
     public void AGroupWithAnUnknownEventTypeIsBuiltAndDestroyed()
     {
@@ -384,6 +384,8 @@ public partial class LiveEventsTests : GameDataTest
         LiveEventsPanelHandler panel = OpenPanel();
         MultiLiveEventsTileHandler group = Object.Instantiate(panel.liveEventsTilePrefab, panel.tileContainer.transform);
         group.SetEvents(new List<LiveEvent> { new LiveEvent { eventType = "RACE", tournamentId = 9 }, Event("VERSUS") }, panel, 9);
+        Tap(group.buttonsContainer.GetComponentInChildren<LiveEventButtonHandler>().gameObject);
+        Assert.True(group.tileContainer.GetComponentInChildren<LiveEventsTileHandler>().gameObject.activeSelf);
         group.OnSearchStateChange(true);
         group.HandleDestroy();
     }

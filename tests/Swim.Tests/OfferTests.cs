@@ -124,7 +124,7 @@ public class OfferTests : GameDataTest
     }
 
     // An achievement offer registered by a top-3 tournament finish shows its tile in the shop (the offer's
-    // header, product and price); when its duration is over it is marked seen, cleared and saved, and the tile leaves
+    // header, product and price, no loading indicator, as it has no 3D preview); when its duration is over it is marked seen, cleared and saved, and the tile leaves
     // the row, moving the other tiles left by its width and the gap.
     [Fact]
     public void AchievementOffer_TileShownThenExpires()
@@ -139,6 +139,7 @@ public class OfferTests : GameDataTest
         Assert.Equal("SPECIAL_OFFER", tile.HeaderText.text);
         Assert.Equal(Product("spe_off_s"), tile.BuyNowForText.GetComponentInParent<Purchaser>().ProductID);
         Assert.Equal("BUY_NOW_FOR", tile.BuyNowForText.text);
+        Assert.False(tile.LoadingIndicator.activeSelf);
         float specialX = tile.ElementsToMove[0].localPosition.x;
 
         GameData.Instance.AchievementOfferTimestamp = Now - 86400;
