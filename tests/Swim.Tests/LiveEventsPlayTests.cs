@@ -28,6 +28,8 @@ public partial class LiveEventsTests
     [Fact]
     public void CoopMatchesItsTeammatesAndRunsItsWavesWithTheRewardStrip()
     {
+        // The first teammate's profile is drawn from this seed: homing missiles among its gear.
+        Random.InitState(1);
         OpenMenu();
         OpenPanel();
         LiveEventsCoopTileHandler tile = Tile<LiveEventsCoopTileHandler>("COOP");
