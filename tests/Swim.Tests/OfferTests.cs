@@ -124,8 +124,9 @@ public class OfferTests : GameDataTest
     }
 
     // An achievement offer registered by a top-3 tournament finish shows its tile in the shop (the offer's
-    // header, product and price, no loading indicator, as it has no 3D preview); when its duration is over it is marked seen, cleared and saved, and the tile leaves
-    // the row, moving the other tiles left by its width and the gap.
+    // header, product and price, and no loading indicator, as it has no 3D preview); when its duration is over it
+    // is marked seen, cleared and saved, and the tile leaves the row, moving the other tiles left by its width and
+    // the gap.
     [Fact]
     public void AchievementOffer_TileShownThenExpires()
     {
